@@ -1,0 +1,31 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds the labels and tweens of the not-enough-stones dialog. OnDestroy only drops the
+/// references.
+/// </summary>
+public class window_stoneless_title : MonoBehaviour {
+	
+	public UILabel		m_title;
+	public UILabel		m_stonenumber;
+	
+	public TweenCtrl	m_rootTween;
+	public TweenCtrl	m_dialogTween;
+	
+	// Use this for initialization
+	void Start () {
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	}
+	
+	private void OnDestroy()
+	{
+		m_title = null;
+		m_stonenumber = null;
+
+		m_rootTween = null;
+		m_dialogTween = null;
+	}
+}
