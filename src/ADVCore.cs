@@ -2,8 +2,6 @@ using Boomlagoon.JSON;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using UI;
-using UI.Common;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -428,7 +426,7 @@ public class ADVCore : MonoBehaviour
     }
 
     // 強制的にモード変更
-    public static void ChangeMode(Mode mode, Action readyact)
+    public static void ChangeMode(Mode mode, Action readyact = null)
     {
         StopEntryCmd(false);
 
@@ -458,7 +456,7 @@ public class ADVCore : MonoBehaviour
     }
 
     // 強制的にモード変更
-    public static void ChangeMode(Action readyact)
+    public static void ChangeMode(Action readyact = null)
     {
         StopEntryCmd(false);
 

@@ -10,6 +10,7 @@ using Boomlagoon.JSON;
 [System.Serializable] public class ADVStd : ADVCmds
 {
 	static public ADVStd s_inst = null;
+	public enum AssetBoolProp { False, True, Dislabed, SelectAbled }
 	public bool isInitOk;
 
 	[HideInInspector]

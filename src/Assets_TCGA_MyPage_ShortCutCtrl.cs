@@ -500,7 +500,7 @@ public static ShortCutCtrl s_inst = null;
 	/// Ignored unless the menu is hidden (ph 0), so repeated kicks while opening or open do
 	/// nothing. The kicking button is disabled until Close re-enables it.
 	/// </summary>
-	public static void Open(UIButton _btn){
+	public static void Open(UIButton _btn = null){
 		if (bActive == false) {
 			return;
 		}

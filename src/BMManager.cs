@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Fenvarex.bm3core.resource;
+using static Fenvarex.bm3core.resource;
 using UnityBishamon;
 
 public class BMManager : BMObject, IBMSystem {
@@ -41,13 +41,13 @@ public class BMManager : BMObject, IBMSystem {
         if (parent == null)
         {
             // With no parent, the clone keeps the prefab's own position and rotation.
-            prefab = Instantiate(bmPrefab) as GameObject;
+            prefab = UnityEngine.Object.Instantiate(bmPrefab) as GameObject;
         }
         else
         {
             // The clone is placed at the parent's pose first, then attached to the parent, so it
             // starts aligned with it.
-            prefab = Instantiate(bmPrefab, parent.transform.position, parent.transform.rotation) as GameObject;
+            prefab = UnityEngine.Object.Instantiate(bmPrefab, parent.transform.position, parent.transform.rotation) as GameObject;
         }
 
         if(prefab != null)
@@ -80,7 +80,7 @@ public class BMManager : BMObject, IBMSystem {
         if (effect != null && effect.SelfPrefab != null)
         {
             // Destroy
-            DestroyImmediate(effect.SelfPrefab);
+            UnityEngine.Object.DestroyImmediate(effect.SelfPrefab);
         }
     }
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Ionic.Zip;
 using System;
 
 /// <summary>

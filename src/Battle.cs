@@ -97,6 +97,16 @@ public class Battle : MonoBehaviour {
     public static void Log(int level, string str) {
     }
 
+	// The categories and levels that the battle code names; they have no effect either.
+	public enum LogCategory { Adv, Loader }
+	public enum LogFlag { Skill }
+	public enum LogType { Quest }
+	public enum LogLevel { INFO }
+	public enum LogLv { WARN }
+	public enum LV { WARNING }
+	public static void Log(System.Enum category, string str) {
+	}
+
 	public void HpDebugOn(bool flg) {
 		m_hpDispOn = flg;
 		s_hpDispOn = m_hpDispOn;

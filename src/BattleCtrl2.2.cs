@@ -8,20 +8,6 @@ using Boomlagoon.JSON;
 public partial class BattleCtrl2 : MonoBehaviour {
 
 	//-----------------------------------------------------
-	enum ProcPhase {
-		Assets_Load = 0,
-		Assets_LoadEnd,
-		Assets_Init,
-		Assets_InitEnd,
-		Standby_Wait,
-		Standby_Adv,
-		Standby_AdvEnd,
-		Battle,
-		BattleCancel,
-		BattleCancelEnd,
-		BattleEnd,
-	};
-	protected delegate void ProcUpdate();
 
 	//--------------------------------------------------------------------------------------------------------------------------
 	public AdvEffectCmdResult DoAdvEffectCmdOne(AdvEffectCmdParam.One one, float ex_percent) {
@@ -73,7 +59,7 @@ public partial class BattleCtrl2 : MonoBehaviour {
 		if(jsonObj == null)									{ return null; }
 		Battle.Log(Battle.LogCategory.Adv, "GetAdvDamageCmdOne:" + jsonObj.ToString() );
 		string str_posA = JsonUtil.GetString(jsonObj, "posA", string.Empty);
-		CharCtrl2 exe = BattleCtrl2.GetCharacterByPosId( str_posA);
+		CharCtrl2 exe = GetCharacterByPosId( str_posA);
 		if(exe == null) {
 			Battle.Log(Battle.LogCategory.Adv, "error check exe                        " + UnityEngine.Random.value);
 			return null;
@@ -99,7 +85,7 @@ public partial class BattleCtrl2 : MonoBehaviour {
 		// least one target resolves.
 		foreach(string tmp in str_posDs) {
 			Battle.Log(Battle.LogCategory.Adv, "podDs:" + tmp);
-			CharCtrl2 target = BattleCtrl2.GetCharacterByPosId( tmp );
+			CharCtrl2 target = GetCharacterByPosId( tmp );
 			if(target != null) {
 				targets.Add(target);
 			}
@@ -173,14 +159,14 @@ public partial class BattleCtrl2 : MonoBehaviour {
 		Battle.Log(Battle.LogCategory.Adv, "GetAdvCharaStatusCmdOne:" + jsonObj.ToString() );
 		//
 		string str_posA = JsonUtil.GetString(jsonObj, "posA", string.Empty);
-		CharCtrl2 exe = BattleCtrl2.GetCharacterByPosId( str_posA);
+		CharCtrl2 exe = GetCharacterByPosId( str_posA);
 		if(exe == null) {
 			Battle.Log(Battle.LogCategory.Adv, "error check exe :" + str_posA + "                        " + Time.time);
 			return null;
 		}
 		//
 		string str_posD = JsonUtil.GetString(jsonObj, "posD", string.Empty);
-		CharCtrl2 target = BattleCtrl2.GetCharacterByPosId( str_posD);
+		CharCtrl2 target = GetCharacterByPosId( str_posD);
 		if(target == null) {
 			Battle.Log(Battle.LogCategory.Adv, "error check target :" + str_posD + "                        " + Time.time);
 			return null;

@@ -27,7 +27,7 @@ public partial class BattleCtrl2 : MonoBehaviour
 		}
 		act(smi.go);
 	}
-	public System.Collections.IEnumerator ChangeSDModelCor (CharCtrl2 cc, string modelName, string cardId, bool changeMagic, string growType, bool doReposition, int effect, System.Action<bool> endCB)
+	public System.Collections.IEnumerator ChangeSDModelCor (CharCtrl2 cc, string modelName, string cardId, bool changeMagic, string growType = null, bool doReposition = true, int effect = 0, System.Action<bool> endCB = null)
 	{
 		bool ret = false;
 		// Nothing happens when the model name is empty or matches the current one. endCB is still

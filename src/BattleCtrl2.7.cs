@@ -500,7 +500,7 @@ public partial class BattleCtrl2 : MonoBehaviour
 			List<CharCtrl2> targets = new List<CharCtrl2>();   // 対象キャラ（視線起点キャラの配列）
 			
 			// スルー
-			if(param.m_type == ParamType.Type.None) {
+			if(param.m_type == ParamType.Type.Unknown) {
 				continue;
 			}
 			// スペシャルゲージ増減
@@ -1049,7 +1049,7 @@ public partial class BattleCtrl2 : MonoBehaviour
 	/// <summary>
 	/// sp_rate is a fraction: 0.25 means a quarter of a unit.
 	/// </summary>
-	public void AddSpGauge(bool playerSide, float sp_rate, bool itemMove, Vector3 itemMoveStartPos) {
+	public void AddSpGauge(bool playerSide, float sp_rate, bool itemMove = false, Vector3 itemMoveStartPos = default) {
 		m_battleMain.AddSpGauge(playerSide, sp_rate, itemMove, itemMoveStartPos);
 	}
 	public void SetSpGaugeForTutorial(float percent) {

@@ -1,11 +1,8 @@
-using AnimationOrTween;
 
 using System.Collections;
 using System.Collections.Generic;
 
 using UnityEngine;
-using CommonDialogMessage;
-using DataTable;
 
 using Boomlagoon.JSON;
 
@@ -53,7 +50,7 @@ public partial class BattleCtrl2 : MonoBehaviour
     }
 
     // アドベンチャーパートからのリクエストを受け付ける.
-    public GameObject ShowEffect(string effectName, GameObject linker, bool nolink)
+    public GameObject ShowEffect(string effectName, GameObject linker, bool nolink = false)
     {
         // The battle's own effect set is tried first. The adventure part's set is used only when
         // that returns null, so a name found in both always comes from the battle set.
@@ -158,7 +155,7 @@ public partial class BattleCtrl2 : MonoBehaviour
         CharCtrl2 mvpChara = null;
         foreach (CharCtrl2 cc in m_player)
         {
-            if (cc.m_guest != BattleInfo2.Character.MemberType.Npc)
+            if (cc.m_guest != CharCtrl2.GuestType.None)
             {
                 continue;
             }
@@ -228,7 +225,7 @@ public partial class BattleCtrl2 : MonoBehaviour
         foreach (CharCtrl2 cc in m_player)
         {
             // デバッグフラグ用.
-            if (m_testFriendMemberDeadCheck == false && cc.m_guest != BattleInfo2.Character.MemberType.Npc)
+            if (m_testFriendMemberDeadCheck == false && cc.m_guest != CharCtrl2.GuestType.None)
             {
                 continue;
             }
@@ -286,7 +283,7 @@ public partial class BattleCtrl2 : MonoBehaviour
                 isBattleEnd = true;
                 break;
             }
-            if (cc.IsDead() == true && cc.IsEscape() == false && cc.m_deadAtk != CharaInfo.Attribute.None)
+            if (cc.IsDead() == true && cc.IsEscape() == false && cc.m_deadAtk != CharCtrl2.DeadAtkType.None)
             {
                 isBattleEnd = true;
                 break;
@@ -334,7 +331,7 @@ public partial class BattleCtrl2 : MonoBehaviour
         foreach (CharCtrl2 cc in m_player)
         {
             // デバッグフラグ用.
-            if (m_testFriendMemberDeadCheck == false && cc.m_guest != BattleInfo2.Character.MemberType.Npc)
+            if (m_testFriendMemberDeadCheck == false && cc.m_guest != CharCtrl2.GuestType.None)
                 continue;
             if (cc.IsDead() == false && cc.IsEscape() == false)
                 return false;
@@ -367,7 +364,7 @@ public partial class BattleCtrl2 : MonoBehaviour
         {
             // An enemy counts only if it died without escaping and has an m_deadAtk other than
             // None.
-            if (cc.IsDead() == true && cc.IsEscape() == false && cc.m_deadAtk != CharaInfo.Attribute.None)
+            if (cc.IsDead() == true && cc.IsEscape() == false && cc.m_deadAtk != CharCtrl2.DeadAtkType.None)
             {
                 return true;
             }
@@ -616,8 +613,8 @@ public partial class BattleCtrl2 : MonoBehaviour
         else
         {
             tok = BattleInfo2.s_inst.questInfo.stageTokusei;
-            friends = this.GetPlayers(false);
-            enemies = this.GetPlayers(true);
+            friends = GetPlayers(false);
+            enemies = GetPlayers(true);
         }
 
         if (tok != null)

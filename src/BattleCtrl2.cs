@@ -86,7 +86,7 @@ public partial class BattleCtrl2 : MonoBehaviour {
 	private bool m_exitWait = false;						//!< 画面遷移ウェイト
 	private int m_sleepTimeout;								//!< スリープ設定の退避変数
 
-	private ProcPhase m_procPhase = ProcPhase.Init;			//!< ゲーム進行管理
+	private ProcPhase m_procPhase = ProcPhase.None;			//!< ゲーム進行管理
 	protected ProcUpdate procUpdate;						//!< 現在のUpdate処理
 
 	private bool m_retryStage = false;						//!< ステージリトライ設定※ADV確認に必要

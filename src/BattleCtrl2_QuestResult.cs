@@ -180,7 +180,7 @@ public partial class BattleCtrl2 : MonoBehaviour
                         {
                             continue;
                         }
-                        if (cc.m_guest != CharCtrl2.GuestKind.None)
+                        if (cc.m_guest != CharCtrl2.GuestType.None)
                         {
                             // Any guest character is reported as the literal "support" rather than
                             // by its card id.

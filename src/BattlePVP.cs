@@ -300,11 +300,11 @@ public class BattlePVP : MonoBehaviour {
 					bool flg = false;
 
 					if ( type == AntiDamageType.Once || type == AntiDamageType.Timer ) {
-						if ( cc.antiDamageZeroStatus != CharaInfo.Status.NORMAL || cc.antiDamageStatus == CharaInfo.Status.Counter ) {
+						if ( cc.antiDamageZeroStatus != CharaInfo.Status.None || cc.antiDamageStatus == CharaInfo.Status.Counter ) {
 							flg = true;
 						}
 					} else {
-						if ( cc.antiDamageZeroStatus != CharaInfo.Status.NORMAL ) {
+						if ( cc.antiDamageZeroStatus != CharaInfo.Status.None ) {
 							flg = true;
 						}
 					}
@@ -521,7 +521,7 @@ public class BattlePVP : MonoBehaviour {
 									List<CharCtrl2> cand = new List<CharCtrl2>();
 
 									foreach ( CharCtrl2 append in stat.m_statusAppends ) {
-										if ( append.antiDamageStatus != CharaInfo.Status.NORMAL ) {
+										if ( append.antiDamageStatus != CharaInfo.Status.None ) {
 											anti.Add(append);
 										}
 
@@ -729,7 +729,7 @@ public class BattlePVP : MonoBehaviour {
 						foreach ( CharCtrl2 alive in actives ) {
 							if ( alive.IsSpecialMagicUsable() && sp_count >= alive.GetSpecialMagicGaugeUseCount() ) {
 								MagicData exec_spmgc = alive.GetSpecialMagic();
-								if ( exec_spmgc.m_type == MagicData.typeID.recover && exec_spmgc.m_status == CharaInfo.Status.NORMAL ) {
+								if ( exec_spmgc.m_type == MagicData.typeID.recover && exec_spmgc.m_status == CharaInfo.Status.None ) {
 									//HP回復魔法
 									if ( exec_spmgc.m_scope == MagicData.scopeID.friend ) {
 										singleHeals.Add(alive);
@@ -777,7 +777,7 @@ public class BattlePVP : MonoBehaviour {
 							// lift this rule.
 							if ( exec_mgc.m_scope == MagicData.scopeID.enemyAll ) {
 								foreach ( CharCtrl2 pray in enemies ) {
-									if ( pray.antiDamageZeroStatus != CharaInfo.Status.NORMAL && !alive.antiDamageFromSkill ) {
+									if ( pray.antiDamageZeroStatus != CharaInfo.Status.None && !alive.antiDamageFromSkill ) {
 										respectAD = true;
 										break;
 									}
@@ -965,7 +965,7 @@ public class BattlePVP : MonoBehaviour {
 												actionType = BtlTouchCtrl.ActType.Special;
 											}
 										}
-									} else if ( exec_spmgc.m_type == MagicData.typeID.recover && exec_spmgc.m_status == CharaInfo.Status.NORMAL ) {
+									} else if ( exec_spmgc.m_type == MagicData.typeID.recover && exec_spmgc.m_status == CharaInfo.Status.None ) {
 										//HP回復魔法
 										if ( actives.Count == 1 && prey.GetHPf() < 0.65f ) {
 											sortedActives.Add(prey);
@@ -1265,7 +1265,7 @@ public class BattlePVP : MonoBehaviour {
 				}
 
 				//単体でダメージ吸収を持っている場合はスキップ
-				bool skip = ( spdata.m_scope == MagicData.scopeID.enemy && at.m_highest != null && at.m_highest.antiDamageZeroStatus != CharaInfo.Status.NORMAL );
+				bool skip = ( spdata.m_scope == MagicData.scopeID.enemy && at.m_highest != null && at.m_highest.antiDamageZeroStatus != CharaInfo.Status.None );
 
 				if ( !flg && !skip ) {
 					CharCtrl2 prey = at.m_highest;
@@ -1275,14 +1275,14 @@ public class BattlePVP : MonoBehaviour {
 						// A statusOnly stun moves away from a target that has status immunity or
 						// DownReflect. It picks a random enemy without those, and if none exists
 						// it keeps the first target.
-						if ( prey != null && prey.antiInfo == CharaInfo.Status.NORMAL && prey.tokuseiAntiInfo == CharaInfo.Status.NORMAL && prey.antiDamageStatus != CharaInfo.Status.DownReflect ) {
+						if ( prey != null && prey.antiInfo == CharaInfo.Status.None && prey.tokuseiAntiInfo == CharaInfo.Status.None && prey.antiDamageStatus != CharaInfo.Status.DownReflect ) {
 							findOther = false;
 						}
 
 						if ( findOther ) {
 							List<CharCtrl2> cands = new List<CharCtrl2>();
 							foreach ( CharCtrl2 target in targets ) {
-								if ( target.antiInfo == CharaInfo.Status.NORMAL && target.tokuseiAntiInfo == CharaInfo.Status.NORMAL && target.antiDamageStatus != CharaInfo.Status.DownReflect ) {
+								if ( target.antiInfo == CharaInfo.Status.None && target.tokuseiAntiInfo == CharaInfo.Status.None && target.antiDamageStatus != CharaInfo.Status.DownReflect ) {
 									cands.Add(target);
 								}
 							}
@@ -1324,11 +1324,11 @@ public class BattlePVP : MonoBehaviour {
 				List<CharCtrl2> cand = new List<CharCtrl2>();
 
 				foreach ( CharCtrl2 append in trgStat.m_statusAppends ) {
-					if ( append.antiDamageStatus != CharaInfo.Status.NORMAL ) {
+					if ( append.antiDamageStatus != CharaInfo.Status.None ) {
 						anti.Add(append);
 					}
 
-					if ( append.status == CharaInfo.Status.OffenseUp || append.status == CharaInfo.Status.DefenseUp || append.status == CharaInfo.Status.AgiUp || append.vitalStatus == CharaInfo.Status.Regene || append.antiInfo != CharaInfo.Status.NORMAL ) {
+					if ( append.status == CharaInfo.Status.OffenseUp || append.status == CharaInfo.Status.DefenseUp || append.status == CharaInfo.Status.AgiUp || append.vitalStatus == CharaInfo.Status.Regene || append.antiInfo != CharaInfo.Status.None ) {
 						cand.Add(append);
 					}
 				}
@@ -1357,11 +1357,11 @@ public class BattlePVP : MonoBehaviour {
 					// then reflect or absorb, then stun, then AgiDown, then anything else. Enemies
 					// already sealed or protected are skipped.
 					foreach ( CharCtrl2 charaPudding in trgStat.m_statusHaves ) {
-						if ( spdata.m_type == MagicData.typeID.attack && charaPudding.antiDamageZeroStatus != CharaInfo.Status.NORMAL ) {
+						if ( spdata.m_type == MagicData.typeID.attack && charaPudding.antiDamageZeroStatus != CharaInfo.Status.None ) {
 							continue;
 						}
 
-						if ( spdata.m_type == MagicData.typeID.statusOnly && ( charaPudding.antiInfo != CharaInfo.Status.NORMAL || charaPudding.tokuseiAntiInfo != CharaInfo.Status.NORMAL ) ) {
+						if ( spdata.m_type == MagicData.typeID.statusOnly && ( charaPudding.antiInfo != CharaInfo.Status.None || charaPudding.tokuseiAntiInfo != CharaInfo.Status.None ) ) {
 							continue;
 						}
 
@@ -1412,11 +1412,11 @@ public class BattlePVP : MonoBehaviour {
 					List<CharCtrl2> others = new List<CharCtrl2>();
 
 					foreach ( CharCtrl2 cc in targets ) {
-						if ( spdata.m_type == MagicData.typeID.attack && cc.antiDamageZeroStatus != CharaInfo.Status.NORMAL ) {
+						if ( spdata.m_type == MagicData.typeID.attack && cc.antiDamageZeroStatus != CharaInfo.Status.None ) {
 							continue;
 						}
 
-						if ( spdata.m_type == MagicData.typeID.statusOnly && ( cc.antiInfo != CharaInfo.Status.NORMAL || cc.tokuseiAntiInfo != CharaInfo.Status.NORMAL ) ) {
+						if ( spdata.m_type == MagicData.typeID.statusOnly && ( cc.antiInfo != CharaInfo.Status.None || cc.tokuseiAntiInfo != CharaInfo.Status.None ) ) {
 							continue;
 						}
 
@@ -1448,7 +1448,7 @@ public class BattlePVP : MonoBehaviour {
 			MagicInfo info = exe.GetMagicInfo(spdata.m_id);
 			// Self reflect is used only while this character has no shield yet.
 			if ( spdata.m_scope == MagicData.scopeID.myself ) {
-				if ( exe.antiDamageStatus == CharaInfo.Status.NORMAL ) {
+				if ( exe.antiDamageStatus == CharaInfo.Status.None ) {
 					if ( spdata.m_type != MagicData.typeID.statusOnly || ( exe.antiInfo != CharaInfo.Status.AntiStatus && exe.tokuseiAntiInfo != CharaInfo.Status.AntiStatus ) ) {
 						result = new CheckStatusSpUseResult();
 						result.m_ok = true;
@@ -1468,7 +1468,7 @@ public class BattlePVP : MonoBehaviour {
 							continue;
 						}
 
-						if ( cc.antiDamageStatus == CharaInfo.Status.NORMAL ) {
+						if ( cc.antiDamageStatus == CharaInfo.Status.None ) {
 							if ( spdata.m_type != MagicData.typeID.statusOnly || ( cc.antiInfo != CharaInfo.Status.AntiStatus && cc.tokuseiAntiInfo != CharaInfo.Status.AntiStatus ) ) {
 								u.Add(cc);
 							}
@@ -1495,7 +1495,7 @@ public class BattlePVP : MonoBehaviour {
 							continue;
 						}
 
-						if ( cc.antiDamageStatus == CharaInfo.Status.NORMAL ) {
+						if ( cc.antiDamageStatus == CharaInfo.Status.None ) {
 							if ( spdata.m_type != MagicData.typeID.statusOnly || ( cc.antiInfo != CharaInfo.Status.AntiStatus && cc.tokuseiAntiInfo != CharaInfo.Status.AntiStatus ) ) {
 								testing.Add(cc);
 							}
@@ -1572,11 +1572,11 @@ public class BattlePVP : MonoBehaviour {
 				List<CharCtrl2> regene = new List<CharCtrl2>();
 
 				foreach ( CharCtrl2 tCC in trgStat.m_statusAppends ) {
-					if ( spdata.m_type == MagicData.typeID.statusOnly && ( tCC.antiInfo != CharaInfo.Status.NORMAL || tCC.tokuseiAntiInfo != CharaInfo.Status.NORMAL ) ) {
+					if ( spdata.m_type == MagicData.typeID.statusOnly && ( tCC.antiInfo != CharaInfo.Status.None || tCC.tokuseiAntiInfo != CharaInfo.Status.None ) ) {
 						continue;
 					}
 
-					if ( spdata.m_type == MagicData.typeID.attack && tCC.antiDamageZeroStatus != CharaInfo.Status.NORMAL ) {
+					if ( spdata.m_type == MagicData.typeID.attack && tCC.antiDamageZeroStatus != CharaInfo.Status.None ) {
 						continue;
 					}
 
@@ -1680,7 +1680,7 @@ public class BattlePVP : MonoBehaviour {
 						continue;
 					}
 
-					if ( spdata.m_type == MagicData.typeID.statusOnly && ( cc.antiInfo != CharaInfo.Status.NORMAL || cc.tokuseiAntiInfo != CharaInfo.Status.NORMAL ) ) {
+					if ( spdata.m_type == MagicData.typeID.statusOnly && ( cc.antiInfo != CharaInfo.Status.None || cc.tokuseiAntiInfo != CharaInfo.Status.None ) ) {
 						//状態異常耐性があるキャラもスルー
 						continue;
 					}
@@ -1726,7 +1726,7 @@ public class BattlePVP : MonoBehaviour {
 				CharCtrl2 big = targets[0];
 
 				foreach ( CharCtrl2 compare in targets ) {
-					if ( spdata.m_type != MagicData.typeID.statusOnly || ( compare.antiInfo == CharaInfo.Status.NORMAL && compare.tokuseiAntiInfo == CharaInfo.Status.NORMAL ) ) {
+					if ( spdata.m_type != MagicData.typeID.statusOnly || ( compare.antiInfo == CharaInfo.Status.None && compare.tokuseiAntiInfo == CharaInfo.Status.None ) ) {
 						// Targets the enemy with the most raw HP. A statusOnly spell ignores
 						// immune enemies, but targets[0] is always kept as the starting pick.
 						if ( compare.m_hp > big.m_hp ) {
@@ -1860,13 +1860,13 @@ public class BattlePVP : MonoBehaviour {
 								flg = true;
 							} else {
 								foreach ( CharCtrl2 appendChara in pureStat.m_statusAppends ) {
-									if ( spdata.m_type == MagicData.typeID.attack && appendChara.antiDamageZeroStatus != CharaInfo.Status.NORMAL ) {
+									if ( spdata.m_type == MagicData.typeID.attack && appendChara.antiDamageZeroStatus != CharaInfo.Status.None ) {
 										//ダメージ無効のキャラはスルー
 										continue;
 									}
 
 									if ( spdata.m_type == MagicData.typeID.statusOnly ) {
-										if ( appendChara.antiInfo != CharaInfo.Status.NORMAL || appendChara.tokuseiAntiInfo != CharaInfo.Status.NORMAL ) {
+										if ( appendChara.antiInfo != CharaInfo.Status.None || appendChara.tokuseiAntiInfo != CharaInfo.Status.None ) {
 											//状態異常に耐性があるキャラもスルー
 											continue;
 										}
@@ -1972,7 +1972,7 @@ public class BattlePVP : MonoBehaviour {
 				score += mod;
 			}
 
-			if ( cc.antiDamageStatus != CharaInfo.Status.NORMAL ) {
+			if ( cc.antiDamageStatus != CharaInfo.Status.None ) {
 				score += mod;
 			}
 
@@ -2095,7 +2095,7 @@ public class BattlePVP : MonoBehaviour {
 					List<CharCtrl2> simuls = new List<CharCtrl2>();
 
 					foreach ( CharCtrl2 c in _targets ) {
-						if ( c.antiDamageZeroStatus == CharaInfo.Status.NORMAL ) {
+						if ( c.antiDamageZeroStatus == CharaInfo.Status.None ) {
 							simuls.Add(c);
 						}
 					}
@@ -2292,12 +2292,12 @@ public class BattlePVP : MonoBehaviour {
 		foreach ( CharCtrl2 cc in charas ) {
 			//ステータス変更系
 			MagicData spgc = cc.GetSpecialMagic();
-			if ( spgc != null && spgc.m_status != CharaInfo.Status.NORMAL ) {
+			if ( spgc != null && spgc.m_status != CharaInfo.Status.None ) {
 				havStatus.Add(cc);
 			}
 
 			//状態変化
-			if ( cc.status != CharaInfo.Status.NORMAL || cc.specialMagicForbidden || cc.antiDamageStatus != CharaInfo.Status.NORMAL || cc.vitalStatus != CharaInfo.Status.NORMAL || cc.antiInfo == CharaInfo.Status.AntiStatus ) {
+			if ( cc.status != CharaInfo.Status.None || cc.specialMagicForbidden || cc.antiDamageStatus != CharaInfo.Status.None || cc.vitalStatus != CharaInfo.Status.None || cc.antiInfo == CharaInfo.Status.AntiStatus ) {
 				appends.Add(cc);
 			} else {
 				neutral.Add(cc);
@@ -2388,7 +2388,7 @@ public class BattlePVP : MonoBehaviour {
 			}
 
 			//ダメージ吸収の場合はスルー
-			if ( charTarget.antiDamageZeroStatus != CharaInfo.Status.NORMAL ) {
+			if ( charTarget.antiDamageZeroStatus != CharaInfo.Status.None ) {
 				continue;
 			}
 

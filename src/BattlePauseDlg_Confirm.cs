@@ -1,7 +1,4 @@
 using UnityEngine;
-using GameDataTable;
-using BSNetwork;
-using BSNetwork.api.user;
 
 /// <summary>
 /// Pause confirmation dialog; the caller polls GetResult, where 0 means no answer yet, 1 means yes

@@ -1,7 +1,4 @@
 using UnityEngine;
-using GameDataTable;
-using BSNetwork;
-using BSNetwork.api.user;
 
 public class BattlePauseDlg_Items : MonoBehaviour
 {

@@ -1,7 +1,4 @@
 using UnityEngine;
-using GameDataTable;
-using BSNetwork;
-using BSNetwork.api.user;
 
 /// <summary>
 /// One stage entry in the stage picker; BattleRelayStage polls and clears isPress each frame.

@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using GameDataTable;
-using CommonLogic;
 
 /// <summary>
 /// Result panel that counts bonus values up one by one; the Set calls fix the order of display.

@@ -128,7 +128,7 @@ public class BattleRewardUI3 : MonoBehaviour {
 		BUtil.PlayTween(gameObject, 1);
 
 		//effect
-		SEADMan.Play("bt_result_window_open", SEADMan.soundType.ETC);
+		SEADMan.Play("bt_result_window_open", 0, SEADMan.soundType.ETC);
 	}
 
 	public void Open2()

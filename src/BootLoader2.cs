@@ -3,7 +3,6 @@ using System.Collections;
 using Boomlagoon.JSON;
 using System;
 using UnityEngine.UI;
-using UnityEngine.SocialPlatforms;
 
 using System.Text;
 

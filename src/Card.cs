@@ -665,7 +665,7 @@ public class Card : MonoBehaviour
 	/// Speed or power of zero or less falls back to the personality's default speed or the computed
 	/// power for that level.
 	/// </summary>
-	public void InitInfo3(PersonalityInfo pi, string persona_id, int speed, int level, int power, int point, bool isUse = false)
+	public void InitInfo3(PersonalityInfo pi, string persona_id, int speed, int level, int power, int point = 0, bool isUse = false)
 	{
 		if (speed <= 0)
 		{
@@ -710,7 +710,7 @@ public class Card : MonoBehaviour
 		InitInfo(personalityInfo, speed, level, power, point, isUse);
 	}
 
-	public IEnumerator InitSync2(string persona_id, int speed, int level, int power, int point, ThumbTypeClass.ThumbType _thumbType = ThumbTypeClass.ThumbType.MID)
+	public IEnumerator InitSync2(string persona_id, int speed, int level, int power, int point = 0, ThumbTypeClass.ThumbType _thumbType = ThumbTypeClass.ThumbType.MID)
 	{
 		m_thumbTypeClass.m_thumbType = _thumbType;
 		PersonalityInfo pi = PersonalityInfo.Find(persona_id);

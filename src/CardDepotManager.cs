@@ -58,7 +58,7 @@ public class CardDepotManager : MonoBehaviour
 	/// <summary>
 	/// 倉庫一覧取得コルーチン
 	/// </summary>
-	public IEnumerator _InitDepotList(System.Action _act)
+	public IEnumerator _InitDepotList(System.Action _act = null)
 	{
 		int st = 0;
 		JSONObject jsonObj = null;
@@ -152,7 +152,7 @@ public class CardDepotManager : MonoBehaviour
 	/// 倉庫深度の中身取得
 	/// </summary>
 	/// <returns>The depot list.</returns>
-	public IEnumerator InitDepotList(int depotNo ,bool isClear)
+	public IEnumerator InitDepotList(int depotNo ,bool isClear = false)
 	{
 		// The server is only asked again when the depot number changes; the same number reuses the
 		// cached arrays unless isClear is set.

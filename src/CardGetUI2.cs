@@ -79,9 +79,9 @@ public class CardGetUI2 : MonoBehaviour {
 			if(m_personality == null) return false;
 			if(BattleCtrl2.IsResultSkipEnable())
 				return true;
-			// With result skipping off, only cards below STAR4 that are not new appear as
+			// With result skipping off, only cards below UR that are not new appear as
 			// thumbnails. Skipping turns every card into a thumbnail.
-			if(m_personality.m_rarity >= PersonalityInfo.Rarity.STAR4 )return false;
+			if(m_personality.m_rarity >= PersonalityInfo.Rarity.UR )return false;
 			if(m_isNew)return false;
 			if(m_autoComposite)return true;
 			return true;
@@ -163,7 +163,7 @@ public class CardGetUI2 : MonoBehaviour {
 	//=========================================================================
 	public void In(){
 		BUtil.PlayTween(gameObject,Constant.BUtil_PlayTweenNo.OPEN);
-		SEADMan.Play("bt_result_window_open", SEADMan.soundType.ETC);
+		SEADMan.Play("bt_result_window_open", 0, SEADMan.soundType.ETC);
 	}
 	//=========================================================================
 	public void Out(){

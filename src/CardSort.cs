@@ -171,8 +171,8 @@ public class CardSort : MonoBehaviour
             case "element":
                 // Element is stored as 100 minus its enum value, so under the descending rule
                 // lower enum values come first. Cards with the NULL element get 0 and sort last.
-                pa = (ca.m_pi.m_element != PersonalityInfo.Element.NULL) ? (100 - (int)ca.m_pi.m_element) : 0;
-                pb = (cb.m_pi.m_element != PersonalityInfo.Element.NULL) ? (100 - (int)cb.m_pi.m_element) : 0;
+                pa = (ca.m_pi.m_element != PersonalityInfo.Element.None) ? (100 - (int)ca.m_pi.m_element) : 0;
+                pb = (cb.m_pi.m_element != PersonalityInfo.Element.None) ? (100 - (int)cb.m_pi.m_element) : 0;
                 break;
             case "create_date":
                 // Seconds since the shared epoch, cast to int. Equal seconds fall back to the ID
@@ -374,8 +374,8 @@ public class CardSort : MonoBehaviour
                 pb = mc_b.SkilExp;
                 break;
             case "element":
-                pa = (mc_a.m_pi.m_element != PersonalityInfo.Element.NULL) ? (100 - (int)mc_a.m_pi.m_element) : 0;
-                pb = (mc_b.m_pi.m_element != PersonalityInfo.Element.NULL) ? (100 - (int)mc_b.m_pi.m_element) : 0;
+                pa = (mc_a.m_pi.m_element != PersonalityInfo.Element.None) ? (100 - (int)mc_a.m_pi.m_element) : 0;
+                pb = (mc_b.m_pi.m_element != PersonalityInfo.Element.None) ? (100 - (int)mc_b.m_pi.m_element) : 0;
                 break;
             case "create_date":
                 pa = (int)((mc_a.create_date - ParamWatcher.unix_epoch).Ticks / TimeSpan.TicksPerSecond);
@@ -1166,7 +1166,7 @@ public class CardSort : MonoBehaviour
         {
             foreach (PersonalityInfo.Element en in Enum.GetValues(typeof(PersonalityInfo.Element)))
             {
-                if ((int)en >= (int)PersonalityInfo.Element.MaxElement)
+                if ((int)en >= (int)PersonalityInfo.Element.Count)
                 {
                     continue;
                 }
@@ -1188,7 +1188,7 @@ public class CardSort : MonoBehaviour
         {
             foreach (PersonalityInfo.Element en in Enum.GetValues(typeof(PersonalityInfo.Element)))
             {
-                if ((int)en >= (int)PersonalityInfo.Element.MaxElement)
+                if ((int)en >= (int)PersonalityInfo.Element.Count)
                 {
                     continue;
                 }

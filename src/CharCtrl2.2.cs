@@ -627,7 +627,7 @@ public partial class CharCtrl2 : MonoBehaviour
 								}
 						}
 				}
-				if (this.m_antiDamageStatus != CharaInfo.Status.None) {
+				if (this.m_antiDamageStatus != AntiDamageStatus.None) {
 						if (this.m_antiDamageKeepTime > 0f) {
 								this.m_antiDamageKeepTime -= Time.deltaTime;
 								if (this.m_antiDamageKeepTime <= 0f) {
@@ -641,7 +641,7 @@ public partial class CharCtrl2 : MonoBehaviour
 								this.m_paradeKeepTime -= Time.deltaTime;
 						}
 				}
-				if (this.m_vitalStatus != CharaInfo.Status.None) {
+				if (this.m_vitalStatus != VitalStatus.None) {
 						// The interval counter runs even when the keep time is 0 or less, so a
 						// vital status with no time limit still ticks.
 						this.m_vitalStatusIntervalCount -= Time.deltaTime;
@@ -660,7 +660,7 @@ public partial class CharCtrl2 : MonoBehaviour
 								}
 						}
 				}
-				if (this.m_antiStatus.m_antiStatus != CharaInfo.Status.None) {
+				if (this.m_antiStatus.m_antiStatus != AntiStatus.None) {
 						if (this.m_antiStatus.m_antiKeepTime > 0f) {
 								this.m_antiStatus.m_antiKeepTime -= Time.deltaTime;
 								if (this.m_antiStatus.m_antiKeepTime <= 0f) {

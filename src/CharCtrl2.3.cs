@@ -405,7 +405,7 @@ public partial class CharCtrl2 : MonoBehaviour
         b_attack = true;
         b_touch = false;
 
-        if (magic.m_type == MagicData.typeID.damage && m_targets != null)
+        if (magic.m_type == MagicData.typeID.attack && m_targets != null)
         {
             foreach (CharCtrl2 target in m_targets)
             {

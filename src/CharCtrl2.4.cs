@@ -1000,7 +1000,7 @@ public partial class CharCtrl2 : MonoBehaviour
     //デバフ確認
     public bool CheckTypeAntiStatus(CharCtrl2.AntiStatusParam param, ParamType.Type type ,float value, float percent)
     {
-        if(param.m_antiStatus != CharCtrl2.AntiStatus.None && type != ParamType.Type.None)
+        if(param.m_antiStatus != CharCtrl2.AntiStatus.None && type != ParamType.Type.Unknown)
         {
             string str = ParamType.GetParamTypeStr( type );
             if(param.m_antiList.Contains(str) )

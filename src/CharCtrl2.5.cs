@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using ParamType = ParamWatcher.ParamType;
 
 public partial class CharCtrl2 : MonoBehaviour
 {

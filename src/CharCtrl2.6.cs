@@ -1,11 +1,7 @@
 using UnityEngine;
-using UnityEngine.Serialization;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CyberDasDataSheet;
-using lanvoNix;
-using AtCriUtil;
 /// <summary>
 /// 戦闘キャラを操作するスクリプト
 /// </summary>

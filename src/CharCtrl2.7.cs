@@ -7,7 +7,7 @@ using UnityEngine.Analytics;
 public partial class CharCtrl2 : MonoBehaviour
 {
   // スキルによるパラメータ変更.
-  int _ApplySkillParam(SkillInfo.AddParam param, int skillLv, int keepWave, bool paramOnly, bool force)
+  int _ApplySkillParam(SkillInfo.AddParam param, int skillLv, int keepWave, bool paramOnly = false, bool force = false)
   {
     // A null parameter applies nothing and returns 0, so callers see no arrow and no sound effect.
     if (param == null)

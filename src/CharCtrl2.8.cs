@@ -1114,7 +1114,8 @@ public partial class CharCtrl2 : MonoBehaviour
 	{
 		AliveOnly,
 		DeadOk,
-		DeadOnly
+		DeadOnly,
+		None = AliveOnly
 	}
 
 	public enum ActionType
@@ -1196,7 +1197,8 @@ public partial class CharCtrl2 : MonoBehaviour
 	{
 		Normal,
 		Retry,
-		Revival
+		Revival,
+		Battle = Normal
 	}
 
 	[Serializable]

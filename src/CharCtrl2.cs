@@ -18,135 +18,6 @@ public partial class CharCtrl2 : MonoBehaviour
 	// 定数・構造体
 	//=========================================================================
 
-	//-------------------------------------------------------------------------
-	/**
-	 *	アクションタイプ定義
-	 */
-	//-------------------------------------------------------------------------
-	public enum ActionType
-	{
-		Magic,		// 通常攻撃
-		Special,	// 必殺技
-		Touch,		// タッチ攻撃
-		Escape,		// 逃亡
-	};
-
-	//-------------------------------------------------------------------------
-	/**
-	 *	ゲスト判別
-	 */
-	//-------------------------------------------------------------------------
-	public enum GuestType
-	{
-		Player = 0,	// プレイヤー
-		Other,		// プレイヤーだけれど別のプレイヤーの手持ちキャラ
-		TimeAttack,	// タイムアタック用の組み立てキャラ
-	}
-
-	//-------------------------------------------------------------------------
-	/**
-	 *	即死タイプ判別
-	 */
-	//-------------------------------------------------------------------------
-	public enum DeadAtkType
-	{
-		None = 0,	// ない
-		Attack,		// 通常攻撃
-		Special,	// 必殺技
-	}
-
-	//-------------------------------------------------------------------------
-	/**
-	 *	追加ステータス識別
-	 */
-	//-------------------------------------------------------------------------
-	public enum AntiDamageStatus
-	{
-		NONE = -1,
-		Reflect,		// ダメージをはねかえす
-		AbsorbHp,		// HPを吸い取る
-		AbsorbSp,		// SPを吸い取る
-		DownReflect,	// スキルかけた方にダメージ
-		Counter = 100,	// 反撃
-	}
-
-	//-------------------------------------------------------------------------
-	/**
-	 *	追加ステータス識別：毒・リジェネ
-	 */
-	//-------------------------------------------------------------------------
-	public enum VitalStatus
-	{
-		NONE = -1,
-		Regene,			// 回復する
-		Poison,			// ダメージ受ける
-	}
-
-	//-------------------------------------------------------------------------
-	/**
-	 *	追加ステータス識別：状態無効・デバフ無効
-	 */
-	//-------------------------------------------------------------------------
-	public enum AntiStatus
-	{
-		NONE = -1,
-		Status,			// 状態変化
-		Debuff,			// デバフ
-	}
-
-	//-------------------------------------------------------------------------
-	/**
-	 *	追加ステータス識別
-	 */
-	//-------------------------------------------------------------------------
-	public class AntiStatusParam
-	{
-		public AntiStatus m_antiStatus = AntiStatus.NONE;
-		public float m_antiKeepTimeMax = 0.0f;
-		public float m_antiKeepTimeCount = 0.0f;
-		public int m_antiKeepWaveCount = 0;
-		public List<int> m_antiList = new List<int>();
-		public bool m_fromSkill = false;
-	}
-
-	//-------------------------------------------------------------------------
-	/**
-	 *	絨毯爆撃状態データ
-	 */
-	//-------------------------------------------------------------------------
-	public class DamageFilter
-	{
-		public AttackFilter m_attackFilter = null;
-		public float m_attackFilterMax = 0.0f;
-		public float m_attackFilterCount = 0.0f;
-
-		/// <summary>
-		/// One shared empty instance; treat it as read-only, since changing it would affect every
-		/// character that holds it.
-		/// </summary>
-		public static readonly DamageFilter None = new DamageFilter();
-	}
-
-	//-------------------------------------------------------------------------
-	/**
-	 *	アイテムドロップ情報
-	 */
-	//-------------------------------------------------------------------------
-	[System.Serializable]
-	public class DropParam
-	{
-		public string m_name;
-		public int m_num;
-		public int? m_data;
-
-		public DropParam(string name, int num = 1, int? data = null)
-		{
-			m_name = name;
-			m_num = num;
-			m_data = data;
-		}
-	}
-
 
 	//=========================================================================
 	// メンバー変数
@@ -173,7 +44,7 @@ public partial class CharCtrl2 : MonoBehaviour
 	public int m_tid;							// テーブルＩＤ
 	public bool m_playerSide = false;			// プレイヤー側か
 	public bool m_leader = false;				// リーダーユニットか
-	public GuestType m_guest = GuestType.Player;// ゲスト（自分のパーティに入っている、他人の手持ちキャラか）
+	public GuestType m_guest = GuestType.None;// ゲスト（自分のパーティに入っている、他人の手持ちキャラか）
 	private BattleInfo2.Character m_param = null;
 	public string dispName {
 		get {
@@ -476,7 +347,7 @@ public partial class CharCtrl2 : MonoBehaviour
 	//-------------------------------------------------------------------------
 	// 制御（移動）用
 	//-------------------------------------------------------------------------
-	private float WAVE_MOVE_DIS = 16.0f;
+	private const float WAVE_MOVE_DIS = 16.0f;
 
 
 	//-------------------------------------------------------------------------
@@ -919,7 +790,7 @@ public partial class CharCtrl2 : MonoBehaviour
 			m_useSpRate   = m_param.useSp;				// >必殺発動率（０で発動しない、１００で常時
 
 			// デレるか
-			if( m_guest == GuestType.Player && !IsMonolith() )
+			if( m_guest == GuestType.None && !IsMonolith() )
 			{
 				dereable = m_param.dere;
 			}

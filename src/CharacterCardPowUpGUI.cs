@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using CallbackDefs;
 using Tutorial;
 using System;
 using System.Collections.Generic;
@@ -76,6 +75,8 @@ public class CharacterCardPowUpGUI : MonoBehaviour
 
 	public GameObject m_relicRoot;
 	public relic_root m_hasRelic;
+	public CharacterCardPowUp m_root;
+	public ADVGacha m_ADVGacha;
 
 	public GameObject m_sionRoot;
 
@@ -1478,7 +1479,7 @@ public class CharacterCardPowUpGUI : MonoBehaviour
 				gtCount++;
 			}
 
-			if(mc.m_pi.IsCompositeLimitBreak && mc.m_pi.GetCompositeLimitBreakRarity > PersonalityInfo.Rarity.INVALID)
+			if(mc.m_pi.IsCompositeLimitBreak && mc.m_pi.GetCompositeLimitBreakRarity > PersonalityInfo.Rarity.NONE)
 			{
 				gtCount++;
 				isLB |= a;

@@ -272,7 +272,7 @@ public class CharacterCardSale : MonoBehaviour
 		}
 		// Picks the list for the mode stored in PlayerPrefs, so the screen opens on whichever of
 		// sale or exchange was used last.
-		Character_CardSelect.s_ListMode = (isSaleOrExchage == 0) ? (Character_CardSelect.ListMode.LM_CARDSALELIST) : (Character_CardSelect.ListMode.LM_CARDEXCHAGELIST);
+		Character_CardSelect.s_ListMode = (isSaleOrExchage == 0) ? (Character_CardSelect.ListMode.LM_SALE) : (Character_CardSelect.ListMode.LM_EXCHANGE);
 		
 		m_cardSelect.gameObject.SendMessage("NGUCameraON", advtype);
 		yield return true;
@@ -436,7 +436,7 @@ public class CharacterCardSale : MonoBehaviour
 		
 		// The check is inverted because isSaleOrExchage still holds the old mode here and is
 		// flipped further down, after the fades.
-		Character_CardSelect.s_ListMode = (isSaleOrExchage != 0) ? Character_CardSelect.ListMode.LM_CARDSALELIST : Character_CardSelect.ListMode.LM_CARDEXCHAGELIST;
+		Character_CardSelect.s_ListMode = (isSaleOrExchage != 0) ? Character_CardSelect.ListMode.LM_SALE : Character_CardSelect.ListMode.LM_EXCHANGE;
 		
 		m_cardSelect.isCenterFinished = false;
 		m_cardSelect.NGUCameraON(advtype);
@@ -678,7 +678,7 @@ public class CharacterCardSale : MonoBehaviour
 		
 		m_cardSelect._isListViewPosition = true;
 		
-		Character_CardSelect.s_ListMode = (isSaleOrExchage == 0) ? (Character_CardSelect.ListMode.LM_CARDSALELIST) : (Character_CardSelect.ListMode.LM_CARDEXCHAGELIST);
+		Character_CardSelect.s_ListMode = (isSaleOrExchage == 0) ? (Character_CardSelect.ListMode.LM_SALE) : (Character_CardSelect.ListMode.LM_EXCHANGE);
 		
 		m_cardSelect.isCenterFinished = false;
 		m_cardSelect.NGUCameraON(advtype);
@@ -797,7 +797,7 @@ public class CharacterCardSale : MonoBehaviour
 		
 		if (st != 0)
 		{
-			Character_CardSelect.s_ListMode = (isSaleOrExchage == 0) ? (Character_CardSelect.ListMode.LM_CARDSALELIST) : (Character_CardSelect.ListMode.LM_CARDEXCHAGELIST);
+			Character_CardSelect.s_ListMode = (isSaleOrExchage == 0) ? (Character_CardSelect.ListMode.LM_SALE) : (Character_CardSelect.ListMode.LM_EXCHANGE);
 			m_cardSelect.isCenterFinished = false;
 			m_cardSelect.NGUCameraON(advtype);
 			while (!m_cardSelect.isCenterFinished)
@@ -899,7 +899,7 @@ public class CharacterCardSale : MonoBehaviour
 		
 		m_relicGet.dispGetCounts(s_tokuseiGrow, property_window.s_tokuseiGrowItemSets);
 		
-		Character_CardSelect.s_ListMode = (isSaleOrExchage == 0) ? (Character_CardSelect.ListMode.LM_CARDSALELIST) : (Character_CardSelect.ListMode.LM_CARDEXCHAGELIST);
+		Character_CardSelect.s_ListMode = (isSaleOrExchage == 0) ? (Character_CardSelect.ListMode.LM_SALE) : (Character_CardSelect.ListMode.LM_EXCHANGE);
 		
 		m_cardSelect.isCenterFinished = false;
 		m_cardSelect.NGUCameraON(advtype);

@@ -942,12 +942,12 @@ public class Character_CardDetail : MonoBehaviour
     {
         m_Property.Open(100, false, closeCB);
     }
-    public void DispPropertyWithoutBGRelic(Object o, System.Action closeCB = null)
+    public void DispPropertyWithoutBGRelic(Object o = null, System.Action closeCB = null)
     {
         m_Property.Open(0, false, closeCB);
     }
 
-    public void HideProperty(Object o)
+    public void HideProperty(Object o = null)
     {
 		m_Property.Close();
 	}

@@ -124,7 +124,7 @@ public class CommuSel_CS : MonoBehaviour
       mstPos = enemy_status_root.root.transform;
       fxPos = enemy_status_root.fxPos_GameObject;
             
-      int elem = PersonalityInfo.GetElement( jo.GetString("element") );
+      PersonalityInfo.Element elem = PersonalityInfo.GetElement( jo.GetString("element") );
       enemy_status_root.sprElement.spriteName = PersonalityInfo.GetCardElementSpriteName( elem );
       enemy_status_root.labBP.text = "" + (int)jo.GetNumber("require_bp");
       enemy_status_root.labStage.text = "" + (int)jo.GetNumber("trainer_lv");

@@ -118,7 +118,7 @@ public class EffectAttach : MonoBehaviour
         }
     }
 
-    public void Play(bool nolink, GameObject nolinkParent)
+    public void Play(bool nolink = false, GameObject nolinkParent = null)
     {
         m_play = true;
         // Clearing m_playing forces a fresh _Play on the next Update, even while already looping.
@@ -155,7 +155,7 @@ public class EffectAttach : MonoBehaviour
     /// A negative group plays every component. A group of zero or more plays only those whose
     /// m_playGroup matches.
     /// </summary>
-    static public void PlayInChildren(GameObject go, int group,bool nolink,GameObject nolinkParent)
+    static public void PlayInChildren(GameObject go, int group,bool nolink = false,GameObject nolinkParent = null)
     {
         EffectAttach[] effs = go.GetComponentsInChildren<EffectAttach>();
         if (effs != null)

@@ -4,6 +4,8 @@ using UnityEngine;
 [Serializable]
 public class FacialEvent : MonoBehaviour
 {
+	public const int BASE = 0;	// the plain face's shape id
+
 	public Animation anim;
 
 	public Animator meca;

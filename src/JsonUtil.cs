@@ -40,7 +40,7 @@ public class JsonUtil : MonoBehaviour
 	/// <param name="prop_name">プロパティ名(パス)</param>
 	/// <param name="defaultValue">無かった場合</param>
 	/// <returns>int</returns>
-	public static int GetInt(JSONObject json, string prop_name, int defaultValue)
+	public static int GetInt(JSONObject json, string prop_name, int defaultValue = 0)
 	{
 		JSONValue value = json.GetValue(prop_name);
 		return GetInt(value, defaultValue);
@@ -103,7 +103,7 @@ public class JsonUtil : MonoBehaviour
 	/// <param name="prop_name">プロパティ名(パス)</param>
 	/// <param name="defaultValue">無かった場合</param>
 	/// <returns>float</returns>
-	public static float GetFloat(JSONObject json, string prop_name, float defaultValue) {
+	public static float GetFloat(JSONObject json, string prop_name, float defaultValue = 0f) {
 		return (float) GetDouble(json, prop_name, (double) defaultValue);
 	}
 

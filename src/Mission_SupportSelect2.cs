@@ -1441,7 +1441,7 @@ public class Mission_SupportSelect2 : MonoBehaviour
             break;
         case ListMode.LM_SUPPORT:
             ShortCutCtrl.SetUp(
-                ShortCutCtrl.isMission ? ShortCutCtrl.Location.Mission : ShortCutCtrl.Location.Story,
+                ShortCutCtrl.isMission ? ShortCutCtrl.Location.Mission : ShortCutCtrl.Location.Event,
                 CheckSC,
                 NotifySC
             );
@@ -2321,10 +2321,10 @@ public class Mission_SupportSelect2 : MonoBehaviour
                 case ListMode.LM_CHARALIST:
                 case ListMode.LM_DECK_FIRST:
                 case ListMode.LM_DECK_LATER:
-                    Character_CharaDetail2.SelectIDInfo.mode = Character_CharaDetail2.Mode.CM_TEAMCHARA;
+                    Character_CharaDetail2.SelectIDInfo.mode = Character_CharaDetail2.Mode.Deck;
                     break;
                 default:
-                    Character_CharaDetail2.SelectIDInfo.mode = Character_CharaDetail2.Mode.CM_FROMMISSIONSEL;
+                    Character_CharaDetail2.SelectIDInfo.mode = Character_CharaDetail2.Mode.Etc;
                     break;
                 }
                 Character_CharaDetail2.SelectIDInfo.teamMemberIndex = cho.m_allDataIndex;
@@ -2914,7 +2914,7 @@ public class Mission_SupportSelect2 : MonoBehaviour
             } else {
                 if(s_ListMode == ListMode.LM_PVPDECK) {
                     ShortCutCtrl.SetUp(
-                        ShortCutCtrl.isMission ? ShortCutCtrl.Location.Mission : ShortCutCtrl.Location.Story,
+                        ShortCutCtrl.isMission ? ShortCutCtrl.Location.Mission : ShortCutCtrl.Location.Event,
                         CheckSC,
                         NotifySC
                     );

@@ -29,7 +29,7 @@ public class MsgDlg : MonoBehaviour {
 
 	void Update () {
 		if( m_core==null ) return;
-		GameObject obj = m_core.m_current;
+		MsgDlgWindow obj = m_core.m_current;
 		if( obj==null ) return;
 
 		// While the error dialog is open it handles the back key, not this dialog.

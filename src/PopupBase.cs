@@ -14,6 +14,7 @@ public abstract class PopupBase : MonoBehaviour {
 		Recover,	// 回復
         DropCard,   // カードドロップ
         DropMedal,  // メダルドロップ
+        DropCP,     // CPドロップ
 	};
 	public Type m_type;
 

@@ -40,6 +40,7 @@ public class SEADMan : MonoBehaviour
 		/// <summary>
 		/// These are bit flags and can be combined with |.
 		/// </summary>
+		public static int None = 0x0000;
 		public static int Streaming	= 0x0001;
 		public static int PlaySingle = 0x0002;
 		public static int Top = 0x0004;

@@ -759,7 +759,7 @@ public class SceneLoader : MonoBehaviour
 	UnityEngine.Object m_loadedAsset =  null;
 	public UnityEngine.Object loadedAsset{ get{ return m_loadedAsset; } }
 
-	public IEnumerator LoadAsset<T>( string assetBundleName, string assetName ) where T : UnityEngine.Object
+	public IEnumerator LoadAsset<T>( string assetBundleName, string assetName = null ) where T : UnityEngine.Object
 	{
 		yield return StartCoroutine( SetAssetVersions() ); 
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SimpleJSON;
 
 /// <summary>
 /// Runs at most one queued action, then disables itself; re-enable the component to run the next

@@ -55,7 +55,7 @@ public class SoundPRIDELORTypeSet : MonoBehaviour
 		StartCoroutine( EntryCor( act ) );
 	}
 
-	public IEnumerator EntryCor( System.Action act )
+	public IEnumerator EntryCor( System.Action act = null )
 	{
 		// Without a SoundPRIDELORSet the coroutine ends at once and the callback is never called.
 		if( akbset == null ){
@@ -110,7 +110,7 @@ public class SoundPRIDELORTypeSet : MonoBehaviour
 	/// Unlike EntryCor, a type taken from the table carries over through st to later entries that
 	/// have no table entry of their own.
 	/// </summary>
-	public IEnumerator EntryCorSysPRIDELOR( System.Action act, SEADMan.soundType st = SEADMan.soundType.ETC )
+	public IEnumerator EntryCorSysPRIDELOR( System.Action act = null, SEADMan.soundType st = SEADMan.soundType.ETC )
 	{
 		if( akbset == null ){
             // Looked up again here so this works before Awake has run; a missing SoundPRIDELORSet

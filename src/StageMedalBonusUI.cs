@@ -84,11 +84,11 @@ public class StageMedalBonusUI : MonoBehaviour
 
 				yield return StartCoroutine(
 					m_card.InitSync3(pinfo, id,
-						spd: spd,
-						lv: lv,
-						awakeLv: pwr,
-						hideRankIndex: -1,
-						thumbType:
+						speed: spd,
+						level: lv,
+						power: pwr,
+						point: -1,
+						_thumbType:
 							Card.ThumbTypeClass.ThumbType.MID
 					)
 				);
@@ -102,7 +102,7 @@ public class StageMedalBonusUI : MonoBehaviour
 					isNew,
 					autoComposite,
 					autoAction,
-					thumbType:
+					_thumbType:
 						Card.ThumbTypeClass.ThumbType.MID
 				);
 

@@ -352,7 +352,7 @@ public class StageMedalUI : MonoBehaviour
 		SetRewardName(rewardName);
 	}
 	
-	public IEnumerator InitItem(string id, Texture _iconImage)
+	public IEnumerator InitItem(string id, Texture _iconImage = null)
 	{
 		string rewardName = string.Empty;
 		

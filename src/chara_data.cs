@@ -1,6 +1,4 @@
 using UnityEngine;
-using MyAuth;
-using JsonFx.Json;
 using Boomlagoon.JSON;
 
 /// <summary>

@@ -112,7 +112,7 @@ public class window_list_title : MonoBehaviour {
 	public void DisplayOn(Action<int> _act){
 		StartCoroutine(_Display(1, _act));
 	}
-	public void DisplayOff(Action<int> _act){
+	public void DisplayOff(Action<int> _act = null){
 		// Plays tween group 3, hides the window at stage 2 and then passes each stage on to the
 		// caller.
 		StartCoroutine(_Display(3, (m)=>{

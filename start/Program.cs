@@ -1,0 +1,48 @@
+// The start: starts the game server stand-in, hands the scene table to the engine stand-in, loads scene 0 and runs frames.
+// Each line on standard input names an object to tap; an empty line lets frames run on; end of input ends the program.
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+static class Program
+{
+	const int FramesPerStep = 120;
+
+	static void Main()
+	{
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER"))) {
+			Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Start());
+		}
+		Scenes.Register();
+		SceneManager.LoadScene(0);
+		Engine.Run(FramesPerStep);
+		Show();
+		string line;
+		while ((line = Console.ReadLine()) != null) {
+			line = line.Trim();
+			if (line.Length > 0) {
+				var go = GameObject.Find(line);
+				if (go == null) {
+					Console.WriteLine("> no active object named " + line);
+				} else {
+					UICamera.Tap(go);
+				}
+			}
+			Engine.Run(FramesPerStep);
+			Show();
+		}
+		GameServer.Stop();
+	}
+
+	// What a person would read on the screen: the scene and the texts of the active labels.
+	static void Show()
+	{
+		Console.WriteLine("> scene: " + SceneManager.GetActiveScene().name);
+		foreach (var label in UnityEngine.Object.FindObjectsOfType<UILabel>()) {
+			if (!string.IsNullOrEmpty(label.text)) {
+				Console.WriteLine(">   " + label.name + ": " + label.text.Replace("\n", " "));
+			}
+		}
+	}
+}

@@ -1,0 +1,890 @@
+// Stand-in for the game server's API: one handler per API name, answering from and changing the one player's state.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+public static partial class GameServer
+{
+	// A handler gets the form and returns the body; the envelope's status_code is added by Call.
+	delegate JsonObject Handler(Dictionary<string, string> f);
+
+	// Thrown by a handler to answer with a non-zero status_code.
+	class ApiError : Exception
+	{
+		public int Code;
+		public ApiError(int code) { Code = code; }
+	}
+
+	static readonly Dictionary<string, Handler> s_api = new Dictionary<string, Handler> {
+		{ "check_server", CheckServer }, { "assetversions2", AssetVersions }, { "create_user", CreateUser }, { "login", Login },
+		{ "repair_buy", f => new JsonObject() }, { "masterdata2", MasterData }, { "check_masterdata", CheckMasterData },
+		{ "SetTutorialAdd", f => PlayerBundle() }, { "postlog", f => new JsonObject() },
+		{ "load_client_data", LoadClientData }, { "save_client_data", SaveClientData },
+		{ "mainmenu", MainMenu }, { "send_goodjob", SendGoodJob }, { "playerdetail", PlayerDetail }, { "get_jewel_info", JewelInfo },
+		{ "updatenickname", UpdateNickname }, { "use_serialcode", UseSerialCode }, { "gamesetting", GameSetting },
+		{ "gachas", Gachas }, { "gacha", Gacha }, { "shop_items", ShopItems }, { "buy_item", BuyItem }, { "setup_birthday", SetupBirthday },
+		{ "item_use", ItemUse },
+		{ "deckload", f => DeckBundle() }, { "decksave", DeckSave }, { "depotlist", DepotList }, { "depotload", DepotLoad }, { "depotsave", DepotSave },
+		{ "cardcombine", CardCombine }, { "pointcombine", PointCombine }, { "pointexchange", PointExchange }, { "cardsell", CardSell },
+		{ "cardexchange", CardExchange }, { "tokuseigrow", TokuseiGrow }, { "persona_collection", PersonaCollection },
+		{ "support_select", SupportSelect }, { "training_support_select", SupportSelect },
+		{ "battle", BattleStart }, { "event_battle", BattleStart }, { "training", BattleStart }, { "battlepvp", BattleStart },
+		{ "battlewin", BattleWin }, { "event_battlewin", BattleWin }, { "trainingwin", BattleWin }, { "battlepvpwin", BattleWin },
+		{ "battlelose", BattleLose }, { "relaycheck", RelayCheck },
+		{ "opponent_list", OpponentList }, { "opponent_confirm", OpponentConfirm }, { "opponent_info", OpponentConfirm },
+		{ "communities", Communities }, { "community", Community }, { "communityend", CommunityEnd },
+		{ "event_communities", Communities }, { "event_community", Community }, { "trainings", Communities },
+		{ "topic", Topic }, { "topicwrite", TopicWrite },
+		{ "friendlist", f => FriendList("friend") }, { "friendrequestlist", f => FriendList("recv") }, { "friendsearch", FriendSearch },
+		{ "friendrequest", f => Relation(f, "none", "sent", 6005) }, { "friendrequestallow", f => Relation(f, "recv", "friend", 6008) },
+		{ "friendrequestcancel", f => Relation(f, "recv", "none", 6008) }, { "friendrequestsendcancel", f => Relation(f, "sent", "none", 6008) },
+		{ "frienderase", f => Relation(f, "friend", "none", 6004) },
+		{ "get_invite_code", f => new JsonObject { ["invite_code"] = Str(Player, "invite_code") } },
+		{ "get_invite_status", f => new JsonObject { ["invite_count"] = Num(Player, "invite_count"), ["max_invite_count"] = Num(Player, "max_invite_count") } },
+		{ "ranking", Ranking }, { "privilegelist", PrivilegeList }, { "privilegeopen", PrivilegeOpen },
+		{ "presents", f => new JsonObject { ["presents"] = Arr(State, "presents").DeepClone() } }, { "present_receive", PresentReceive },
+	};
+
+	static JsonObject Call(string api, Dictionary<string, string> f)
+	{
+		JsonObject res;
+		Handler h;
+		if (!s_api.TryGetValue(api, out h)) {
+			res = new JsonObject { ["status_code"] = 1001 };
+			return res;
+		}
+		string key;
+		if (f.TryGetValue("session_key", out key) && key != Str(State, "session_key")) {
+			return new JsonObject { ["status_code"] = 2001 };
+		}
+		try {
+			res = h(f);
+		} catch (ApiError e) {
+			return new JsonObject { ["status_code"] = e.Code };
+		}
+		JsonObject env = new JsonObject { ["status_code"] = 0 };
+		foreach (var kv in res.ToList()) {
+			res.Remove(kv.Key);
+			env[kv.Key] = kv.Value;
+		}
+		return env;
+	}
+
+	// ---- small helpers ----
+
+	static JsonObject Player { get { return State["player"].AsObject(); } }
+	static JsonArray Arr(JsonObject o, string key) { return o[key].AsArray(); }
+	static string Str(JsonNode o, string key) { JsonNode n = o[key]; return n == null ? string.Empty : n.ToString(); }
+	static long Num(JsonNode o, string key)
+	{
+		JsonNode n = o[key];
+		string s;
+		double d;
+		if (n == null) return 0;
+		if (!(n is JsonValue && ((JsonValue)n).TryGetValue<string>(out s))) s = n.ToJsonString();
+		return double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? (long)d : 0;
+	}
+
+	static string Need(Dictionary<string, string> f, string key)
+	{
+		string v;
+		if (!f.TryGetValue(key, out v) || v.Length == 0) {
+			throw new ApiError(1001);
+		}
+		return v;
+	}
+
+	static int NeedInt(Dictionary<string, string> f, string key)
+	{
+		int v;
+		if (!int.TryParse(Need(f, key), out v)) {
+			throw new ApiError(1001);
+		}
+		return v;
+	}
+
+	static string[] NeedList(Dictionary<string, string> f, string key)
+	{
+		JsonNode n = JsonNode.Parse(Need(f, key));
+		if (!(n is JsonArray)) {
+			throw new ApiError(1001);
+		}
+		return n.AsArray().Select(x => x.ToString()).ToArray();
+	}
+
+	static JsonObject Find(JsonArray a, string key, string value)
+	{
+		return a.Select(x => x.AsObject()).FirstOrDefault(x => Str(x, key) == value);
+	}
+
+	static JsonObject NeedFind(JsonArray a, string key, string value, int code)
+	{
+		JsonObject o = Find(a, key, value);
+		if (o == null) {
+			throw new ApiError(code);
+		}
+		return o;
+	}
+
+	static JsonObject Item(string id)
+	{
+		JsonArray items = Arr(Player, "items");
+		JsonObject it = Find(items, "mst_item_id", id);
+		if (it == null) {
+			it = new JsonObject { ["mst_item_id"] = id, ["count"] = 0 };
+			items.Add(it);
+		}
+		return it;
+	}
+
+	static void AddItem(string id, long count)
+	{
+		JsonObject it = Item(id);
+		if (Num(it, "count") + count < 0) {
+			throw new ApiError(4028);
+		}
+		it["count"] = Num(it, "count") + count;
+	}
+
+	static void Set(JsonObject o, string key, long value) { o[key] = value; }
+
+	static long s_nextId = 0;
+	static string NewId(string prefix) { return prefix + DateTime.UtcNow.Ticks + "_" + (++s_nextId); }
+	static string Now() { return DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"); }
+
+	// What most answers carry: the player, the settings and the friend counts.
+	static JsonObject PlayerBundle()
+	{
+		return new JsonObject {
+			["player"] = Player.DeepClone(),
+			["settings"] = State["settings"].DeepClone(),
+			["friend_status"] = FriendStatus(),
+		};
+	}
+
+	static JsonObject FriendStatus()
+	{
+		JsonArray users = Arr(State, "users");
+		return new JsonObject {
+			["friends_count"] = users.Count(u => Str(u, "relation") == "friend"),
+			["max_friends"] = Num(Player, "max_friends"),
+			["recv_request_count"] = users.Count(u => Str(u, "relation") == "recv"),
+			["max_recv_request"] = Num(Player, "max_recv_request"),
+		};
+	}
+
+	// Cards in the box (not in a depot).
+	static JsonArray BoxPersonas()
+	{
+		return new JsonArray(Arr(State, "personas").Where(p => Num(p, "depot_no") == 0).Select(p => p.DeepClone()).ToArray());
+	}
+
+	// A deck as the client reads it: each member with its chara's and card's figures.
+	static JsonObject DeckView(JsonObject deck)
+	{
+		JsonObject d = deck.DeepClone().AsObject();
+		foreach (JsonObject m in Arr(d, "charas").Select(x => x.AsObject())) {
+			JsonObject chara = Find(Arr(State, "charas"), "mst_chara_id", Str(m, "mst_chara_id"));
+			JsonObject card = Find(Arr(State, "personas"), "persona_id", Str(m, "persona_id"));
+			if (chara != null) {
+				foreach (string k in new[] { "chara_exp", "dp", "max_dp", "tokusei_lv", "is_tokusei" }) m[k] = chara[k]?.DeepClone();
+			}
+			if (card != null) {
+				foreach (string k in new[] { "mst_persona_id", "persona_exp", "persona_spd_exp", "persona_skill_exp", "persona_max_level" }) m[k] = card[k]?.DeepClone();
+			}
+			m["is_support"] = false;
+		}
+		d["is_selected"] = Num(deck, "deck_num") == Num(State, "selected_deck");
+		d["deck_lv"] = Arr(d, "charas").Sum(m => Num(m, "persona_exp") / 100 + 1);
+		return d;
+	}
+
+	static JsonObject SelectedDeck(int deckNo)
+	{
+		JsonArray decks = Arr(State, "decks");
+		JsonObject deck = Find(decks, "deck_num", (deckNo > 0 ? deckNo : Num(State, "selected_deck")).ToString());
+		if (deck == null) {
+			throw new ApiError(4029);
+		}
+		return deck;
+	}
+
+	static JsonObject DeckBundle()
+	{
+		JsonObject r = PlayerBundle();
+		r["deck"] = DeckView(SelectedDeck(0));
+		r["decks"] = new JsonArray(Arr(State, "decks").Select(d => (JsonNode)DeckView(d.AsObject())).ToArray());
+		r["charas"] = State["charas"].DeepClone();
+		r["personas"] = BoxPersonas();
+		return r;
+	}
+
+	static bool InAnyDeck(string personaId)
+	{
+		return Arr(State, "decks").Any(d => Arr(d.AsObject(), "charas").Any(m => Str(m, "persona_id") == personaId ||
+			m["boosters"] is JsonArray && m["boosters"].AsArray().Any(b => Str(b, "persona_id") == personaId)));
+	}
+
+	// Takes cards out of the box for sale, exchange or combining: each must exist, be unlocked and be in no deck.
+	static int RemoveCards(string[] ids)
+	{
+		JsonArray personas = Arr(State, "personas");
+		foreach (string id in ids) {
+			JsonObject p = NeedFind(personas, "persona_id", id, 1001);
+			if (p["locked"]?.GetValue<bool>() == true || InAnyDeck(id)) {
+				throw new ApiError(1001);
+			}
+		}
+		foreach (string id in ids) {
+			personas.Remove(Find(personas, "persona_id", id));
+		}
+		return ids.Length;
+	}
+
+	// ---- boot ----
+
+	static JsonObject CheckServer(Dictionary<string, string> f)
+	{
+		return new JsonObject { ["maintenance"] = false };
+	}
+
+	static JsonObject AssetVersions(Dictionary<string, string> f)
+	{
+		JsonObject files = new JsonObject();
+		foreach (var kv in s_files) files[kv.Key] = kv.Value;
+		return new JsonObject { ["assets"] = new JsonObject(), ["files"] = files };
+	}
+
+	static JsonObject CreateUser(Dictionary<string, string> f)
+	{
+		string uuid = Need(f, "uuid");
+		string code;
+		f.TryGetValue("invite_code", out code);
+		bool known = Arr(State, "invite_codes").Any(c => c.ToString() == code);
+		if (string.IsNullOrEmpty(code) ? RequireInviteCode : !known) {
+			throw new ApiError(6004);
+		}
+		State["uuid"] = uuid;
+		return new JsonObject { ["user_id"] = Str(Player, "user_id"), ["user_code"] = Str(Player, "user_code") };
+	}
+
+	static JsonObject Login(Dictionary<string, string> f)
+	{
+		if (Need(f, "user_id") != Str(Player, "user_id")) {
+			throw new ApiError(3001);
+		}
+		State["session_key"] = Guid.NewGuid().ToString("N");
+		Player["last_login"] = Now();
+		JsonObject r = PlayerBundle();
+		r["session_key"] = Str(State, "session_key");
+		r["charas"] = State["charas"].DeepClone();
+		r["personas"] = BoxPersonas();
+		return r;
+	}
+
+	static JsonObject MasterData(Dictionary<string, string> f)
+	{
+		string v;
+		if (f.TryGetValue("version", out v) && v == s_masterVersion) {
+			return new JsonObject { ["master_version"] = s_masterVersion, ["not_modified"] = true };
+		}
+		JsonObject r = Master.DeepClone().AsObject();
+		r["master_version"] = s_masterVersion;
+		return r;
+	}
+
+	static JsonObject CheckMasterData(Dictionary<string, string> f)
+	{
+		return new JsonObject { ["master_version"] = s_masterVersion };
+	}
+
+	// ---- client storage ----
+
+	static JsonObject LoadClientData(Dictionary<string, string> f)
+	{
+		JsonObject store = State["client_data"].AsObject();
+		JsonObject data = new JsonObject();
+		foreach (string k in NeedList(f, "keys")) {
+			JsonNode e = store[k];
+			data[k] = e != null ? e.DeepClone() : new JsonObject { ["value"] = string.Empty, ["update_date"] = string.Empty };
+		}
+		return new JsonObject { ["data"] = data };
+	}
+
+	static JsonObject SaveClientData(Dictionary<string, string> f)
+	{
+		JsonNode n = JsonNode.Parse(Need(f, "data"));
+		if (!(n is JsonObject)) {
+			throw new ApiError(4094);
+		}
+		JsonObject store = State["client_data"].AsObject();
+		JsonObject result = new JsonObject();
+		foreach (var kv in n.AsObject()) {
+			store[kv.Key] = new JsonObject { ["value"] = kv.Value is JsonValue ? kv.Value.ToString() : kv.Value?.ToJsonString(), ["update_date"] = Now() };
+			result[kv.Key] = true;
+		}
+		return new JsonObject { ["data_result"] = result };
+	}
+
+	// ---- home / user ----
+
+	static JsonObject MainMenu(Dictionary<string, string> f)
+	{
+		JsonObject r = PlayerBundle();
+		r["isnew_gacha"] = false;
+		r["isnew_battle"] = false;
+		r["isnew_duty"] = false;
+		r["isnew_commu"] = false;
+		r["isnew_shop"] = false;
+		r["friendrequest_num"] = Num(FriendStatus(), "recv_request_count");
+		r["giftbox_num"] = Arr(State, "presents").Count;
+		r["isnew_giftbox"] = Arr(State, "presents").Count > 0;
+		r["fever_remain"] = 0;
+		return r;
+	}
+
+	static JsonObject SendGoodJob(Dictionary<string, string> f)
+	{
+		JsonObject u = NeedFind(Arr(State, "users"), "user_id", Need(f, "user_id"), 6004);
+		Set(u, "goodjob", Num(u, "goodjob") + 1);
+		return new JsonObject();
+	}
+
+	static JsonObject PlayerDetail(Dictionary<string, string> f)
+	{
+		JsonObject r = PlayerBundle();
+		JsonObject d = State["player_detail"].DeepClone().AsObject();
+		d["max_persona_num"] = Num(Player, "max_personas");
+		d["curr_persona_num"] = Arr(State, "personas").Count;
+		r["player_detail"] = d;
+		return r;
+	}
+
+	static JsonObject JewelInfo(Dictionary<string, string> f)
+	{
+		long stone = Num(Item("jewel"), "count");
+		long paid = Math.Min(stone, Num(Player, "paid_jewel"));
+		return new JsonObject { ["jewel"] = stone, ["free_jewel"] = stone - paid, ["paid_jewel"] = paid };
+	}
+
+	static JsonObject UpdateNickname(Dictionary<string, string> f)
+	{
+		string name;
+		f.TryGetValue("nickname", out name);
+		name = (name ?? string.Empty).Trim();
+		if (name.Length == 0) throw new ApiError(4007);
+		if (name.Length > 10) throw new ApiError(4006);
+		Player["nickname"] = name;
+		JsonObject r = PlayerBundle();
+		r["nickname"] = name;
+		return r;
+	}
+
+	static JsonObject UseSerialCode(Dictionary<string, string> f)
+	{
+		string code = Need(f, "code");
+		JsonObject sc = Find(Arr(State, "serial_codes"), "code", code);
+		if (sc == null) throw new ApiError(9502);
+		if (sc["used"]?.GetValue<bool>() == true) throw new ApiError(9503);
+		sc["used"] = true;
+		AddItem(Str(sc, "mst_item_id"), Num(sc, "count"));
+		JsonObject r = PlayerBundle();
+		r["rewards"] = new JsonArray(new JsonObject { ["reward_type"] = "item", ["name"] = Str(sc, "mst_item_id"), ["count"] = Num(sc, "count") });
+		return r;
+	}
+
+	static JsonObject GameSetting(Dictionary<string, string> f)
+	{
+		Player["autojoin"] = Need(f, "autojoin");
+		return new JsonObject();
+	}
+
+	// ---- gacha / shop ----
+
+	static JsonObject Gachas(Dictionary<string, string> f)
+	{
+		JsonObject r = PlayerBundle();
+		r["gachas"] = State["gachas"].DeepClone();
+		return r;
+	}
+
+	static JsonObject Gacha(Dictionary<string, string> f)
+	{
+		JsonObject g = NeedFind(Arr(State, "gachas"), "gacha_id", Need(f, "gacha_id"), 1001);
+		int count = NeedInt(f, "count");
+		if (count < 1) throw new ApiError(1001);
+		AddItem(Str(g, "mst_item_id"), -Num(g, "price") * count);
+		JsonArray pool = Arr(g, "pool");
+		JsonArray rewards = new JsonArray();
+		for (int i = 0; i < count; i++) {
+			string mst = pool[(int)(Num(g, "drawn") % pool.Count)].ToString();
+			Set(g, "drawn", Num(g, "drawn") + 1);
+			string id = NewId("n");
+			Arr(State, "personas").Add(new JsonObject {
+				["persona_id"] = id, ["mst_persona_id"] = mst, ["persona_exp"] = 0, ["persona_spd_exp"] = 0, ["persona_skill_exp"] = 0,
+				["persona_max_level"] = 1, ["tokusei_lv"] = 1, ["locked"] = false, ["depot_no"] = 0, ["create_date"] = Now(),
+			});
+			rewards.Add(new JsonObject { ["reward_type"] = "persona", ["name"] = mst, ["mst_persona_id"] = mst, ["persona_id"] = id, ["count"] = 1 });
+		}
+		JsonObject r = PlayerBundle();
+		r["rewards"] = rewards;
+		r["personas"] = BoxPersonas();
+		return r;
+	}
+
+	static JsonObject ShopItems(Dictionary<string, string> f)
+	{
+		JsonObject shop = State["shop"].AsObject();
+		JsonObject r = PlayerBundle();
+		r["products"] = shop["products"].DeepClone();
+		r["segments"] = shop["segments"].DeepClone();
+		r["birth_year"] = Num(Player, "birth_year");
+		r["birth_month"] = Num(Player, "birth_month");
+		r["age"] = Num(Player, "birth_year") == 0 ? 0 : DateTime.UtcNow.Year - Num(Player, "birth_year");
+		r["charge_money_this_month"] = Num(Player, "charge_money_this_month");
+		return r;
+	}
+
+	static JsonObject BuyItem(Dictionary<string, string> f)
+	{
+		JsonObject p = NeedFind(Arr(State["shop"].AsObject(), "products"), "product_id", Need(f, "product_id"), 9201);
+		if (Num(Player, "birth_year") == 0) throw new ApiError(9202);
+		AddItem("jewel", Num(p, "coin_free"));
+		Set(Player, "paid_jewel", Num(Player, "paid_jewel") + Num(p, "coin_free"));
+		Set(Player, "charge_money_this_month", Num(Player, "charge_money_this_month") + Num(p, "price"));
+		return PlayerBundle();
+	}
+
+	static JsonObject SetupBirthday(Dictionary<string, string> f)
+	{
+		int y = NeedInt(f, "year"), m = NeedInt(f, "month");
+		if (y < 1900 || y > DateTime.UtcNow.Year || m < 1 || m > 12) throw new ApiError(1001);
+		Set(Player, "birth_year", y);
+		Set(Player, "birth_month", m);
+		return new JsonObject();
+	}
+
+	static JsonObject ItemUse(Dictionary<string, string> f)
+	{
+		string type = Need(f, "type");
+		switch (type) {
+		case "bp_repair":
+			if (Num(Player, "bp") >= Num(Player, "max_bp")) throw new ApiError(2203);
+			AddItem("jewel", -1);
+			Set(Player, "bp", Num(Player, "max_bp"));
+			break;
+		case "bp_repair_item":
+			if (Num(Player, "bp") >= Num(Player, "max_bp")) throw new ApiError(2203);
+			AddItem(Need(f, "mst_item_id"), -1);
+			Set(Player, "bp", Num(Player, "max_bp"));
+			break;
+		case "continue":
+		case "commu_shuffle":
+			AddItem("jewel", -1);
+			break;
+		case "depot_extension":
+			AddItem("jewel", -1);
+			Set(Player, "depot_count", Num(Player, "depot_count") + 1);
+			break;
+		case "pool_extension":
+			AddItem("jewel", -1);
+			Set(Player, "max_personas", Num(Player, "max_personas") + 10);
+			break;
+		default:
+			throw new ApiError(1001);
+		}
+		return PlayerBundle();
+	}
+
+	// ---- cards / deck ----
+
+	static JsonObject DeckSave(Dictionary<string, string> f)
+	{
+		JsonObject deck = SelectedDeck(NeedInt(f, "deck_no"));
+		string text;
+		if (f.TryGetValue("charas", out text)) {
+			JsonArray members = JsonNode.Parse(text) as JsonArray;
+			if (members == null) throw new ApiError(1001);
+			JsonArray charas = new JsonArray();
+			foreach (JsonObject m in members.Select(x => x.AsObject())) {
+				NeedFind(Arr(State, "charas"), "mst_chara_id", Str(m, "mst_chara_id"), 1001);
+				NeedFind(Arr(State, "personas"), "persona_id", Str(m, "persona_id"), 1001);
+				charas.Add(new JsonObject {
+					["mst_chara_id"] = Str(m, "mst_chara_id"), ["persona_id"] = Str(m, "persona_id"), ["position"] = charas.Count + 1,
+					["boosters"] = m["boosters"] is JsonArray ? m["boosters"].DeepClone() : new JsonArray(),
+				});
+			}
+			deck["charas"] = charas;
+		}
+		foreach (string k in new[] { "leader", "tactics", "tokusei" }) {
+			string v;
+			if (f.TryGetValue(k, out v)) deck[k] = v;
+		}
+		if (f.ContainsKey("lock_personas")) {
+			HashSet<string> set = new HashSet<string>(NeedList(f, "lock_personas"));
+			foreach (JsonObject p in Arr(State, "personas").Select(x => x.AsObject())) p["locked"] = set.Contains(Str(p, "persona_id"));
+		}
+		Set(State, "selected_deck", Num(deck, "deck_num"));
+		return DeckBundle();
+	}
+
+	static JsonObject DepotList(Dictionary<string, string> f)
+	{
+		JsonArray depots = new JsonArray();
+		for (int i = 1; i <= Num(Player, "depot_count"); i++) {
+			depots.Add(new JsonObject { ["depot_no"] = i, ["depot_count"] = Arr(State, "personas").Count(p => Num(p, "depot_no") == i) });
+		}
+		JsonObject r = PlayerBundle();
+		r["depots"] = depots;
+		return r;
+	}
+
+	static JsonObject DepotLoad(Dictionary<string, string> f)
+	{
+		int no = NeedInt(f, "depot_no");
+		if (no < 0 || no > Num(Player, "depot_count")) throw new ApiError(1001);
+		JsonObject r = PlayerBundle();
+		r["personas"] = new JsonArray(Arr(State, "personas").Where(p => Num(p, "depot_no") == no).Select(p => p.DeepClone()).ToArray());
+		r["charas"] = State["charas"].DeepClone();
+		return r;
+	}
+
+	// Moves cards from depot depot_no (0 = the box) to depot move_no (0 = the box).
+	static JsonObject DepotSave(Dictionary<string, string> f)
+	{
+		int from = NeedInt(f, "depot_no"), to = NeedInt(f, "move_no");
+		if (from == to || Math.Max(from, to) > Num(Player, "depot_count") || Math.Min(from, to) < 0) throw new ApiError(1001);
+		foreach (string id in NeedList(f, "personas")) {
+			JsonObject p = NeedFind(Arr(State, "personas"), "persona_id", id, 1001);
+			if (Num(p, "depot_no") != from || InAnyDeck(id)) throw new ApiError(1001);
+			Set(p, "depot_no", to);
+		}
+		JsonObject r = PlayerBundle();
+		r["depot_no"] = from;
+		r["depot_count"] = Num(Player, "depot_count");
+		r["personas"] = BoxPersonas();
+		return r;
+	}
+
+	static JsonObject CardsResult(JsonObject basePersona)
+	{
+		JsonObject r = PlayerBundle();
+		r["personas"] = BoxPersonas();
+		r["charas"] = State["charas"].DeepClone();
+		if (basePersona != null) r["persona"] = basePersona.DeepClone();
+		return r;
+	}
+
+	static JsonObject CardCombine(Dictionary<string, string> f)
+	{
+		JsonObject b = NeedFind(Arr(State, "personas"), "persona_id", Need(f, "base_id"), 1001);
+		string[] cards = NeedList(f, "cards");
+		if (cards.Length == 0 || cards.Contains(Str(b, "persona_id"))) throw new ApiError(1001);
+		AddItem("gold", -100 * cards.Length);
+		RemoveCards(cards);
+		Set(b, "persona_exp", Num(b, "persona_exp") + 100 * cards.Length);
+		return CardsResult(b);
+	}
+
+	static JsonObject PointCombine(Dictionary<string, string> f)
+	{
+		JsonObject b = NeedFind(Arr(State, "personas"), "persona_id", Need(f, "base_id"), 1001);
+		int lv = NeedInt(f, "lv");
+		AddItem(Need(f, "point_card"), -lv);
+		Set(b, "persona_exp", Num(b, "persona_exp") + 100 * lv);
+		return CardsResult(b);
+	}
+
+	static JsonObject PointExchange(Dictionary<string, string> f)
+	{
+		Need(f, "base_name");
+		AddItem("card_point", RemoveCards(NeedList(f, "cards")));
+		return CardsResult(null);
+	}
+
+	static JsonObject CardSell(Dictionary<string, string> f)
+	{
+		AddItem("gold", 100 * RemoveCards(NeedList(f, "cards")));
+		return CardsResult(null);
+	}
+
+	static JsonObject CardExchange(Dictionary<string, string> f)
+	{
+		AddItem("relic", RemoveCards(NeedList(f, "cards")));
+		return CardsResult(null);
+	}
+
+	static JsonObject TokuseiGrow(Dictionary<string, string> f)
+	{
+		JsonObject c = NeedFind(Arr(State, "charas"), "mst_chara_id", Need(f, "chara_id"), 1001);
+		AddItem("gold", -500);
+		Set(c, "tokusei_lv", Num(c, "tokusei_lv") + 1);
+		return CardsResult(null);
+	}
+
+	static JsonObject PersonaCollection(Dictionary<string, string> f)
+	{
+		HashSet<string> ids = new HashSet<string>(Arr(State, "collection").Select(x => x.ToString()));
+		foreach (JsonNode p in Arr(State, "personas")) ids.Add(Str(p, "mst_persona_id"));
+		return new JsonObject { ["collection"] = new JsonArray(ids.Select(x => (JsonNode)x).ToArray()) };
+	}
+
+	// ---- quest / battle ----
+
+	static JsonObject UserView(JsonObject u)
+	{
+		JsonObject v = u.DeepClone().AsObject();
+		v["is_friend"] = Str(u, "relation") == "friend";
+		return v;
+	}
+
+	static JsonObject SupportSelect(Dictionary<string, string> f)
+	{
+		Need(f, "quest");
+		JsonObject r = DeckBundle();
+		r["support"] = new JsonArray(Arr(State, "users").Select(u => (JsonNode)UserView(u.AsObject())).ToArray());
+		r["friends"] = new JsonArray(Arr(State, "users").Where(u => Str(u, "relation") == "friend").Select(u => (JsonNode)UserView(u.AsObject())).ToArray());
+		return r;
+	}
+
+	static JsonObject BattleStart(Dictionary<string, string> f)
+	{
+		JsonObject q = NeedFind(Arr(State, "quests"), "quest_id", Need(f, "quest_id"), 1001);
+		int deckNo;
+		int.TryParse(f.ContainsKey("deck_no") ? f["deck_no"] : "0", out deckNo);
+		JsonObject deck = SelectedDeck(deckNo);
+		if (Num(Player, "bp") < Num(q, "bp")) throw new ApiError(4009);
+		JsonObject support = null, vs = null;
+		string uid;
+		if (f.TryGetValue("support_user_id", out uid) && uid != "0") {
+			support = NeedFind(Arr(State, "users"), "user_id", uid, 6004);
+		}
+		if (f.TryGetValue("opponent_id", out uid)) {
+			vs = NeedFind(Arr(State, "users"), "user_id", uid, 6004);
+		}
+		Set(Player, "bp", Num(Player, "bp") - Num(q, "bp"));
+		string battleId = NewId("b");
+		State["battle"] = new JsonObject { ["battle_id"] = battleId, ["quest_id"] = Str(q, "quest_id") };
+		JsonObject r = DeckBundle();
+		r["battle_id"] = battleId;
+		r["deck"] = DeckView(deck);
+		r["stage"] = q["stage"].DeepClone();
+		r["mst_wave_id"] = Str(q, "quest_id");
+		r["relay_current_waves"] = 0;
+		r["relay_waves"] = 0;
+		r["rewards"] = new JsonArray();
+		r["medals"] = new JsonArray();
+		if (support != null) r["support"] = UserView(support);
+		if (vs != null) {
+			r["vs_player"] = UserView(vs);
+			r["vs_deck"] = vs["deck"]?.DeepClone();
+		}
+		return r;
+	}
+
+	static JsonObject CurrentBattle(Dictionary<string, string> f)
+	{
+		JsonObject b = State["battle"] as JsonObject;
+		if (b == null || Str(b, "battle_id") != Need(f, "battle_id")) throw new ApiError(1001);
+		return b;
+	}
+
+	static JsonObject BattleWin(Dictionary<string, string> f)
+	{
+		JsonObject b = CurrentBattle(f);
+		JsonObject q = Find(Arr(State, "quests"), "quest_id", Str(b, "quest_id"));
+		State.Remove("battle");
+		string result;
+		f.TryGetValue("result", out result);
+		JsonArray rewards = new JsonArray();
+		if (result == "1") {
+			Set(Player, "exp", Num(Player, "exp") + Num(q, "exp"));
+			AddItem("gold", Num(q, "gold"));
+			rewards.Add(new JsonObject { ["reward_type"] = "item", ["name"] = "gold", ["mst_item_id"] = "gold", ["count"] = Num(q, "gold") });
+			foreach (JsonObject c in Arr(State, "charas").Select(x => x.AsObject())) Set(c, "chara_exp", Num(c, "chara_exp") + Num(q, "exp"));
+			State["player_detail"]["win_num"] = Num(State["player_detail"], "win_num") + 1;
+		}
+		State["player_detail"]["battle_num"] = Num(State["player_detail"], "battle_num") + 1;
+		JsonObject r = DeckBundle();
+		r["rewards"] = rewards;
+		r["bonus_rewards"] = new JsonArray();
+		r["medal_rewards"] = new JsonArray();
+		return r;
+	}
+
+	static JsonObject BattleLose(Dictionary<string, string> f)
+	{
+		CurrentBattle(f);
+		State.Remove("battle");
+		State["player_detail"]["battle_num"] = Num(State["player_detail"], "battle_num") + 1;
+		return PlayerBundle();
+	}
+
+	static JsonObject RelayCheck(Dictionary<string, string> f)
+	{
+		CurrentBattle(f);
+		return new JsonObject();
+	}
+
+	// ---- pvp ----
+
+	static JsonObject OpponentList(Dictionary<string, string> f)
+	{
+		Need(f, "quest");
+		JsonObject r = DeckBundle();
+		r["accounts"] = new JsonArray(Arr(State, "users").Select(u => (JsonNode)UserView(u.AsObject())).ToArray());
+		return r;
+	}
+
+	static JsonObject OpponentConfirm(Dictionary<string, string> f)
+	{
+		Need(f, "quest");
+		JsonObject u = NeedFind(Arr(State, "users"), "user_id", Need(f, "uid"), 6004);
+		JsonObject r = PlayerBundle();
+		r["vs_player"] = UserView(u);
+		r["vs_deck"] = u["deck"]?.DeepClone();
+		return r;
+	}
+
+	// ---- commu ----
+
+	static JsonObject Communities(Dictionary<string, string> f)
+	{
+		JsonObject r = PlayerBundle();
+		r["communities"] = State["communities"].DeepClone();
+		r["charas"] = State["charas"].DeepClone();
+		return r;
+	}
+
+	static JsonObject Community(Dictionary<string, string> f)
+	{
+		JsonObject c = NeedFind(Arr(State, "communities"), "cid", Need(f, "cid"), 4012);
+		if (Num(Player, "cp") < Num(c, "cp")) throw new ApiError(4030);
+		Set(Player, "cp", Num(Player, "cp") - Num(c, "cp"));
+		State["talk"] = new JsonObject { ["talk_id"] = NewId("t"), ["cid"] = Str(c, "cid") };
+		JsonObject r = PlayerBundle();
+		r["talk_id"] = Str(State["talk"], "talk_id");
+		r["story"] = c["story"]?.DeepClone();
+		return r;
+	}
+
+	static JsonObject CommunityEnd(Dictionary<string, string> f)
+	{
+		JsonObject t = State["talk"] as JsonObject;
+		if (t == null || Str(t, "talk_id") != Need(f, "talk_id")) throw new ApiError(4012);
+		State.Remove("talk");
+		JsonObject c = Find(Arr(State, "communities"), "cid", Str(t, "cid"));
+		JsonObject chara = Find(Arr(State, "charas"), "mst_chara_id", Str(c, "mst_chara_id"));
+		if (chara != null) Set(chara, "dp", Math.Min(Num(chara, "max_dp"), Num(chara, "dp") + 10));
+		State["player_detail"]["commu_num"] = Num(State["player_detail"], "commu_num") + 1;
+		JsonObject r = PlayerBundle();
+		r["charas"] = State["charas"].DeepClone();
+		r["rewards"] = new JsonArray();
+		return r;
+	}
+
+	static JsonObject Topic(Dictionary<string, string> f)
+	{
+		JsonObject r = PlayerBundle();
+		r["topics"] = State["topics"].DeepClone();
+		return r;
+	}
+
+	static JsonObject TopicWrite(Dictionary<string, string> f)
+	{
+		string title = Need(f, "title"), comment = Need(f, "comment");
+		int cp = NeedInt(f, "require_cp");
+		if (Num(Player, "cp") < cp) throw new ApiError(4030);
+		Set(Player, "cp", Num(Player, "cp") - cp);
+		Arr(State, "topics").Add(new JsonObject { ["title"] = title, ["comment"] = comment, ["nickname"] = Str(Player, "nickname"), ["date"] = Now() });
+		return Topic(f);
+	}
+
+	// ---- friends ----
+
+	static JsonObject FriendList(string relation)
+	{
+		JsonObject r = PlayerBundle();
+		JsonObject fs = FriendStatus();
+		r["friends"] = new JsonArray(Arr(State, "users").Where(u => Str(u, "relation") == relation).Select(u => (JsonNode)UserView(u.AsObject())).ToArray());
+		foreach (var kv in fs.ToList()) r[kv.Key] = kv.Value.DeepClone();
+		return r;
+	}
+
+	static JsonObject FriendSearch(Dictionary<string, string> f)
+	{
+		JsonObject u = NeedFind(Arr(State, "users"), "user_code", Need(f, "code"), 6004);
+		JsonObject r = PlayerBundle();
+		r["friends"] = new JsonArray(UserView(u));
+		return r;
+	}
+
+	// Moves a user from one relation to another (friend, recv = request received, sent = request sent, none).
+	static JsonObject Relation(Dictionary<string, string> f, string from, string to, int code)
+	{
+		JsonObject u = NeedFind(Arr(State, "users"), "user_id", Need(f, "uid"), 6004);
+		if (Str(u, "relation") != from) throw new ApiError(code);
+		if (to == "friend" && Num(FriendStatus(), "friends_count") >= Num(Player, "max_friends")) throw new ApiError(6002);
+		u["relation"] = to;
+		return FriendList("friend");
+	}
+
+	// ---- ranking / exchange ----
+
+	static JsonObject Ranking(Dictionary<string, string> f)
+	{
+		JsonObject me = new JsonObject { ["user_id"] = Str(Player, "user_id"), ["nickname"] = Str(Player, "nickname"), ["rank_point"] = Num(Player, "rank_point") };
+		List<JsonObject> all = Arr(State, "users").Select(u => UserView(u.AsObject())).Append(me).OrderByDescending(u => Num(u, "rank_point")).ToList();
+		for (int i = 0; i < all.Count; i++) all[i]["rank"] = i + 1;
+		string id;
+		f.TryGetValue("mst_ranking_id", out id);
+		JsonObject r = PlayerBundle();
+		r["accounts"] = new JsonArray(all.Select(x => (JsonNode)x).ToArray());
+		r["exist_higher"] = false;
+		r["exist_lower"] = false;
+		r["current_mst_ranking_id"] = string.IsNullOrEmpty(id) ? "1" : id;
+		r["rankings"] = new JsonArray(new JsonObject { ["mst_ranking_id"] = "1", ["name"] = "rank_point" });
+		return r;
+	}
+
+	static JsonObject PrivilegeList(Dictionary<string, string> f)
+	{
+		JsonObject r = PlayerBundle();
+		r["privileges"] = State["privileges"].DeepClone();
+		return r;
+	}
+
+	static JsonObject PrivilegeOpen(Dictionary<string, string> f)
+	{
+		JsonObject p = NeedFind(Arr(State, "privileges"), "id", Need(f, "id"), 1001);
+		int count = NeedInt(f, "count");
+		if (count < 1) throw new ApiError(4032);
+		AddItem(Str(p, "cost_item_id"), -Num(p, "cost") * count);
+		JsonArray rewards = new JsonArray();
+		foreach (JsonObject rw in Arr(p, "rewards").Select(x => x.AsObject())) {
+			AddItem(Str(rw, "name"), Num(rw, "count") * count);
+			JsonObject got = rw.DeepClone().AsObject();
+			got["count"] = Num(rw, "count") * count;
+			rewards.Add(got);
+		}
+		JsonObject r = PrivilegeList(f);
+		r["rewards"] = rewards;
+		return r;
+	}
+
+	// ---- present box (called by the scripts through request_from_js) ----
+
+	static JsonObject PresentReceive(Dictionary<string, string> f)
+	{
+		JsonArray presents = Arr(State, "presents");
+		JsonObject p = NeedFind(presents, "id", Need(f, "id"), 1001);
+		presents.Remove(p);
+		AddItem(Str(p, "reward_name"), Num(p, "count"));
+		JsonObject r = PlayerBundle();
+		r["presents"] = presents.DeepClone();
+		r["rewards"] = new JsonArray(new JsonObject { ["reward_type"] = Str(p, "reward_type"), ["name"] = Str(p, "reward_name"), ["count"] = Num(p, "count") });
+		return r;
+	}
+}

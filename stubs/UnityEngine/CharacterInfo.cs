@@ -1,0 +1,8 @@
+// Stand-in for UnityEngine.CharacterInfo: the measured size of one character of a Font.
+namespace UnityEngine
+{
+	public struct CharacterInfo
+	{
+		public float width;
+	}
+}

@@ -1,0 +1,41 @@
+// Stand-in for UnityEngine.Debug: log lines go to standard output.
+using System;
+
+namespace UnityEngine
+{
+	public static class Debug
+	{
+		public static void Log(object message)
+		{
+			Console.Out.WriteLine(message);
+		}
+
+		public static void LogWarning(object message)
+		{
+			Console.Out.WriteLine("Warning: " + message);
+		}
+
+		public static void LogError(object message)
+		{
+			Console.Out.WriteLine("Error: " + message);
+		}
+
+		public static void LogException(Exception exception)
+		{
+			Console.Out.WriteLine("Exception: " + exception);
+		}
+
+		public static void LogException(Exception exception, Object context)
+		{
+			LogException(exception);
+		}
+
+		public static void DrawLine(Vector3 start, Vector3 end, Color color)
+		{
+		}
+
+		public static void Break()
+		{
+		}
+	}
+}

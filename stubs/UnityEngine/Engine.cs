@@ -1,0 +1,578 @@
+// Stand-in for the Unity player loop: runs frames (Start, Update, Invoke, coroutines, LateUpdate, Destroy) and loads scenes from a table.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine
+{
+	public static class Engine
+	{
+		// Seconds of game time per frame.
+		public static float FrameStep = 1f / 30f;
+
+		internal const string DontDestroyScene = "DontDestroyOnLoad";
+
+		internal static List<GameObject> s_objects = new List<GameObject>();
+		internal static List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
+		internal static List<Coroutine> s_coroutines = new List<Coroutine>();
+		internal static List<Invocation> s_invokes = new List<Invocation>();
+		internal static bool s_building;
+		internal static bool s_endOfFrame;
+		internal static string s_activeScene = "";
+
+		static List<KeyValuePair<string, Type[]>> s_scenes = new List<KeyValuePair<string, Type[]>>();
+		static List<PendingLoad> s_loads = new List<PendingLoad>();
+		static List<KeyValuePair<Object, float>> s_destroys = new List<KeyValuePair<Object, float>>();
+		static Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
+
+		internal class Invocation
+		{
+			public MonoBehaviour m_owner;
+			public string m_method;
+			public float m_time;
+			public float m_rate;
+
+			public Invocation(MonoBehaviour owner, string method, float time, float rate)
+			{
+				m_owner = owner;
+				m_method = method;
+				m_time = time;
+				m_rate = rate;
+			}
+		}
+
+		class PendingLoad
+		{
+			public string m_name;
+			public bool m_additive;
+			public AsyncOperation m_op;
+		}
+
+		// --- host hooks ---
+
+		// Adds a scene: its name and the classes of its root objects. The order of adding is the build index.
+		// Objects given by path: "Parent/Name" makes Name a child of the scene's root Parent (made empty if no class is given for it).
+		static Dictionary<string, string[]> s_paths = new Dictionary<string, string[]>();
+
+		public static void AddScene(string name, params (string path, Type type)[] objects)
+		{
+			s_paths[name] = Array.ConvertAll(objects, o => o.path);
+			AddScene(name, Array.ConvertAll(objects, o => o.type));
+		}
+
+		public static void AddScene(string name, params Type[] classes)
+		{
+			s_scenes.Add(new KeyValuePair<string, Type[]>(name, classes));
+		}
+
+		public static void Run(int frames)
+		{
+			for (int i = 0; i < frames; i++)
+				Frame();
+		}
+
+		public static bool RunUntil(Func<bool> done, int maxFrames)
+		{
+			for (int i = 0; i < maxFrames; i++)
+			{
+				if (done())
+					return true;
+				Frame();
+			}
+			return done();
+		}
+
+		// Destroys everything and forgets scenes, time, input, the bundle cache and the prefs cache.
+		public static void Reset()
+		{
+			foreach (GameObject go in s_objects.ToArray())
+			{
+				if (go.m_transform.m_parent == null)
+					DestroyGameObject(go);
+			}
+			s_objects.Clear();
+			s_behaviours.Clear();
+			s_coroutines.Clear();
+			s_invokes.Clear();
+			s_scenes.Clear();
+			s_paths.Clear();
+			s_loads.Clear();
+			s_destroys.Clear();
+			s_building = false;
+			s_activeScene = "";
+			Time.Reset();
+			Input.Reset();
+			PlayerPrefs.Reset();
+			Caching.s_cached.Clear();
+		}
+
+		public static void Frame()
+		{
+			ProcessLoads();
+			WWW.WaitPending();
+			Time.Advance(FrameStep);
+			Input.NextFrame();
+
+			foreach (MonoBehaviour mb in s_behaviours.ToArray())
+			{
+				if (!mb.m_started && mb.isActiveAndEnabled)
+				{
+					mb.m_started = true;
+					Call(mb, "Start");
+				}
+			}
+			foreach (MonoBehaviour mb in s_behaviours.ToArray())
+			{
+				if (mb.m_started && mb.isActiveAndEnabled)
+					Call(mb, "Update");
+			}
+			RunInvokes();
+			RunCoroutines(false);
+			foreach (MonoBehaviour mb in s_behaviours.ToArray())
+			{
+				if (mb.m_started && mb.isActiveAndEnabled)
+					Call(mb, "LateUpdate");
+			}
+			s_endOfFrame = true;
+			RunCoroutines(true);
+			s_endOfFrame = false;
+			RunDestroys();
+			s_behaviours.RemoveAll(mb => mb.m_destroyed);
+		}
+
+		static void RunInvokes()
+		{
+			foreach (Invocation inv in s_invokes.ToArray())
+			{
+				if (inv.m_owner.m_destroyed)
+				{
+					s_invokes.Remove(inv);
+					continue;
+				}
+				if (Time.time < inv.m_time || !inv.m_owner.m_gameObject.activeInHierarchy)
+					continue;
+				if (inv.m_rate > 0f)
+					inv.m_time += inv.m_rate;
+				else
+					s_invokes.Remove(inv);
+				Call(inv.m_owner, inv.m_method);
+			}
+		}
+
+		static void RunCoroutines(bool endOfFrame)
+		{
+			foreach (Coroutine co in s_coroutines.ToArray())
+			{
+				if (co.Ready(endOfFrame))
+					co.Step();
+			}
+		}
+
+		static void RunDestroys()
+		{
+			foreach (KeyValuePair<Object, float> d in s_destroys.ToArray())
+			{
+				if (d.Value <= Time.time)
+				{
+					s_destroys.Remove(d);
+					if (!d.Key.m_destroyed)
+						d.Key.DestroyNow();
+				}
+			}
+		}
+
+		internal static void QueueDestroy(Object obj, float delay)
+		{
+			s_destroys.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
+		}
+
+		// --- scenes ---
+
+		internal static int SceneIndex(string name)
+		{
+			return s_scenes.FindIndex(s => s.Key == name);
+		}
+
+		internal static string SceneName(int index)
+		{
+			return index >= 0 && index < s_scenes.Count ? s_scenes[index].Key : null;
+		}
+
+		internal static AsyncOperation QueueLoad(string name, bool additive)
+		{
+			AsyncOperation op = new AsyncOperation();
+			if (name == null || SceneIndex(name) < 0)
+			{
+				Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
+				return op;
+			}
+			PendingLoad p = new PendingLoad();
+			p.m_name = name;
+			p.m_additive = additive;
+			p.m_op = op;
+			s_loads.Add(p);
+			return op;
+		}
+
+		internal static bool Unload(string name)
+		{
+			bool found = false;
+			foreach (GameObject go in s_objects.ToArray())
+			{
+				if (!go.m_destroyed && go.m_transform.m_parent == null && go.m_scene == name)
+				{
+					Object.Destroy(go);
+					found = true;
+				}
+			}
+			return found;
+		}
+
+		static void ProcessLoads()
+		{
+			while (s_loads.Count > 0)
+			{
+				PendingLoad p = s_loads[0];
+				s_loads.RemoveAt(0);
+				if (!p.m_additive)
+				{
+					foreach (GameObject go in s_objects.ToArray())
+					{
+						if (!go.m_destroyed && go.m_transform.m_parent == null && go.m_scene != DontDestroyScene)
+							DestroyGameObject(go);
+					}
+					s_destroys.RemoveAll(d => d.Key.m_destroyed);
+					s_activeScene = p.m_name;
+					Time.LevelLoaded();
+				}
+				MakeScene(p.m_name);
+				p.m_op.m_done = true;
+				int index = SceneIndex(p.m_name);
+				foreach (MonoBehaviour mb in s_behaviours.ToArray())
+				{
+					if (!mb.m_destroyed && mb.m_gameObject.activeInHierarchy && FindMethod(mb.GetType(), "OnLevelWasLoaded", 1) != null)
+						Deliver(mb, "OnLevelWasLoaded", index);
+				}
+			}
+		}
+
+		static void MakeScene(string name)
+		{
+			Type[] classes = s_scenes[SceneIndex(name)].Value;
+			string[] paths;
+			s_paths.TryGetValue(name, out paths);
+			List<GameObject> roots = new List<GameObject>();
+			s_building = true;
+			try
+			{
+				for (int i = 0; i < classes.Length; i++)
+				{
+					Type t = classes[i];
+					string path = paths != null ? paths[i] : t.Name;
+					int slash = path.LastIndexOf('/');
+					GameObject go = new GameObject(path.Substring(slash + 1));
+					go.m_scene = name;
+					if (slash >= 0)
+					{
+						string parentName = path.Substring(0, slash);
+						GameObject parent = roots.Find(r => r.name == parentName);
+						if (parent == null)
+						{
+							parent = new GameObject(parentName);
+							parent.m_scene = name;
+							roots.Add(parent);
+						}
+						go.transform.SetParent(parent.transform, false);
+					}
+					else
+					{
+						roots.Add(go);
+					}
+					Component c = NewComponent(go, t);
+					FillFields(c, 1);
+				}
+			}
+			finally
+			{
+				s_building = false;
+			}
+			foreach (GameObject go in roots)
+			{
+				if (!go.m_destroyed && go.activeInHierarchy)
+					ActiveChanged(go, true);
+			}
+		}
+
+		// Gives each null serialized Component/GameObject field a new child object, as the scene would have held one.
+		static void FillFields(Component c, int depth)
+		{
+			if (depth > 3)
+				return;
+			for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!IsSerialized(f) || f.IsDefined(typeof(HideInInspector), true))
+						continue;
+					Type ft = f.FieldType;
+					if (f.GetValue(c) == null)
+					{
+						// as deserialized: empty arrays, lists and strings
+						if (ft.IsArray)
+							f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+						else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+							f.SetValue(c, Activator.CreateInstance(ft));
+						else if (ft == typeof(string))
+							f.SetValue(c, "");
+					}
+					bool isGo = ft == typeof(GameObject);
+					if (!isGo && (!typeof(Component).IsAssignableFrom(ft) || ft.IsAbstract))
+						continue;
+					if ((f.GetValue(c) as Object) != null)
+						continue;
+					GameObject child = new GameObject(f.Name);
+					child.m_transform.SetParent(c.transform, false);
+					if (isGo)
+					{
+						f.SetValue(c, child);
+						continue;
+					}
+					Component nc = ft == typeof(Transform) ? child.m_transform : NewComponent(child, ft);
+					f.SetValue(c, nc);
+					if (nc != child.m_transform)
+						FillFields(nc, depth + 1);
+				}
+			}
+		}
+
+		internal static bool IsSerialized(FieldInfo f)
+		{
+			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false))
+				return false;
+			return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
+		}
+
+		// --- components and lifecycle ---
+
+		internal static Component NewComponent(GameObject go, Type type)
+		{
+			if (type == typeof(Transform))
+				return go.m_transform;
+			if (type.IsAbstract || !typeof(Component).IsAssignableFrom(type))
+			{
+				Debug.LogError("Can't add component '" + type.Name + "'.");
+				return null;
+			}
+			Component c = (Component)RuntimeHelpers.GetUninitializedObject(type);
+			c.m_gameObject = go;
+			ConstructorInfo ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+			if (ctor != null)
+				ctor.Invoke(c, null);
+			c.m_gameObject = go;
+			go.m_components.Add(c);
+			if (c is MonoBehaviour)
+				s_behaviours.Add((MonoBehaviour)c);
+			return c;
+		}
+
+		// Awake (once), then OnEnable if the behaviour is enabled.
+		internal static void Wake(Component c)
+		{
+			if (!c.m_awoken)
+			{
+				c.m_awoken = true;
+				Call(c, "Awake");
+			}
+			Behaviour b = c as Behaviour;
+			if (b != null && b.m_enabled && !b.m_destroyed && b.m_gameObject.activeInHierarchy)
+				Enable(b);
+		}
+
+		internal static void Enable(Behaviour b)
+		{
+			if (b.m_live)
+				return;
+			b.m_live = true;
+			Call(b, "OnEnable");
+		}
+
+		internal static void Disable(Behaviour b)
+		{
+			if (!b.m_live)
+				return;
+			b.m_live = false;
+			Call(b, "OnDisable");
+		}
+
+		// The GameObject (and those below it that are active themselves) became active or inactive in the hierarchy.
+		internal static void ActiveChanged(GameObject go, bool active)
+		{
+			if (go.m_destroyed)
+				return;
+			if (active && !go.activeInHierarchy)
+				return;
+			foreach (Component c in go.m_components.ToArray())
+			{
+				if (c.m_destroyed)
+					continue;
+				if (active)
+				{
+					if (go.activeInHierarchy)
+						Wake(c);
+				}
+				else
+				{
+					if (c is Behaviour)
+						Disable((Behaviour)c);
+					if (c is MonoBehaviour)
+						((MonoBehaviour)c).StopAllCoroutines();
+				}
+			}
+			foreach (Transform ch in go.m_transform.m_children.ToArray())
+			{
+				if (ch.m_gameObject.m_activeSelf)
+					ActiveChanged(ch.m_gameObject, active);
+			}
+		}
+
+		internal static void DestroyGameObject(GameObject go)
+		{
+			if (go.m_destroyed)
+				return;
+			if (go.activeInHierarchy)
+				ActiveChanged(go, false);
+			DestroyTree(go);
+			if (go.m_transform.m_parent != null)
+				go.m_transform.m_parent.m_children.Remove(go.m_transform);
+		}
+
+		static void DestroyTree(GameObject go)
+		{
+			foreach (Component c in go.m_components.ToArray())
+			{
+				if (c.m_awoken && !c.m_destroyed && !(c is Transform))
+					Call(c, "OnDestroy");
+				c.m_destroyed = true;
+			}
+			go.m_destroyed = true;
+			s_objects.Remove(go);
+			foreach (Transform ch in go.m_transform.m_children.ToArray())
+				DestroyTree(ch.m_gameObject);
+		}
+
+		internal static void DestroyComponent(Component c)
+		{
+			if (c.m_destroyed)
+				return;
+			if (c is Transform)
+			{
+				Debug.LogError("Destroying the transform component is not allowed.");
+				return;
+			}
+			if (c is Behaviour)
+				Disable((Behaviour)c);
+			if (c is MonoBehaviour)
+				((MonoBehaviour)c).StopAllCoroutines();
+			if (c.m_awoken)
+				Call(c, "OnDestroy");
+			c.m_destroyed = true;
+			if (c.m_gameObject != null)
+				c.m_gameObject.m_components.Remove(c);
+		}
+
+		// --- reflection ---
+
+		// A method of the script by name: args 0 = no parameters, 1 = one parameter first, -1 = none first, else one.
+		internal static MethodInfo FindMethod(Type type, string name, int args)
+		{
+			string key = type.FullName + ":" + name + ":" + args;
+			MethodInfo found;
+			if (s_methods.TryGetValue(key, out found))
+				return found;
+			MethodInfo none = null, one = null;
+			for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
+			{
+				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (m.Name != name || m.IsGenericMethodDefinition)
+						continue;
+					int n = m.GetParameters().Length;
+					if (n == 0 && none == null)
+						none = m;
+					else if (n == 1 && one == null)
+						one = m;
+				}
+			}
+			if (args == 0)
+				found = none;
+			else if (args == 1)
+				found = one ?? none;
+			else
+				found = none ?? one;
+			s_methods[key] = found;
+			return found;
+		}
+
+		// Calls a message method with no arguments; an IEnumerator result runs as a coroutine (as Start can).
+		internal static void Call(Component c, string name)
+		{
+			MethodInfo m = FindMethod(c.GetType(), name, 0);
+			if (m == null)
+				return;
+			object res = Invoke(c, m, null);
+			IEnumerator routine = res as IEnumerator;
+			if (routine != null && c is MonoBehaviour && !c.m_destroyed)
+				((MonoBehaviour)c).StartCoroutine(routine);
+		}
+
+		// SendMessage to every component of the object; true if one had the method.
+		internal static bool Deliver(GameObject go, string name, object value)
+		{
+			bool found = false;
+			foreach (Component c in go.m_components.ToArray())
+			{
+				if (!c.m_destroyed && Deliver(c, name, value))
+					found = true;
+			}
+			return found;
+		}
+
+		static bool Deliver(Component c, string name, object value)
+		{
+			MethodInfo m = FindMethod(c.GetType(), name, value != null ? 1 : -1);
+			if (m == null)
+				return false;
+			object[] args = null;
+			ParameterInfo[] ps = m.GetParameters();
+			if (ps.Length == 1)
+			{
+				object v = value;
+				Type pt = ps[0].ParameterType;
+				if (v == null && pt.IsValueType)
+					v = Activator.CreateInstance(pt);
+				args = new object[] { v };
+			}
+			Invoke(c, m, args);
+			return true;
+		}
+
+		static object Invoke(Component c, MethodInfo m, object[] args)
+		{
+			try
+			{
+				return m.Invoke(c, args);
+			}
+			catch (TargetInvocationException e)
+			{
+				Debug.LogException(e.InnerException ?? e);
+			}
+			catch (ArgumentException e)
+			{
+				Debug.LogException(e);
+			}
+			return null;
+		}
+	}
+}
