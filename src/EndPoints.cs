@@ -291,6 +291,7 @@ public class EndPoints : MonoBehaviour
 
 	// ---- quest / battle ----
 
+	public IEnumerator quests() { return Post("quests"); }
 	public IEnumerator support_select(string quest) { return Post("support_select", "quest", quest); }
 	public IEnumerator training_support_select(string quest) { return Post("training_support_select", "quest", quest); }
 	public IEnumerator battle(string quest_id, int support_user_id, string tokusei_select_id, int deck_no) { return Post("battle", "quest_id", quest_id, "support_user_id", support_user_id, "tokusei_select_id", tokusei_select_id, "deck_no", deck_no); }
@@ -359,4 +360,10 @@ public class EndPoints : MonoBehaviour
 	public IEnumerator ranking(string mst_ranking_id, bool jump_top, int target_user_id, string arrange) { return Post("ranking", "mst_ranking_id", mst_ranking_id, "jump_top", jump_top, "target_user_id", target_user_id, "arrange", arrange); }
 	public IEnumerator privilegelist(string type) { return Post("privilegelist", "type", type); }
 	public IEnumerator privilegeopen(string id, int count) { return Post("privilegeopen", "id", id, "count", count); }
+
+	// ---- present box ----
+
+	public IEnumerator presentlist() { return Post("presentlist"); }
+	public IEnumerator presentreceive(int present_id) { return Post("presentreceive", "present_id", present_id); }
+	public IEnumerator presentreceiveall(int tab) { return Post("presentreceiveall", "tab", tab); }
 }

@@ -131,7 +131,7 @@ public class JsonUtil : MonoBehaviour
 	/// <param name="prop_name">プロパティ名(パス)</param>
 	/// <param name="defaultValue">無かった場合</param>
 	/// <returns>string</returns>
-	public static string GetString(JSONObject json, string prop_name, string defaultValue) {
+	public static string GetString(JSONObject json, string prop_name, string defaultValue = "") {
 		JSONValue value = json.GetValue(prop_name);
 		return GetString(value, defaultValue);
 	}

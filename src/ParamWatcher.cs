@@ -207,7 +207,7 @@ public class ParamWatcher : MonoBehaviour
 	private static void Merge(JSONObject dst, JSONObject src)
 	{
 		foreach (KeyValuePair<string, JSONValue> kv in src) {
-			dst[kv.Key] = kv.Value == null ? null : new JSONValue(kv.Value);
+			dst[kv.Key] = kv.Value;
 		}
 	}
 

@@ -108,6 +108,14 @@ public class TweenCtrl : MonoBehaviour
 		Play(1);
 	}
 
+	/// <summary>
+	/// true plays the in group (1), false the out group (3).
+	/// </summary>
+	public void Play(bool on)
+	{
+		Play(on ? 1 : 3);
+	}
+
 	public void Play(State st)
 	{
 		Play((int)st);

@@ -22,17 +22,27 @@ static class Program
 		while ((line = Console.ReadLine()) != null) {
 			line = line.Trim();
 			if (line.Length > 0) {
-				var go = GameObject.Find(line);
-				if (go == null) {
-					Console.WriteLine("> no active object named " + line);
-				} else {
-					UICamera.Tap(go);
-				}
+				Tap(line);
 			}
 			Engine.Run(FramesPerStep);
 			Show();
 		}
 		GameServer.Stop();
+	}
+
+	// "Name" taps the object of that name; "Name.Method" sends what a button wired to that handler of the object would
+	// send, since the scenes' own button wiring is not here.
+	static void Tap(string line)
+	{
+		int dot = line.LastIndexOf('.');
+		var go = GameObject.Find(dot > 0 ? line.Substring(0, dot) : line);
+		if (go == null) {
+			Console.WriteLine("> no active object named " + line);
+		} else if (dot > 0) {
+			go.SendMessage(line.Substring(dot + 1), go, SendMessageOptions.DontRequireReceiver);
+		} else {
+			UICamera.Tap(go);
+		}
 	}
 
 	// What a person would read on the screen: the scene and the texts of the active labels.

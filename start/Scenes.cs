@@ -4,15 +4,18 @@ using UnityEngine;
 
 public static class Scenes
 {
-	// Each object is "[Parent/]Name[:Class]": the class is Name when not given. "A/B" makes B a child of A;
+	// Each object is "[Parent/]Name[:Class]": the class is Name when not given. "A/B" makes B a child of A, or,
+	// where B is a GameObject field of A, the prefab that field holds;
 	// in scene 0, the boot/title scene, the singletons hang under DontDestroyOnLoadObjects.
 	static readonly string[] Boot = {
-		"BootLoader2", "SceneLoader", "NetworkConfig", "CrashWatch", "SEADMan",
+		"BootLoader2", "BootLoader2:SoundPRIDELORTypeSet", "BootLoader2:SoundPRIDELORSet",
+		"BootLoader2/m_downloadPrefab:downloading_root", "SceneLoader", "NetworkConfig", "CrashWatch", "SEADMan",
 		"DontDestroyOnLoadObjects",
 		"DontDestroyOnLoadObjects/EndPoints", "DontDestroyOnLoadObjects/ParamWatcher", "DontDestroyOnLoadObjects/TeamInfo",
 		"DontDestroyOnLoadObjects/AssetBundleMan", "DontDestroyOnLoadObjects/ShortCutCtrl", "DontDestroyOnLoadObjects/MsgDlg",
-		"DontDestroyOnLoadObjects/ErrDlg", "DontDestroyOnLoadObjects/GuideWin", "DontDestroyOnLoadObjects/CModelHolder",
-		"DontDestroyOnLoadObjects/ADVCore",
+		"DontDestroyOnLoadObjects/ErrDlg", "DontDestroyOnLoadObjects/GuideWin",
+		"DontDestroyOnLoadObjects/GuideWin:Win3DChar", "DontDestroyOnLoadObjects/GuideWin:WinText", "DontDestroyOnLoadObjects/CModelHolder",
+		"DontDestroyOnLoadObjects/ADVCore", "DontDestroyOnLoadObjects/BattleInfo2",
 	};
 
 	static readonly string[][] Table = {
@@ -31,7 +34,7 @@ public static class Scenes
 		new[] { "Pvp_EnemySelect", "Mission_enemySelect:Mission_SupportSelect2" },
 		new[] { "Mission_FinalCheck", "Mission_FinalCheck" },
 		new[] { "BattleLoad", "BattleLoader2" },
-		new[] { "Battle", "BattleCtrl2", "BattleInfo2", "BattleUI2", "ADVBattle", "BtlTouchCtrl", "BattlePVP" },
+		new[] { "Battle", "BattleCtrl2", "BattleCtrl2/m_funcObj:BattleCtrl2_Main", "BattleUI2", "ADVBattle", "BtlTouchCtrl", "BattlePVP" },
 		new[] { "BattleResult", "BattleResultCtrl" },
 		new[] { "BtlNext", "BtlNextSc" },
 		new[] { "SceneRelay", "SceneRelay" },

@@ -29,13 +29,14 @@ public static partial class GameServer
 		{ "deckload", f => DeckBundle() }, { "decksave", DeckSave }, { "depotlist", DepotList }, { "depotload", DepotLoad }, { "depotsave", DepotSave },
 		{ "cardcombine", CardCombine }, { "pointcombine", PointCombine }, { "pointexchange", PointExchange }, { "cardsell", CardSell },
 		{ "cardexchange", CardExchange }, { "tokuseigrow", TokuseiGrow }, { "persona_collection", PersonaCollection },
+		{ "quests", f => State["quest_list"].DeepClone().AsObject() },
 		{ "support_select", SupportSelect }, { "training_support_select", SupportSelect },
 		{ "battle", BattleStart }, { "event_battle", BattleStart }, { "training", BattleStart }, { "battlepvp", BattleStart },
 		{ "battlewin", BattleWin }, { "event_battlewin", BattleWin }, { "trainingwin", BattleWin }, { "battlepvpwin", BattleWin },
 		{ "battlelose", BattleLose }, { "relaycheck", RelayCheck },
 		{ "opponent_list", OpponentList }, { "opponent_confirm", OpponentConfirm }, { "opponent_info", OpponentConfirm },
-		{ "communities", Communities }, { "community", Community }, { "communityend", CommunityEnd },
-		{ "event_communities", Communities }, { "event_community", Community }, { "trainings", Communities },
+		{ "communities", Communities }, { "community", f => Community(f, "commu") }, { "communityend", CommunityEnd },
+		{ "event_communities", Communities }, { "event_community", f => Community(f, "event") }, { "trainings", Communities },
 		{ "topic", Topic }, { "topicwrite", TopicWrite },
 		{ "friendlist", f => FriendList("friend") }, { "friendrequestlist", f => FriendList("recv") }, { "friendsearch", FriendSearch },
 		{ "friendrequest", f => Relation(f, "none", "sent", 6005) }, { "friendrequestallow", f => Relation(f, "recv", "friend", 6008) },
@@ -44,7 +45,7 @@ public static partial class GameServer
 		{ "get_invite_code", f => new JsonObject { ["invite_code"] = Str(Player, "invite_code") } },
 		{ "get_invite_status", f => new JsonObject { ["invite_count"] = Num(Player, "invite_count"), ["max_invite_count"] = Num(Player, "max_invite_count") } },
 		{ "ranking", Ranking }, { "privilegelist", PrivilegeList }, { "privilegeopen", PrivilegeOpen },
-		{ "presents", f => new JsonObject { ["presents"] = Arr(State, "presents").DeepClone() } }, { "present_receive", PresentReceive },
+		{ "presentlist", f => PresentList() }, { "presentreceive", PresentReceive }, { "presentreceiveall", PresentReceiveAll },
 	};
 
 	static JsonObject Call(string api, Dictionary<string, string> f)
@@ -758,7 +759,8 @@ public static partial class GameServer
 		return r;
 	}
 
-	static JsonObject Community(Dictionary<string, string> f)
+	// The talk plays in the script page (data/pages): script_url holds its changeMode fields, "talk=<name>&chara=<id>".
+	static JsonObject Community(Dictionary<string, string> f, string talk)
 	{
 		JsonObject c = NeedFind(Arr(State, "communities"), "cid", Need(f, "cid"), 4012);
 		if (Num(Player, "cp") < Num(c, "cp")) throw new ApiError(4030);
@@ -767,6 +769,7 @@ public static partial class GameServer
 		JsonObject r = PlayerBundle();
 		r["talk_id"] = Str(State["talk"], "talk_id");
 		r["story"] = c["story"]?.DeepClone();
+		r["community"] = new JsonObject { ["script_url"] = "talk=" + talk + "&chara=" + Str(c, "mst_chara_id") };
 		return r;
 	}
 
@@ -789,6 +792,7 @@ public static partial class GameServer
 	{
 		JsonObject r = PlayerBundle();
 		r["topics"] = State["topics"].DeepClone();
+		r["topic"] = new JsonObject { ["title"] = "Your favorite season", ["require_cp"] = 1, ["script_url"] = "talk=topic&chara=" + Str(Arr(State, "charas")[0], "mst_chara_id") };
 		return r;
 	}
 
@@ -874,17 +878,38 @@ public static partial class GameServer
 		return r;
 	}
 
-	// ---- present box (called by the scripts through request_from_js) ----
+	// ---- present box ----
+
+	static JsonObject PresentList()
+	{
+		JsonObject r = PlayerBundle();
+		r["presents"] = Arr(State, "presents").DeepClone();
+		return r;
+	}
+
+	// Takes the presents out of the box and gives their rewards to the player.
+	static JsonObject Receive(List<JsonObject> got)
+	{
+		JsonArray rewards = new JsonArray();
+		foreach (JsonObject p in got) {
+			Arr(State, "presents").Remove(p);
+			AddItem(Str(p, "reward_name"), Num(p, "count"));
+			rewards.Add(new JsonObject { ["reward_type"] = Str(p, "reward_type"), ["name"] = Str(p, "reward_name"), ["count"] = Num(p, "count") });
+		}
+		JsonObject r = PresentList();
+		r["rewards"] = rewards;
+		return r;
+	}
 
 	static JsonObject PresentReceive(Dictionary<string, string> f)
 	{
-		JsonArray presents = Arr(State, "presents");
-		JsonObject p = NeedFind(presents, "id", Need(f, "id"), 1001);
-		presents.Remove(p);
-		AddItem(Str(p, "reward_name"), Num(p, "count"));
-		JsonObject r = PlayerBundle();
-		r["presents"] = presents.DeepClone();
-		r["rewards"] = new JsonArray(new JsonObject { ["reward_type"] = Str(p, "reward_type"), ["name"] = Str(p, "reward_name"), ["count"] = Num(p, "count") });
-		return r;
+		return Receive(new List<JsonObject> { NeedFind(Arr(State, "presents"), "id", Need(f, "present_id"), 1001) });
+	}
+
+	// Every present of one tab; tab -1 is every present.
+	static JsonObject PresentReceiveAll(Dictionary<string, string> f)
+	{
+		int tab = NeedInt(f, "tab");
+		return Receive(Arr(State, "presents").Select(x => x.AsObject()).Where(p => tab == -1 || Num(p, "tab") == tab).ToList());
 	}
 }

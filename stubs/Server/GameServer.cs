@@ -131,14 +131,21 @@ public static partial class GameServer
 			string f;
 			byte[] data = s_fileByName.TryGetValue(path.Substring(path.LastIndexOf('/') + 1), out f) ? File.ReadAllBytes(f) : Encoding.UTF8.GetBytes("asset");
 			Reply(ctx, 200, "application/octet-stream", data);
-		} else if (path == "/script/1/start.html") {
-			Reply(ctx, 200, "text/html", Encoding.UTF8.GetBytes("<html><head><script>\n</script></head><body></body></html>\n"));
+		} else if (path.StartsWith("/script/") && File.Exists(PagePath(path))) {
+			Reply(ctx, 200, path.EndsWith(".js") ? "text/javascript" : "text/html", File.ReadAllBytes(PagePath(path)));
 		} else if (path.StartsWith("/web/") && path.EndsWith(".html")) {
 			string page = Path.GetFileNameWithoutExtension(path);
 			Reply(ctx, 200, "text/html", Encoding.UTF8.GetBytes("<html><body><h1>" + page + "</h1></body></html>\n"));
 		} else {
 			Reply(ctx, 404, "text/plain", Encoding.UTF8.GetBytes("not found"));
 		}
+	}
+
+	// The story player's pages: /script/<version>/<file> is data/pages/<file>.
+	static string PagePath(string path)
+	{
+		int i = path.IndexOf('/', "/script/".Length);
+		return i < 0 ? string.Empty : Path.Combine(DataDir, "pages", path.Substring(i + 1));
 	}
 
 	static void Reply(HttpListenerContext ctx, int status, string type, byte[] data)

@@ -10,6 +10,21 @@ namespace UnityEngine
 			Console.Out.WriteLine(message);
 		}
 
+		public static void Log(object message, Object context)
+		{
+			Log(message);
+		}
+
+		public static void LogWarning(object message, Object context)
+		{
+			LogWarning(message);
+		}
+
+		public static void LogError(object message, Object context)
+		{
+			LogError(message);
+		}
+
 		public static void LogWarning(object message)
 		{
 			Console.Out.WriteLine("Warning: " + message);

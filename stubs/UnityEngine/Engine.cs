@@ -264,6 +264,7 @@ namespace UnityEngine
 			string[] paths;
 			s_paths.TryGetValue(name, out paths);
 			List<GameObject> roots = new List<GameObject>();
+			List<Component> made = new List<Component>();
 			s_building = true;
 			try
 			{
@@ -272,8 +273,7 @@ namespace UnityEngine
 					Type t = classes[i];
 					string path = paths != null ? paths[i] : t.Name;
 					int slash = path.LastIndexOf('/');
-					GameObject go = new GameObject(path.Substring(slash + 1));
-					go.m_scene = name;
+					GameObject go = null;
 					if (slash >= 0)
 					{
 						string parentName = path.Substring(0, slash);
@@ -284,15 +284,33 @@ namespace UnityEngine
 							parent.m_scene = name;
 							roots.Add(parent);
 						}
+						// a GameObject field of the parent by that name is a prefab: the class goes on an asset outside the scene
+						GameObject prefab = Prefab(parent, path.Substring(slash + 1));
+						if (prefab != null)
+						{
+							made.Add(NewComponent(prefab, t));
+							continue;
+						}
+						// a child that the parent's serialized fields already made is the one the class goes on
+						Transform held = parent.transform.Find(path.Substring(slash + 1));
+						go = held != null ? held.gameObject : new GameObject(path.Substring(slash + 1));
 						go.transform.SetParent(parent.transform, false);
 					}
 					else
 					{
-						roots.Add(go);
+						// a path named twice holds both classes on one object
+						go = roots.Find(r => r.name == path);
+						if (go == null)
+						{
+							go = new GameObject(path);
+							roots.Add(go);
+						}
 					}
-					Component c = NewComponent(go, t);
-					FillFields(c, 1);
+					go.m_scene = name;
+					made.Add(NewComponent(go, t));
 				}
+				foreach (Component c in made)
+					FillFields(c, 1);
 			}
 			finally
 			{
@@ -332,7 +350,15 @@ namespace UnityEngine
 						continue;
 					if ((f.GetValue(c) as Object) != null)
 						continue;
+					// a class that the scene table places is the scene's own object, not a new copy
+					Component placed = isGo ? null : Placed(ft);
+					if (placed != null)
+					{
+						f.SetValue(c, placed);
+						continue;
+					}
 					GameObject child = new GameObject(f.Name);
+					child.m_filled = true;
 					child.m_transform.SetParent(c.transform, false);
 					if (isGo)
 					{
@@ -345,6 +371,41 @@ namespace UnityEngine
 						FillFields(nc, depth + 1);
 				}
 			}
+		}
+
+		static GameObject Prefab(GameObject owner, string field)
+		{
+			foreach (Component c in owner.GetComponents(typeof(Component)))
+			{
+				FieldInfo f = c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				if (f != null && f.FieldType == typeof(GameObject))
+				{
+					GameObject go = f.GetValue(c) as GameObject;
+					if (go == null)
+					{
+						go = new GameObject(field, true);
+						f.SetValue(c, go);
+					}
+					return go;
+				}
+			}
+			return null;
+		}
+
+		static Component Placed(Type t)
+		{
+			foreach (var scene in s_scenes)
+			{
+				if (Array.IndexOf(scene.Value, t) >= 0)
+				{
+					foreach (MonoBehaviour mb in s_behaviours)
+					{
+						if (!mb.m_destroyed && mb.GetType() == t)
+							return mb;
+					}
+				}
+			}
+			return null;
 		}
 
 		internal static bool IsSerialized(FieldInfo f)

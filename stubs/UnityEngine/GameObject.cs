@@ -10,6 +10,7 @@ namespace UnityEngine
 		internal Transform m_transform;
 		internal bool m_activeSelf = true;
 		internal bool m_isAsset;
+		internal bool m_filled;	// made by the stand-in in place of a scene's object: it holds whatever component is asked of it
 		internal string m_scene;
 		string m_tag = "Untagged";
 		int m_layer;
@@ -123,6 +124,8 @@ namespace UnityEngine
 				if (!c.m_destroyed && type.IsInstanceOfType(c))
 					return c;
 			}
+			if (m_filled && !type.IsAbstract && typeof(Behaviour).IsAssignableFrom(type))
+				return AddComponent(type);
 			return null;
 		}
 

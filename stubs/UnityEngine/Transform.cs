@@ -190,9 +190,19 @@ namespace UnityEngine
 			get { return m_parent != null ? Vector3.Scale(m_parent.lossyScale, m_localScale) : m_localScale; }
 		}
 
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = FromTo(Vector3.right, value); } }
+		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = FromTo(Vector3.up, value); } }
+
+		// The shortest rotation that turns the axis a onto b.
+		static Quaternion FromTo(Vector3 a, Vector3 b)
+		{
+			Vector3 axis = Vector3.Cross(a, b);
+			if (axis.sqrMagnitude < 1e-12f)
+				return Vector3.Dot(a, b) >= 0 ? Quaternion.identity : Quaternion.AngleAxis(180f, a.x != 0 ? Vector3.up : Vector3.right);
+			float cos = Mathf.Clamp(Vector3.Dot(a.normalized, b.normalized), -1f, 1f);
+			return Quaternion.AngleAxis((float)Math.Acos(cos) * Mathf.Rad2Deg, axis);
+		}
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
