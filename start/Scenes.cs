@@ -4,24 +4,26 @@ using UnityEngine;
 
 public static class Scenes
 {
-	// Each object is "[Parent/]Name[:Class]": the class is Name when not given. "A/B" makes B a child of A, or,
-	// where B is a GameObject field of A, the prefab that field holds;
+	// Each object is "[Parent/…/]Name[:Class]": the class is Name when not given. "A/B" makes B a child of A, or,
+	// where B is a GameObject field of A named …Prefab, the prefab that field holds;
 	// in scene 0, the boot/title scene, the singletons hang under DontDestroyOnLoadObjects.
 	static readonly string[] Boot = {
 		"BootLoader2", "BootLoader2:SoundPRIDELORTypeSet", "BootLoader2:SoundPRIDELORSet",
-		"BootLoader2/m_downloadPrefab:downloading_root", "SceneLoader", "NetworkConfig", "CrashWatch", "SEADMan",
-		"DontDestroyOnLoadObjects",
+		"BootLoader2/m_downloadPrefab:downloading_root", "BootLoader2/m_downloadPrefab:ADVLoading", "BootLoader2/m_downloadPrefab/m_progress:TweenCtrl", 
+		"DontDestroyOnLoadObjects", "DontDestroyOnLoadObjects/SceneLoader", "DontDestroyOnLoadObjects/NetworkConfig",
+		"DontDestroyOnLoadObjects/CrashWatch", "DontDestroyOnLoadObjects/SEADMan",
 		"DontDestroyOnLoadObjects/EndPoints", "DontDestroyOnLoadObjects/ParamWatcher", "DontDestroyOnLoadObjects/TeamInfo",
 		"DontDestroyOnLoadObjects/AssetBundleMan", "DontDestroyOnLoadObjects/ShortCutCtrl", "DontDestroyOnLoadObjects/MsgDlg",
 		"DontDestroyOnLoadObjects/ErrDlg", "DontDestroyOnLoadObjects/GuideWin",
 		"DontDestroyOnLoadObjects/GuideWin:Win3DChar", "DontDestroyOnLoadObjects/GuideWin:WinText", "DontDestroyOnLoadObjects/CModelHolder",
-		"DontDestroyOnLoadObjects/ADVCore", "DontDestroyOnLoadObjects/BattleInfo2",
+		"DontDestroyOnLoadObjects/ADVCore", "DontDestroyOnLoadObjects/BattleInfo2", "DontDestroyOnLoadObjects/LoadingTC",
+		"DontDestroyOnLoadObjects/sysakb:SoundPRIDELORTypeSet", "DontDestroyOnLoadObjects/sysakb:SoundPRIDELORSet",
 	};
 
 	static readonly string[][] Table = {
 		new[] { "Boot" },
 		new[] { "MyPageV2Kicker", "MyPageV2Kicker", "ADVMPV2K" },
-		new[] { "MyPageV2", "MyPageV2", "ADVMPS2", "MainMenuMain", "StatusBar" },
+		new[] { "MyPageV2", "MyPageV2", "MyPageV2/presentIcon/newicon:UISprite", "ADVMPS2", "MainMenuMain", "StatusBar" },
 		new[] { "LoginBonus", "LIBonus", "ADVLIBonus", "LIBPanel" },
 		new[] { "Webbase", "Webbase" },
 		new[] { "MenuTop2", "MenuTop" },

@@ -42,6 +42,7 @@ namespace UnityEngine
 		{
 			GameObject go = new GameObject(src.m_name);
 			go.m_activeSelf = src.m_activeSelf;
+			go.m_placeholder = src.m_placeholder;
 			go.tag = src.tag;
 			go.layer = src.layer;
 			map[src] = go;

@@ -272,41 +272,36 @@ namespace UnityEngine
 				{
 					Type t = classes[i];
 					string path = paths != null ? paths[i] : t.Name;
-					int slash = path.LastIndexOf('/');
 					GameObject go = null;
-					if (slash >= 0)
+					foreach (string part in path.Split('/'))
 					{
-						string parentName = path.Substring(0, slash);
-						GameObject parent = roots.Find(r => r.name == parentName);
-						if (parent == null)
-						{
-							parent = new GameObject(parentName);
-							parent.m_scene = name;
-							roots.Add(parent);
-						}
-						// a GameObject field of the parent by that name is a prefab: the class goes on an asset outside the scene
-						GameObject prefab = Prefab(parent, path.Substring(slash + 1));
-						if (prefab != null)
-						{
-							made.Add(NewComponent(prefab, t));
-							continue;
-						}
-						// a child that the parent's serialized fields already made is the one the class goes on
-						Transform held = parent.transform.Find(path.Substring(slash + 1));
-						go = held != null ? held.gameObject : new GameObject(path.Substring(slash + 1));
-						go.transform.SetParent(parent.transform, false);
-					}
-					else
-					{
-						// a path named twice holds both classes on one object
-						go = roots.Find(r => r.name == path);
 						if (go == null)
 						{
-							go = new GameObject(path);
-							roots.Add(go);
+							// a root named twice holds both classes on one object
+							go = roots.Find(r => r.name == part);
+							if (go == null)
+							{
+								go = new GameObject(part);
+								roots.Add(go);
+							}
 						}
+						else if ((part.EndsWith("Prefab") || part.EndsWith("prefab")) && Prefab(go, part) != null)
+						{
+							// a prefab field of the object above: an asset outside the scene that the field holds
+							go = Prefab(go, part);
+						}
+						else
+						{
+							Transform held = go.transform.Find(part);
+							if (held == null)
+							{
+								held = new GameObject(part, go.m_isAsset).transform;
+								held.SetParent(go.transform, false);
+							}
+							go = held.gameObject;
+						}
+						go.m_scene = go.m_isAsset ? null : name;
 					}
-					go.m_scene = name;
 					made.Add(NewComponent(go, t));
 				}
 				foreach (Component c in made)
@@ -324,7 +319,7 @@ namespace UnityEngine
 		}
 
 		// Gives each null serialized Component/GameObject field a new child object, as the scene would have held one.
-		static void FillFields(Component c, int depth)
+		internal static void FillFields(Component c, int depth)
 		{
 			if (depth > 3)
 				return;
@@ -357,8 +352,14 @@ namespace UnityEngine
 						f.SetValue(c, placed);
 						continue;
 					}
-					GameObject child = new GameObject(f.Name);
-					child.m_filled = true;
+					// a child of that name that the scene table made is the one the field holds
+					Transform held = c.transform.Find(f.Name);
+					if (held != null && (isGo || held.GetComponent(ft) != null))
+					{
+						f.SetValue(c, isGo ? (object)held.gameObject : held.GetComponent(ft));
+						continue;
+					}
+					GameObject child = new GameObject(f.Name, c.gameObject.m_isAsset);
 					child.m_transform.SetParent(c.transform, false);
 					if (isGo)
 					{

@@ -10,7 +10,7 @@ namespace UnityEngine
 		internal Transform m_transform;
 		internal bool m_activeSelf = true;
 		internal bool m_isAsset;
-		internal bool m_filled;	// made by the stand-in in place of a scene's object: it holds whatever component is asked of it
+		internal bool m_placeholder;	// blank art in place of a loaded asset: it holds whatever script is asked of it, as the asset would have
 		internal string m_scene;
 		string m_tag = "Untagged";
 		int m_layer;
@@ -124,8 +124,14 @@ namespace UnityEngine
 				if (!c.m_destroyed && type.IsInstanceOfType(c))
 					return c;
 			}
-			if (m_filled && !type.IsAbstract && typeof(Behaviour).IsAssignableFrom(type))
-				return AddComponent(type);
+			if (m_placeholder && !type.IsAbstract && typeof(Behaviour).IsAssignableFrom(type))
+			{
+				Component added = Engine.NewComponent(this, type);
+				Engine.FillFields(added, 3);
+				if (activeInHierarchy && !Engine.s_building)
+					Engine.Wake(added);
+				return added;
+			}
 			return null;
 		}
 

@@ -9,7 +9,7 @@ namespace UnityEngine
 		internal static Object Make(string name, Type type, byte[] bytes)
 		{
 			if (type == null || type == typeof(Object) || type == typeof(GameObject))
-				return new GameObject(name, true);
+				return new GameObject(name, true) { m_placeholder = true };
 			if (typeof(Component).IsAssignableFrom(type))
 			{
 				GameObject go = new GameObject(name, true);
