@@ -20,7 +20,7 @@ public static partial class GameServer
 	static readonly Dictionary<string, Handler> s_api = new Dictionary<string, Handler> {
 		{ "check_server", CheckServer }, { "assetversions2", AssetVersions }, { "create_user", CreateUser }, { "login", Login },
 		{ "repair_buy", f => new JsonObject() }, { "masterdata2", MasterData }, { "check_masterdata", CheckMasterData },
-		{ "SetTutorialAdd", f => PlayerBundle() }, { "postlog", f => new JsonObject() },
+		{ "SetTutorialAdd", SetTutorialAdd }, { "postlog", PostLog },
 		{ "load_client_data", LoadClientData }, { "save_client_data", SaveClientData },
 		{ "mainmenu", MainMenu }, { "send_goodjob", SendGoodJob }, { "playerdetail", PlayerDetail }, { "get_jewel_info", JewelInfo },
 		{ "updatenickname", UpdateNickname }, { "use_serialcode", UseSerialCode }, { "gamesetting", GameSetting },
@@ -35,7 +35,7 @@ public static partial class GameServer
 		{ "battlewin", BattleWin }, { "event_battlewin", BattleWin }, { "trainingwin", BattleWin }, { "battlepvpwin", BattleWin },
 		{ "battlelose", BattleLose }, { "relaycheck", RelayCheck },
 		{ "opponent_list", OpponentList }, { "opponent_confirm", OpponentConfirm }, { "opponent_info", OpponentConfirm },
-		{ "communities", Communities }, { "community", f => Community(f, "commu") }, { "communityend", CommunityEnd },
+		{ "communities", CommuList }, { "community", f => Community(f, "commu") }, { "communityend", CommunityEnd },
 		{ "event_communities", Communities }, { "event_community", f => Community(f, "event") }, { "trainings", Communities },
 		{ "topic", Topic }, { "topicwrite", TopicWrite },
 		{ "friendlist", f => FriendList("friend") }, { "friendrequestlist", f => FriendList("recv") }, { "friendsearch", FriendSearch },
@@ -271,6 +271,17 @@ public static partial class GameServer
 		return new JsonObject { ["user_id"] = Str(Player, "user_id"), ["user_code"] = Str(Player, "user_code") };
 	}
 
+	// Each login's boot calls it to read the tutorial state; a second call in the same session comes from the tutorial's
+	// last step and ends it.
+	static JsonObject SetTutorialAdd(Dictionary<string, string> f)
+	{
+		if (Str(State, "tutorial_session") == Str(State, "session_key")) {
+			Set(Player, "tutorialend", 1);
+		}
+		State["tutorial_session"] = Str(State, "session_key");
+		return PlayerBundle();
+	}
+
 	static JsonObject Login(Dictionary<string, string> f)
 	{
 		if (Need(f, "user_id") != Str(Player, "user_id")) {
@@ -282,6 +293,11 @@ public static partial class GameServer
 		r["session_key"] = Str(State, "session_key");
 		r["charas"] = State["charas"].DeepClone();
 		r["personas"] = BoxPersonas();
+		// a login bonus set in the state is reported once
+		if (State["login_bonus"] != null) {
+			r["login_bonus"] = State["login_bonus"].DeepClone();
+			State.Remove("login_bonus");
+		}
 		return r;
 	}
 
@@ -299,6 +315,18 @@ public static partial class GameServer
 	static JsonObject CheckMasterData(Dictionary<string, string> f)
 	{
 		return new JsonObject { ["master_version"] = s_masterVersion };
+	}
+
+	// The client's reports (crash logs, download errors) are kept in the state's "logs".
+	static JsonObject PostLog(Dictionary<string, string> f)
+	{
+		string text;
+		f.TryGetValue("text", out text);
+		if (State["logs"] == null) {
+			State["logs"] = new JsonArray();
+		}
+		Arr(State, "logs").Add(new JsonObject { ["tag"] = Need(f, "tag"), ["text"] = text ?? string.Empty });
+		return new JsonObject();
 	}
 
 	// ---- client storage ----
@@ -334,6 +362,9 @@ public static partial class GameServer
 	static JsonObject MainMenu(Dictionary<string, string> f)
 	{
 		JsonObject r = PlayerBundle();
+		// my page's models follow the deck (CModelHolder.SearchDeck reads player.deck)
+		r["deck"] = DeckView(SelectedDeck(0));
+		r["charas"] = State["charas"].DeepClone();
 		r["isnew_gacha"] = false;
 		r["isnew_battle"] = false;
 		r["isnew_duty"] = false;
@@ -448,10 +479,14 @@ public static partial class GameServer
 		return r;
 	}
 
+	// Billing: a purchase is answered as not paid (9202, purchase stopped) unless a test sets it paid.
+	public static bool Paid = false;
+
 	static JsonObject BuyItem(Dictionary<string, string> f)
 	{
 		JsonObject p = NeedFind(Arr(State["shop"].AsObject(), "products"), "product_id", Need(f, "product_id"), 9201);
 		if (Num(Player, "birth_year") == 0) throw new ApiError(9202);
+		if (!Paid) throw new ApiError(9202);
 		AddItem("jewel", Num(p, "coin_free"));
 		Set(Player, "paid_jewel", Num(Player, "paid_jewel") + Num(p, "coin_free"));
 		Set(Player, "charge_money_this_month", Num(Player, "charge_money_this_month") + Num(p, "price"));
@@ -759,10 +794,20 @@ public static partial class GameServer
 		return r;
 	}
 
+	// The commu select reads "communities" as the ids of the characters on show, and the area they meet in.
+	static JsonObject CommuList(Dictionary<string, string> f)
+	{
+		JsonObject r = Communities(f);
+		JsonArray cs = Arr(State, "communities");
+		r["communities"] = new JsonArray(cs.Select(c => (JsonNode)Str(c, "mst_chara_id")).ToArray());
+		r["mst_community_area_id"] = cs.Count > 0 ? Str(cs[0], "mst_community_area_id") : "";
+		return r;
+	}
+
 	// The talk plays in the script page (data/pages): script_url holds its changeMode fields, "talk=<name>&chara=<id>".
 	static JsonObject Community(Dictionary<string, string> f, string talk)
 	{
-		JsonObject c = NeedFind(Arr(State, "communities"), "cid", Need(f, "cid"), 4012);
+		JsonObject c = NeedFind(Arr(State, "communities"), talk == "commu" ? "mst_chara_id" : "cid", Need(f, "cid"), 4012);
 		if (Num(Player, "cp") < Num(c, "cp")) throw new ApiError(4030);
 		Set(Player, "cp", Num(Player, "cp") - Num(c, "cp"));
 		State["talk"] = new JsonObject { ["talk_id"] = NewId("t"), ["cid"] = Str(c, "cid") };
@@ -862,10 +907,10 @@ public static partial class GameServer
 
 	static JsonObject PrivilegeOpen(Dictionary<string, string> f)
 	{
-		JsonObject p = NeedFind(Arr(State, "privileges"), "id", Need(f, "id"), 1001);
+		JsonObject p = NeedFind(Arr(State, "privileges"), "mst_privilege_id", Need(f, "id"), 1001);
 		int count = NeedInt(f, "count");
 		if (count < 1) throw new ApiError(4032);
-		AddItem(Str(p, "cost_item_id"), -Num(p, "cost") * count);
+		AddItem(Str(p, "mst_item_id"), -Num(p, "need_point") * count);
 		JsonArray rewards = new JsonArray();
 		foreach (JsonObject rw in Arr(p, "rewards").Select(x => x.AsObject())) {
 			AddItem(Str(rw, "name"), Num(rw, "count") * count);

@@ -73,6 +73,7 @@ public static partial class GameServer
 	static void Load()
 	{
 		State = JsonNode.Parse(File.ReadAllText(Path.Combine(DataDir, "player.json"))).AsObject();
+		Paid = false;
 		string masterPath = Path.Combine(DataDir, "master.json");
 		string masterText = File.Exists(masterPath) ? File.ReadAllText(masterPath) : "{}";
 		Master = JsonNode.Parse(masterText).AsObject();

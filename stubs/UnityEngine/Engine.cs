@@ -343,7 +343,8 @@ namespace UnityEngine
 					bool isGo = ft == typeof(GameObject);
 					if (!isGo && (!typeof(Component).IsAssignableFrom(ft) || ft.IsAbstract))
 						continue;
-					if ((f.GetValue(c) as Object) != null)
+					// a field of the component's own class (as loading_root.s_inst) is no nested copy of it: it stays empty
+					if ((f.GetValue(c) as Object) != null || ft.IsAssignableFrom(c.GetType()))
 						continue;
 					// a class that the scene table places is the scene's own object, not a new copy
 					Component placed = isGo ? null : Placed(ft);
@@ -401,7 +402,9 @@ namespace UnityEngine
 				{
 					foreach (MonoBehaviour mb in s_behaviours)
 					{
-						if (!mb.m_destroyed && mb.GetType() == t)
+						// the scene's own objects: its roots and the singletons; parts under them are found by their field's name
+						Transform up = mb.m_gameObject.m_transform.m_parent;
+						if (!mb.m_destroyed && mb.GetType() == t && (up == null || up.m_gameObject.m_name == "DontDestroyOnLoadObjects"))
 							return mb;
 					}
 				}

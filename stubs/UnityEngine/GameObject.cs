@@ -186,7 +186,8 @@ namespace UnityEngine
 		{
 			List<Component> res = new List<Component>();
 			Collect(m_transform, type, includeInactive, res, true);
-			return res.Count > 0 ? res[0] : null;
+			// a placeholder holds what is asked of it, as the asset would have (in itself or a child)
+			return res.Count > 0 ? res[0] : m_placeholder ? GetComponent(type) : null;
 		}
 
 		public T[] GetComponentsInChildren<T>()

@@ -1,13 +1,23 @@
 // Stand-in for loaded art: the blank placeholder asset that Resources, AssetBundle and WWW hand out.
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine
 {
 	internal static class Placeholders
 	{
+		// Assets that are a data class of the game's rather than a prefab, by asset name (an untyped load gives that class).
+		static readonly Dictionary<string, string> s_dataAssets = new Dictionary<string, string> {
+			{ "CommuSel_FxSet", "CommuSel_FxSet" }, { "TrainingSel_FxSet", "CommuSel_FxSet" },
+		};
+
 		// An empty prefab GameObject (outside every scene), a component on one, a blank texture, a TextAsset of the bytes, or a new object of the type.
 		internal static Object Make(string name, Type type, byte[] bytes)
 		{
+			string cls;
+			if ((type == null || type == typeof(Object)) && name != null && s_dataAssets.TryGetValue(name, out cls))
+				type = Type.GetType(cls + ", Game");
 			if (type == null || type == typeof(Object) || type == typeof(GameObject))
 				return new GameObject(name, true) { m_placeholder = true };
 			if (typeof(Component).IsAssignableFrom(type))
@@ -33,6 +43,15 @@ namespace UnityEngine
 			}
 			if (o != null)
 				o.name = name;
+			// a data asset as deserialized: empty arrays
+			if (o is ScriptableObject)
+			{
+				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
+				{
+					if (f.FieldType.IsArray && f.GetValue(o) == null)
+						f.SetValue(o, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+				}
+			}
 			return o;
 		}
 	}

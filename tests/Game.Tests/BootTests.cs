@@ -1,0 +1,181 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Boomlagoon.JSON;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in is one static world, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class BootTests
+{
+	public BootTests()
+	{
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+		Engine.Reset();
+	}
+
+	static JSONObject Master { get { return JSONObject.Parse(GameServer.Master.ToJsonString()); } }
+
+	static BootLoader2 Loader { get { return UnityEngine.Object.FindObjectOfType<BootLoader2>(); } }
+
+	// The boot's phase (BootLoader2.ph): 13 title up, 18 new/continue buttons shown, 24 invitation dialog open.
+	static int Ph(BootLoader2 b)
+	{
+		return (int)typeof(BootLoader2).GetField("ph", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(b);
+	}
+
+	// My page is up when it takes taps (MyPageV2.ph 30: mainmenu read, the guide's script started, the fade in done).
+	static MyPageV2 UntilMyPage()
+	{
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() != null && UnityEngine.Object.FindObjectOfType<MyPageV2>().ph == 30));
+		return UnityEngine.Object.FindObjectOfType<MyPageV2>();
+	}
+
+	// What Application.OpenURL was handed while act ran (the stand-in logs each URL it would open).
+	static string OpenedUrls(Action act)
+	{
+		var was = Console.Out;
+		var log = new StringWriter();
+		Console.SetOut(log);
+		try {
+			act();
+		} finally {
+			Console.SetOut(was);
+		}
+		return log.ToString();
+	}
+
+	[Fact]
+	public void NewPlayerGetsPastAWrongInvitationCodeToMyPage()
+	{
+		World.Fresh();
+		GameServer.RequireInviteCode = true;
+		try {
+			World.Boot();
+			World.Dialogs();
+			var boot = Loader;
+			World.Tap("BootLoader2.OnClickBG");
+			Assert.True(World.Until(() => Ph(boot) == 18, 600));
+			World.Tap("BootLoader2.OnClickNew");
+
+			// no code: the server's refusal in its dialog, then the invitation dialog
+			Assert.True(World.Until(() => World.Dialog() != null, 600));
+			Assert.Equal("コード：6004", World.Dialog().m_title.text);
+			World.Answer(1);
+			Assert.True(World.Until(() => Ph(boot) == 24, 600));
+			var win = boot.m_firstDlg.GetComponent<window_invitationcode>();
+			win.m_searchID.value = "WRONG1";
+			win.OnClickCreateUser();
+			Assert.True(World.Until(() => World.Dialog() != null, 600));
+			World.Answer(1);
+			Assert.True(World.Until(() => Ph(boot) == 24, 600));
+			Assert.False(EndPoints.AccountState);
+
+			win.m_searchID.value = "FRIEND01";
+			win.OnClickCreateUser();
+			UntilMyPage();
+		} finally {
+			GameServer.RequireInviteCode = false;
+		}
+		Assert.True(EndPoints.AccountState);
+		Assert.Equal(UIID.get(), GameServer.State["uuid"].ToString());
+		Assert.NotNull(SceneLoader.s_inst.m_LoadingGUID.GetComponent<downloading_root>());
+		Assert.Equal("482913567", PlayerPrefs.GetString("UCID"));
+	}
+
+	[Fact]
+	public void ReturningPlayerLogsInToMyPageWithTheServersNameAndLevel()
+	{
+		World.Fresh();
+		World.Boot();
+		World.Run(EndPoints.s_inst.create_user(""));
+		GameServer.State["player"]["nickname"] = "Kaede";
+		GameServer.State["player"]["level"] = 27;
+		World.Tap("BootLoader2.OnClickBG");
+		UntilMyPage();
+		Assert.Equal(GameServer.State["session_key"].ToString(), EndPoints.SessionKey);
+		Assert.Equal("Kaede", ParamWatcher.player.GetString("nickname"));
+		Assert.Equal("27", UnityEngine.Object.FindObjectOfType<StatusBar>().lvLabel.text);
+		Assert.Equal(Master.GetObject("mst_chara").GetArray("masterJson").Length, ParamWatcher.mst_chara_array.masterJson.Length);
+	}
+
+	[Fact]
+	public void CrashedBattleIsResumedAtBoot()
+	{
+		World.Fresh();
+		World.Login();
+		// the final check before a battle keeps the battle in nkstrings and its hash on the server (Mission_FinalCheck)
+		var battle = new JSONObject();
+		battle.Add("selectQuest", "1001");
+		battle.Add("dv", CrashWatch.dv_str);
+		string hash;
+		CrashWatch.SetData0(battle, out hash);
+		var saved = new JSONObject();
+		saved.Add("crash_h0", hash);
+		World.Run(EndPoints.s_inst.save_client_data(saved));
+		PlayerPrefs.Save();
+
+		// the game dies in the battle and starts again
+		Engine.Reset();
+		Scenes.Register();
+		World.Boot();
+		World.Dialogs();
+		Assert.True(CrashWatch.IsCrashed());
+		World.Tap("BootLoader2.OnClickBG");
+		Assert.True(World.Until(() => World.Dialog() != null, 600));
+		Assert.Equal(MsgDlg.Find("crash_recover_0").m_message, World.Dialog().m_message.text);
+		World.Answer(1);
+		UntilMyPage();
+
+		Assert.Equal(1, (int)CrashWatch.jo0.GetNumber("cnt"));
+		string newHash = GameServer.State["client_data"]["crash_h0"]["value"].ToString();
+		Assert.NotEqual(hash, newHash);
+		Assert.Contains("\"selectQuest\":\"1001\"", PlayerPrefsEnc.GetString("nkstrings", newHash, 0, string.Empty));
+	}
+
+	[Fact]
+	public void TitleButtonsOpenTheTransferPagesAndClearTheCaches()
+	{
+		World.Fresh();
+		World.Login();
+		World.Dialogs();
+		string uuid = WWW.EscapeURL(UIID.create());
+		string log = OpenedUrls(() => {
+			World.Tap("BootLoader2.OnClickRegist");
+			World.Tap("m_changephone.OnClickCodeGen");
+		});
+		Assert.Contains("OpenURL: https://psg.portal.example/ntv/32/reg/top?UUID=" + uuid, log);
+		Assert.False(Loader.m_changephone.gameObject.activeSelf);
+
+		string master = Path.Combine(Application.persistentDataPath, "master_cache.json");
+		Assert.True(File.Exists(master));
+		World.Tap("BootLoader2.OnClickCache");
+		Assert.True(World.Until(() => World.Dialog() != null, 60));
+		World.Answer(2);
+		Engine.Run(5);
+		Assert.False(File.Exists(master));
+
+		log = OpenedUrls(() => World.Tap("BootLoader2.OnClickContinue"));
+		Assert.Contains("OpenURL: https://psg.portal.example/ntv/32/update/top?UUID=" + uuid, log);
+	}
+
+	[Fact]
+	public void EncryptedPrefReadsBackOnlyWithItsHash()
+	{
+		string hash;
+		PlayerPrefsEnc.SetString("nkstrings", "battle:42", out hash);
+		Assert.NotEqual("battle:42", PlayerPrefs.GetString("nkstrings"));
+		Assert.Equal("battle:42", PlayerPrefsEnc.GetString("nkstrings", hash));
+		Assert.Equal("none", PlayerPrefsEnc.GetString("nkstrings", PlayerPrefsEnc.Hash("other"), 0, "none"));
+	}
+
+	[Fact]
+	public void DialogIdGivesItsText()
+	{
+		var data = MsgDlg.Find("shop_jewelsale_stop");
+		Assert.Contains("販売を停止", data.m_message);
+		Assert.Null(MsgDlg.Find("no_such_dialog"));
+	}
+}

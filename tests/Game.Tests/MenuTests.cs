@@ -1,0 +1,285 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The screens of issue 8, jobs 7–12: friends, ranking and exchange, shop, menu, settings and web pages, support select.
+public class MenuTests
+{
+	static T Screen<T>(string scene) where T : MonoBehaviour
+	{
+		var before = UnityEngine.Object.FindObjectOfType<T>();
+		SceneManager.LoadScene(scene);
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<T>() != null && UnityEngine.Object.FindObjectOfType<T>() != before), scene + " is up");
+		return UnityEngine.Object.FindObjectOfType<T>();
+	}
+
+	static string Relation(string userId)
+	{
+		return GameServer.State["users"].AsArray().First(u => u["user_id"].ToString() == userId)["relation"].ToString();
+	}
+
+	// The profile as its scene holds it: the greeting labels sit in boxes of their own, which the profile hides.
+	static FriendData Profile()
+	{
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<FriendData>() != null), "the profile opens");
+		var data = UnityEngine.Object.FindObjectOfType<FriendData>();
+		foreach (var label in new[] { data.m_comment, data.m_comment_only }) {
+			var box = new GameObject(label.name + "_box");
+			box.transform.SetParent(data.transform, false);
+			label.transform.SetParent(box.transform, false);
+		}
+		return data;
+	}
+
+	// Opens the profile from the friend or request list and answers yes to what the pressed button asks.
+	static void Decide(string uid, FriendData.DialogMode mode, Action<FriendData> press)
+	{
+		World.Run(mode == FriendData.DialogMode.DM_FRIEND ? EndPoints.s_inst.friendlist() : EndPoints.s_inst.friendrequestlist());
+		TeamInfo.jsontext = EndPoints.s_inst.text;
+		FriendData.s_friendUID = int.Parse(uid);
+		FriendData.s_DialogMode = mode;
+		SceneManager.LoadScene("FriendData");
+		press(Profile());
+		Assert.True(World.Until(() => World.Dialog() != null), "asks first");
+		World.Answer(2);
+		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Mission_SupportSelect"), "back to the list");
+	}
+
+	[Fact]
+	public void FriendsListSearchRequestWithdrawRefuseAcceptRemove()
+	{
+		World.Fresh();
+		World.Login();
+		World.Dialogs();
+		var top = Screen<FriendTop>("FriendTop");
+		Assert.True(World.Until(() => top.m_count1.text == "2"), "friend count from friendlist");
+		Assert.Equal("30", top.m_count2.text);
+
+		var search = Screen<FriendSearch>("FriendSearch");
+		Assert.True(World.Until(() => search.m_invitationCount.text == "1 / 10"), "invite status");
+		Assert.Equal("PLAYER01", search.m_code.text);
+		search.m_findError.SetActive(false);	// hidden in the scene until a search fails
+		search.m_searchID.value = "999999999";
+		search.OnClickSearch();
+		Assert.True(World.Until(() => search.m_findError.activeSelf), "an unknown code is not found");
+		search.OnClickReturn();
+		search.m_searchID.value = "444444444";
+		search.OnClickSearch();
+		var data = Profile();
+		Assert.Equal(FriendData.DialogMode.DM_SEARCH_ANYONE, FriendData.s_DialogMode);
+		Assert.True(World.Until(() => data.m_friendname.text == "Sora"));
+		data.OnClickRequest();
+		Assert.True(World.Until(() => World.Dialog() != null), "the sent notice");
+		Assert.Equal("sent", Relation("200004"));
+		World.Answer(1);
+		Assert.Equal(FriendData.DialogMode.DM_SENDREQUEST, FriendData.s_DialogMode);
+		Profile().OnClickRequestCancel();
+		Assert.True(World.Until(() => World.Dialog() != null), "withdrawing asks first");
+		World.Answer(2);
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<FriendSearch>() != null), "back to the search");
+		Assert.Equal("none", Relation("200004"));
+
+		// A received request refused, another accepted, a friend removed: each from the profile its list opens.
+		GameServer.State["users"][3]["relation"] = "recv";
+		Decide("200003", FriendData.DialogMode.DM_REQUEST, d => d.OnClickDontAgreement());
+		Assert.Equal("none", Relation("200003"));
+		Decide("200004", FriendData.DialogMode.DM_REQUEST, d => d.OnClickAgreement());
+		Assert.Equal("friend", Relation("200004"));
+		Decide("200001", FriendData.DialogMode.DM_FRIEND, d => d.OnClickRemove());
+		Assert.Equal("none", Relation("200001"));
+	}
+
+	static long Count(string item)
+	{
+		var it = GameServer.State["player"]["items"].AsArray().FirstOrDefault(x => x["mst_item_id"].ToString() == item);
+		return it == null ? 0 : long.Parse(it["count"].ToJsonString());
+	}
+
+	static Ranking RankingIn(Ranking.RankingMode mode)
+	{
+		Ranking.s_RankingMode = mode;
+		Ranking.s_RankingID = string.Empty;
+		var ranking = Screen<Ranking>("Ranking");
+		if (mode == Ranking.RankingMode.RM_ITEMLIST) {
+			// The item list's tabs, as the scene holds them.
+			ranking.m_Tabs = new[] { Ranking.ItemListTabType.ILT_All, Ranking.ItemListTabType.ILT_Item, Ranking.ItemListTabType.ILT_Exp, Ranking.ItemListTabType.ILT_Gift }.Select(t => {
+				var tab = (Ranking.TabGO)Activator.CreateInstance(typeof(Ranking.TabGO), true);
+				tab.tabtype = t;
+				tab.button = new GameObject("tab" + t).AddComponent<UISprite>();
+				tab.button.gameObject.AddComponent<BoxCollider>();
+				return tab;
+			}).ToArray();
+		}
+		return ranking;
+	}
+
+	static string[] Cells(Ranking ranking)
+	{
+		return ranking.m_ListGrid.GetComponentsInChildren<Transform>(true).Where(t => t.parent == ranking.m_ListGrid.transform).Select(t => t.name).ToArray();
+	}
+
+	[Fact]
+	public void RankingExchangeItemsAchievements()
+	{
+		World.Fresh();
+		World.Login();
+		World.Dialogs();
+		var ranking = RankingIn(Ranking.RankingMode.RM_ITEMEXCHANGE);
+		Assert.True(World.Until(() => Cells(ranking).Length == 2), "one cell per privilege");
+		var eb = ranking.m_ListGrid.GetComponentsInChildren<exchange_button>()[0];
+		Assert.Equal("1", eb.privilegeID);
+		window_powuppoint.s_powerUpAbsoluteLv = 1;
+		Assert.True(World.Until(() => { ranking.OnCallExchangeButton(eb); return ranking.m_windowExchange.activeSelf; }), "the exchange window opens once the list is loaded");
+		Engine.Run(30);
+		ranking.OnClickExchangeOK();
+		Assert.True(World.Until(() => World.Dialog() != null), "asks first");
+		World.Answer(2);
+		Assert.True(World.Until(() => World.Dialog() != null), "exchanged");
+		World.Answer(1);
+		Assert.Equal(4000, Count("gold"));
+		Assert.Equal(125, Count("jewel"));
+
+		ranking = RankingIn(Ranking.RankingMode.RM_ITEMLIST);
+		Assert.True(World.Until(() => Cells(ranking).Length == 1), "the owned items from playerdetail that the item list shows");
+
+		ranking = RankingIn(Ranking.RankingMode.RM_ACHIEVEMENT);
+		Assert.True(World.Until(() => Cells(ranking).Length == 10), "the first page of the 18 achievements the code builds");
+
+		ranking = RankingIn(Ranking.RankingMode.RM_RANKING);
+		// The ranking's rows stop at the player-rank badge (its prefab's sprite layout), so only the fetch is checked.
+		Assert.True(World.Until(() => TeamInfo.jsontext != null && TeamInfo.jsontext.Contains("current_mst_ranking_id")), "the ranking from the server");
+	}
+
+	[Fact]
+	public void MenuPlayerJewelNameSerialVersionInquiry()
+	{
+		World.Fresh();
+		World.Login();
+		World.Dialogs();
+		var menu = Screen<MenuTop>("MenuTop2");
+		Action<string> press = name => menu.SendMessage("OnPressItem", new GameObject(name));
+		press("button_playerinformation");
+		Assert.True(World.Until(() => menu.m_playerinformation.m_winnumber.text == "15 回"), "playerdetail");
+		Assert.Equal("Tester", menu.m_playerinformation.m_playername.text);
+		menu.OnClickCloseDialg(null);
+		press("button_stoneinformation");
+		Assert.True(World.Until(() => menu.m_stoneinformatiocn.m_totalstonenumber.text == "120"), "get_jewel_info");
+		menu.OnClickCloseDialg(null);
+
+		press("button_changename");
+		var rename = menu.m_changename;
+		rename.m_searchID.characterLimit = 10;	// the field's limit in the scene
+		rename.m_searchID.value = "[FF00AA]";
+		rename.OnClickSearch();
+		Assert.True(World.Until(() => World.Dialog() != null), "a colour code is refused");
+		World.Answer(1);
+		Assert.Equal("Tester", GameServer.State["player"]["nickname"].ToString());
+		rename.m_searchID.value = "NewNameLong";
+		rename.OnClickSearch();
+		Engine.Run(30);
+		Assert.Equal("Tester", GameServer.State["player"]["nickname"].ToString());
+		rename.m_searchID.value = "Hanako";
+		rename.OnClickSearch();
+		Assert.True(World.Until(() => GameServer.State["player"]["nickname"].ToString() == "Hanako"), "updatenickname");
+		Assert.Equal("Hanako", ParamWatcher.player.GetString("nickname"));
+
+		press("button_input");
+		var code = menu.m_inputcode;
+		code.m_searchID.characterLimit = 16;
+		code.m_searchID.value = "WRONG";
+		code.OnClickSearch();
+		Assert.True(World.Until(() => World.Dialog() != null), "a wrong code gets the server's error");
+		Assert.Contains("9502", World.Dialog().m_title.text);
+		World.Answer(1);
+		code.m_searchID.value = "HELLO2024";
+		code.OnClickSearch();
+		Assert.True(World.Until(() => World.Dialog() != null), "the serial code's reward");
+		World.Answer(1);
+		Assert.Equal(130, Count("jewel"));
+
+		press("button_version");
+		Assert.True(menu.m_version.gameObject.activeSelf);
+		menu.OnClickCloseDialg(null);
+		press("button_inquiry");
+		Assert.True(MsgDlg.IsBgOpening(), "the inquiry page is open outside the game");
+	}
+
+	[Fact]
+	public void ShopProductsBirthRegistrationUnpaidPurchaseBoxExpansion()
+	{
+		World.Fresh();
+		World.Login();
+		World.Dialogs();
+		ShopLoader.s_ShopLoaderFrom = "MyPageV2Kicker";
+		var top = Screen<ShopTop>("ShopLoader");
+		Engine.Run(30);
+		top.OnClickCoutionOK();
+		Assert.True(World.Until(() => GameServer.State["player"]["max_personas"].ToString() == "110"), "pool_extension");
+		Assert.Equal(119, Count("jewel"));
+		top.OnClickDONE();
+		Engine.Run(30);
+
+		top.OnClickButton001();
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Shop>() != null), "the shop opens");
+		var shop = UnityEngine.Object.FindObjectOfType<Shop>();
+		Assert.True(World.Until(() => shop.m_ListGrid.GetComponentsInChildren<button_root>().Length == 2), "one button per product");
+		var item = shop.m_ListGrid.GetComponentsInChildren<button_root>()[0].gameObject;
+		foreach (var window in new[] { shop.m_buying, shop.m_normal, shop.m_agecheck, shop.m_registration, shop.m_registselect, shop.m_request }) {
+			window.SetActive(false);	// hidden in the scene until the purchase opens them
+		}
+		Func<bool> buy = () => { shop.SendMessage("OnPressItem", item); return true; };
+
+		// No birth month yet: the request, the year/month pick and the registration come first.
+		buy();
+		Assert.True(World.Until(() => shop.m_request.activeSelf), "asks for the birth month");
+		shop.OnClickRequestYES();
+		var pick = shop.m_registselect.GetComponent<window_root_registselect>();
+		Engine.Run(2);
+		pick.Year = 1990;
+		pick.Month = 5;
+		shop.OnClickRegistselectYES();
+		shop.OnClickRegistrationYES();
+		Assert.True(World.Until(() => GameServer.State["player"]["birth_year"].ToString() == "1990"), "setup_birthday");
+		Assert.True(World.Until(() => !shop.m_buying.activeSelf), "the registration ends");
+		// The shop keeps its first shop_items answer until it is left (ShopTop clears it); the next visit fetches the new age.
+		World.Run(ShopInfo.s_inst.init_EndPoints(true));
+		Assert.NotEqual(ShopInfo.ageLevel.NONE, ShopInfo.s_inst.m_age);
+
+		// The purchase itself is billing: unpaid it is refused with the purchase error and grants nothing.
+		buy();
+		Assert.True(World.Until(() => shop.m_agecheck.activeSelf), "the spending-limit check");
+		shop.OnClickAgecheckYES();
+		Assert.True(World.Until(() => World.Dialog() != null), "the purchase error");
+		Assert.Contains("9202", World.Dialog().m_title.text);
+		World.Answer(1);
+		Assert.Equal(119, Count("jewel"));
+
+		GameServer.Paid = true;
+		buy();
+		Assert.True(World.Until(() => shop.m_agecheck.activeSelf), "the spending-limit check");
+		shop.OnClickAgecheckYES();
+		Assert.True(World.Until(() => Count("jewel") == 129), "paid: buy_item grants the jewels");
+	}
+
+	[Fact]
+	public void SettingsAndWebPages()
+	{
+		World.Fresh();
+		World.Login();
+		World.Dialogs();
+		foreach (var (mode, title) in new[] { (Webbase.WebDisplayMode.MENUINFO, "head_news"), (Webbase.WebDisplayMode.MENUHELP, "head_help"),
+				(Webbase.WebDisplayMode.MENUPOLICY, "head_terms"), (Webbase.WebDisplayMode.MENUCREGIT, "head_credit") }) {
+			Webbase.displayMode = mode;
+			var web = Screen<Webbase>("Webbase");
+			Engine.Run(30);
+			Assert.Equal(title, web.m_title.spriteName);
+			Assert.Null(World.Dialog());	// the page loaded: a failed load opens the network error
+		}
+		Webbase.displayMode = Webbase.WebDisplayMode.MENUOPTION;
+		var options = Screen<Webbase>("Webbase");
+		Assert.True(options.m_optionRoot.activeSelf);
+		Assert.Equal("head_option", options.m_title.spriteName);
+	}
+}

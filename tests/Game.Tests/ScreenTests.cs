@@ -1,0 +1,230 @@
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The screens of issue 5: quest list, gacha, present box, BP recovery, auto-join setting, tutorial.
+public class ScreenTests
+{
+	// A new player on my page; before changes the server's player first.
+	static MyPageV2 MyPage(Action before = null)
+	{
+		World.Fresh();
+		World.Login();
+		before?.Invoke();
+		World.Dialogs();
+		SceneLoader.s_inst.GoMyPage();
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30 && p.isGo), "my page is up");
+		return UnityEngine.Object.FindObjectOfType<MyPageV2>();
+	}
+
+	// The server's count of one of the player's items.
+	static void SetItem(string id, int count)
+	{
+		foreach (var it in GameServer.State["player"]["items"].AsArray()) {
+			if (it["mst_item_id"].ToString() == id) it["count"] = count;
+		}
+	}
+
+	// My page → quests → the first chapter → its first quest → support select, with that quest chosen.
+	[Fact]
+	public void QuestListLeadsToSupportSelect()
+	{
+		var page = MyPage();
+		page.SendMessage("OnClick", new GameObject("button_duty"));
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Mission_Top2>() is Mission_Top2 m && m.m_isLoadEnd), "quest list is up");
+		World.Tap("chapter1");
+		Assert.NotNull(GameObject.Find("quest1"));
+		World.Tap("quest1");
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Mission_SupportSelect2>() != null), "support select is up");
+		Assert.Equal("Mission_SupportSelect", SceneManager.GetActiveScene().name);
+		Assert.Equal(GameServer.State["quest_list"]["normal"][0]["quests"][0]["mst_stage_id"].ToString(), Mission_Top2.s_selectQuest);
+	}
+
+	// My page → gacha → draw once: the drawn card is shown and the server holds it; a draw the player can't pay gets the error dialog.
+	[Fact]
+	public void GachaDrawsACard()
+	{
+		var page = MyPage();
+		page.SendMessage("OnClick", new GameObject("button_gacha"));
+		Assert.True(World.Until(() => GameObject.Find("gacha_2") != null), "premium gacha listed");
+		var gui = UnityEngine.Object.FindObjectOfType<GachaTopGUI>();
+		int cards = GameServer.State["personas"].AsArray().Count;
+		World.Tap("gacha_2");
+		Assert.True(World.Until(() => World.Dialog() != null));
+		World.Answer(2);		// ガチャを引く
+		Assert.True(World.Until(() => gui.m_resultButton.gameObject.activeSelf), "drawn card shown");
+		var drawn = GameServer.State["personas"].AsArray();
+		Assert.Equal(cards + 1, drawn.Count);
+		Assert.Equal(PersonalityInfo.Find(drawn[cards]["mst_persona_id"].ToString()).m_name, gui.m_resultName.text);
+		Assert.Equal(95, ParamWatcher.GetItemCount("jewel"));
+		Engine.Run(60);		// the card's art loads
+		UICamera.Tap(gui.m_resultButton.gameObject);
+		Engine.Run(3);
+		Assert.False(gui.m_resultButton.gameObject.activeSelf);
+
+		// Not enough jewels: the server refuses and its error dialog names what is short.
+		SetItem("jewel", 0);
+		World.Tap("gacha_2");
+		Assert.True(World.Until(() => World.Dialog() != null));
+		World.Answer(2);
+		Assert.True(World.Until(() => ErrDlg.IsOpening()), "error dialog");
+		Assert.Equal(MsgDlg.Find("sa_error_4028_gacha_jewel").m_message, ErrDlg.s_inst.m_core.m_current.m_message.text);
+		Assert.Equal(cards + 1, GameServer.State["personas"].AsArray().Count);
+	}
+
+	// My page → present box: one present received, then the rest; the server's box empties and my page's count drops.
+	[Fact]
+	public void PresentBoxReceivesOneThenAll()
+	{
+		var page = MyPage();
+		var count = page.presentIcon.GetComponentInChildren<UILabel>();
+		Assert.Equal("3", count.text);
+		page.OnClickPresent();
+		Assert.True(World.Until(() => PresentBox.s_inst != null && GameObject.Find("present002") != null), "presents listed");
+		Engine.Run(30);		// the loading screen closes
+		World.Tap("present000.OnPressItem");
+		World.Tap("PresentBox.OnClickReceive");
+		Assert.True(World.Until(() => GameServer.State["presents"].AsArray().Count == 2 && GameObject.Find("present002") == null), "one received");
+		Assert.Equal(170, ParamWatcher.GetItemCount("jewel"));
+		World.Tap("PresentBox.OnClickReturn");
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30), "back on my page");
+		page = UnityEngine.Object.FindObjectOfType<MyPageV2>();
+		Assert.Equal("2", page.presentIcon.GetComponentInChildren<UILabel>().text);
+
+		page.OnClickPresent();
+		Assert.True(World.Until(() => PresentBox.s_inst != null && GameObject.Find("present001") != null), "presents listed");
+		Engine.Run(30);
+		World.Tap("PresentBox.OnClickReceiveAll");
+		Assert.True(World.Until(() => GameServer.State["presents"].AsArray().Count == 0 && GameObject.Find("present000") == null), "all received");
+		World.Tap("PresentBox.OnClickReturn");
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30), "back on my page");
+		Assert.False(UnityEngine.Object.FindObjectOfType<MyPageV2>().presentIcon.activeSelf);
+	}
+
+	// My page's BP button with a recovery item: the item is used and BP is full. Without item or jewels the
+	// offer can only lead to the shop, and declining leaves BP as it was.
+	[Fact]
+	public void BPRecoversWithAnItemOnly()
+	{
+		var page = MyPage();
+		page.SendMessage("OnClick", new GameObject("button_bp"));
+		Assert.True(World.Until(() => World.Dialog() != null));
+		Assert.Contains("3", ((MsgDlgWindowBPRecover)World.Dialog()).messageBPRecoverE2);		// the items held
+		World.Answer(2);		// 使う
+		Assert.True(World.Until(() => World.Dialog() != null && World.Dialog().m_message.text == MsgDlg.Find("bp_recover_1").m_message));
+		World.Answer(1);
+		Assert.True(World.Until(() => page.ph == 30));
+		Assert.Equal("10", GameServer.State["player"]["bp"].ToString());
+		Assert.Equal(2, ParamWatcher.GetItemCount("bp_repair_item"));
+
+		page = MyPage(() => {
+			SetItem("bp_repair_item", 0);
+			SetItem("jewel", 0);
+		});
+		page.SendMessage("OnClick", new GameObject("button_bp"));
+		Assert.True(World.Until(() => World.Dialog() != null));
+		Assert.Contains("所持感応石：0 個", World.Dialog().m_message.text);
+		World.Answer(2);
+		Assert.True(World.Until(() => World.Dialog() != null && World.Dialog().m_message.text == MsgDlg.Find("shop_induce_0").m_message));
+		World.Answer(1);		// not to the shop: the offer again
+		Assert.True(World.Until(() => World.Dialog() != null));
+		World.Answer(1);
+		Assert.True(World.Until(() => page.ph == 30));
+		Assert.Equal("5", GameServer.State["player"]["bp"].ToString());
+	}
+
+	// Menu → auto-join: a changed check is sent with gamesetting when the page is left, and the next login reads it back.
+	[Fact]
+	public void AutoJoinSettingIsSavedAndReadBack()
+	{
+		var page = MyPage();
+		autojoin_root3.s_states = null;
+		page.SendMessage("OnClick", new GameObject("button_menu"));
+		Assert.True(World.Until(() => GameObject.Find("MenuTop") != null && !SceneLoader.s_inst.IsFadeExec()), "menu is up");
+		Engine.Run(30);
+		GameObject.Find("MenuTop").SendMessage("OnPressItem", new GameObject("button_autojoin"));
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<autojoin_root3>() is autojoin_root3 a && a.isActiveAndEnabled), "auto-join page is up");
+		Assert.Equal(new[] { 0, 0, 0 }, autojoin_root3.s_states);
+		UnityEngine.Object.FindObjectOfType<autojoin_root3>().OnClickState(1);
+		World.Tap("Webbase.OnClickReturn");
+		Assert.True(World.Until(() => GameObject.Find("MenuTop") != null), "back on the menu");
+		Assert.Equal("[0,1,0]", GameServer.State["player"]["autojoin"].ToString());
+
+		autojoin_root3.s_states = null;		// a new start
+		World.Run(EndPoints.s_inst.login());
+		GameObject.Find("MenuTop").SendMessage("OnPressItem", new GameObject("button_autojoin"));
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<autojoin_root3>() is autojoin_root3 a && a.isActiveAndEnabled), "auto-join page is up");
+		Assert.Equal(new[] { 0, 1, 0 }, autojoin_root3.s_states);
+	}
+
+	// A player new to the tutorial: my page runs the step's script, and the script's "next" saves the step reached and
+	// goes to its screen; at the last step my page ends the tutorial with SetTutorialAdd, and the server knows it is done.
+	[Fact]
+	public void TutorialLeadsANewPlayerToItsEnd()
+	{
+		World.Fresh();
+		GameServer.State["player"]["tutorialend"] = 0;
+		World.Login();
+		World.Run(EndPoints.s_inst.SetTutorialAdd());		// as the boot reads the tutorial state
+		World.Dialogs();
+		Assert.Equal(100, Tutorial.GetProgress().m_no);
+		SceneLoader.s_inst.GoMyPage();
+		Assert.True(World.Until(() => GameObject.Find("guideLabel(Clone)") is GameObject g && g.GetComponent<UILabel>().text == "Tutorial step 100."), "step 100's guide");
+		ADVCore.webview.EvaluateJS("Unity.call(encodeURIComponent(JSON.stringify([{command:'ttNext', id:1}])));");
+		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "CommuMain"), "step 110's screen");
+		Assert.Equal(110, PlayerPrefs.GetInt("tutorial_no"));
+		Assert.Equal("0", GameServer.State["player"]["tutorialend"].ToString());
+
+		// The last step, on my page: its script's end leaves the page and ends the tutorial.
+		PlayerPrefs.SetInt("tutorial_no", 900);
+		SceneLoader.s_inst.GoMyPage();
+		Assert.True(World.Until(() => GameServer.State["player"]["tutorialend"].ToString() == "1"), "SetTutorialAdd ends it");
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30 && p.isGo), "my page as usual");
+		Assert.Null(Tutorial.GetProgress());
+	}
+
+	// The quest list opens on the tab seen last: once overall, and once per way in (story or event).
+	[Fact]
+	public void QuestTabIsRememberedPerListMode()
+	{
+		World.Fresh();
+		Assert.Equal(Mission_Top2.selectTabNo.Chapters1, Mission_Top2.loadTabNo(Mission_Top2.ListMode.LM_STORY));
+		Assert.Equal(Mission_Top2.selectTabNo.Events, Mission_Top2.loadTabNo(Mission_Top2.ListMode.LM_EVENT));
+		Mission_Top2.saveTabNo(Mission_Top2.selectTabNo.Chapters2);
+		Mission_Top2.saveTabNo(Mission_Top2.selectTabNo.Training);
+		Assert.Equal(Mission_Top2.selectTabNo.Training, Mission_Top2.loadTabNo(Mission_Top2.ListMode.LM_NONE));
+		Assert.Equal(Mission_Top2.selectTabNo.Chapters2, Mission_Top2.loadTabNo(Mission_Top2.ListMode.LM_STORY));
+		Assert.Equal(Mission_Top2.selectTabNo.Training, Mission_Top2.loadTabNo(Mission_Top2.ListMode.LM_EVENT));
+	}
+
+	// Only a save point's end is kept: a restart goes back to the last saved step. Solo tutorials wait for the end.
+	[Fact]
+	public void TutorialKeepsOnlySavePoints()
+	{
+		World.Fresh();
+		GameServer.State["player"]["tutorialend"] = 0;
+		World.Login();
+		PlayerPrefs.SetInt("tutorial_no", 300);
+		World.Run(Next());
+		Assert.Equal(310, Tutorial.GetProgress().m_no);
+		Assert.Equal(300, PlayerPrefs.GetInt("tutorial_no"));
+		while (Tutorial.GetProgress().m_no != 360) World.Run(Next());
+		World.Run(Next());
+		Assert.Equal(400, PlayerPrefs.GetInt("tutorial_no"));
+		Assert.Null(Tutorial.GetSoloProgress("gacha"));
+
+		World.Fresh();
+		World.Login();
+		Assert.Equal(10100, Tutorial.GetSoloProgress("gacha").m_no);
+		Tutorial.SaveSoloProgress(10100, 1);
+		Assert.Null(Tutorial.GetSoloProgress("gacha"));
+	}
+
+	static System.Collections.IEnumerator Next()
+	{
+		bool done = false;
+		Tutorial.SaveAndCheckNext(() => done = true);
+		while (!done) yield return null;
+	}
+}
