@@ -600,7 +600,8 @@ public class ParamWatcher : MonoBehaviour
 	public static JSONObject GetPersonality(string pid)
 	{
 		if (pid == null || mst_persona_array == null) return null;
-		return mst_persona_array.GetJsonObject(pid);
+		// Enemies' personas are in their own table.
+		return mst_persona_array.GetJsonObject(pid) ?? (mst_enemy_persona_array != null ? mst_enemy_persona_array.GetJsonObject(pid) : null);
 	}
 
 	private static MstPersona Persona(string pid)

@@ -164,31 +164,31 @@ public class TeamInfo : MonoBehaviour
 	}
 
 	// Reads the card with instance id cardId again from a body holding "personas" (after a
-	// power-up or trait change); newId names it when the server gave it a new id.
+	// power-up or trait change); pointName (the power-up's point card, by its master name) is read again too.
 	public IEnumerator _reinit_persona(JSONObject jo, string cardId)
 	{
-		return _reinit_persona(jo, cardId, cardId);
+		return _reinit_persona(jo, cardId, null);
 	}
 
-	public IEnumerator _reinit_persona(JSONObject jo, string cardId, string newId)
+	public IEnumerator _reinit_persona(JSONObject jo, string cardId, string pointName)
 	{
 		JSONArray ja = jo != null ? jo.GetArray("personas") : null;
 		if (ja != null) {
 			for (int i = 0; i < m_MemberCardList.Count; i++) {
-				if (m_MemberCardList[i].ID != cardId) continue;
+				string id = m_MemberCardList[i].ID;
+				if (id != cardId && (string.IsNullOrEmpty(pointName) || m_MemberCardList[i].name != pointName)) continue;
 				foreach (JSONValue v in ja) {
-					if (v.Obj.GetString("persona_id") == newId) {
+					if (v.Obj.GetString("persona_id") == id) {
 						MemberCards mc = MakeCard(v.Obj, i);
 						mc.PowerUpIndex = m_MemberCardList[i].PowerUpIndex;
 						mc.isRenew = true;
 						CountUp(m_MemberCardList[i].name, -1);
 						CountUp(mc.name, 1);
 						m_MemberCardList[i] = mc;
-						UpdateCardInJson(v.Obj, cardId);
+						UpdateCardInJson(v.Obj, id);
 						break;
 					}
 				}
-				break;
 			}
 		}
 		yield return null;

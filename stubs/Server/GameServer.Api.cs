@@ -36,7 +36,7 @@ public static partial class GameServer
 		{ "battlelose", BattleLose }, { "relaycheck", RelayCheck },
 		{ "opponent_list", OpponentList }, { "opponent_confirm", OpponentConfirm }, { "opponent_info", OpponentConfirm },
 		{ "communities", CommuList }, { "community", f => Community(f, "commu") }, { "communityend", CommunityEnd },
-		{ "event_communities", Communities }, { "event_community", f => Community(f, "event") }, { "trainings", Communities },
+		{ "event_communities", EventCommunities }, { "event_community", EventCommunity }, { "trainings", Trainings },
 		{ "topic", Topic }, { "topicwrite", TopicWrite },
 		{ "friendlist", f => FriendList("friend") }, { "friendrequestlist", f => FriendList("recv") }, { "friendsearch", FriendSearch },
 		{ "friendrequest", f => Relation(f, "none", "sent", 6005) }, { "friendrequestallow", f => Relation(f, "recv", "friend", 6008) },
@@ -654,10 +654,11 @@ public static partial class GameServer
 
 	static JsonObject TokuseiGrow(Dictionary<string, string> f)
 	{
-		JsonObject c = NeedFind(Arr(State, "charas"), "mst_chara_id", Need(f, "chara_id"), 1001);
+		// The client sends the card's persona id under chara_id (window_property passes the selected card's ID).
+		JsonObject c = NeedFind(Arr(State, "personas"), "persona_id", Need(f, "chara_id"), 1001);
 		AddItem("gold", -500);
 		Set(c, "tokusei_lv", Num(c, "tokusei_lv") + 1);
-		return CardsResult(null);
+		return CardsResult(c);
 	}
 
 	static JsonObject PersonaCollection(Dictionary<string, string> f)
@@ -706,16 +707,20 @@ public static partial class GameServer
 		JsonObject r = DeckBundle();
 		r["battle_id"] = battleId;
 		r["deck"] = DeckView(deck);
+		if (f.TryGetValue("tactics", out uid)) r["deck"]["tactics"] = uid;		// a PvP battle is fought by the tactics sent
 		r["stage"] = q["stage"].DeepClone();
 		r["mst_wave_id"] = Str(q, "quest_id");
-		r["relay_current_waves"] = 0;
-		r["relay_waves"] = 0;
+		r["relay_current_waves"] = Num(q, "relay_current_waves");
+		r["relay_waves"] = Num(q, "relay_waves");
 		r["rewards"] = new JsonArray();
 		r["medals"] = new JsonArray();
 		if (support != null) r["support"] = UserView(support);
 		if (vs != null) {
 			r["vs_player"] = UserView(vs);
 			r["vs_deck"] = vs["deck"]?.DeepClone();
+			// the opponent's deck fights as the one wave
+			r["stage"]["wave"] = new JsonArray(new JsonObject { ["id"] = 1, ["enemy"] = new JsonArray(Arr(vs["deck"].AsObject(), "charas").Select(c => (JsonNode)new JsonObject {
+				["mst_enemy_id"] = Str(c, "mst_chara_id"), ["persona_id"] = Str(c, "mst_persona_id"), ["lv"] = Num(vs, "level"), ["position"] = Num(c, "position"), ["use_sp_rate"] = 10 }).ToArray()) });
 		}
 		return r;
 	}
@@ -745,7 +750,7 @@ public static partial class GameServer
 		State["player_detail"]["battle_num"] = Num(State["player_detail"], "battle_num") + 1;
 		JsonObject r = DeckBundle();
 		r["rewards"] = rewards;
-		r["bonus_rewards"] = new JsonArray();
+		r["bonus_rewards"] = new JsonObject();
 		r["medal_rewards"] = new JsonArray();
 		return r;
 	}
@@ -758,10 +763,18 @@ public static partial class GameServer
 		return PlayerBundle();
 	}
 
+	// The stage just won keeps its kills; the answer offers the relay's next stages (none after the last).
 	static JsonObject RelayCheck(Dictionary<string, string> f)
 	{
-		CurrentBattle(f);
-		return new JsonObject();
+		JsonObject b = CurrentBattle(f);
+		JsonObject q = Find(Arr(State, "quests"), "quest_id", Str(b, "quest_id"));
+		b["killenemies"] = new JsonArray(NeedList(f, "killenemies").Select(x => (JsonNode)x).ToArray());
+		JsonArray next = new JsonArray((q["relay_next"] as JsonArray ?? new JsonArray()).Select(id => {
+			JsonObject n = Find(Arr(State, "quests"), "quest_id", id.ToString());
+			return (JsonNode)new JsonObject { ["mst_stage_id"] = Str(n, "quest_id"), ["name"] = Str(n, "name"), ["bp"] = Num(n, "bp"),
+				["is_last_wave"] = Num(n, "relay_current_waves") + 1 >= Num(n, "relay_waves") ? 1 : 0 };
+		}).ToArray());
+		return new JsonObject { ["next_relay"] = new JsonObject { ["relay_id"] = Str(q, "relay_id"), ["wave"] = Num(q, "relay_current_waves") + 1, ["relay_stage_info"] = next } };
 	}
 
 	// ---- pvp ----
@@ -815,6 +828,44 @@ public static partial class GameServer
 		r["talk_id"] = Str(State["talk"], "talk_id");
 		r["story"] = c["story"]?.DeepClone();
 		r["community"] = new JsonObject { ["script_url"] = "talk=" + talk + "&chara=" + Str(c, "mst_chara_id") };
+		return r;
+	}
+
+	// The training select: the trainers (each a training quest: mst_trainer_id is its quest_id) with their costumes.
+	static JsonObject Trainings(Dictionary<string, string> f)
+	{
+		JsonObject r = PlayerBundle();
+		r["mst_community_area_id"] = "park";
+		r["trainers"] = State["trainers"].DeepClone();
+		return r;
+	}
+
+	// The event's talks: "communities" with their cost, the characters with how many talks each has, and the chance time (ms).
+	static JsonObject EventCommunities(Dictionary<string, string> f)
+	{
+		JsonObject ev = State["event_communities"].AsObject();
+		if (Need(f, "event_id") != Str(ev, "mst_event_id")) throw new ApiError(1001);
+		JsonObject r = PlayerBundle();
+		foreach (var kv in ev) r[kv.Key] = kv.Value.DeepClone();
+		r["charas"] = State["charas"].DeepClone();
+		foreach (JsonObject c in Arr(r, "charas").Select(x => x.AsObject())) c["commu_count"] = Arr(ev, "communities").Count(x => Str(x, "mst_chara_id") == Str(c, "mst_chara_id"));
+		return r;
+	}
+
+	// An event talk: its cost paid, its event points given (the rewards that the result screen counts), its page.
+	static JsonObject EventCommunity(Dictionary<string, string> f)
+	{
+		JsonObject ev = State["event_communities"].AsObject();
+		JsonObject c = NeedFind(Arr(ev, "communities"), "mst_event_community_id", Need(f, "cid"), 4012);
+		if (Num(Player, "cp") < Num(c, "require_cp")) throw new ApiError(4030);
+		Set(Player, "cp", Num(Player, "cp") - Num(c, "require_cp"));
+		AddItem(Str(ev, "point_mst_item_id"), Num(c, "point"));
+		JsonObject r = PlayerBundle();
+		r["charas"] = State["charas"].DeepClone();
+		r["rewards"] = new JsonArray(new JsonObject { ["reward_type"] = "item", ["name"] = Str(ev, "point_mst_item_id"), ["count"] = Num(c, "point"), ["extstr"] = "" });
+		r["chancetime"] = ev["chancetime"].DeepClone();
+		r["is_chancetime"] = 0;
+		r["community"] = new JsonObject { ["script_url"] = "talk=event&chara=" + Str(c, "mst_chara_id") };
 		return r;
 	}
 

@@ -110,7 +110,11 @@ public static partial class GameServer
 				Serve(ctx);
 			} catch (Exception e) {
 				Console.WriteLine("GameServer: " + ctx.Request.Url + ": " + e);
-				Reply(ctx, 500, "text/plain", Encoding.UTF8.GetBytes(e.Message));
+				try {
+					Reply(ctx, 500, "text/plain", Encoding.UTF8.GetBytes(e.Message));
+				} catch (Exception) {
+					// the client has gone (a test ended mid-request)
+				}
 			}
 		}
 	}

@@ -321,8 +321,6 @@ namespace UnityEngine
 		// Gives each null serialized Component/GameObject field a new child object, as the scene would have held one.
 		internal static void FillFields(Component c, int depth)
 		{
-			if (depth > 3)
-				return;
 			for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -332,16 +330,18 @@ namespace UnityEngine
 					Type ft = f.FieldType;
 					if (f.GetValue(c) == null)
 					{
-						// as deserialized: empty arrays, lists and strings
+						// as deserialized: empty arrays, lists and strings; a component or GameObject array holds what the
+						// scene table placed under a child of its name ("Obj/field/Elem:Class"), in order
 						if (ft.IsArray)
-							f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+							f.SetValue(c, Elements(c.transform.Find(f.Name), ft.GetElementType()));
 						else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
 							f.SetValue(c, Activator.CreateInstance(ft));
 						else if (ft == typeof(string))
 							f.SetValue(c, "");
 					}
 					bool isGo = ft == typeof(GameObject);
-					if (!isGo && (!typeof(Component).IsAssignableFrom(ft) || ft.IsAbstract))
+					// deeper than three levels only the empty values: no more child objects
+					if (depth > 3 || !isGo && (!typeof(Component).IsAssignableFrom(ft) || ft.IsAbstract))
 						continue;
 					// a field of the component's own class (as loading_root.s_inst) is no nested copy of it: it stays empty
 					if ((f.GetValue(c) as Object) != null || ft.IsAssignableFrom(c.GetType()))
@@ -360,6 +360,9 @@ namespace UnityEngine
 						f.SetValue(c, isGo ? (object)held.gameObject : held.GetComponent(ft));
 						continue;
 					}
+					// another scene's own screen, not loaded: the field stays empty until that screen hands itself on
+					if (typeof(MonoBehaviour).IsAssignableFrom(ft) && PlacedAtRoot(ft))
+						continue;
 					GameObject child = new GameObject(f.Name, c.gameObject.m_isAsset);
 					child.m_transform.SetParent(c.transform, false);
 					if (isGo)
@@ -373,6 +376,24 @@ namespace UnityEngine
 						FillFields(nc, depth + 1);
 				}
 			}
+		}
+
+		static Array Elements(Transform held, Type t)
+		{
+			List<Object> list = new List<Object>();
+			if (held != null && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))
+			{
+				foreach (Transform ch in held.m_children)
+				{
+					Object e = t == typeof(GameObject) ? ch.gameObject : ch.GetComponent(t);
+					if (e != null)
+						list.Add(e);
+				}
+			}
+			Array a = Array.CreateInstance(t, list.Count);
+			for (int i = 0; i < list.Count; i++)
+				a.SetValue(list[i], i);
+			return a;
 		}
 
 		static GameObject Prefab(GameObject owner, string field)
@@ -410,6 +431,18 @@ namespace UnityEngine
 				}
 			}
 			return null;
+		}
+
+		static bool PlacedAtRoot(Type t)
+		{
+			foreach (var scene in s_scenes)
+			{
+				int i = Array.IndexOf(scene.Value, t);
+				string[] paths;
+				if (i >= 0 && (!s_paths.TryGetValue(scene.Key, out paths) || paths[i].IndexOf('/') < 0))
+					return true;
+			}
+			return false;
 		}
 
 		internal static bool IsSerialized(FieldInfo f)

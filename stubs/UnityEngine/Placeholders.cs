@@ -12,6 +12,10 @@ namespace UnityEngine
 			{ "CommuSel_FxSet", "CommuSel_FxSet" }, { "TrainingSel_FxSet", "CommuSel_FxSet" },
 		};
 
+		// Scripts that find their parts by the parts' names when they wake: blank art holds them bare (as deserialized,
+		// no parts), as parts named after their fields can't be read (playerrank_assets2 reads a number from its sprites' names).
+		internal static readonly HashSet<string> s_bareScripts = new HashSet<string> { "playerrank_assets2" };
+
 		// An empty prefab GameObject (outside every scene), a component on one, a blank texture, a TextAsset of the bytes, or a new object of the type.
 		internal static Object Make(string name, Type type, byte[] bytes)
 		{
@@ -19,7 +23,13 @@ namespace UnityEngine
 			if ((type == null || type == typeof(Object)) && name != null && s_dataAssets.TryGetValue(name, out cls))
 				type = Type.GetType(cls + ", Game");
 			if (type == null || type == typeof(Object) || type == typeof(GameObject))
-				return new GameObject(name, true) { m_placeholder = true };
+			{
+				GameObject art = new GameObject(name, true) { m_placeholder = true };
+				// an SD model (the master's sdmodel ids, sd_*) holds its top node, which SDModel.Init takes as its anchor
+				if (name != null && name.StartsWith("sd_"))
+					new GameObject("SDCH_Top", true).transform.SetParent(art.transform, false);
+				return art;
+			}
 			if (typeof(Component).IsAssignableFrom(type))
 			{
 				GameObject go = new GameObject(name, true);

@@ -1,51 +1,206 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
+using Boomlagoon.JSON;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The battle of issue 6: quest battle, PvP, relay, and the formulas and turn order beneath them.
+// The battle of issue 6: a quest battle won and lost, PvP, relay, and the formulas and turn order beneath them.
 public class BattleTests
 {
-	static string Phase()
+	static long Num(string path)
 	{
-		if (BattleCtrl2.s_inst == null) return "-";
-		return typeof(BattleCtrl2).GetField("m_procPhase", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(BattleCtrl2.s_inst).ToString();
+		System.Text.Json.Nodes.JsonNode n = GameServer.State;
+		foreach (string k in path.Split('.')) n = n is System.Text.Json.Nodes.JsonArray a ? a[int.Parse(k)] : n[k];
+		return (long)n;
 	}
 
-	static void Log(string s) { System.IO.File.AppendAllText("/tmp/t3/log.txt", s + "\n"); }
-
-	static BattleCtrl2_Main Main() { return UnityEngine.Object.FindObjectOfType<BattleCtrl2_Main>(); }
-
-	static string Side(bool p)
+	// From the final check of a quest (its support chosen) to the battle scene; the gauge prefabs hold the active-time bar.
+	static void StartBattle(string quest, int opponent = 0, BattleInfo2.NPCCmd tactics = BattleInfo2.NPCCmd.Manual)
 	{
-		var cs = BattleCtrl2.GetPlayers(p);
-		if (cs == null) return "null";
-		return string.Join(",", cs.Select(c => c == null ? "x" : c.hp + "/" + c.hpmax));
+		World.Fresh();
+		World.Login();
+		World.Dialogs();
+		Mission_Top2.s_selectQuest = quest;
+		Mission_Top2.saveTabNo(Mission_Top2.selectTabNo.Chapters1);
+		Mission_FinalCheck.s_FinalCheckMode = opponent == 0 ? Mission_FinalCheck.FinalCheckMode.FCM_NORMAL : Mission_FinalCheck.FinalCheckMode.FCM_PVP;
+		World.Run(opponent == 0 ? EndPoints.s_inst.support_select(quest) : EndPoints.s_inst.opponent_list(quest));
+		TeamInfo.jsontext = EndPoints.s_inst.text;
+		TeamInfo.s_selectSupport = opponent;
+		SceneManager.LoadScene("Mission_FinalCheck");
+		Mission_FinalCheck.pvpTactics = tactics;		// as the tactics screen (CardSort) sets it
+		Assert.True(World.Until(() => Mission_FinalCheck.s_inst != null && Mission_FinalCheck.s_inst.m_GoBottan.isEnabled), "final check is up");
+		World.Tap("Mission_FinalCheck.OnClickGo");
+		Assert.True(World.Until(() => BattleUI2.s_inst != null), "battle scene");
+		foreach (var go in new[] { BattleUI2.s_inst.m_playerGaugePrefab, BattleUI2.s_inst.m_enemyGaugePrefab }) {
+			go.GetComponent<ATGauge>().m_alias = "time";
+		}
+	}
+
+	// Taps each ready character of the party (its special once the SP gauge holds one bar) until done.
+	static bool Fight(Func<bool> done, int frames = 6000)
+	{
+		for (int i = 0; i < frames && !done(); i++) {
+			if (BattleCtrl2.s_inst != null && BattleCtrl2.s_inst.IsWaveBattleRunning()) {
+				foreach (var cc in BattleCtrl2.GetPlayers(true)) {
+					if (cc == null || !cc.IsActionEnable()) continue;
+					bool sp = BattleCtrl2.s_inst.GetSpGaugeCount(true) >= 1 && cc.IsSpecialMagicUsable();
+					BattleCtrl2.s_inst.SetTouchResult(new BtlTouchCtrl.TouchInfo { type = sp ? BtlTouchCtrl.ActType.Special : BtlTouchCtrl.ActType.Attack, lst = new List<string> { cc.posId } });
+				}
+			}
+			Engine.Frame();
+		}
+		return done();
 	}
 
 	[Fact]
 	public void QuestBattleIsWonAndRewarded()
 	{
-		World.Fresh();
-		World.Login();
-		Mission_Top2.s_selectQuest = "1001";
-		Mission_Top2.saveTabNo(Mission_Top2.selectTabNo.Chapters1);
-		World.Run(EndPoints.s_inst.support_select("1001"));
-		TeamInfo.jsontext = EndPoints.s_inst.text;
-		TeamInfo.s_selectSupport = 0;
-		SceneManager.LoadScene("Mission_FinalCheck");
-		bool up = World.Until(() => Mission_FinalCheck.s_inst != null && Mission_FinalCheck.s_inst.m_GoBottan.isEnabled, 600);
-		Log("fc up " + up + " scene " + SceneManager.GetActiveScene().name);
-		World.Tap("Mission_FinalCheck.OnClickGo");
-		bool bt = World.Until(() => BattleCtrl2.s_inst != null, 1200);
-		Log("battle " + bt + " scene " + SceneManager.GetActiveScene().name + " bp " + GameServer.State["player"]["bp"]);
-		for (int i = 0; i < 60; i++) {
-			Engine.Run(100);
-			Log("STATE f" + Time.frameCount + " scene " + SceneManager.GetActiveScene().name + " phase " + Phase() + " P " + Side(true) + " E " + Side(false)
-				+ " sp " + (Main() == null ? -1 : Main().GetSpGaugeCountF(true)) + " no " + (Main() == null ? -1 : Main().GetActionNo()));
+		StartBattle("1001");
+		long exp = Num("player.exp"), wins = Num("player_detail.win_num"), charaExp = Num("charas.0.chara_exp");
+		var main = UnityEngine.Object.FindObjectOfType<BattleCtrl2_Main>();
+		Assert.True(World.Until(() => BattleCtrl2.s_inst.IsWaveBattleRunning()), "the first wave starts");
+		CharCtrl2 slime = BattleCtrl2.GetPlayers(false)[0];
+		Assert.True(Fight(() => slime.IsDead()), "the first wave's enemy falls");
+		Assert.True(main.GetActionNo() >= 2);
+		JSONObject result = null;
+		Assert.True(Fight(() => (result = ADVBattle.s_inst?.btlresultdat) != null), "the result screen gets the battle's result");
+		Assert.NotNull(main.GetSpHistory(true));		// a special fired from a full gauge
+		Assert.Equal(100, (int)result.GetArray("rewards")[0].Obj.GetNumber("count"));
+		Assert.Equal(exp + 50, (long)result.GetObject("player").GetNumber("exp"));
+		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Mission_Top3"), "back to the quest list");
+		Assert.Equal(exp + 50, Num("player.exp"));
+		Assert.Equal(charaExp + 50, Num("charas.0.chara_exp"));
+		Assert.Equal(wins + 1, Num("player_detail.win_num"));
+		Assert.Null(GameServer.State["battle"]);
+	}
+
+	[Fact]
+	public void QuestBattleLostEndsInBattlelose()
+	{
+		StartBattle("1002");
+		long battles = Num("player_detail.battle_num"), wins = Num("player_detail.win_num"), exp = Num("player.exp");
+		Assert.True(World.Until(() => GameObject.Find("retryWin(Clone)") != null, 9000), "the party falls and the continue window opens");
+		World.Tap("retryWin(Clone).OnClickWithdraw");
+		Assert.True(World.Until(() => World.Dialog() != null, 300));
+		World.Answer(2);
+		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Mission_Top3"), "back to the quest list");
+		Assert.Equal(battles + 1, Num("player_detail.battle_num"));
+		Assert.Equal(wins, Num("player_detail.win_num"));
+		Assert.Equal(exp, Num("player.exp"));
+		Assert.Null(GameServer.State["battle"]);
+	}
+
+	// The damage formula with and against elements, at a fixed roll: (attack + power × 100 − defense / 2) × element, at least 1.
+	[Fact]
+	public void DamageFollowsAttackDefenseAndElements()
+	{
+		StartBattle("1001");
+		Assert.True(World.Until(() => BattleCtrl2.s_inst.IsWaveBattleRunning()));
+		CharCtrl2[] p = BattleCtrl2.GetPlayers(true);		// magic, military, spirit
+		CharCtrl2 slime = BattleCtrl2.GetPlayers(false)[0];	// magic
+		var magic = new GameObject("magic").AddComponent<MagicData>();
+		magic.m_power = 1f;
+		magic.m_damageMin = magic.m_damageMax = 1f;
+		Func<CharCtrl2, float> plain = cc => cc.offense + 100f - slime.defense / 2f;
+		Assert.Equal((int)plain(p[0]), BattleCtrlParam2.CalcDamage(magic, p[0], slime, false, -1f));
+		Assert.Equal((int)(plain(p[2]) * 1.5f), BattleCtrlParam2.CalcDamage(magic, p[2], slime, false, -1f));	// spirit beats magic
+		Assert.Equal((int)(plain(p[1]) * 0.75f), BattleCtrlParam2.CalcDamage(magic, p[1], slime, false, -1f));	// magic beats military
+		Assert.Equal(1.5f, BattleCtrlParam2.GetElementMerits((int)PersonalityInfo.Element.Light, (int)PersonalityInfo.Element.Darkness, 1f, 1f, null, null));
+		Assert.Equal(1.5f, BattleCtrlParam2.GetElementMerits((int)PersonalityInfo.Element.Darkness, (int)PersonalityInfo.Element.Light, 1f, 1f, null, null));
+		BattleCtrlParam2.SetElementDamageUpRatio(2f);		// a quest's own ratio
+		Assert.Equal((int)(plain(p[2]) * 2f), BattleCtrlParam2.CalcDamage(magic, p[2], slime, false, -1f));
+		BattleCtrlParam2.SetElementDamageUpRatio(0f);
+		Assert.Equal((int)(500f + 100f - slime.defense / 2f), BattleCtrlParam2.CalcDamage(magic, p[0], slime, false, 500f));	// metamorphosis's attack
+		slime.js_def = 1000f;
+		Assert.Equal(1, BattleCtrlParam2.CalcDamage(magic, p[0], slime, false, -1f));
+		magic.m_power = 1.5f;
+		Assert.Equal((int)(p[0].offense * 1.5f), BattleCtrlParam2.CalcRecovery(magic, p[0], p[1]));
+		Assert.Equal(0.25f, BattleCtrlParam2.CalcSpGaugePoint(200, 800, 1));
+		Assert.Equal(0.3f, BattleCtrlParam2.CalcSpGaugePoint(200, 800, 3), 3);	// +10% a link after the first
+		Assert.Equal(1f, BattleCtrlParam2.CalcSpGaugePoint(5000, 800, 1));		// no more than the target's HP
+	}
+
+	// A status given without its own time keeps the default time (10 s), one with a time keeps that.
+	[Fact]
+	public void StatusesKeepTheirTime()
+	{
+		StartBattle("1001");
+		Assert.True(World.Until(() => BattleCtrl2.s_inst.IsWaveBattleRunning()));
+		CharCtrl2 slime = BattleCtrl2.GetPlayers(false)[0];
+		CharCtrl2 p0 = BattleCtrl2.GetPlayers(true)[0];
+		Assert.True(slime.SetStatus(CharaInfo.Status.Stop, 100f, 0f, 0f, 0));
+		Assert.True(p0.SetStatus(CharaInfo.Status.Stop, 100f, 3f, 0f, 0));
+		Engine.Run(80);
+		Assert.Equal(CharaInfo.Status.Stop, p0.status);
+		Engine.Run(20);
+		Assert.Equal(CharaInfo.Status.None, p0.status);		// 3 s
+		Engine.Run(180);
+		Assert.Equal(CharaInfo.Status.Stop, slime.status);
+		Assert.False(slime.IsActionEnable());
+		Engine.Run(30);
+		Assert.Equal(CharaInfo.Status.None, slime.status);	// 10 s
+	}
+
+	// A wave starts each gauge at half, scaled by agility against the fastest; the faster ones are ready first.
+	[Fact]
+	public void TurnOrderFollowsAgility()
+	{
+		StartBattle("1001");
+		Assert.True(World.Until(() => BattleCtrl2.s_inst.IsWaveBattleRunning()));
+		var all = BattleCtrl2.GetPlayers(true).Concat(BattleCtrl2.GetPlayers(false)).ToList();
+		int fastest = all.Max(c => c.agi);
+		Assert.Equal(fastest, BattleCtrl2.s_inst.fastestAgi);
+		Engine.Frame();
+		foreach (var cc in all) {
+			Assert.InRange(cc.GetActiveTime(), 50f * cc.agi / fastest, 50f * cc.agi / fastest + 3f);	// two frames of filling at most
 		}
-		Log("server " + GameServer.State["player"].ToJsonString());
+		var party = BattleCtrl2.GetPlayers(true).ToList();
+		var ready = new List<CharCtrl2>();
+		for (int i = 0; i < 600 && ready.Count < party.Count; i++) {
+			ready.AddRange(party.Where(c => c.IsActiveTimeFull() && !ready.Contains(c)));
+			Engine.Frame();
+		}
+		Assert.Equal(party.OrderByDescending(c => c.agi).Select(c => c.posId), ready.Select(c => c.posId));
+	}
+
+	// A relay quest's first stage won: relaycheck gets its kills and offers the next stage, which the dialog's continue starts.
+	[Fact]
+	public void RelayBattleGoesOnToItsNextStage()
+	{
+		StartBattle("r001");
+		// the four relay dialogs the battle scene holds (2: one next stage, BP enough)
+		BattleUI2.s_inst.m_relayDlgPrefab = Enumerable.Range(0, 4).Select(i => new GameObject("relayDlg" + i).AddComponent<BattleRelayDlg>().gameObject).ToArray();
+		Assert.True(BattleInfo2.s_inst.isRelay);
+		string first = BattleInfo2.s_inst.questInfo.battle_id;
+		long bp = Num("player.bp");
+		Assert.True(Fight(() => GameObject.Find("relayDlg2(Clone)") != null), "the stage is won and the relay dialog offers the next stage");
+		Assert.Equal("5", GameServer.State["battle"]["killenemies"][0].ToString());
+		World.Tap("relayDlg2(Clone).OnClickContinue");
+		Assert.True(World.Until(() => BattleInfo2.s_inst.questInfo.battle_id != first && BattleCtrl2.s_inst.IsWaveBattleRunning()), "the next stage starts");
+		Assert.Equal("r002", GameServer.State["battle"]["quest_id"].ToString());
+		Assert.Equal(bp - 1, Num("player.bp"));
+		Assert.Equal(1, BattleInfo2.s_inst.questInfo.wave);
+		Assert.Equal(0, BattleInfo2.s_inst.stageIndex);
+		CharCtrl2 boss = BattleCtrl2.GetPlayers(false)[0];
+		Assert.Equal("6", boss.enemyId);
+		Assert.False(boss.IsDead());
+	}
+
+	[Fact]
+	public void PvpBattleIsFoughtByTheTacticsAndSent()
+	{
+		StartBattle("p001", 200002, BattleInfo2.NPCCmd.Auto);
+		long battles = Num("player_detail.battle_num");		// battlepvp has counted nothing yet
+		Assert.True(BattleInfo2.s_inst.isPVP && BattleInfo2.s_inst.autoPlayMode, "a PvP battle on its tactics");
+		Assert.True(World.Until(() => BattleCtrl2.s_inst.IsWaveBattleRunning()));
+		CharCtrl2 rival = BattleCtrl2.GetPlayers(false)[0];
+		Assert.Equal("2", rival.param.m_id);		// the opponent's deck
+		int partyHp = BattleCtrl2.GetPlayers(true).Sum(c => c.hp);
+		Assert.True(World.Until(() => BattleCtrl2.GetPlayers(true).Sum(c => c.hp) < partyHp && rival.hp < rival.hpmax, 3000), "both sides act untouched");
+		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Ranking", 9000), "back to the PvP ranking");
+		Assert.Equal(battles + 1, Num("player_detail.battle_num"));
+		Assert.Null(GameServer.State["battle"]);
 	}
 }

@@ -3,13 +3,11 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using Xunit.Abstractions;
 
 public class CardTests
 {
-	readonly ITestOutputHelper m_out;
-	public CardTests(ITestOutputHelper o) { m_out = o; }
-
+	// Job 1: deck top → deck screen → slot 2's card area → card select picks 9008 (a card of chara 2) → OK → return saves;
+	// the next deckload holds 9008 in slot 2.
 	[Fact]
 	public void DeckEditPutsACardIntoASlot()
 	{
@@ -24,27 +22,201 @@ public class CardTests
 		Assert.True(World.Until(() => GameObject.Find("00_001") != null));
 		Engine.Run(100);
 		var cell = GameObject.Find("00_001").GetComponent<chararoot>();
-		m_out.WriteLine("cell " + cell.m_dataIndex + " " + cell.m_allDataIndex + " " + cell.m_cardEmpty.gameObject.name);
 		cell.m_cardEmpty.gameObject.name = "card_empty";	// the cell asset's name for its card area
 		cell.gameObject.SendMessage("OnPressItem", cell.m_cardEmpty.gameObject);
 		Engine.Run(100);
 		var cs = GameObject.Find("Character_CardSelect");
-		m_out.WriteLine("cs " + cs.transform.Find("m_GUIRoot")?.localPosition + " " + PlayerPrefs.GetInt("SelectCharaIndex"));
-		foreach (var mc in TeamInfo.s_inst.m_MemberCardList) m_out.WriteLine(mc.ID + " " + mc.name + " " + mc.PowerUpIndex);
-		foreach (var c in cs.GetComponentsInChildren<card_setting>()) m_out.WriteLine("card " + c.name + " " + c.m_dataIndex + " " + c.m_isLoadDone);
-		var ccs = cs.GetComponent<Character_CardSelect>();
-		m_out.WriteLine("skill " + (ccs.m_skillRootGO != null) + " " + (ccs.m_skillRoot != null) + " " + (ccs.m_skillRoot?.m_lv != null) + " " + ccs.m_skillRootGO?.transform.parent?.name);
-		// a tap on the card cell of 9008 (a card of chara 2), then OK
-		var pick = new GameObject("pick").AddComponent<card_setting>();
+		var pick = new GameObject("pick").AddComponent<card_setting>();	// the card cell of 9008
 		pick.m_dataIndex = TeamInfo.s_inst.m_MemberCardList.FindIndex(c => c.ID == "9008");
 		pick.m_isLoadDone = true;
 		cs.SendMessage("OnPressItem", pick.gameObject);
 		World.Tap("Character_CardSelect.OnClickOK");
 		Engine.Run(100);
-		var tm = TeamInfo.s_inst.m_TeamMembers[1];
-		m_out.WriteLine("tm " + tm.ID + " " + tm.MemberCards[0].ID + " " + tm.SelectNo);
 		World.Tap("Mission_SupportSelectSub.OnClickReturn");
 		Engine.Run(200);
-		m_out.WriteLine(GameServer.State["decks"][0].ToJsonString());
+		World.Run(EndPoints.s_inst.deckload());
+		var slot2 = Boomlagoon.JSON.JSONObject.Parse(EndPoints.s_inst.text).GetArray("decks")[0].Obj.GetArray("charas")[1].Obj;
+		Assert.Equal("9008", slot2.GetString("persona_id"));
+	}
+
+	// The sort keys' order (descending "_h", mirrored "_l", point cards first only under "_h", newest first, element by
+	// its order) and the filter predicates (element, rarity, point type, lock; the card sort screen's element
+	// narrowing).
+	[Fact]
+	public void SortAndFilterRules()
+	{
+		World.Fresh();
+		World.Login();
+		var n = Card("1", "101", 5, "2024-01-10");	// N, magic, chara 1
+		var sr = Card("2", "203", 9, "2024-01-16");	// SR, light, chara 2
+		var pt = Card("3", "901", 1, "2024-01-20");	// an exp point card
+		string Order(string key)
+		{
+			CardSort.m_sortItem = key;
+			var l = new System.Collections.Generic.List<TeamInfo.MemberCards> { n, sr, pt };
+			l.Sort(CardSort.SortProc2);
+			return string.Concat(l.Select(c => c.ID));
+		}
+		Character_CardSelect.isTutoMode = false;
+		Assert.Equal("321", Order("level_h"));
+		Assert.Equal("123", Order("level_l"));
+		Assert.Equal("321", Order("rare_h"));
+		Assert.Equal("123", Order("rare_l"));
+		Assert.Equal("213", Order("create_date"));
+		Assert.Equal("123", Order("element"));
+		Assert.True(CardSort.isPointCardTop() == false);
+
+		Assert.True(CardFilter.subRefinementItem(n, "Magic") && !CardFilter.subRefinementItem(sr, "Magic"));
+		Assert.True(CardFilter.subRefinementItem(sr, "Rarity_SR") && !CardFilter.subRefinementItem(n, "Rarity_SR"));
+		Assert.True(CardFilter.subRefinementItem(n, "Rarity_N") && !CardFilter.subRefinementItem(n, "Rarity_N2"));
+		Assert.True(CardFilter.subRefinementItem(pt, "ExpPoint") && !CardFilter.subRefinementItem(n, "ExpPoint"));
+		n.isLock = true;
+		Assert.True(CardFilter.subRefinementItem(n, "Lockon") && !CardFilter.subRefinementItem(sr, "Lockon") && !CardFilter.subRefinementItem(pt, "Lockoff"));
+
+		CardSort.m_refinementName = "Light";
+		Assert.True(CardSort.refinementItem(sr) && !CardSort.refinementItem(n));
+		CardSort.m_refinementName = "All";
+		Assert.True(CardSort.refinementItem(n) && CardSort.refinementItem(sr));
+	}
+
+	static TeamInfo.MemberCards Card(string id, string mst, int level, string date)
+	{
+		return new TeamInfo.MemberCards { ID = id, name = mst, m_pi = PersonalityInfo.Find(mst), Level = level, create_date = DateTime.Parse(date) };
+	}
+
+	// Job 5: the card top's sale button → the sale screen lists the cards → 9006 picked (as a tap on its cell leaves it)
+	// → sell → OK; the server no longer holds it and the list marks it gone.
+	[Fact]
+	public void SoldCardLeavesTheList()
+	{
+		World.Fresh();
+		World.Login();
+		OpenCardTop();
+		World.Tap("Character_Top.OnClickCardSale");
+		Assert.True(World.Until(() => GameObject.Find("CharacterCardSale") != null && Character_CardSelect.s_ListMode == Character_CardSelect.ListMode.LM_SALE));
+		Engine.Run(100);
+		var mc = TeamInfo.s_inst.m_MemberCardList.Find(c => c.ID == "9006");
+		mc.PowerUpIndex = 1;
+		GameObject.Find("CharacterCardSale").GetComponent<CharacterCardSale>().selectCount = 1;
+		World.Tap("CharacterCardSale.OnClickGoSale");
+		Engine.Run(60);
+		World.Tap("CharacterCardSale.OnClickPowUpOK");
+		Assert.True(World.Until(() => mc.PowerUpIndex == -3, 600));
+		Assert.DoesNotContain("9006", Personas());
+		Assert.Contains("9005", Personas());
+	}
+
+	// Job 4: the card top's power-up button → the power-up screen; with base 9002 and no material its execute button is
+	// off, with 9006 chosen it is on; the merge (cardcombine, through the screen's own send) raises the base's level
+	// as the server's answer says. The trait window's upgrade (tokuseigrow) raises the card's trait level.
+	[Fact]
+	public void PowerUpAndTraitRaiseTheCard()
+	{
+		World.Fresh();
+		World.Login();
+		TeamInfo.jsontext = null;	// a static an earlier test's card list may have left
+		Character_CardSelect.s_ListMode = Character_CardSelect.ListMode.LM_NORMAL;
+		OpenCardTop();
+		World.Tap("Character_Top.OnClickCardCat");
+		Assert.True(World.Until(() => GameObject.Find("CharacterCardPowUpGUI") != null));
+		Engine.Run(300);
+		var gui = GameObject.Find("CharacterCardPowUpGUI").GetComponent<CharacterCardPowUpGUI>();
+		var list = TeamInfo.s_inst.m_MemberCardList;
+		gui.selectPersonaIDIndex = list.FindIndex(c => c.ID == "9002");
+		int level = list[gui.selectPersonaIDIndex].Level;
+		gui.selectCount = 0;
+		Assert.False(gui.m_execut.isEnabled);
+		list.Find(c => c.ID == "9006").PowerUpIndex = 1;
+		gui.selectCount = 1;
+		Assert.True(gui.m_execut.isEnabled);
+		bool done = false;
+		var send = typeof(CharacterCardPowUpGUI).GetMethod("_SendData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		gui.StartCoroutine((System.Collections.IEnumerator)send.Invoke(gui, new object[] { (Action)(() => done = true) }));
+		Assert.True(World.Until(() => done, 600));
+		Assert.True(list.Find(c => c.ID == "9002").Level > level);
+		Assert.DoesNotContain("9006", Personas());
+
+		Character_CardDetail.SelectIDInfo.cname = "201";
+		gui.m_property.SetLelicInfo("9002", 1);
+		gui.m_property.OnClickPropertyUp();
+		Assert.True(World.Until(() => list.Find(c => c.ID == "9002").TokuseiLevel == 2, 300));
+		Assert.Equal("2", GameServer.State["personas"].AsArray().First(p => (string)p["persona_id"] == "9002")["tokusei_lv"].ToString());
+	}
+
+	// Job 3: the collection screen asks the server (persona_collection) which cards the player has met, builds its list
+	// of those at their full level, and brings up the card list in collection mode; the filtered list holds them.
+	[Fact]
+	public void CollectionListsTheCardsMet()
+	{
+		World.Fresh();
+		World.Login();
+		var col = GameServer.State["collection"].AsArray();
+		col.Add("103");
+		SceneManager.LoadScene("Card_Collection");
+		Card_Collection cc = null;
+		Assert.True(World.Until(() => (cc = GameObject.Find("Card_Collection")?.GetComponent<Card_Collection>()) != null
+			&& Character_CardSelect.s_ListMode == Character_CardSelect.ListMode.LM_COLLECTION));
+		Assert.Contains("103", cc.hsOwnPersonas);
+		var mc = cc.lstHavePersonas.Find(c => c.name == "103");
+		Assert.Equal(mc.m_pi.m_limitbreak * 10 + mc.m_pi.m_lvMax, mc.Level);
+		Assert.DoesNotContain(cc.lstHavePersonas, c => c.name == "104");
+		Engine.Run(100);
+		Assert.Equal(cc.lstHavePersonas.Count, cc.lstSelPersonas.Count);
+	}
+
+	// Job 6: the card top in depot mode lists the depots; the extension (item_use "depot_extension") adds one; a box card
+	// goes into depot 1 (depotsave 0→1), depot 1 is loaded (depotload) and its older card comes back to the box (1→0).
+	[Fact]
+	public void DepotTakesCardsInAndOut()
+	{
+		World.Fresh();
+		World.Login();
+		TeamInfo.jsontext = null;	// a static an earlier test's card list may have left
+		Character_CardSelect.s_ListMode = Character_CardSelect.ListMode.LM_NORMAL;
+		Character_Top.s_CharacterTopMode = Character_Top.CharacterTopMode.CTM_DEPOT;
+		Character_Top.s_returnSceneName = "MenuTop2";
+		SceneManager.LoadScene("Character_Top");
+		var dm = (CardDepotManager)null;
+		Assert.True(World.Until(() => (dm = GameObject.Find("Character_CardSelect")?.GetComponent<CardDepotManager>()) != null && dm.depotListjsonArray != null
+			&& TeamInfo.s_inst.m_MemberCardList.Count > 0));
+		Engine.Run(60);
+		Assert.Equal(2, dm.depotListjsonArray.Length);
+		World.Tap("Character_Top.OnClickCardDepotCountUp");
+		World.Tap("Character_Top.OnClickCoutionOK");
+		Assert.True(World.Until(() => dm.depotListjsonArray.Length == 3, 600));
+		Assert.Equal("3", GameServer.State["player"]["depot_count"].ToString());
+
+		dm.depotCardMax = 50;
+		TeamInfo.s_inst.m_MemberCardList.Find(c => c.ID == "9006").PowerUpIndex = 1;
+		World.Run(dm.DepotIn(0, "9006"));
+		Assert.Equal(0, dm.depotEndPointsStaturs);
+		Assert.Equal(1, Depot("9006"));
+		World.Run(dm.InitDepotList(1));
+		Assert.Equal(2, dm.m_selectDepotCardCount);
+		int i = dm.lstAllDepotPersonas.FindIndex(p => dm.MakeTeamInfoMemberCards(p.m_index).ID == "9007");
+		dm.lstAllDepotPersonas[i].m_select = 1;
+		dm.deckCardCount = TeamInfo.s_inst.m_MemberCardList.Count;
+		World.Run(dm.DepotOut(i));
+		Assert.Equal(0, Depot("9007"));
+		Assert.Equal(1, dm.getCardCounter("302") + dm.getCardCounter("102"));
+	}
+
+	static int Depot(string id)
+	{
+		return int.Parse(GameServer.State["personas"].AsArray().First(p => (string)p["persona_id"] == id)["depot_no"].ToString());
+	}
+
+	static void OpenCardTop()
+	{
+		Character_Top.s_CharacterTopMode = Character_Top.CharacterTopMode.CTM_NONE;
+		Character_Top.s_returnSceneName = "MyPageV2Kicker";
+		SceneManager.LoadScene("Character_Top");
+		Assert.True(World.Until(() => GameObject.Find("Character_CardSelect") != null && TeamInfo.s_inst.m_MemberCardList.Count > 0));
+		Engine.Run(60);
+	}
+
+	static string[] Personas()
+	{
+		return GameServer.State["personas"].AsArray().Select(p => (string)p["persona_id"]).ToArray();
 	}
 }

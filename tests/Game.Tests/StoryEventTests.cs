@@ -1,0 +1,177 @@
+using System;
+using Boomlagoon.JSON;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The talk screens' other modes: commu events with their point talks and chance time, and comments.
+public class StoryEventTests
+{
+	// Past my page (which sets up the story player's data), as the player comes.
+	static void ToMyPage()
+	{
+		World.Fresh();
+		World.Login();
+		SceneLoader.s_inst.GoMyPage();
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30));
+	}
+
+	static CommuSelCtrl3 Select()
+	{
+		Assert.True(World.Play(() => UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>() != null));
+		var sel = UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>();
+		World.CharaSlots(sel);
+		return sel;
+	}
+
+	// The talk in CommuMain: its lines, and the first answer of its choice.
+	static void Talk()
+	{
+		Assert.True(World.Play(() => UnityEngine.Object.FindObjectOfType<ADVCtrl>() != null));
+		World.AnswerSlots(UnityEngine.Object.FindObjectOfType<ADVCtrl>().sel2Ctrl);
+		Assert.True(World.Play(() => World.Cmd() == "sel2" && GameObject.Find("0") != null));
+		GameObject.Find("0").GetComponent<ADVSel2>().OnClick();
+	}
+
+	// An event from the quest list: its point talk plays first and is marked read; a character's event talk pays its cost
+	// and gives its points (event_communities, event_community); a new visit turns the server's chance time on.
+	[Fact]
+	public void CommuEventPlays()
+	{
+		ToMyPage();
+		string txt = null;
+		World.Run(EndPoints.s_inst.ExCall(EndPoints.s_inst.quests(), (st, t) => txt = t));
+		CommuSelCtrl3.eventNew = true;
+		SceneLoader.s_inst.GoCommuEventSelect(JSONObject.Parse(txt).GetArray("event")[0].Obj, null);
+		Talk();
+		Assert.Equal("talk=event&chara=2", ADVCtrl.s_htmlUrl);
+		var sel = Select();
+		Assert.True(World.Play(() => World.Ph(sel) == 3010 && World.Cmd() == "selChara"));
+		Assert.Contains("\"point\":0", PlayerPrefs.GetString("commuevent"));
+		// a tap on the first character's slot
+		var hit = new GameObject("hit");
+		hit.transform.parent = sel.charStat1[0].transform;
+		sel.SendMessage("CBBtnCS", hit);
+		Talk();
+		sel = Select();
+		Assert.True(World.Play(() => World.Ph(sel) == 3010));
+		Assert.Equal(27, (long)GameServer.State["player"]["cp"]);
+		Assert.Equal(10, ParamWatcher.GetItemCount("event_point"));
+		// a new visit: the chance telop plays with the fade-in and ends; the timer runs 30 minutes at most
+		CommuSelCtrl3.eventNew = true;
+		SceneLoader.s_inst.GoCommuEventSelect(CommuSelCtrl3.eventInfo, null);
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>() != sel && UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>() != null));
+		sel = Select();
+		var telop = UnityEngine.Object.FindObjectOfType<ADVComuSel>().telop_panel.transform;
+		Assert.True(World.Play(() => telop.childCount > 0));
+		UnityEngine.Object.Destroy(telop.GetChild(0).gameObject);
+		Assert.True(World.Play(() => World.Ph(sel) == 3010));
+		Assert.True(sel.twcTimerRoot.gameObject.activeSelf);
+		Assert.InRange((sel.commuselTimer.endTime - ParamWatcher.GetDateTimeUtcNow()).TotalMinutes, 29, 30);
+	}
+
+	// Quest list → training tab → training select (trainings) → a trainer → support select (training_support_select) →
+	// final check → go: the training battle starts with the trainer's quest.
+	[Fact]
+	public void TrainingLeadsToItsBattle()
+	{
+		ToMyPage();
+		World.Dialogs();
+		Mission_Top2.s_selectChapter = -1;		// as a new start has them
+		TeamInfo.jsontext = null;
+		TeamInfo.s_supportjsontext = null;
+		UnityEngine.Object.FindObjectOfType<MyPageV2>().SendMessage("OnClick", new GameObject("button_duty"));
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Mission_Top2>() is Mission_Top2 m && m.m_isLoadEnd));
+		var top = UnityEngine.Object.FindObjectOfType<Mission_Top2>();
+		top.SendMessage("OnPressTab", top.m_tabTraining.gameObject);
+		World.Tap("chapter1");
+		var sel = Select();
+		Assert.True(World.Play(() => World.Ph(sel) == 1010 && World.Cmd() == "selChara"));
+		var hit = new GameObject("hit");
+		hit.transform.parent = sel.charStat0[0].transform;
+		sel.SendMessage("CBBtnCS", hit);
+		Assert.True(World.Play(() => GameObject.Find("Mission_SupportSelectSub/m_ListGrid/001") != null && !SceneLoader.s_inst.IsFadeExec()));
+		Assert.Equal("t01", Mission_Top2.s_selectQuest);
+		GameObject.Find("Mission_SupportSelectSub").SendMessage("OnPressItem", GameObject.Find("Mission_SupportSelectSub/m_ListGrid/001"));
+		Assert.True(World.Until(() => Mission_FinalCheck.s_inst != null && Mission_FinalCheck.s_inst.m_GoBottan.isEnabled));
+		World.Tap("Mission_FinalCheck.OnClickGo");
+		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "BattleLoad"));
+		Assert.Equal("t01", GameServer.State["battle"]["quest_id"].ToString());
+		Assert.True(BattleInfo2.s_inst.isTraining);
+		// the battle won (its play belongs to the battle's tests): the result reports it with trainingwin
+		long exp = (long)GameServer.State["player"]["exp"];
+		Assert.True(World.Until(() => BattleCtrl2.s_inst != null && BattleUI2.s_inst != null));
+		foreach (var go in new[] { BattleUI2.s_inst.m_playerGaugePrefab, BattleUI2.s_inst.m_enemyGaugePrefab }) {
+			go.GetComponent<ATGauge>().m_alias = "time";
+		}
+		Assert.True(World.Until(() => BattleCtrl2.s_inst.IsWaveBattleRunning()));
+		BattleCtrl2.s_inst.BattleEnd(BattleCtrl2.Result.ForceWin);
+		Assert.True(World.Until(() => GameServer.State["battle"] == null));
+		Assert.Equal(exp + 50, (long)GameServer.State["player"]["exp"]);
+	}
+
+	// Comment select → a character → the topic's talk → a comment over the length limit is cut to it and sent (topicwrite).
+	[Fact]
+	public void CommentIsWritten()
+	{
+		ToMyPage();
+		SceneLoader.s_inst.GoCommentInpSelect();
+		var sel = Select();
+		Assert.True(World.Play(() => World.Ph(sel) == 2010 && World.Cmd() == "selChara"));
+		// a touch on the first character, as the screen's touch handler passes it on
+		UnityEngine.Object.FindObjectOfType<ADVComuSel>().SendMessage("Rcv_SelCharaTouch", "1");
+		Talk();
+		Assert.True(World.Play(() => UnityEngine.Object.FindObjectOfType<window_inputcomment>() != null));
+		var win = UnityEngine.Object.FindObjectOfType<window_inputcomment>();
+		win.m_searchID.characterLimit = 64;
+		win.m_searchID.value = "Autumn, for the long evenings and the food";
+		win.OnClickSearch();
+		Assert.True(World.Play(() => UnityEngine.Object.FindObjectOfType<Mission_Top2>() != null));
+		var topics = GameServer.State["topics"].AsArray();
+		Assert.Equal("Autumn, for the ", (string)topics[topics.Count - 1]["comment"]);
+		Assert.Equal("Your favorite season", (string)topics[topics.Count - 1]["title"]);
+		Assert.Equal(29, (long)GameServer.State["player"]["cp"]);
+	}
+
+	// The point talk is the highest one the held event points unlock that was not read yet; a read one is kept in the prefs.
+	[Fact]
+	public void PointTalkIsTheHighestUnlockedUnread()
+	{
+		World.Fresh();
+		GameServer.State["player"]["items"].AsArray().Add(System.Text.Json.Nodes.JsonNode.Parse("{\"mst_item_id\":\"ev2_point\",\"count\":25}"));
+		World.Login();
+		var ev = JSONObject.Parse("{\"point_mst_item_id\":\"ev2_point\",\"enddate\":\"2099-12-31 23:59:59\",\"point_community\":[{\"point\":10,\"script\":\"a\"},{\"point\":20,\"script\":\"b\"},{\"point\":30,\"script\":\"c\"}]}");
+		Assert.True(PointCommu.GetData(ev));
+		Assert.Equal("b", PointCommu.GetPointCommu(ev).GetString("script"));
+		PointCommu.SaveData(20);
+		Assert.False(PointCommu.GetData(ev));
+		Assert.Null(PointCommu.GetPointCommu(ev));
+		Assert.False(PointCommu.GetData(JSONObject.Parse("{\"point_mst_item_id\":\"ev2_point\",\"point_community\":[]}")));
+	}
+
+	// The word check refuses a colour code ("[" six hex digits "]"), and a refused comment is not sent: its error shows.
+	[Fact]
+	public void RefusedCommentIsNotSent()
+	{
+		Assert.True(window_changename.CheckInputWord("Hello"));
+		Assert.False(window_changename.CheckInputWord("hi [ff0000]red"));
+		Assert.True(window_changename.CheckInputWord("[ffzz00]"));
+		Assert.True(window_changename.CheckInputWord("[ff00]"));
+		World.Fresh();
+		World.Login();
+		World.Dialogs();
+		SceneManager.LoadScene("InputComment");
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<window_inputcomment>() != null));
+		var win = UnityEngine.Object.FindObjectOfType<window_inputcomment>();
+		int status = -1;
+		InputComment.act = (st, s) => status = st;
+		win.m_searchID.characterLimit = 64;
+		win.m_searchID.value = "[FF0000]red";
+		win.OnClickSearch();
+		Assert.True(World.Until(() => World.Dialog() != null, 60));
+		World.Answer(1);
+		Assert.True(World.Until(() => status >= 0, 60));
+		Assert.Equal(4072, status);
+		Assert.Single(GameServer.State["topics"].AsArray());
+	}
+}
