@@ -99,6 +99,13 @@ public static class Scenes
 	// Hands the table to the engine stand-in. Classes that are not in the build yet are left out of their scene.
 	public static void Register()
 	{
+		// What the asset bundles would hold: the commu and training effect sets are data assets; an SD model (the master's
+		// sdmodel ids, sd_*) holds its top node, which SDModel.Init takes as its anchor; the rank badge reads a number from
+		// its sprites' names, so blank art holds it bare.
+		Engine.AddAsset("CommuSel_FxSet", typeof(CommuSel_FxSet));
+		Engine.AddAsset("TrainingSel_FxSet", typeof(CommuSel_FxSet));
+		Engine.AddAssetPart("sd_", "SDCH_Top");
+		Engine.AddBareScript(typeof(playerrank_assets2));
 		foreach (var scene in Table) {
 			string[] objs = scene[0] == "Boot" ? Boot : scene[1..];
 			var list = new System.Collections.Generic.List<(string, Type)>();

@@ -62,6 +62,23 @@ namespace UnityEngine
 			AddScene(name, Array.ConvertAll(objects, o => o.type));
 		}
 
+		// What a missing asset holds: the data class an asset of that name is; a part that art whose name starts so holds;
+		// a script that blank art holds bare.
+		public static void AddAsset(string name, Type dataClass)
+		{
+			Placeholders.s_dataAssets[name] = dataClass;
+		}
+
+		public static void AddAssetPart(string namePrefix, string part)
+		{
+			Placeholders.s_parts[namePrefix] = part;
+		}
+
+		public static void AddBareScript(Type script)
+		{
+			Placeholders.s_bareScripts.Add(script);
+		}
+
 		public static void AddScene(string name, params Type[] classes)
 		{
 			s_scenes.Add(new KeyValuePair<string, Type[]>(name, classes));

@@ -127,7 +127,7 @@ namespace UnityEngine
 			if (m_placeholder && !type.IsAbstract && typeof(Behaviour).IsAssignableFrom(type))
 			{
 				Component added = Engine.NewComponent(this, type);
-				Engine.FillFields(added, Placeholders.s_bareScripts.Contains(type.Name) ? 4 : 3);
+				Engine.FillFields(added, Placeholders.s_bareScripts.Contains(type) ? 4 : 3);
 				if (activeInHierarchy && !Engine.s_building)
 					Engine.Wake(added);
 				return added;

@@ -7,27 +7,27 @@ namespace UnityEngine
 {
 	internal static class Placeholders
 	{
-		// Assets that are a data class of the game's rather than a prefab, by asset name (an untyped load gives that class).
-		static readonly Dictionary<string, string> s_dataAssets = new Dictionary<string, string> {
-			{ "CommuSel_FxSet", "CommuSel_FxSet" }, { "TrainingSel_FxSet", "CommuSel_FxSet" },
-		};
-
-		// Scripts that find their parts by the parts' names when they wake: blank art holds them bare (as deserialized,
-		// no parts), as parts named after their fields can't be read (playerrank_assets2 reads a number from its sprites' names).
-		internal static readonly HashSet<string> s_bareScripts = new HashSet<string> { "playerrank_assets2" };
+		// What the missing assets hold, as the start program's table says (Engine.AddAsset…): assets that are a data
+		// class rather than a prefab, by name (an untyped load gives that class); parts that art of a name prefix holds;
+		// scripts that blank art holds bare (as deserialized, no parts), for scripts that read their parts' names.
+		internal static readonly Dictionary<string, Type> s_dataAssets = new Dictionary<string, Type>();
+		internal static readonly Dictionary<string, string> s_parts = new Dictionary<string, string>();
+		internal static readonly HashSet<Type> s_bareScripts = new HashSet<Type>();
 
 		// An empty prefab GameObject (outside every scene), a component on one, a blank texture, a TextAsset of the bytes, or a new object of the type.
 		internal static Object Make(string name, Type type, byte[] bytes)
 		{
-			string cls;
+			Type cls;
 			if ((type == null || type == typeof(Object)) && name != null && s_dataAssets.TryGetValue(name, out cls))
-				type = Type.GetType(cls + ", Game");
+				type = cls;
 			if (type == null || type == typeof(Object) || type == typeof(GameObject))
 			{
 				GameObject art = new GameObject(name, true) { m_placeholder = true };
-				// an SD model (the master's sdmodel ids, sd_*) holds its top node, which SDModel.Init takes as its anchor
-				if (name != null && name.StartsWith("sd_"))
-					new GameObject("SDCH_Top", true).transform.SetParent(art.transform, false);
+				foreach (KeyValuePair<string, string> part in s_parts)
+				{
+					if (name != null && name.StartsWith(part.Key))
+						new GameObject(part.Value, true).transform.SetParent(art.transform, false);
+				}
 				return art;
 			}
 			if (typeof(Component).IsAssignableFrom(type))
