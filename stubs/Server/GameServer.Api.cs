@@ -624,20 +624,29 @@ public static partial class GameServer
 		return CardsResult(b);
 	}
 
+	// point_card is the master id of the player's point card, lv the level the base reaches: the exp up to that level is
+	// paid from the point card's points.
 	static JsonObject PointCombine(Dictionary<string, string> f)
 	{
 		JsonObject b = NeedFind(Arr(State, "personas"), "persona_id", Need(f, "base_id"), 1001);
-		int lv = NeedInt(f, "lv");
-		AddItem(Need(f, "point_card"), -lv);
-		Set(b, "persona_exp", Num(b, "persona_exp") + 100 * lv);
+		JsonObject pc = NeedFind(Arr(State, "personas"), "mst_persona_id", Need(f, "point_card"), 1001);
+		long exp = Num(NeedFind(Mst("mst_lvup_persona"), "lv", Need(f, "lv"), 1001), "exp");
+		long need = Math.Max(0, exp - Num(b, "persona_exp"));
+		if (Num(pc, "point") < need) throw new ApiError(4028);
+		Set(pc, "point", Num(pc, "point") - need);
+		Set(b, "persona_exp", Num(b, "persona_exp") + need);
 		return CardsResult(b);
 	}
 
+	// base_name is the master id of the point card credited with the exp the given cards hold.
 	static JsonObject PointExchange(Dictionary<string, string> f)
 	{
-		Need(f, "base_name");
-		AddItem("card_point", RemoveCards(NeedList(f, "cards")));
-		return CardsResult(null);
+		JsonObject pc = NeedFind(Arr(State, "personas"), "mst_persona_id", Need(f, "base_name"), 1001);
+		string[] cards = NeedList(f, "cards");
+		long add = cards.Sum(id => Num(Find(Mst("mst_persona"), "mst_persona_id", Str(NeedFind(Arr(State, "personas"), "persona_id", id, 1001), "mst_persona_id")) ?? new JsonObject(), "get_card_exp"));
+		RemoveCards(cards);
+		Set(pc, "point", Num(pc, "point") + add);
+		return CardsResult(pc);
 	}
 
 	static JsonObject CardSell(Dictionary<string, string> f)
@@ -646,11 +655,24 @@ public static partial class GameServer
 		return CardsResult(null);
 	}
 
+	// Each card gives the relics of its trait's growth step at its trait level (the step's sel_item_set_id), as the client counts them.
 	static JsonObject CardExchange(Dictionary<string, string> f)
 	{
-		AddItem("relic", RemoveCards(NeedList(f, "cards")));
+		string[] cards = NeedList(f, "cards");
+		List<JsonObject> sets = new List<JsonObject>();
+		foreach (string id in cards) {
+			JsonObject p = NeedFind(Arr(State, "personas"), "persona_id", id, 1001);
+			JsonObject mp = Find(Mst("mst_persona"), "mst_persona_id", Str(p, "mst_persona_id"));
+			JsonObject t = mp == null ? null : Find(Mst("mst_tokusei"), "mst_tokusei_id", Str(mp, "mst_tokusei_id"));
+			JsonObject g = t == null ? null : Mst("mst_tokusei_grow").Select(x => x.AsObject()).FirstOrDefault(x => Str(x, "tokusei_grow_id") == Str(t, "tokusei_grow_id") && Num(x, "level") == Num(p, "tokusei_lv"));
+			if (g != null) sets.AddRange(Mst("mst_item_set").Select(x => x.AsObject()).Where(x => Str(x, "item_set_id") == Str(g, "sel_item_set_id")));
+		}
+		RemoveCards(cards);
+		foreach (JsonObject s in sets) AddItem(Str(s, "mst_item_id"), Num(s, "item_count"));
 		return CardsResult(null);
 	}
+
+	static JsonArray Mst(string name) { return Master[name]["masterJson"].AsArray(); }
 
 	static JsonObject TokuseiGrow(Dictionary<string, string> f)
 	{

@@ -79,6 +79,26 @@ public class CardTests
 		Assert.True(CardSort.refinementItem(n) && CardSort.refinementItem(sr));
 	}
 
+	// Job 2: the card list loads the detail screen beside it; a long press on 9008's cell shows that card (persona 203): its
+	// level and the level cap the server holds for it.
+	[Fact]
+	public void CardDetailShowsTheCard()
+	{
+		World.Fresh();
+		World.Login();
+		TeamInfo.jsontext = null;	// a static an earlier test's card list may have left
+		Character_CardSelect.s_ListMode = Character_CardSelect.ListMode.LM_NORMAL;
+		OpenCardTop();
+		Assert.True(World.Until(() => Character_CardDetail.SelectIDInfo.inst != null));
+		var cell = new GameObject("cell").AddComponent<card_setting>();
+		cell.m_dataIndex = TeamInfo.s_inst.m_MemberCardList.FindIndex(c => c.ID == "9008");
+		GameObject.Find("Character_CardSelect").SendMessage("OnLongPressItem", cell.gameObject);
+		var detail = Character_CardDetail.SelectIDInfo.inst;
+		Assert.True(World.Until(() => detail.m_cardLvMax.text == "40", 300));
+		Assert.Equal("" + TeamInfo.s_inst.m_MemberCardList[cell.m_dataIndex].Level, detail.m_cardLv.text);
+		Assert.Equal("203", Character_CardDetail.SelectIDInfo.cname);
+	}
+
 	static TeamInfo.MemberCards Card(string id, string mst, int level, string date)
 	{
 		return new TeamInfo.MemberCards { ID = id, name = mst, m_pi = PersonalityInfo.Find(mst), Level = level, create_date = DateTime.Parse(date) };
@@ -104,6 +124,29 @@ public class CardTests
 		Assert.True(World.Until(() => mc.PowerUpIndex == -3, 600));
 		Assert.DoesNotContain("9006", Personas());
 		Assert.Contains("9005", Personas());
+	}
+
+	// Job 5 (exchange): a fresh visit in exchange mode → 9006 picked → exchange → OK; the server no longer holds it, the
+	// list marks it gone and the player holds the relics of its trait step (is_sel1: one of each rank) as the screen reads them.
+	[Fact]
+	public void ExchangedCardLeavesTheList()
+	{
+		World.Fresh();
+		World.Login();
+		PlayerPrefs.SetInt("isSaleOrExchage", 1);
+		OpenCardTop();
+		World.Tap("Character_Top.OnClickCardSale");
+		Assert.True(World.Until(() => GameObject.Find("CharacterCardSale") != null && Character_CardSelect.s_ListMode == Character_CardSelect.ListMode.LM_EXCHANGE));
+		Engine.Run(100);
+		var mc = TeamInfo.s_inst.m_MemberCardList.Find(c => c.ID == "9006");
+		mc.PowerUpIndex = 1;
+		GameObject.Find("CharacterCardSale").GetComponent<CharacterCardSale>().selectCount = 1;
+		World.Tap("CharacterCardSale.OnClickGoExchage");
+		Engine.Run(60);
+		World.Tap("CharacterCardSale.OnClickPowUpOK");
+		Assert.True(World.Until(() => mc.PowerUpIndex == -3, 600));
+		Assert.DoesNotContain("9006", Personas());
+		Assert.Equal(new long[] { 1, 1, 1 }, new[] { "tokusei_reric01", "tokusei_reric02", "tokusei_reric03" }.Select(i => (long)ParamWatcher.GetItemCount(i)));
 	}
 
 	// Job 4: the card top's power-up button → the power-up screen; with base 9002 and no material its execute button is
@@ -141,6 +184,32 @@ public class CardTests
 		gui.m_property.OnClickPropertyUp();
 		Assert.True(World.Until(() => list.Find(c => c.ID == "9002").TokuseiLevel == 2, 300));
 		Assert.Equal("2", GameServer.State["personas"].AsArray().First(p => (string)p["persona_id"] == "9002")["tokusei_lv"].ToString());
+
+		// The point card 9009 (master 901) as the material (pointcombine): 9002 reaches the level chosen, paid from its points;
+		// 9009 as the base (pointexchange): 9008 given, the answer raises its points by 9008's card exp.
+		var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+		var material = typeof(CharacterCardPowUpGUI).GetField("isSelectMaterialPointCard", flags);
+		list.Find(c => c.ID == "9009").PowerUpIndex = 1;
+		material.SetValue(gui, true);
+		window_powuppoint.s_powerUpAbsoluteLv = 10;
+		done = false;
+		gui.StartCoroutine((System.Collections.IEnumerator)send.Invoke(gui, new object[] { (Action)(() => done = true) }));
+		Assert.True(World.Until(() => done, 600));
+		Assert.Equal(10, list.Find(c => c.ID == "9002").Level);
+		int point = list.Find(c => c.ID == "9009").Point;
+		Assert.True(point < 2000);
+
+		list.Find(c => c.ID == "9009").PowerUpIndex = -1;
+		material.SetValue(gui, false);
+		typeof(CharacterCardPowUpGUI).GetField("isSelectMasterPointCard", flags).SetValue(gui, true);
+		gui.selectPersonaIDIndex = list.FindIndex(c => c.ID == "9009");
+		list.Find(c => c.ID == "9008").PowerUpIndex = 1;
+		gui.selectCount = 1;
+		done = false;
+		gui.StartCoroutine((System.Collections.IEnumerator)send.Invoke(gui, new object[] { (Action)(() => done = true) }));
+		Assert.True(World.Until(() => done, 600));
+		Assert.Equal(point + 300, list.Find(c => c.ID == "9009").Point);
+		Assert.DoesNotContain("9008", Personas());
 	}
 
 	// Job 3: the collection screen asks the server (persona_collection) which cards the player has met, builds its list

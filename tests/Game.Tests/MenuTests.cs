@@ -148,8 +148,15 @@ public class MenuTests
 		Assert.True(World.Until(() => Cells(ranking).Length == 10), "the first page of the 18 achievements the code builds");
 
 		ranking = RankingIn(Ranking.RankingMode.RM_RANKING);
-		// The ranking's rows stop at the player-rank badge (its prefab's sprite layout), so only the fetch is checked.
 		Assert.True(World.Until(() => TeamInfo.jsontext != null && TeamInfo.jsontext.Contains("current_mst_ranking_id")), "the ranking from the server");
+		// One row per account the server ranks, in its rank order (the row's name leads with the rank); from rank 4 the
+		// rank is shown as a number.
+		var accounts = GameServer.State["users"].AsArray().Append(GameServer.State["player"])
+			.OrderByDescending(u => long.Parse(u["rank_point"].ToJsonString())).Select(u => u["nickname"].ToString()).ToArray();
+		Assert.True(World.Until(() => ranking.m_ListGrid.GetComponentsInChildren<article_button>().Length == accounts.Length, 600), "the ranking's rows");
+		var rows = ranking.m_ListGrid.GetComponentsInChildren<article_button>().OrderBy(a => a.name).ToArray();
+		Assert.Equal(accounts, rows.Select(a => a.m_name.text));
+		Assert.Equal("4", rows[3].m_number.text);
 	}
 
 	[Fact]
