@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Boomlagoon.JSON;
 using Xunit;
 
 // The small helper classes, each read through a screen that uses it.
@@ -103,5 +104,114 @@ public class HelperClassTests
 		var log = GameServer.State["logs"].AsArray().Single();
 		Assert.Equal("crash", log["tag"].ToString());
 		Assert.Equal("System.NullReferenceException at BattleCtrl2.Update", log["text"].ToString());
+	}
+
+	// A quest battle up and running (as BattleTests reaches it), for the battle's popups, banners and skill plates.
+	static void Battle()
+	{
+		World.Fresh();
+		World.Login();
+		World.Dialogs();
+		Mission_Top2.s_selectQuest = "1001";
+		Mission_Top2.saveTabNo(Mission_Top2.selectTabNo.Chapters1);
+		Mission_FinalCheck.s_FinalCheckMode = Mission_FinalCheck.FinalCheckMode.FCM_NORMAL;
+		World.Run(EndPoints.s_inst.support_select("1001"));
+		TeamInfo.jsontext = EndPoints.s_inst.text;
+		TeamInfo.s_selectSupport = 0;
+		SceneManager.LoadScene("Mission_FinalCheck");
+		Assert.True(World.Until(() => Mission_FinalCheck.s_inst != null && Mission_FinalCheck.s_inst.m_GoBottan.isEnabled));
+		World.Tap("Mission_FinalCheck.OnClickGo");
+		Assert.True(World.Until(() => BattleUI2.s_inst != null));
+		foreach (var go in new[] { BattleUI2.s_inst.m_playerGaugePrefab, BattleUI2.s_inst.m_enemyGaugePrefab }) {
+			go.GetComponent<ATGauge>().m_alias = "time";
+		}
+		Assert.True(World.Until(() => BattleCtrl2.s_inst.IsWaveBattleRunning()));
+	}
+
+	// Frames (in seconds) until done, at most 10 s.
+	static float Seconds(Func<bool> done)
+	{
+		int frames = 0;
+		while (!done() && frames < 300) {
+			Engine.Frame();
+			frames++;
+		}
+		return frames * Engine.FrameStep;
+	}
+
+	[Fact]
+	public void RecoverPopupShowsForItsTimeAfterItsInAndGoesAfterItsOut()
+	{
+		Battle();
+		var prefab = BattleUI2.s_inst.m_recoverPrefab;
+		Tween(prefab, (int)InOut.IN, 1f).enabled = false;
+		Tween(prefab, (int)InOut.OUT, 0.5f).enabled = false;
+		PopupRoot root = BattleUI2.s_inst.CreateRecoverUI("120", BattleCtrl2.GetPlayers(true)[0], Vector3.zero);
+		var tweens = root.GetComponentsInChildren<TweenColor>(true);
+		var inTw = tweens.Single(t => t.tweenGroup == (int)InOut.IN);
+		var outTw = tweens.Single(t => t.tweenGroup == (int)InOut.OUT);
+		Assert.True(inTw.enabled);
+		Assert.Equal(BattleUI2.s_inst.m_damageRoot.transform, root.transform.parent);
+		// in 1 s, then the display time (2 s), then the out
+		Assert.InRange(Seconds(() => outTw.enabled), 2.9f, 3.2f);
+		Assert.True(root != null);
+		Assert.InRange(Seconds(() => root == null), 0.4f, 0.7f);
+	}
+
+	[Fact]
+	public void ClearBannerEndsWhenItsTweensHaveRun()
+	{
+		Battle();
+		Tween(BattleUI2.s_inst.m_questClearTelopPrefab, 0, 1f).enabled = false;
+		BattleUI2.s_inst.StartQuestFinishTelop(0);
+		// the banner's tween (1 s) restarted by In, then the 0.2 s wait
+		Assert.InRange(Seconds(() => BattleUI2.s_inst.GetQuestFinishTelopResult()), 1.1f, 1.4f);
+	}
+
+	[Fact]
+	public void SkillPlateHoldsTheScriptUntilItsTweensEnd()
+	{
+		Battle();
+		var label = ADVBattle.s_inst.skillLabel;
+		// the right plate as the scene holds it (the stand-in would lend it another object's TweenCtrl)
+		var plate = new GameObject("plateR");
+		plate.transform.SetParent(label.transform, false);
+		label.twcR = plate.AddComponent<TweenCtrl>();
+		Tween(label.twcR.gameObject, 1, 1f);
+		Tween(label.twcR.gameObject, 3, 0.5f);
+		Assert.False(ADVCmds.ExecCmd(JSONObject.Parse("{\"command\":\"dispSkillName\",\"side\":\"R\",\"name\":\"Fire\",\"info\":\"All foes\",\"wait\":true}")));
+		Assert.Equal("Fire", label.labNameR.text);
+		Assert.Equal("All foes", label.labInfoR.text);
+		Assert.InRange(Seconds(() => !ADVCore.waitFunc()), 0.9f, 1.2f);
+		Assert.Equal(1, label.twcR.curGN);
+		Assert.False(ADVCmds.ExecCmd(JSONObject.Parse("{\"command\":\"undispSkillName\",\"side\":\"R\",\"wait\":true}")));
+		Assert.InRange(Seconds(() => !ADVCore.waitFunc()), 0.4f, 0.7f);
+		Assert.Equal(3, label.twcR.curGN);
+	}
+
+	[Fact]
+	public void LevelUpNoticeHoldsTheResultUntilItHidesItself()
+	{
+		Battle();
+		// the result's level-up notice and its one anchor, as the scene holds them before the manager starts
+		var man = ADVBattle.s_inst.expResultMan;
+		var baseObj = new GameObject("base");
+		baseObj.transform.SetParent(man.levelup_root_v3.transform, false);
+		Tween(baseObj, 1, 0.5f).enabled = false;
+		Tween(baseObj, 3, 0.5f).enabled = false;
+		man.levelup_root_v3.AddComponent<ADVBtlLevelUpRootV3>().m_base = baseObj.AddComponent<TweenCtrl>();
+		man.levelup_root_v3.SetActive(true);		// a prefab asset, whose Awake has not run
+		man.pos_lvup = new[] { new GameObject("lvpos").transform };
+		typeof(ADVBtlExpResultMan).GetMethod("Awake", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(man, null);
+		var notice = man.lvups[0];
+		Assert.False(notice.gameObject.activeSelf);
+
+		man.DispLevelUp(0, true);		// as a panel's counter does when the level changes
+		Assert.True(notice.gameObject.activeSelf);
+		Assert.False(ADVCmds.ExecCmd(JSONObject.Parse("{\"command\":\"waitExp\"}")));
+		// in 0.5 s, held 1 s, out 0.5 s
+		Assert.InRange(Seconds(() => !ADVCore.waitFunc()), 1.9f, 2.2f);
+		Assert.False(notice.gameObject.activeSelf);
+		Assert.Equal(0, notice.m_base.curGN);
 	}
 }
