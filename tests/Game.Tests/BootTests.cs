@@ -65,13 +65,28 @@ public class BootTests
 			Assert.Equal("コード：6004", World.Dialog().m_title.text);
 			World.Answer(1);
 			Assert.True(World.Until(() => Ph(boot) == 24, 600));
+			// a wrong code: its search button (BtnOpe) stays off from its tap until the refusal's dialog has closed
 			var win = boot.m_firstDlg.GetComponent<window_invitationcode>();
+			var ope = win.m_search.GetComponent<BtnOpe>();
+			ope.m_autoDisable = true;
 			win.m_searchID.value = "WRONG1";
+			UICamera.Tap(win.m_search.gameObject);
 			win.OnClickCreateUser();
+			Engine.Frame();
+			Assert.False(win.m_search.enabled);
 			Assert.True(World.Until(() => World.Dialog() != null, 600));
+			Assert.False(win.m_search.enabled);
 			World.Answer(1);
 			Assert.True(World.Until(() => Ph(boot) == 24, 600));
+			Assert.True(win.m_search.enabled);
 			Assert.False(EndPoints.AccountState);
+
+			// the holder's switch (mode 1) stays apart from the screen's own and from the click's
+			ope.SetActive(false, 1);
+			ope.ReleaseAutoDisable();
+			Assert.False(win.m_search.enabled);
+			ope.SetActive(true, 1);
+			Assert.True(win.m_search.enabled);
 
 			win.m_searchID.value = "FRIEND01";
 			win.OnClickCreateUser();

@@ -104,48 +104,41 @@ public class CardTests
 		return new TeamInfo.MemberCards { ID = id, name = mst, m_pi = PersonalityInfo.Find(mst), Level = level, create_date = DateTime.Parse(date) };
 	}
 
-	// Job 5: the card top's sale button → the sale screen lists the cards → 9006 picked (as a tap on its cell leaves it)
-	// → sell → OK; the server no longer holds it and the list marks it gone.
+	// The card top's sale button → the sale screen in that mode lists the cards → 9006 picked (as a tap on its cell leaves
+	// it) → sell or exchange → OK; the list marks it gone and the server no longer holds it.
+	static void PickAndConfirm(int exchange, Character_CardSelect.ListMode mode, string go)
+	{
+		World.Fresh();
+		World.Login();
+		PlayerPrefs.SetInt("isSaleOrExchage", exchange);
+		OpenCardTop();
+		World.Tap("Character_Top.OnClickCardSale");
+		Assert.True(World.Until(() => GameObject.Find("CharacterCardSale") != null && Character_CardSelect.s_ListMode == mode));
+		Engine.Run(100);
+		var mc = TeamInfo.s_inst.m_MemberCardList.Find(c => c.ID == "9006");
+		mc.PowerUpIndex = 1;
+		GameObject.Find("CharacterCardSale").GetComponent<CharacterCardSale>().selectCount = 1;
+		World.Tap("CharacterCardSale." + go);
+		Engine.Run(60);
+		World.Tap("CharacterCardSale.OnClickPowUpOK");
+		Assert.True(World.Until(() => mc.PowerUpIndex == -3, 600));
+		Assert.DoesNotContain("9006", Personas());
+	}
+
+	// Job 5 (sale): the other cards stay.
 	[Fact]
 	public void SoldCardLeavesTheList()
 	{
-		World.Fresh();
-		World.Login();
-		OpenCardTop();
-		World.Tap("Character_Top.OnClickCardSale");
-		Assert.True(World.Until(() => GameObject.Find("CharacterCardSale") != null && Character_CardSelect.s_ListMode == Character_CardSelect.ListMode.LM_SALE));
-		Engine.Run(100);
-		var mc = TeamInfo.s_inst.m_MemberCardList.Find(c => c.ID == "9006");
-		mc.PowerUpIndex = 1;
-		GameObject.Find("CharacterCardSale").GetComponent<CharacterCardSale>().selectCount = 1;
-		World.Tap("CharacterCardSale.OnClickGoSale");
-		Engine.Run(60);
-		World.Tap("CharacterCardSale.OnClickPowUpOK");
-		Assert.True(World.Until(() => mc.PowerUpIndex == -3, 600));
-		Assert.DoesNotContain("9006", Personas());
+		PickAndConfirm(0, Character_CardSelect.ListMode.LM_SALE, "OnClickGoSale");
 		Assert.Contains("9005", Personas());
 	}
 
-	// Job 5 (exchange): a fresh visit in exchange mode → 9006 picked → exchange → OK; the server no longer holds it, the
-	// list marks it gone and the player holds the relics of its trait step (is_sel1: one of each rank) as the screen reads them.
+	// Job 5 (exchange): a fresh visit in exchange mode; the player holds the relics of its trait step (is_sel1: one of each
+	// rank) as the screen reads them.
 	[Fact]
 	public void ExchangedCardLeavesTheList()
 	{
-		World.Fresh();
-		World.Login();
-		PlayerPrefs.SetInt("isSaleOrExchage", 1);
-		OpenCardTop();
-		World.Tap("Character_Top.OnClickCardSale");
-		Assert.True(World.Until(() => GameObject.Find("CharacterCardSale") != null && Character_CardSelect.s_ListMode == Character_CardSelect.ListMode.LM_EXCHANGE));
-		Engine.Run(100);
-		var mc = TeamInfo.s_inst.m_MemberCardList.Find(c => c.ID == "9006");
-		mc.PowerUpIndex = 1;
-		GameObject.Find("CharacterCardSale").GetComponent<CharacterCardSale>().selectCount = 1;
-		World.Tap("CharacterCardSale.OnClickGoExchage");
-		Engine.Run(60);
-		World.Tap("CharacterCardSale.OnClickPowUpOK");
-		Assert.True(World.Until(() => mc.PowerUpIndex == -3, 600));
-		Assert.DoesNotContain("9006", Personas());
+		PickAndConfirm(1, Character_CardSelect.ListMode.LM_EXCHANGE, "OnClickGoExchage");
 		Assert.Equal(new long[] { 1, 1, 1 }, new[] { "tokusei_reric01", "tokusei_reric02", "tokusei_reric03" }.Select(i => (long)ParamWatcher.GetItemCount(i)));
 	}
 

@@ -52,47 +52,6 @@ public class HelperClassTests
 	}
 
 	[Fact]
-	public void BtnOpeKeepsTheSearchButtonOffUntilTheCodeIsRefused()
-	{
-		World.Fresh();
-		GameServer.RequireInviteCode = true;
-		try {
-			World.Boot();
-			World.Dialogs();
-			var boot = Loader;
-			World.Tap("BootLoader2.OnClickBG");
-			Assert.True(World.Until(() => Ph(boot) == 18, 600));
-			World.Tap("BootLoader2.OnClickNew");
-			Assert.True(World.Until(() => World.Dialog() != null, 600));
-			World.Answer(1);
-			Assert.True(World.Until(() => Ph(boot) == 24, 600));
-
-			var win = boot.m_firstDlg.GetComponent<window_invitationcode>();
-			var ope = win.m_search.GetComponent<BtnOpe>();
-			ope.m_autoDisable = true;
-			win.m_searchID.value = "WRONG1";
-			UICamera.Tap(win.m_search.gameObject);
-			win.OnClickCreateUser();
-			Engine.Frame();
-			Assert.False(win.m_search.enabled);
-			Assert.True(World.Until(() => World.Dialog() != null, 600));
-			Assert.False(win.m_search.enabled);
-			World.Answer(1);
-			Assert.True(World.Until(() => Ph(boot) == 24, 600));
-			Assert.True(win.m_search.enabled);
-
-			// the holder's switch (mode 1) stays apart from the screen's own and from the click's
-			ope.SetActive(false, 1);
-			ope.ReleaseAutoDisable();
-			Assert.False(win.m_search.enabled);
-			ope.SetActive(true, 1);
-			Assert.True(win.m_search.enabled);
-		} finally {
-			GameServer.RequireInviteCode = false;
-		}
-	}
-
-	[Fact]
 	public void CrashReportOfTheLastRunIsPostedAtBoot()
 	{
 		World.Fresh();
