@@ -97,6 +97,11 @@ public static class Scenes
 	};
 
 	// Hands the table to the engine stand-in. Classes that are not in the build yet are left out of their scene.
+	// Beyond "Path[:Class]", an entry may wire or set what the scene file holds:
+	//   "Path:UIButtonMessage>Target.Function"   the button sends Function (with itself) to the object at Target;
+	//   "Path:UIButton>Target.Method(arg)"       the button's onClick calls Target's Method, with the argument if given;
+	//   "Path.field=value"                       a serialized value (string, number, bool, enum, text asset).
+	// Target is a path of the same scene, or the name of an object already loaded (the singletons).
 	public static void Register()
 	{
 		// What the asset bundles would hold: the commu and training effect sets are data assets; an SD model (the master's
@@ -106,16 +111,81 @@ public static class Scenes
 		Engine.AddAsset("TrainingSel_FxSet", typeof(CommuSel_FxSet));
 		Engine.AddAssetPart("sd_", "SDCH_Top");
 		Engine.AddBareScript(typeof(playerrank_assets2));
+		// What the code sets when it runs, or loads from a bundle, is empty in the scene.
+		Engine.LeaveEmpty("MsgDlgCore.m_current", "FriendData.playerrank");
 		foreach (var scene in Table) {
 			string[] objs = scene[0] == "Boot" ? Boot : scene[1..];
 			var list = new System.Collections.Generic.List<(string, Type)>();
+			var sets = new System.Collections.Generic.List<string>();
 			foreach (var obj in objs) {
-				string[] parts = obj.Split(':');
+				if (obj.Contains('=') || obj.Contains('>')) sets.Add(obj);
+				if (obj.Contains('=')) continue;
+				string[] parts = obj.Split('>')[0].Split(':');
 				string cls = parts.Length > 1 ? parts[1] : parts[0].Substring(parts[0].LastIndexOf('/') + 1);
 				var t = Type.GetType(cls + ", Game") ?? Type.GetType(cls + ", Stubs");
 				if (t != null) list.Add((parts[0], t));
 			}
 			Engine.AddScene(scene[0], list.ToArray());
+			Builds.TryGetValue(scene[0], out var build);
+			Engine.AddSceneBuild(scene[0], at => {
+				foreach (var set in sets) Set(at, set);
+				build?.Invoke(at);
+			});
 		}
 	}
+
+	static void Set(Func<string, GameObject> at, string entry)
+	{
+		int eq = entry.IndexOf('=');
+		if (eq > 0) {
+			string left = entry.Substring(0, eq), value = entry.Substring(eq + 1);
+			int dot = left.LastIndexOf('.');
+			GameObject go = at(left.Substring(0, dot));
+			string name = left.Substring(dot + 1);
+			foreach (var c in go.GetComponents<Component>()) {
+				var f = c.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+				if (f == null) continue;
+				Type ft = f.FieldType;
+				f.SetValue(c, ft == typeof(TextAsset) ? new TextAsset(value.Replace("\\n", "\n")) : ft.IsEnum ? Enum.Parse(ft, value) : Convert.ChangeType(value, ft, System.Globalization.CultureInfo.InvariantCulture));
+				return;
+			}
+			throw new ArgumentException("no field " + name + " at " + entry);
+		}
+		string[] wire = entry.Split('>');
+		string[] src = wire[0].Split(':');
+		string call = wire[1], arg = null;
+		if (call.EndsWith(")")) {
+			arg = call.Substring(call.IndexOf('(') + 1).TrimEnd(')');
+			call = call.Substring(0, call.IndexOf('('));
+		}
+		int d = call.LastIndexOf('.');
+		GameObject target = at(call.Substring(0, d)), button = at(src[0]);
+		string method = call.Substring(d + 1);
+		var msg = button.GetComponent<UIButtonMessage>();
+		if (msg != null && src[1] == "UIButtonMessage") {
+			msg.target = target;
+			msg.functionName = method;
+			return;
+		}
+		foreach (var mb in target.GetComponents<MonoBehaviour>()) {
+			if (mb.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) == null) continue;
+			var list = (System.Collections.Generic.List<EventDelegate>)button.GetComponent(src[1]).GetType().GetField("onClick").GetValue(button.GetComponent(src[1]));
+			list.Add(arg == null ? new EventDelegate(mb, method) : new EventDelegate(mb, method, arg));
+			return;
+		}
+		throw new ArgumentException("no method " + method + " at " + entry);
+	}
+
+	// What a path string can't say: plain object creation and field setting, as the scene file holds it.
+	static readonly System.Collections.Generic.Dictionary<string, Action<Func<string, GameObject>>> Builds = new() {
+		// The message and error dialogs' windows (one, two and three buttons, plain and with a title, in three sizes):
+		// the prefab's buttons carry their BtnOpe.
+		["Boot"] = at => {
+			foreach (var w in at("DontDestroyOnLoadObjects").GetComponentsInChildren<MsgDlgWindow>(true)) {
+				foreach (var b in new[] { w.m_button1Base, w.m_button2Base, w.m_button3Base }) {
+					if (b != null && b.GetComponent<BtnOpe>() == null) b.gameObject.AddComponent<BtnOpe>();
+				}
+			}
+		},
+	};
 }

@@ -11,6 +11,7 @@ public class EventDelegate
 	MonoBehaviour m_target;
 	string m_methodName;
 	Callback m_callback;
+	object[] m_args = new object[0];
 
 	public EventDelegate(Callback call)
 	{
@@ -23,6 +24,12 @@ public class EventDelegate
 		m_methodName = methodName;
 	}
 
+	// As the editor sets it: a method with its arguments.
+	public EventDelegate(MonoBehaviour target, string methodName, params object[] args) : this(target, methodName)
+	{
+		m_args = args;
+	}
+
 	public bool Execute()
 	{
 		if (m_callback != null)
@@ -33,10 +40,14 @@ public class EventDelegate
 		if (m_target == null || string.IsNullOrEmpty(m_methodName)) return false;
 		for (Type t = m_target.GetType(); t != null; t = t.BaseType)
 		{
-			MethodInfo mi = t.GetMethod(m_methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-			if (mi != null)
+			foreach (MethodInfo mi in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
-				mi.Invoke(m_target, null);
+				ParameterInfo[] ps = mi.GetParameters();
+				if (mi.Name != m_methodName || ps.Length != m_args.Length) continue;
+				object[] args = new object[ps.Length];
+				for (int i = 0; i < ps.Length; i++)
+					args[i] = ps[i].ParameterType.IsEnum ? Enum.Parse(ps[i].ParameterType, m_args[i].ToString()) : Convert.ChangeType(m_args[i], ps[i].ParameterType);
+				mi.Invoke(m_target, args);
 				return true;
 			}
 		}

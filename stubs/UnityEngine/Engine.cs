@@ -62,6 +62,23 @@ namespace UnityEngine
 			AddScene(name, Array.ConvertAll(objects, o => o.type));
 		}
 
+		// What the scene file holds beyond its objects (wiring, values, nested settings): run when the scene has been made,
+		// before its objects wake, with a lookup of the objects it made by their table paths.
+		static Dictionary<string, Action<Func<string, GameObject>>> s_builds = new Dictionary<string, Action<Func<string, GameObject>>>();
+
+		public static void AddSceneBuild(string name, Action<Func<string, GameObject>> build)
+		{
+			s_builds[name] = build;
+		}
+
+		// Serialized fields ("Class.field") that the scene leaves empty: the code sets them at run time or loads them.
+		static HashSet<string> s_empty = new HashSet<string>();
+
+		public static void LeaveEmpty(params string[] fields)
+		{
+			s_empty.UnionWith(fields);
+		}
+
 		// What a missing asset holds: the data class an asset of that name is; a part that art whose name starts so holds;
 		// a script that blank art holds bare.
 		public static void AddAsset(string name, Type dataClass)
@@ -115,6 +132,8 @@ namespace UnityEngine
 			s_invokes.Clear();
 			s_scenes.Clear();
 			s_paths.Clear();
+			s_builds.Clear();
+			s_empty.Clear();
 			s_loads.Clear();
 			s_destroys.Clear();
 			s_building = false;
@@ -282,6 +301,7 @@ namespace UnityEngine
 			s_paths.TryGetValue(name, out paths);
 			List<GameObject> roots = new List<GameObject>();
 			List<Component> made = new List<Component>();
+			Dictionary<string, GameObject> byPath = new Dictionary<string, GameObject>();
 			s_building = true;
 			try
 			{
@@ -290,8 +310,10 @@ namespace UnityEngine
 					Type t = classes[i];
 					string path = paths != null ? paths[i] : t.Name;
 					GameObject go = null;
+					string prefix = null;
 					foreach (string part in path.Split('/'))
 					{
+						prefix = prefix == null ? part : prefix + "/" + part;
 						if (go == null)
 						{
 							// a root named twice holds both classes on one object
@@ -318,11 +340,15 @@ namespace UnityEngine
 							go = held.gameObject;
 						}
 						go.m_scene = go.m_isAsset ? null : name;
+						byPath[prefix] = go;
 					}
 					made.Add(NewComponent(go, t));
 				}
 				foreach (Component c in made)
 					FillFields(c, 1);
+				Action<Func<string, GameObject>> build;
+				if (s_builds.TryGetValue(name, out build))
+					build(p => byPath.TryGetValue(p, out GameObject g) ? g : GameObject.Find(p));
 			}
 			finally
 			{
@@ -336,21 +362,38 @@ namespace UnityEngine
 		}
 
 		// Gives each null serialized Component/GameObject field a new child object, as the scene would have held one.
+		// A nested serializable class (a plain [Serializable] class) is always there, as deserialized, with its own fields filled
+		// as the component's.
 		internal static void FillFields(Component c, int depth)
 		{
-			for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
+			FillFields(c, c.transform, depth, 0);
+		}
+
+		// c is a component, or a nested settings object whose parts hang under the object "at" (a child named after it).
+		static void FillFields(object c, Transform at, int depth, int nesting)
+		{
+			for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (!IsSerialized(f) || f.IsDefined(typeof(HideInInspector), true))
+					if (!IsSerialized(f) || f.IsDefined(typeof(HideInInspector), true) || s_empty.Contains(t.Name + "." + f.Name))
 						continue;
 					Type ft = f.FieldType;
+					if (ft.IsClass && ft.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(ft) && ft != typeof(string)
+						&& !ft.IsArray && !ft.IsGenericType && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+					{
+						if (f.GetValue(c) == null)
+							f.SetValue(c, Activator.CreateInstance(ft));
+						if (nesting < 3)
+							FillFields(f.GetValue(c), at == null ? null : at.Find(f.Name) ?? (HoldsParts(ft, 0) ? Child(at, f.Name) : null), depth, nesting + 1);
+						continue;
+					}
 					if (f.GetValue(c) == null)
 					{
 						// as deserialized: empty arrays, lists and strings; a component or GameObject array holds what the
 						// scene table placed under a child of its name ("Obj/field/Elem:Class"), in order
 						if (ft.IsArray)
-							f.SetValue(c, Elements(c.transform.Find(f.Name), ft.GetElementType()));
+							f.SetValue(c, Elements(at == null ? null : at.Find(f.Name), ft.GetElementType()));
 						else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
 							f.SetValue(c, Activator.CreateInstance(ft));
 						else if (ft == typeof(string))
@@ -358,7 +401,7 @@ namespace UnityEngine
 					}
 					bool isGo = ft == typeof(GameObject);
 					// deeper than three levels only the empty values: no more child objects
-					if (depth > 3 || !isGo && (!typeof(Component).IsAssignableFrom(ft) || ft.IsAbstract))
+					if (depth > 3 || at == null || !isGo && (!typeof(Component).IsAssignableFrom(ft) || ft.IsAbstract))
 						continue;
 					// a field of the component's own class (as loading_root.s_inst) is no nested copy of it: it stays empty
 					if ((f.GetValue(c) as Object) != null || ft.IsAssignableFrom(c.GetType()))
@@ -371,7 +414,7 @@ namespace UnityEngine
 						continue;
 					}
 					// a child of that name that the scene table made is the one the field holds
-					Transform held = c.transform.Find(f.Name);
+					Transform held = at.Find(f.Name);
 					if (held != null && (isGo || held.GetComponent(ft) != null))
 					{
 						f.SetValue(c, isGo ? (object)held.gameObject : held.GetComponent(ft));
@@ -380,8 +423,8 @@ namespace UnityEngine
 					// another scene's own screen, not loaded: the field stays empty until that screen hands itself on
 					if (typeof(MonoBehaviour).IsAssignableFrom(ft) && PlacedAtRoot(ft))
 						continue;
-					GameObject child = new GameObject(f.Name, c.gameObject.m_isAsset);
-					child.m_transform.SetParent(c.transform, false);
+					GameObject child = new GameObject(f.Name, at.m_gameObject.m_isAsset);
+					child.m_transform.SetParent(at, false);
 					if (isGo)
 					{
 						f.SetValue(c, child);
@@ -393,6 +436,32 @@ namespace UnityEngine
 						FillFields(nc, depth + 1);
 				}
 			}
+		}
+
+		static bool HoldsParts(Type t, int nesting)
+		{
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+			{
+				Type ft = f.FieldType;
+				if (!IsSerialized(f))
+					continue;
+				if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
+					return true;
+				if (nesting < 3 && ft.IsClass && ft != t && ft.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(ft) && HoldsParts(ft, nesting + 1))
+					return true;
+			}
+			return false;
+		}
+
+		static Transform Child(Transform at, string name)
+		{
+			Transform held = at.Find(name);
+			if (held == null)
+			{
+				held = new GameObject(name, at.m_gameObject.m_isAsset).transform;
+				held.SetParent(at, false);
+			}
+			return held;
 		}
 
 		static Array Elements(Transform held, Type t)

@@ -11,6 +11,10 @@ namespace UnityEngine
 		{
 		}
 
+		public TextAsset(string text) : this("", Encoding.UTF8.GetBytes(text))
+		{
+		}
+
 		internal TextAsset(string name, byte[] bytes)
 		{
 			m_name = name;

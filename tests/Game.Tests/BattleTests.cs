@@ -21,7 +21,6 @@ public class BattleTests
 	{
 		World.Fresh();
 		World.Login();
-		World.Dialogs();
 		Mission_Top2.s_selectQuest = quest;
 		Mission_Top2.saveTabNo(Mission_Top2.selectTabNo.Chapters1);
 		Mission_FinalCheck.s_FinalCheckMode = opponent == 0 ? Mission_FinalCheck.FinalCheckMode.FCM_NORMAL : Mission_FinalCheck.FinalCheckMode.FCM_PVP;

@@ -54,7 +54,6 @@ public class BootTests
 		GameServer.RequireInviteCode = true;
 		try {
 			World.Boot();
-			World.Dialogs();
 			var boot = Loader;
 			World.Tap("BootLoader2.OnClickBG");
 			Assert.True(World.Until(() => Ph(boot) == 18, 600));
@@ -136,7 +135,6 @@ public class BootTests
 		Engine.Reset();
 		Scenes.Register();
 		World.Boot();
-		World.Dialogs();
 		Assert.True(CrashWatch.IsCrashed());
 		World.Tap("BootLoader2.OnClickBG");
 		Assert.True(World.Until(() => World.Dialog() != null, 600));
@@ -155,7 +153,6 @@ public class BootTests
 	{
 		World.Fresh();
 		World.Login();
-		World.Dialogs();
 		string uuid = WWW.EscapeURL(UIID.create());
 		string log = OpenedUrls(() => {
 			World.Tap("BootLoader2.OnClickRegist");

@@ -70,7 +70,6 @@ public class HelperClassTests
 	{
 		World.Fresh();
 		World.Login();
-		World.Dialogs();
 		Mission_Top2.s_selectQuest = "1001";
 		Mission_Top2.saveTabNo(Mission_Top2.selectTabNo.Chapters1);
 		Mission_FinalCheck.s_FinalCheckMode = Mission_FinalCheck.FinalCheckMode.FCM_NORMAL;

@@ -52,7 +52,6 @@ public class MenuTests
 	{
 		World.Fresh();
 		World.Login();
-		World.Dialogs();
 		var top = Screen<FriendTop>("FriendTop");
 		Assert.True(World.Until(() => top.m_count1.text == "2"), "friend count from friendlist");
 		Assert.Equal("30", top.m_count2.text);
@@ -125,7 +124,6 @@ public class MenuTests
 	{
 		World.Fresh();
 		World.Login();
-		World.Dialogs();
 		var ranking = RankingIn(Ranking.RankingMode.RM_ITEMEXCHANGE);
 		Assert.True(World.Until(() => Cells(ranking).Length == 2), "one cell per privilege");
 		var eb = ranking.m_ListGrid.GetComponentsInChildren<exchange_button>()[0];
@@ -164,7 +162,6 @@ public class MenuTests
 	{
 		World.Fresh();
 		World.Login();
-		World.Dialogs();
 		var menu = Screen<MenuTop>("MenuTop2");
 		Action<string> press = name => menu.SendMessage("OnPressItem", new GameObject(name));
 		press("button_playerinformation");
@@ -218,7 +215,6 @@ public class MenuTests
 	{
 		World.Fresh();
 		World.Login();
-		World.Dialogs();
 		ShopLoader.s_ShopLoaderFrom = "MyPageV2Kicker";
 		var top = Screen<ShopTop>("ShopLoader");
 		Engine.Run(30);
@@ -275,7 +271,6 @@ public class MenuTests
 	{
 		World.Fresh();
 		World.Login();
-		World.Dialogs();
 		foreach (var (mode, title) in new[] { (Webbase.WebDisplayMode.MENUINFO, "head_news"), (Webbase.WebDisplayMode.MENUHELP, "head_help"),
 				(Webbase.WebDisplayMode.MENUPOLICY, "head_terms"), (Webbase.WebDisplayMode.MENUCREGIT, "head_credit") }) {
 			Webbase.displayMode = mode;

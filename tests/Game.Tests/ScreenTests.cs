@@ -12,7 +12,6 @@ public class ScreenTests
 		World.Fresh();
 		World.Login();
 		before?.Invoke();
-		World.Dialogs();
 		SceneLoader.s_inst.GoMyPage();
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30 && p.isGo), "my page is up");
 		return UnityEngine.Object.FindObjectOfType<MyPageV2>();
@@ -167,7 +166,6 @@ public class ScreenTests
 		GameServer.State["player"]["tutorialend"] = 0;
 		World.Login();
 		World.Run(EndPoints.s_inst.SetTutorialAdd());		// as the boot reads the tutorial state
-		World.Dialogs();
 		Assert.Equal(100, Tutorial.GetProgress().m_no);
 		SceneLoader.s_inst.GoMyPage();
 		Assert.True(World.Until(() => GameObject.Find("guideLabel(Clone)") is GameObject g && g.GetComponent<UILabel>().text == "Tutorial step 100."), "step 100's guide");

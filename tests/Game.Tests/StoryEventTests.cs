@@ -76,7 +76,6 @@ public class StoryEventTests
 	public void TrainingLeadsToItsBattle()
 	{
 		ToMyPage();
-		World.Dialogs();
 		Mission_Top2.s_selectChapter = -1;		// as a new start has them
 		TeamInfo.jsontext = null;
 		TeamInfo.s_supportjsontext = null;
@@ -159,7 +158,6 @@ public class StoryEventTests
 		Assert.True(window_changename.CheckInputWord("[ff00]"));
 		World.Fresh();
 		World.Login();
-		World.Dialogs();
 		SceneManager.LoadScene("InputComment");
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<window_inputcomment>() != null));
 		var win = UnityEngine.Object.FindObjectOfType<window_inputcomment>();

@@ -16,7 +16,6 @@ public class SupportTests
 		World.Fresh();
 		Mission_Top2.s_selectChapter = -1;		// as a new start has it
 		World.Login();
-		World.Dialogs();
 		SceneLoader.s_inst.GoMyPage();
 		Assert.True(World.Until(() => Find<MyPageV2>() is MyPageV2 p && p.ph == 30 && p.isGo), "my page is up");
 		Find<MyPageV2>().SendMessage("OnClick", new GameObject("button_duty"));
@@ -46,7 +45,6 @@ public class SupportTests
 	{
 		World.Fresh();
 		World.Login();
-		World.Dialogs();
 		Mission_Top2.s_selectQuest = "1001";
 		Mission_Top2.s_selectUseDecksCount = 0;
 		Mission_Top2.saveTabNo(tab);

@@ -47,21 +47,6 @@ public static class World
 		}
 	}
 
-	// The message and error dialogs' windows as their prefabs hold them: the engine stand-in leaves the window sets (plain
-	// serialized classes) empty and fills the shown-window field, so that window serves every size and button count.
-	public static void Dialogs()
-	{
-		foreach (MsgDlgCore core in new[] { MsgDlg.s_inst.m_core, ErrDlg.s_inst.m_core }) {
-			MsgDlgWindow w = core.m_current;
-			core.m_current = null;
-			foreach (UIButton b in new[] { w.m_button1Base, w.m_button2Base, w.m_button3Base }) {
-				if (b.GetComponent<BtnOpe>() == null) b.gameObject.AddComponent<BtnOpe>();
-			}
-			var buttons = new MsgDlgCore.ButtonSet { m_1Button = w, m_2Button = w, m_3Button = w };
-			core.m_windowS = core.m_windowM = core.m_windowL = new MsgDlgCore.WindowSet { m_simple = buttons, m_withTitle = buttons };
-		}
-	}
-
 	// The open dialog (the error dialog before the message dialog), or null.
 	public static MsgDlgWindow Dialog()
 	{
