@@ -944,11 +944,6 @@ public class ADVGacha : ADVCmds
 	/// With isDef the script queues just "end", so endAct fires without a script round trip.
 	/// Otherwise the script layer is told and must eventually issue "end".
 	/// </summary>
-	public void StartGachaScript(bool isDef, Action act)
-	{
-		StartGachaScript(isDef, null, act);
-	}
-
 	public void StartGachaScript(bool isDef, JSONObject _sheet_jsonobject, Action act)
 	{
 		endAct	= act;
@@ -967,6 +962,11 @@ public class ADVGacha : ADVCmds
 			ADVCore.JsCall(sendjo);
 			ADVCore.TOWatch(true);
 		}
+	}
+
+	public void StartGachaScript(bool isDef, Action act)
+	{
+		StartGachaScript(isDef, null, act);
 	}
 
 	/// <summary>

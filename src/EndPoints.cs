@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Text.Json;
 using UnityEngine;
 using Boomlagoon.JSON;
 
@@ -27,8 +26,6 @@ public class EndPoints : MonoBehaviour
 	public int statusCode = 0;
 	public string text = string.Empty;
 	private JSONObject m_json = null;
-
-	private static readonly JsonSerializerOptions s_jsonOpt = new JsonSerializerOptions { IncludeFields = true };
 
 	private static string MasterCachePath { get { return Path.Combine(Application.persistentDataPath, "master_cache.json"); } }
 
@@ -146,8 +143,34 @@ public class EndPoints : MonoBehaviour
 		if (v is string) return (string)v;
 		if (v is bool) return (bool)v ? "true" : "false";
 		if (v is JSONObject || v is JSONArray) return v.ToString();
-		if (v is IFormattable) return ((IFormattable)v).ToString(null, CultureInfo.InvariantCulture);
-		return JsonSerializer.Serialize(v, v.GetType(), s_jsonOpt);
+		if (v is IFormattable && !(v is Enum)) return ((IFormattable)v).ToString(null, CultureInfo.InvariantCulture);
+		return ToJson(v).ToString();
+	}
+
+	// An argument object, array or list as JSON: its public fields by name, numbers as numbers.
+	private static JSONValue ToJson(object v)
+	{
+		if (v == null) return new JSONValue(JSONValueType.Null);
+		if (v is string) return (string)v;
+		if (v is bool) return (bool)v;
+		if (v is JSONObject) return (JSONObject)v;
+		if (v is JSONArray) return (JSONArray)v;
+		if (v is Enum || v is IConvertible) return Convert.ToDouble(v, CultureInfo.InvariantCulture);
+		if (v is IDictionary) {
+			JSONObject d = new JSONObject();
+			foreach (DictionaryEntry e in (IDictionary)v) d.Add(e.Key.ToString(), ToJson(e.Value));
+			return d;
+		}
+		if (v is IEnumerable) {
+			JSONArray a = new JSONArray();
+			foreach (object e in (IEnumerable)v) a.Add(ToJson(e));
+			return a;
+		}
+		JSONObject o = new JSONObject();
+		foreach (var f in v.GetType().GetFields()) {
+			if (!f.IsStatic) o.Add(f.Name, ToJson(f.GetValue(v)));
+		}
+		return o;
 	}
 
 	private void SetDataIfOK()

@@ -25,11 +25,6 @@ public class ParamWatcher : MonoBehaviour
 		}
 	}
 
-	// Same member set as the global ParamType; kept so the nested name resolves too.
-	public class ParamType : global::ParamType
-	{
-	}
-
 	// Named by the battle code's using alias only.
 	public class ApplyTokuseiParam
 	{

@@ -502,6 +502,14 @@ public static partial class GameServer
 		return new JsonObject();
 	}
 
+	// A use takes the master's item of that type, as many as its number (what the client counts and shows); BP is
+	// recovered with the currency.
+	static void TakeUseItem(string type)
+	{
+		JsonObject mi = NeedFind(Mst("mst_item"), "type", type, 1001);
+		AddItem(Str(mi, "mst_item_id"), -Num(mi, "number"));
+	}
+
 	static JsonObject ItemUse(Dictionary<string, string> f)
 	{
 		string type = Need(f, "type");
@@ -518,15 +526,15 @@ public static partial class GameServer
 			break;
 		case "continue":
 		case "commu_shuffle":
-			AddItem("jewel", -1);
+			TakeUseItem(type);
 			break;
 		case "depot_extension":
-			AddItem("jewel", -1);
+			TakeUseItem(type);
 			Set(Player, "depot_count", Num(Player, "depot_count") + 1);
 			break;
 		case "pool_extension":
-			AddItem("jewel", -1);
-			Set(Player, "max_personas", Num(Player, "max_personas") + 10);
+			TakeUseItem(type);
+			Set(Player, "max_personas", Num(Player, "max_personas") + 5);
 			break;
 		default:
 			throw new ApiError(1001);
@@ -771,6 +779,7 @@ public static partial class GameServer
 		}
 		State["player_detail"]["battle_num"] = Num(State["player_detail"], "battle_num") + 1;
 		JsonObject r = DeckBundle();
+		r["player"]["dExp"] = result == "1" ? Num(q, "exp") : 0;
 		r["rewards"] = rewards;
 		r["bonus_rewards"] = new JsonObject();
 		r["medal_rewards"] = new JsonArray();

@@ -219,8 +219,8 @@ public class MenuTests
 		var top = Screen<ShopTop>("ShopLoader");
 		Engine.Run(30);
 		top.OnClickCoutionOK();
-		Assert.True(World.Until(() => GameServer.State["player"]["max_personas"].ToString() == "110"), "pool_extension");
-		Assert.Equal(119, Count("jewel"));
+		Assert.True(World.Until(() => GameServer.State["player"]["max_personas"].ToString() == "105"), "pool_extension");
+		Assert.Equal(2, Count("box_key"));
 		top.OnClickDONE();
 		Engine.Run(30);
 
@@ -257,13 +257,13 @@ public class MenuTests
 		Assert.True(World.Until(() => World.Dialog() != null), "the purchase error");
 		Assert.Contains("9202", World.Dialog().m_title.text);
 		World.Answer(1);
-		Assert.Equal(119, Count("jewel"));
+		Assert.Equal(120, Count("jewel"));
 
 		GameServer.Paid = true;
 		buy();
 		Assert.True(World.Until(() => shop.m_agecheck.activeSelf), "the spending-limit check");
 		shop.OnClickAgecheckYES();
-		Assert.True(World.Until(() => Count("jewel") == 129), "paid: buy_item grants the jewels");
+		Assert.True(World.Until(() => Count("jewel") == 130), "paid: buy_item grants the jewels");
 	}
 
 	[Fact]

@@ -1,3 +1,4 @@
+// Stand-in for the native music-player plug-in: asks the device which music another app is playing.
 /// <summary>
 /// Asks the device which music another app is playing; SEADMan turns its BGM off when there is
 /// some.
