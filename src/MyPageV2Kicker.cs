@@ -17,6 +17,11 @@ public class MyPageV2Kicker : MonoBehaviour
 			SEADMan.PlayBGMDirect("sounds/bgm/" + bgm);
 		}
 
+		// A crashed battle that the boot has agreed to resume goes back into the battle.
+		if (CrashWatch.jo0 != null) {
+			ResumeBattle(CrashWatch.jo0);
+			return;
+		}
 		if (!HasLoginBonus()) {
 			GoToNext();
 			return;
@@ -37,6 +42,30 @@ public class MyPageV2Kicker : MonoBehaviour
 		} else {
 			SceneLoader.s_inst.GoLoginBonus();
 		}
+	}
+
+	// jo is what Mission_FinalCheck saved when the battle started (CrashWatch.SetData0): the battle's answer, the
+	// quest, the support and the deck.
+	static void ResumeBattle(JSONObject jo)
+	{
+		JSONObject data = jo.GetObject("data");
+		ParamWatcher.SetData(data);
+		BattleInfo2.QuestInitParam param = new BattleInfo2.QuestInitParam();
+		param.m_jsonObj = data;
+		param.m_questId = jo.GetString("questId");
+		param.m_supportUserId = (int)jo.GetNumber("supportUserId");
+		param.m_tokuseiSelectId = jo.GetString("tokuseiSelectId");
+		param.m_questType = jo.GetString("questType");
+		param.m_deckNo = (int)jo.GetNumber("deckNo");
+		param.m_backToSceneName = "Mission_Top3";
+		param.m_pvpTactics = BattleInfo2.GetNpcCmdType(jo.GetString("pvpTactics"));
+		BattleInfo2.s_inst.SetQuestIdFromChapter(param);
+		BattleInfo2.s_inst.SetSelectedSupportData(jo.GetObject("support"));
+		BattleInfo2.s_inst.startTime = new System.DateTime((long)jo.GetNumber("lastaccesstime"));
+		Mission_Top2.s_selectQuest = jo.GetString("selectQuest");
+		Mission_Top2.s_selectBP = (int)jo.GetNumber("selectBP");
+		Mission_Top2.s_selectUseDecksCount = (int)jo.GetNumber("selectUseDecksCount");
+		Kickoff("BattleLoad");
 	}
 
 	static bool HasLoginBonus()

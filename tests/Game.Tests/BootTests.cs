@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 using Boomlagoon.JSON;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 // The engine stand-in is one static world, so the tests run one at a time.
@@ -115,24 +116,27 @@ public class BootTests
 		Assert.Equal(Master.GetObject("mst_chara").GetArray("masterJson").Length, ParamWatcher.mst_chara_array.masterJson.Length);
 	}
 
+	// A battle started at the final check, and the program ended in it: the next start offers to resume it, and the
+	// boot's hand-over takes the saved quest, support and deck back into the battle.
 	[Fact]
 	public void CrashedBattleIsResumedAtBoot()
 	{
 		World.Fresh();
 		World.Login();
-		// the final check before a battle keeps the battle in nkstrings and its hash on the server (Mission_FinalCheck)
-		var battle = new JSONObject();
-		battle.Add("selectQuest", "1001");
-		battle.Add("dv", CrashWatch.dv_str);
-		string hash;
-		CrashWatch.SetData0(battle, out hash);
-		var saved = new JSONObject();
-		saved.Add("crash_h0", hash);
-		World.Run(EndPoints.s_inst.save_client_data(saved));
-		PlayerPrefs.Save();
+		Mission_Top2.s_selectQuest = "1001";
+		World.Run(EndPoints.s_inst.support_select("1001"));
+		TeamInfo.jsontext = EndPoints.s_inst.text;
+		TeamInfo.s_selectSupport = 200001;
+		Mission_FinalCheck.s_FinalCheckMode = Mission_FinalCheck.FinalCheckMode.FCM_NORMAL;
+		SceneManager.LoadScene("Mission_FinalCheck");
+		Assert.True(World.Until(() => Mission_FinalCheck.s_inst != null && Mission_FinalCheck.s_inst.m_GoBottan.isEnabled), "final check is up");
+		Engine.Run(30);
+		Mission_FinalCheck.s_inst.OnClickGo();
+		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "BattleLoad"), "battle loading");
+		string hash = GameServer.State["client_data"]["crash_h0"]["value"].ToString();
 
-		// the game dies in the battle and starts again
 		Engine.Reset();
+		Mission_Top2.s_selectQuest = string.Empty;
 		Scenes.Register();
 		World.Boot();
 		Assert.True(CrashWatch.IsCrashed());
@@ -140,12 +144,13 @@ public class BootTests
 		Assert.True(World.Until(() => World.Dialog() != null, 600));
 		Assert.Equal(MsgDlg.Find("crash_recover_0").m_message, World.Dialog().m_message.text);
 		World.Answer(1);
-		UntilMyPage();
-
+		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "BattleLoad"), "back into the battle");
+		Assert.Equal("1001", BattleInfo2.s_inst.questId);
+		Assert.Equal(200001, BattleInfo2.s_inst.supportUserId);
+		Assert.Equal("1001", Mission_Top2.s_selectQuest);
 		Assert.Equal(1, (int)CrashWatch.jo0.GetNumber("cnt"));
-		string newHash = GameServer.State["client_data"]["crash_h0"]["value"].ToString();
-		Assert.NotEqual(hash, newHash);
-		Assert.Contains("\"selectQuest\":\"1001\"", PlayerPrefsEnc.GetString("nkstrings", newHash, 0, string.Empty));
+		Assert.NotEqual(hash, GameServer.State["client_data"]["crash_h0"]["value"].ToString());
+		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Battle"), "the battle");
 	}
 
 	[Fact]
