@@ -45,6 +45,7 @@ public class Mission_Top2 : MonoBehaviour
 	public UIScrollView					m_ListView;
 	public UIGrid						m_Grid;
 	public MissionSelect_chapterCell	m_chapterCell;		// row templates, held inactive
+	public MissionSelect_chapterPVPCell	m_chapterPVPCell;	// a chapter of type "pvp": its win count; it opens the PvP ranking
 	public chapter_parts				m_questCell;
 	public Mission_TopTab				m_tabChapters1;
 	public Mission_TopTab				m_tabChapters2;
@@ -112,6 +113,7 @@ public class Mission_Top2 : MonoBehaviour
 	void Awake()
 	{
 		m_chapterCell.gameObject.SetActive(false);
+		m_chapterPVPCell.gameObject.SetActive(false);
 		m_questCell.gameObject.SetActive(false);
 		foreach (Mission_TopTab tab in Tabs()) {
 			tab.m_target = gameObject;
@@ -249,6 +251,12 @@ public class Mission_Top2 : MonoBehaviour
 		m_chapters = m_list != null ? m_list.GetArray(getJSONKeyNameByTabNo(tab)) : null;
 		for (int i = 0; m_chapters != null && i < m_chapters.Length; i++) {
 			JSONObject json = m_chapters[i].Obj;
+			if (JsonUtil.GetString(json, "type", string.Empty) == "pvp") {
+				MissionSelect_chapterPVPCell pvp = AddRow(m_chapterPVPCell, "chapter" + (i + 1));
+				pvp.m_win_count.text = string.Empty + JsonUtil.GetInt(json, "win_count", 0);
+				SetButton(pvp, OpenPvp);
+				continue;
+			}
 			MissionSelect_chapterCell cell = AddRow(m_chapterCell, "chapter" + (i + 1));
 			cell.Init(json, i);
 			cell.EventTerget = gameObject;
@@ -301,6 +309,19 @@ public class Mission_Top2 : MonoBehaviour
 		if (m_isLoadEnd) {
 			ShortCutCtrl.SetMissionPh(ShortCutCtrl.MissionPh.MissionSel);
 		}
+	}
+
+	// PvP starts at the ranking of PvP, whose opponent select leads to the final check.
+	void OpenPvp()
+	{
+		if (!CanTap()) {
+			return;
+		}
+		Ranking.s_RankingID = "pvp";
+		Ranking.s_RankingFrom = "Mission_Top3";
+		Ranking.s_RankingMode = Ranking.RankingMode.RM_PVP;
+		PlayerPrefs.SetString("mv2kNext", "Ranking");
+		GoScene("MyPageV2Kicker");
 	}
 
 	void SelectQuest(chapter_parts part)
@@ -387,6 +408,17 @@ public class Mission_Top2 : MonoBehaviour
 		} else if (go.GetComponent<MissionSelect_chapterCell>() != null) {
 			OpenChapter(go.GetComponent<MissionSelect_chapterCell>().m_index);
 		}
+	}
+
+	// An event chapter's second button: the event's talks.
+	void OnClickSub(GameObject go)
+	{
+		if (!CanTap() || m_tab == selectTabNo.Chapters1 || m_tab == selectTabNo.Chapters2) {
+			return;
+		}
+		JSONObject json = m_chapters[go.GetComponent<MissionSelect_chapterCell>().m_index].Obj;
+		CommuSelCtrl3.eventNew = true;
+		SceneLoader.s_inst.GoCommuEventSelect(json, json);
 	}
 
 	// Back: from a chapter's quests to the chapter list, from there to my page.
