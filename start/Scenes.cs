@@ -30,7 +30,8 @@ public static class Scenes
 		new[] { "Boot" },
 		new[] { "MyPageV2Kicker", "MyPageV2Kicker", "ADVMPV2K" },
 		new[] { "MyPageV2", "MyPageV2", "MyPageV2/presentIcon/newicon:UISprite", "MyPageV2/presentIcon/num:UILabel", "ADVMPS2", "ADVMPS2/guideWinTwCtrl:TweenCtrl", "ADVMPS2/guideWinTwCtrl/guideBtn:UIButton", "ADVMPS2/guideWinTwCtrl/guideBtn:BtnOpe", "MainMenuMain", "StatusBar" },
-		new[] { "LoginBonus", "LIBonus", "ADVLIBonus", "LIBPanel" },
+		new[] { "LoginBonus", "LIBonus", "ADVLIBonus", "LIBPanel",
+			"ADVLIBonus/fadeCtrl:TweenCtrl", "ADVLIBonus/fadeCtrl/in:TweenColor>ADVLIBonus.CBTweenFinish", "ADVLIBonus/fadeCtrl/in.tweenGroup=1", "ADVLIBonus/fadeCtrl/out:TweenColor>ADVLIBonus.CBTweenFinish", "ADVLIBonus/fadeCtrl/out.tweenGroup=2" },
 		new[] { "Webbase", "Webbase", "Webbase/m_autojoinRoot:autojoin_root3" },
 		new[] { "MenuTop2", "MenuTop", "MenuTop/m_changename:window_changename", "MenuTop/m_changename/m_search:UIButton", "MenuTop/m_changename/m_search:BtnOpe",
 			"MenuTop/m_inputcode:window_inputcode", "MenuTop/m_inputcode/m_search:UIButton", "MenuTop/m_inputcode/m_search:BtnOpe" },
@@ -54,13 +55,23 @@ public static class Scenes
 		new[] { "BtlNext", "BtlNextSc" },
 		new[] { "SceneRelay", "SceneRelay" },
 		new[] { "CharaGet", "CharaGetCtrl" },
-		new[] { "CommuSelect3", "CommuSelCtrl3", "CommuSelCtrl3/gift_button:UIButton", "CommuSelCtrl3/gift_button:BtnElem", "CommuSelCtrl3/boost_button:UIButton", "CommuSelCtrl3/boost_button:BtnElem", "ADVComuSel",
+		new[] { "CommuSelect3", "CommuSelCtrl3", "CommuSelCtrl3/select_root/button_commu:UIButtonMessage>CommuSelCtrl3.CBButton",
+			"CommuSelCtrl3/select_root/button_gift:UIButton", "CommuSelCtrl3/select_root/button_gift:BtnElem", "CommuSelCtrl3/select_root/button_gift:UIButtonMessage>CommuSelCtrl3.CBButton",
+			"CommuSelCtrl3/select_root/button_boost:UIButton", "CommuSelCtrl3/select_root/button_boost:BtnElem", "CommuSelCtrl3/select_root/button_boost:UIButtonMessage>CommuSelCtrl3.CBButton",
+			"CommuSelCtrl3/button_back:UIButtonMessage>CommuSelCtrl3.CBButton",
+			"CommuSelCtrl3/charStat0/0:CommuSel_CS", "CommuSelCtrl3/charStat0/0/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS", "CommuSelCtrl3/charStat1/0:CommuSel_CS", "CommuSelCtrl3/charStat1/0/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS", "CommuSelCtrl3/charStat1/1:CommuSel_CS", "CommuSelCtrl3/charStat1/1/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS",
+			"CommuSelCtrl3/charStat2/0:CommuSel_CS", "CommuSelCtrl3/charStat2/0/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS", "CommuSelCtrl3/charStat2/1:CommuSel_CS", "CommuSelCtrl3/charStat2/1/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS", "CommuSelCtrl3/charStat2/2:CommuSel_CS", "CommuSelCtrl3/charStat2/2/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS",
+			"ADVComuSel", "ADVComuSel/fadeCtrl:TweenCtrl", "ADVComuSel/fadeCtrl/in:TweenColor>ADVComuSel.CBTweenFinish", "ADVComuSel/fadeCtrl/in.tweenGroup=1", "ADVComuSel/fadeCtrl/out:TweenColor>ADVComuSel.CBTweenFinish", "ADVComuSel/fadeCtrl/out.tweenGroup=2",
 			"CommuSelCtrl3/infobar_title/commu:UILabel", "CommuSelCtrl3/infobar_title/gift:UILabel", "CommuSelCtrl3/infobar_title/training:UILabel",
 			"CommuSelCtrl3/infobar_title/comment:UILabel", "CommuSelCtrl3/infobar_title/event:UILabel", "CommuSelCtrl3/infobar_title/boost:UILabel" },
 		new[] { "CommuEventSelect", "CommuEventSelCtrl" },
 		new[] { "TrainingSelect", "TrainingSelCtrl" },
 		new[] { "CommentInpSelect", "CommentSelCtrl" },
-		new[] { "CommuMain", "ADVCtrl" },
+		new[] { "CommuMain", "ADVCtrl", "ADVCtrl/fadeCtrl:TweenCtrl", "ADVCtrl/fadeCtrl/in:TweenColor>ADVCtrl.CBTweenFinish", "ADVCtrl/fadeCtrl/in.tweenGroup=1", "ADVCtrl/fadeCtrl/out:TweenColor>ADVCtrl.CBTweenFinish", "ADVCtrl/fadeCtrl/out.tweenGroup=2",
+			"ADVCtrl/nextBtn:ADVNextBtn", "ADVCtrl/nextBtn/hit:UnityEngine.BoxCollider", "ADVCtrl/nextBtn/hit:UIButtonMessage>ADVCtrl/nextBtn.CBNxtBtn",
+			"ADVCtrl/sel2Ctrl:ADVSel2Ctrl", "ADVCtrl/sel2Ctrl/selprefab:ADVSel2", "ADVCtrl/sel2Ctrl/selprefab:UnityEngine.BoxCollider",
+			"ADVCtrl/sel2Ctrl/pos1/at0:UnityEngine.Transform", "ADVCtrl/sel2Ctrl/pos2/at0:UnityEngine.Transform", "ADVCtrl/sel2Ctrl/pos2/at1:UnityEngine.Transform",
+			"ADVCtrl/sel2Ctrl/pos3/at0:UnityEngine.Transform", "ADVCtrl/sel2Ctrl/pos3/at1:UnityEngine.Transform", "ADVCtrl/sel2Ctrl/pos3/at2:UnityEngine.Transform" },
 		new[] { "CommuExTelop", "CommuExTelop" },
 		new[] { "CommuEventResult", "CommuEventResult", "CommuEventResult/event_root:BattleEventResultUI", "CommuEventResult/event_root:TweenCtrl",
 			"CommuEventResult/event_root/m_targetCountLabel:UILabel", "CommuEventResult/event_root/m_targetCountLabel:TweenCtrl",
@@ -169,7 +180,9 @@ public static class Scenes
 		}
 		foreach (var mb in target.GetComponents<MonoBehaviour>()) {
 			if (mb.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) == null) continue;
-			var list = (System.Collections.Generic.List<EventDelegate>)button.GetComponent(src[1]).GetType().GetField("onClick").GetValue(button.GetComponent(src[1]));
+			// a button's onClick, or a tween's onFinished
+			var comp = button.GetComponent(src[1]);
+			var list = (System.Collections.Generic.List<EventDelegate>)(comp.GetType().GetField("onClick") ?? comp.GetType().GetField("onFinished")).GetValue(comp);
 			list.Add(arg == null ? new EventDelegate(mb, method) : new EventDelegate(mb, method, arg));
 			return;
 		}
@@ -187,5 +200,14 @@ public static class Scenes
 				}
 			}
 		},
+		// The talk buttons sit in the choice panel, which shows once a character is picked.
+		["CommuSelect3"] = at => {
+			var sel = at("CommuSelCtrl3").GetComponent<CommuSelCtrl3>();
+			sel.gift_button = at("CommuSelCtrl3/select_root/button_gift").GetComponent<UIButton>();
+			sel.boost_button = at("CommuSelCtrl3/select_root/button_boost").GetComponent<UIButton>();
+			sel.select_root.SetActive(false);
+		},
+		// The talk finds the result screen by its root's tag.
+		["CommuEventResult"] = at => at("CommuEventResult").tag = "CommuEventResultRoot",
 	};
 }

@@ -19,18 +19,14 @@ public class StoryEventTests
 	static CommuSelCtrl3 Select()
 	{
 		Assert.True(World.Play(() => UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>() != null));
-		var sel = UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>();
-		World.CharaSlots(sel);
-		return sel;
+		return UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>();
 	}
 
 	// The talk in CommuMain: its lines, and the first answer of its choice.
 	static void Talk()
 	{
-		Assert.True(World.Play(() => UnityEngine.Object.FindObjectOfType<ADVCtrl>() != null));
-		World.AnswerSlots(UnityEngine.Object.FindObjectOfType<ADVCtrl>().sel2Ctrl);
 		Assert.True(World.Play(() => World.Cmd() == "sel2" && GameObject.Find("0") != null));
-		GameObject.Find("0").GetComponent<ADVSel2>().OnClick();
+		World.Tap("0");
 	}
 
 	// An event from the quest list: its point talk plays first and is marked read; a character's event talk pays its cost
@@ -49,9 +45,7 @@ public class StoryEventTests
 		Assert.True(World.Play(() => World.Ph(sel) == 3010 && World.Cmd() == "selChara"));
 		Assert.Contains("\"point\":0", PlayerPrefs.GetString("commuevent"));
 		// a tap on the first character's slot
-		var hit = new GameObject("hit");
-		hit.transform.parent = sel.charStat1[0].transform;
-		sel.SendMessage("CBBtnCS", hit);
+		World.Tap("charStat1/0/touch");
 		Talk();
 		sel = Select();
 		Assert.True(World.Play(() => World.Ph(sel) == 3010));
@@ -86,9 +80,7 @@ public class StoryEventTests
 		World.Tap("chapter1");
 		var sel = Select();
 		Assert.True(World.Play(() => World.Ph(sel) == 1010 && World.Cmd() == "selChara"));
-		var hit = new GameObject("hit");
-		hit.transform.parent = sel.charStat0[0].transform;
-		sel.SendMessage("CBBtnCS", hit);
+		World.Tap("charStat0/0/touch");
 		Assert.True(World.Play(() => GameObject.Find("Mission_SupportSelectSub/m_ListGrid/001") != null && !SceneLoader.s_inst.IsFadeExec()));
 		Assert.Equal("t01", Mission_Top2.s_selectQuest);
 		GameObject.Find("Mission_SupportSelectSub").SendMessage("OnPressItem", GameObject.Find("Mission_SupportSelectSub/m_ListGrid/001"));

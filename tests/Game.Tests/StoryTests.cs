@@ -36,21 +36,15 @@ public class StoryTests
 		UnityEngine.Object.FindObjectOfType<MyPageV2>().SendMessage("OnClick", new GameObject("button_commu"));
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>() != null));
 		var sel = UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>();
-		World.CharaSlots(sel);
 		Assert.True(World.Play(() => World.Ph(sel) == 10 && World.Cmd() == "selChara"));
-		// a tap on the first character's slot, then on its talk button
-		var hit = new GameObject("hit");
-		hit.transform.parent = sel.charStat1[0].transform;
-		sel.SendMessage("CBBtnCS", hit);
+		// the first of the two characters, then its talk button
+		World.Tap("charStat1/0/touch");
 		Assert.True(World.Play(() => World.Ph(sel) == 30));
-		sel.SendMessage("CBButton", new GameObject("button_commu"));
-		Assert.True(World.Play(() => UnityEngine.Object.FindObjectOfType<ADVCtrl>() != null));
-		World.AnswerSlots(UnityEngine.Object.FindObjectOfType<ADVCtrl>().sel2Ctrl);
+		World.Tap("button_commu");
 		Assert.True(World.Play(() => World.Cmd() == "sel2" && GameObject.Find("0") != null));
-		GameObject.Find("0").GetComponent<ADVSel2>().OnClick();
+		World.Tap("0");
 		Assert.True(World.Play(() => UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>() != null));
 		sel = UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>();
-		World.CharaSlots(sel);
 		Assert.True(World.Play(() => World.Ph(sel) == 10));
 		Assert.Null(GameServer.State["talk"]);
 		Assert.Equal(9, (long)GameServer.State["player_detail"]["commu_num"]);

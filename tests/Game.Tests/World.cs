@@ -93,17 +93,12 @@ public static class World
 
 	// ---- the talk screens (story tests) ----
 
-	// Runs the story as the player and the scene would: each line's next button is tapped, the fade tweens end, and the
-	// event result screen's root carries its scene's tag.
+	// Runs the story as the player would: each line's next button is tapped.
 	public static bool Play(Func<bool> done, int frames = 900)
 	{
 		return Until(() => {
-			string cmd = ADVCore.ph == 30 && ADVCmds.jsonCmd != null ? ADVCmds.jsonCmd.GetString("command") : "";
-			foreach (var a in UnityEngine.Object.FindObjectsOfType<ADVCmds>()) {
-				if (cmd.StartsWith("fade")) a.CBTweenFinish();
-				if (cmd == "text" || cmd == "dispEventResult") a.nextBtn.Click();
-			}
-			foreach (var r in UnityEngine.Object.FindObjectsOfType<CommuEventResult>()) r.gameObject.tag = "CommuEventResultRoot";
+			string cmd = Cmd();
+			if (ADVCore.ph == 30 && (cmd == "text" || cmd == "dispEventResult") && GameObject.Find("nextBtn") != null) Tap("nextBtn.Click");
 			return done();
 		}, frames);
 	}
@@ -118,49 +113,5 @@ public static class World
 	public static int Ph(object o)
 	{
 		return (int)o.GetType().GetField("ph", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).GetValue(o);
-	}
-
-	// The talk's answer buttons, as its scene holds them: the button prefab, and places for one, two and three answers.
-	public static void AnswerSlots(ADVSel2Ctrl c)
-	{
-		var btn = new GameObject("answer").AddComponent<ADVSel2>();
-		btn.label = btn.gameObject.AddComponent<UILabel>();
-		btn.tw = btn.gameObject.AddComponent<TweenCtrl>();
-		c.selprefab = btn.gameObject;
-		var pos = new Transform[3][];
-		for (int n = 0; n < 3; n++) {
-			pos[n] = new Transform[n + 1];
-			for (int i = 0; i <= n; i++) {
-				pos[n][i] = new GameObject("pos" + n + i).transform;
-			}
-		}
-		c.pos1 = pos[0];
-		c.pos2 = pos[1];
-		c.pos3 = pos[2];
-		typeof(ADVSel2Ctrl).GetField("positions", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(c, pos);
-	}
-
-	// The select screen's character slots, as its scene holds them: a layout for one, two and three characters, each with
-	// its character, enemy (training) and event parts.
-	public static void CharaSlots(CommuSelCtrl3 sel)
-	{
-		var rows = new CommuSel_CS[3][];
-		for (int n = 0; n < 3; n++) {
-			rows[n] = new CommuSel_CS[n + 1];
-			for (int i = 0; i <= n; i++) {
-				var cs = new GameObject("slot" + n + i).AddComponent<CommuSel_CS>();
-				cs.chara_status_root = new CommuSel_CS.CharaStatus { root = new GameObject("root"), fxPos = new GameObject("fx"), top = new GameObject("top"),
-					sprHeart = new GameObject("heart").AddComponent<UISprite>(), sprBar = new GameObject("bar").AddComponent<UISprite>(),
-					labLv = new GameObject("lv").AddComponent<UILabel>(), labCP = new GameObject("cp").AddComponent<UILabel>(), twcHeartFx = new GameObject("tw").AddComponent<TweenCtrl>() };
-				cs.enemy_status_root = new CommuSel_CS.EnemyStatus { root = new GameObject("root"), fxPos = new GameObject("fx"),
-					sprElement = new GameObject("element").AddComponent<UISprite>(), labBP = new GameObject("bp").AddComponent<UILabel>(), labStage = new GameObject("stage").AddComponent<UILabel>() };
-				cs.event_status_root = new CommuSel_CS.EventStatus { root = new GameObject("root"), fxPos = new GameObject("fx"), labCP = new GameObject("cp").AddComponent<UILabel>() };
-				rows[n][i] = cs;
-			}
-		}
-		sel.charStat0 = rows[0];
-		sel.charStat1 = rows[1];
-		sel.charStat2 = rows[2];
-		typeof(CommuSelCtrl3).GetField("charStats", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(sel, rows);
 	}
 }
