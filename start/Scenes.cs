@@ -50,7 +50,19 @@ public static class Scenes
 		new[] { "Battle", "BattleCtrl2", "BattleCtrl2/m_funcObj:BattleCtrl2_Main", "BattleUI2",
 			"BattleUI2/m_waveProgressPrefab:WaveProgressUI", "BattleUI2/m_waveProgressPrefab:TweenCtrl", "BattleUI2/m_charaUIPrefab:CharaUIBase2",
 			"BattleUI2/m_playerGaugePrefab:HPGauge", "BattleUI2/m_playerGaugePrefab:ATGauge", "BattleUI2/m_enemyGaugePrefab:HPGauge", "BattleUI2/m_enemyGaugePrefab:ATGauge", "BattleUI2/m_popupRootPrefab:PopupRoot", "BattleUI2/m_recoverPrefab:PopupRecover",
-			"ADVBattle", "ADVBattle:UnityEngine.Camera", "ADVBattle/retryWin:BtlRetryWindow", "BtlTouchCtrl", "BattlePVP" },
+			"BattleUI2/m_playerGaugePrefab/time:UISprite", "BattleUI2/m_enemyGaugePrefab/time:UISprite",
+			"BattleUI2/m_userPanel:BattleUserPanel2", "BattleUI2/m_userPanel:SPGauge", "BattleUI2/m_userPanel:SPGauge", "BattleUI2/m_userPanel/m_sp_bar_flashPrefab:TweenCtrl",
+			"BattleUI2/m_userPanel/sp_gauge_r:UISprite", "BattleUI2/m_userPanel/sp_gauge_r/1:UnityEngine.Transform", "BattleUI2/m_userPanel/sp_gauge_r/2:UnityEngine.Transform", "BattleUI2/m_userPanel/sp_gauge_r/3:UnityEngine.Transform", "BattleUI2/m_userPanel/sp_gauge_r/4:UnityEngine.Transform", "BattleUI2/m_userPanel/sp_gauge_r/5:UnityEngine.Transform",
+			"BattleUI2/m_userPanel/sp_gauge_l:UISprite", "BattleUI2/m_userPanel/sp_gauge_l/1:UnityEngine.Transform", "BattleUI2/m_userPanel/sp_gauge_l/2:UnityEngine.Transform", "BattleUI2/m_userPanel/sp_gauge_l/3:UnityEngine.Transform", "BattleUI2/m_userPanel/sp_gauge_l/4:UnityEngine.Transform", "BattleUI2/m_userPanel/sp_gauge_l/5:UnityEngine.Transform",
+			"BattleUI2/m_userPanel/button_pause:UIButton", "BattleUI2/m_userPanel/button_pause:BtnElem_UIButton",
+			"BattleUI2/m_pauseDlgItemsPrefab:BattlePauseDlg_Items", "BattleUI2/m_pauseDlgItemsPrefab/button_resume:UIButtonMessage>BattleUI2/m_pauseDlgItemsPrefab.OnClickYes", "BattleUI2/m_pauseDlgItemsPrefab/button_resume:BtnOpe", "BattleUI2/m_pauseDlgItemsPrefab/button_giveup:UIButtonMessage>BattleUI2/m_pauseDlgItemsPrefab.OnClickNo",
+			"BattleUI2/m_pauseDlgConfirmPrefab:BattlePauseDlg_Confirm", "BattleUI2/m_pauseDlgConfirmPrefab/button_yes:UIButtonMessage>BattleUI2/m_pauseDlgConfirmPrefab.OnClickYes", "BattleUI2/m_pauseDlgConfirmPrefab/button_yes:BtnOpe", "BattleUI2/m_pauseDlgConfirmPrefab/button_no:UIButtonMessage>BattleUI2/m_pauseDlgConfirmPrefab.OnClickNo",
+			"BattleUI2/m_relayDlgPrefab/relayDlg0:BattleRelayDlg", "BattleUI2/m_relayDlgPrefab/relayDlg0/button_continue:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg0.OnClickContinue", "BattleUI2/m_relayDlgPrefab/relayDlg0/button_retire:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg0.OnClickRetire",
+			"BattleUI2/m_relayDlgPrefab/relayDlg1:BattleRelayDlg", "BattleUI2/m_relayDlgPrefab/relayDlg1/button_bp:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg1.OnClickBpSelect", "BattleUI2/m_relayDlgPrefab/relayDlg1/button_retire:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg1.OnClickRetire",
+			"BattleUI2/m_relayDlgPrefab/relayDlg2:BattleRelayDlg", "BattleUI2/m_relayDlgPrefab/relayDlg2/button_continue:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg2.OnClickContinue", "BattleUI2/m_relayDlgPrefab/relayDlg2/button_retire:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg2.OnClickRetire",
+			"BattleUI2/m_relayDlgPrefab/relayDlg3:BattleRelayDlg", "BattleUI2/m_relayDlgPrefab/relayDlg3/button_bp:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg3.OnClickBpSelect", "BattleUI2/m_relayDlgPrefab/relayDlg3/button_retire:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg3.OnClickRetire",
+			"BattleCtrl2/m_sdCharaPrefab/touch:UnityEngine.CapsuleCollider",
+			"ADVBattle", "ADVBattle:UnityEngine.Camera", "ADVBattle/retryWin:BtlRetryWindow", "BtlTouchCtrl", "BtlTouchCtrl:SwipeDetector", "BattlePVP" },
 		new[] { "BattleResult", "_ResultCtrl:BattleResultCtrl" },
 		new[] { "BtlNext", "BtlNextSc" },
 		new[] { "SceneRelay", "SceneRelay" },
@@ -123,7 +135,7 @@ public static class Scenes
 		Engine.AddAssetPart("sd_", "SDCH_Top");
 		Engine.AddBareScript(typeof(playerrank_assets2));
 		// What the code sets when it runs, or loads from a bundle, is empty in the scene.
-		Engine.LeaveEmpty("MsgDlgCore.m_current", "FriendData.playerrank");
+		Engine.LeaveEmpty("MsgDlgCore.m_current", "FriendData.playerrank", "BattleUserPanel2.m_spR", "BattleUserPanel2.m_spL");
 		foreach (var scene in Table) {
 			string[] objs = scene[0] == "Boot" ? Boot : scene[1..];
 			var list = new System.Collections.Generic.List<(string, Type)>();
@@ -206,6 +218,26 @@ public static class Scenes
 			sel.gift_button = at("CommuSelCtrl3/select_root/button_gift").GetComponent<UIButton>();
 			sel.boost_button = at("CommuSelCtrl3/select_root/button_boost").GetComponent<UIButton>();
 			sel.select_root.SetActive(false);
+		},
+		// The gauges: the active-time bar beside each HP bar; the user panel's two SP gauges (this side's, the other's), each
+		// with its bar and five segment places; the pause button. The relay dialogs are templates the battle copies.
+		["Battle"] = at => {
+			foreach (string g in new[] { "BattleUI2/m_playerGaugePrefab", "BattleUI2/m_enemyGaugePrefab" }) {
+				var time = at(g).GetComponent<ATGauge>();
+				time.m_alias = "time";
+				time.m_gauge = at(g + "/time").GetComponent<UISprite>();
+			}
+			var panel = at("BattleUI2/m_userPanel").GetComponent<BattleUserPanel2>();
+			var sp = panel.GetComponents<SPGauge>();
+			for (int i = 0; i < 2; i++) {
+				var bar = at("BattleUI2/m_userPanel/sp_gauge_" + "rl"[i]);
+				sp[i].m_alias = bar.name;
+				sp[i].m_gauge = bar.GetComponent<UISprite>();
+				sp[i].m_gaugePosition = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<Transform>(bar.transform), t => t.gameObject));
+				sp[i].m_sp_bar_flashPrefab = sp[0].m_sp_bar_flashPrefab;
+			}
+			panel.m_pauseButtonObj = at("BattleUI2/m_userPanel/button_pause");
+			at("BattleUI2/m_relayDlgPrefab").SetActive(false);
 		},
 		// The talk finds the result screen by its root's tag.
 		["CommuEventResult"] = at => at("CommuEventResult").tag = "CommuEventResultRoot",

@@ -16,7 +16,7 @@ public class BattleTests
 		return (long)n;
 	}
 
-	// From the final check of a quest (its support chosen) to the battle scene; the gauge prefabs hold the active-time bar.
+	// From the final check of a quest (its support chosen) to the battle scene.
 	static void StartBattle(string quest, int opponent = 0, BattleInfo2.NPCCmd tactics = BattleInfo2.NPCCmd.Manual)
 	{
 		World.Fresh();
@@ -32,9 +32,6 @@ public class BattleTests
 		Assert.True(World.Until(() => Mission_FinalCheck.s_inst != null && Mission_FinalCheck.s_inst.m_GoBottan.isEnabled), "final check is up");
 		World.Tap("Mission_FinalCheck.OnClickGo");
 		Assert.True(World.Until(() => BattleUI2.s_inst != null), "battle scene");
-		foreach (var go in new[] { BattleUI2.s_inst.m_playerGaugePrefab, BattleUI2.s_inst.m_enemyGaugePrefab }) {
-			go.GetComponent<ATGauge>().m_alias = "time";
-		}
 	}
 
 	// Taps each ready character of the party (its special once the SP gauge holds one bar) until done.
@@ -169,14 +166,12 @@ public class BattleTests
 	public void RelayBattleGoesOnToItsNextStage()
 	{
 		StartBattle("r001");
-		// the four relay dialogs the battle scene holds (2: one next stage, BP enough)
-		BattleUI2.s_inst.m_relayDlgPrefab = Enumerable.Range(0, 4).Select(i => new GameObject("relayDlg" + i).AddComponent<BattleRelayDlg>().gameObject).ToArray();
 		Assert.True(BattleInfo2.s_inst.isRelay);
 		string first = BattleInfo2.s_inst.questInfo.battle_id;
 		long bp = Num("player.bp");
 		Assert.True(Fight(() => GameObject.Find("relayDlg2(Clone)") != null), "the stage is won and the relay dialog offers the next stage");
 		Assert.Equal("5", GameServer.State["battle"]["killenemies"][0].ToString());
-		World.Tap("relayDlg2(Clone).OnClickContinue");
+		World.Tap("relayDlg2(Clone)/button_continue");
 		Assert.True(World.Until(() => BattleInfo2.s_inst.questInfo.battle_id != first && BattleCtrl2.s_inst.IsWaveBattleRunning()), "the next stage starts");
 		Assert.Equal("r002", GameServer.State["battle"]["quest_id"].ToString());
 		Assert.Equal(bp - 1, Num("player.bp"));

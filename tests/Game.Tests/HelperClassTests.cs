@@ -80,9 +80,6 @@ public class HelperClassTests
 		Assert.True(World.Until(() => Mission_FinalCheck.s_inst != null && Mission_FinalCheck.s_inst.m_GoBottan.isEnabled));
 		World.Tap("Mission_FinalCheck.OnClickGo");
 		Assert.True(World.Until(() => BattleUI2.s_inst != null));
-		foreach (var go in new[] { BattleUI2.s_inst.m_playerGaugePrefab, BattleUI2.s_inst.m_enemyGaugePrefab }) {
-			go.GetComponent<ATGauge>().m_alias = "time";
-		}
 		Assert.True(World.Until(() => BattleCtrl2.s_inst.IsWaveBattleRunning()));
 	}
 

@@ -92,9 +92,6 @@ public class StoryEventTests
 		// the battle won (its play belongs to the battle's tests): the result reports it with trainingwin
 		long exp = (long)GameServer.State["player"]["exp"];
 		Assert.True(World.Until(() => BattleCtrl2.s_inst != null && BattleUI2.s_inst != null));
-		foreach (var go in new[] { BattleUI2.s_inst.m_playerGaugePrefab, BattleUI2.s_inst.m_enemyGaugePrefab }) {
-			go.GetComponent<ATGauge>().m_alias = "time";
-		}
 		Assert.True(World.Until(() => BattleCtrl2.s_inst.IsWaveBattleRunning()));
 		BattleCtrl2.s_inst.BattleEnd(BattleCtrl2.Result.ForceWin);
 		Assert.True(World.Until(() => GameServer.State["battle"] == null));
