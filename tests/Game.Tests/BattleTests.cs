@@ -88,6 +88,25 @@ public class BattleTests
 		Assert.Null(GameServer.State["battle"]);
 	}
 
+	// The pause button's dialog: give up, confirmed; the battle ends as given up and goes back to the quest list.
+	[Fact]
+	public void QuestBattleGivenUpFromPause()
+	{
+		StartBattle("1001");
+		long battles = Num("player_detail.battle_num"), exp = Num("player.exp");
+		Assert.True(World.Until(() => BattleCtrl2.s_inst.IsWaveBattleRunning()));
+		World.Tap("button_pause");
+		Assert.True(World.Until(() => GameObject.Find("button_giveup") != null, 60), "the pause dialog opens");
+		Engine.Run(20);
+		World.Tap("button_giveup");
+		Engine.Run(30);
+		World.Tap("button_yes");
+		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Mission_Top3"), "back to the quest list");
+		Assert.Equal(battles + 1, Num("player_detail.battle_num"));
+		Assert.Equal(exp, Num("player.exp"));
+		Assert.Null(GameServer.State["battle"]);
+	}
+
 	// The damage formula with and against elements, at a fixed roll: (attack + power × 100 − defense / 2) × element, at least 1.
 	[Fact]
 	public void DamageFollowsAttackDefenseAndElements()
