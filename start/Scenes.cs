@@ -30,7 +30,8 @@ public static class Scenes
 		new[] { "Boot" },
 		new[] { "MyPageV2Kicker", "MyPageV2Kicker", "ADVMPV2K" },
 		new[] { "MyPageV2", "MyPageV2", "MyPageV2/presentIcon/newicon:UISprite", "MyPageV2/presentIcon/num:UILabel", "ADVMPS2", "ADVMPS2/guideWinTwCtrl:TweenCtrl", "ADVMPS2/guideWinTwCtrl/guideBtn:UIButton", "ADVMPS2/guideWinTwCtrl/guideBtn:BtnOpe", "MainMenuMain", "StatusBar" },
-		new[] { "LoginBonus", "LIBonus", "ADVLIBonus", "LIBPanel" },
+		new[] { "LoginBonus", "LIBonus", "ADVLIBonus", "LIBPanel",
+			"ADVLIBonus/fadeCtrl:TweenCtrl", "ADVLIBonus/fadeCtrl/in:TweenColor>ADVLIBonus.CBTweenFinish", "ADVLIBonus/fadeCtrl/in.tweenGroup=1", "ADVLIBonus/fadeCtrl/out:TweenColor>ADVLIBonus.CBTweenFinish", "ADVLIBonus/fadeCtrl/out.tweenGroup=2" },
 		new[] { "Webbase", "Webbase", "Webbase/m_autojoinRoot:autojoin_root3" },
 		new[] { "MenuTop2", "MenuTop", "MenuTop/m_changename:window_changename", "MenuTop/m_changename/m_search:UIButton", "MenuTop/m_changename/m_search:BtnOpe",
 			"MenuTop/m_inputcode:window_inputcode", "MenuTop/m_inputcode/m_search:UIButton", "MenuTop/m_inputcode/m_search:BtnOpe" },
@@ -49,18 +50,40 @@ public static class Scenes
 		new[] { "Battle", "BattleCtrl2", "BattleCtrl2/m_funcObj:BattleCtrl2_Main", "BattleUI2",
 			"BattleUI2/m_waveProgressPrefab:WaveProgressUI", "BattleUI2/m_waveProgressPrefab:TweenCtrl", "BattleUI2/m_charaUIPrefab:CharaUIBase2",
 			"BattleUI2/m_playerGaugePrefab:HPGauge", "BattleUI2/m_playerGaugePrefab:ATGauge", "BattleUI2/m_enemyGaugePrefab:HPGauge", "BattleUI2/m_enemyGaugePrefab:ATGauge", "BattleUI2/m_popupRootPrefab:PopupRoot", "BattleUI2/m_recoverPrefab:PopupRecover",
-			"ADVBattle", "ADVBattle:UnityEngine.Camera", "ADVBattle/retryWin:BtlRetryWindow", "BtlTouchCtrl", "BattlePVP" },
+			"BattleUI2/m_playerGaugePrefab/time:UISprite", "BattleUI2/m_enemyGaugePrefab/time:UISprite",
+			"BattleUI2/m_userPanel:BattleUserPanel2", "BattleUI2/m_userPanel:SPGauge", "BattleUI2/m_userPanel:SPGauge", "BattleUI2/m_userPanel/m_sp_bar_flashPrefab:TweenCtrl",
+			"BattleUI2/m_userPanel/sp_gauge_r:UISprite", "BattleUI2/m_userPanel/sp_gauge_r/1:UnityEngine.Transform", "BattleUI2/m_userPanel/sp_gauge_r/2:UnityEngine.Transform", "BattleUI2/m_userPanel/sp_gauge_r/3:UnityEngine.Transform", "BattleUI2/m_userPanel/sp_gauge_r/4:UnityEngine.Transform", "BattleUI2/m_userPanel/sp_gauge_r/5:UnityEngine.Transform",
+			"BattleUI2/m_userPanel/sp_gauge_l:UISprite", "BattleUI2/m_userPanel/sp_gauge_l/1:UnityEngine.Transform", "BattleUI2/m_userPanel/sp_gauge_l/2:UnityEngine.Transform", "BattleUI2/m_userPanel/sp_gauge_l/3:UnityEngine.Transform", "BattleUI2/m_userPanel/sp_gauge_l/4:UnityEngine.Transform", "BattleUI2/m_userPanel/sp_gauge_l/5:UnityEngine.Transform",
+			"BattleUI2/m_userPanel/button_pause:UIButton", "BattleUI2/m_userPanel/button_pause:BtnElem_UIButton",
+			"BattleUI2/m_pauseDlgItemsPrefab:BattlePauseDlg_Items", "BattleUI2/m_pauseDlgItemsPrefab/button_resume:UIButtonMessage>BattleUI2/m_pauseDlgItemsPrefab.OnClickYes", "BattleUI2/m_pauseDlgItemsPrefab/button_resume:BtnOpe", "BattleUI2/m_pauseDlgItemsPrefab/button_giveup:UIButtonMessage>BattleUI2/m_pauseDlgItemsPrefab.OnClickNo",
+			"BattleUI2/m_pauseDlgConfirmPrefab:BattlePauseDlg_Confirm", "BattleUI2/m_pauseDlgConfirmPrefab/button_yes:UIButtonMessage>BattleUI2/m_pauseDlgConfirmPrefab.OnClickYes", "BattleUI2/m_pauseDlgConfirmPrefab/button_yes:BtnOpe", "BattleUI2/m_pauseDlgConfirmPrefab/button_no:UIButtonMessage>BattleUI2/m_pauseDlgConfirmPrefab.OnClickNo",
+			"BattleUI2/m_relayDlgPrefab/relayDlg0:BattleRelayDlg", "BattleUI2/m_relayDlgPrefab/relayDlg0/button_continue:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg0.OnClickContinue", "BattleUI2/m_relayDlgPrefab/relayDlg0/button_retire:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg0.OnClickRetire",
+			"BattleUI2/m_relayDlgPrefab/relayDlg1:BattleRelayDlg", "BattleUI2/m_relayDlgPrefab/relayDlg1/button_bp:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg1.OnClickBpSelect", "BattleUI2/m_relayDlgPrefab/relayDlg1/button_retire:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg1.OnClickRetire",
+			"BattleUI2/m_relayDlgPrefab/relayDlg2:BattleRelayDlg", "BattleUI2/m_relayDlgPrefab/relayDlg2/button_continue:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg2.OnClickContinue", "BattleUI2/m_relayDlgPrefab/relayDlg2/button_retire:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg2.OnClickRetire",
+			"BattleUI2/m_relayDlgPrefab/relayDlg3:BattleRelayDlg", "BattleUI2/m_relayDlgPrefab/relayDlg3/button_bp:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg3.OnClickBpSelect", "BattleUI2/m_relayDlgPrefab/relayDlg3/button_retire:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg3.OnClickRetire",
+			"BattleCtrl2/m_sdCharaPrefab/touch:UnityEngine.CapsuleCollider",
+			"ADVBattle", "ADVBattle:UnityEngine.Camera", "ADVBattle/retryWin:BtlRetryWindow", "BtlTouchCtrl", "BtlTouchCtrl:SwipeDetector", "BattlePVP" },
 		new[] { "BattleResult", "_ResultCtrl:BattleResultCtrl" },
 		new[] { "BtlNext", "BtlNextSc" },
 		new[] { "SceneRelay", "SceneRelay" },
 		new[] { "CharaGet", "CharaGetCtrl" },
-		new[] { "CommuSelect3", "CommuSelCtrl3", "CommuSelCtrl3/gift_button:UIButton", "CommuSelCtrl3/gift_button:BtnElem", "CommuSelCtrl3/boost_button:UIButton", "CommuSelCtrl3/boost_button:BtnElem", "ADVComuSel",
+		new[] { "CommuSelect3", "CommuSelCtrl3", "CommuSelCtrl3/select_root/button_commu:UIButtonMessage>CommuSelCtrl3.CBButton",
+			"CommuSelCtrl3/select_root/button_gift:UIButton", "CommuSelCtrl3/select_root/button_gift:BtnElem", "CommuSelCtrl3/select_root/button_gift:UIButtonMessage>CommuSelCtrl3.CBButton",
+			"CommuSelCtrl3/select_root/button_boost:UIButton", "CommuSelCtrl3/select_root/button_boost:BtnElem", "CommuSelCtrl3/select_root/button_boost:UIButtonMessage>CommuSelCtrl3.CBButton",
+			"CommuSelCtrl3/button_back:UIButtonMessage>CommuSelCtrl3.CBButton",
+			"CommuSelCtrl3/charStat0/0:CommuSel_CS", "CommuSelCtrl3/charStat0/0/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS", "CommuSelCtrl3/charStat1/0:CommuSel_CS", "CommuSelCtrl3/charStat1/0/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS", "CommuSelCtrl3/charStat1/1:CommuSel_CS", "CommuSelCtrl3/charStat1/1/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS",
+			"CommuSelCtrl3/charStat2/0:CommuSel_CS", "CommuSelCtrl3/charStat2/0/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS", "CommuSelCtrl3/charStat2/1:CommuSel_CS", "CommuSelCtrl3/charStat2/1/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS", "CommuSelCtrl3/charStat2/2:CommuSel_CS", "CommuSelCtrl3/charStat2/2/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS",
+			"ADVComuSel", "ADVComuSel/fadeCtrl:TweenCtrl", "ADVComuSel/fadeCtrl/in:TweenColor>ADVComuSel.CBTweenFinish", "ADVComuSel/fadeCtrl/in.tweenGroup=1", "ADVComuSel/fadeCtrl/out:TweenColor>ADVComuSel.CBTweenFinish", "ADVComuSel/fadeCtrl/out.tweenGroup=2",
 			"CommuSelCtrl3/infobar_title/commu:UILabel", "CommuSelCtrl3/infobar_title/gift:UILabel", "CommuSelCtrl3/infobar_title/training:UILabel",
 			"CommuSelCtrl3/infobar_title/comment:UILabel", "CommuSelCtrl3/infobar_title/event:UILabel", "CommuSelCtrl3/infobar_title/boost:UILabel" },
 		new[] { "CommuEventSelect", "CommuEventSelCtrl" },
 		new[] { "TrainingSelect", "TrainingSelCtrl" },
 		new[] { "CommentInpSelect", "CommentSelCtrl" },
-		new[] { "CommuMain", "ADVCtrl" },
+		new[] { "CommuMain", "ADVCtrl", "ADVCtrl/fadeCtrl:TweenCtrl", "ADVCtrl/fadeCtrl/in:TweenColor>ADVCtrl.CBTweenFinish", "ADVCtrl/fadeCtrl/in.tweenGroup=1", "ADVCtrl/fadeCtrl/out:TweenColor>ADVCtrl.CBTweenFinish", "ADVCtrl/fadeCtrl/out.tweenGroup=2",
+			"ADVCtrl/nextBtn:ADVNextBtn", "ADVCtrl/nextBtn/hit:UnityEngine.BoxCollider", "ADVCtrl/nextBtn/hit:UIButtonMessage>ADVCtrl/nextBtn.CBNxtBtn",
+			"ADVCtrl/sel2Ctrl:ADVSel2Ctrl", "ADVCtrl/sel2Ctrl/selprefab:ADVSel2", "ADVCtrl/sel2Ctrl/selprefab:UnityEngine.BoxCollider",
+			"ADVCtrl/sel2Ctrl/pos1/at0:UnityEngine.Transform", "ADVCtrl/sel2Ctrl/pos2/at0:UnityEngine.Transform", "ADVCtrl/sel2Ctrl/pos2/at1:UnityEngine.Transform",
+			"ADVCtrl/sel2Ctrl/pos3/at0:UnityEngine.Transform", "ADVCtrl/sel2Ctrl/pos3/at1:UnityEngine.Transform", "ADVCtrl/sel2Ctrl/pos3/at2:UnityEngine.Transform" },
 		new[] { "CommuExTelop", "CommuExTelop" },
 		new[] { "CommuEventResult", "CommuEventResult", "CommuEventResult/event_root:BattleEventResultUI", "CommuEventResult/event_root:TweenCtrl",
 			"CommuEventResult/event_root/m_targetCountLabel:UILabel", "CommuEventResult/event_root/m_targetCountLabel:TweenCtrl",
@@ -112,7 +135,7 @@ public static class Scenes
 		Engine.AddAssetPart("sd_", "SDCH_Top");
 		Engine.AddBareScript(typeof(playerrank_assets2));
 		// What the code sets when it runs, or loads from a bundle, is empty in the scene.
-		Engine.LeaveEmpty("MsgDlgCore.m_current", "FriendData.playerrank");
+		Engine.LeaveEmpty("MsgDlgCore.m_current", "FriendData.playerrank", "BattleUserPanel2.m_spR", "BattleUserPanel2.m_spL");
 		foreach (var scene in Table) {
 			string[] objs = scene[0] == "Boot" ? Boot : scene[1..];
 			var list = new System.Collections.Generic.List<(string, Type)>();
@@ -169,7 +192,9 @@ public static class Scenes
 		}
 		foreach (var mb in target.GetComponents<MonoBehaviour>()) {
 			if (mb.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) == null) continue;
-			var list = (System.Collections.Generic.List<EventDelegate>)button.GetComponent(src[1]).GetType().GetField("onClick").GetValue(button.GetComponent(src[1]));
+			// a button's onClick, or a tween's onFinished
+			var comp = button.GetComponent(src[1]);
+			var list = (System.Collections.Generic.List<EventDelegate>)(comp.GetType().GetField("onClick") ?? comp.GetType().GetField("onFinished")).GetValue(comp);
 			list.Add(arg == null ? new EventDelegate(mb, method) : new EventDelegate(mb, method, arg));
 			return;
 		}
@@ -187,5 +212,34 @@ public static class Scenes
 				}
 			}
 		},
+		// The talk buttons sit in the choice panel, which shows once a character is picked.
+		["CommuSelect3"] = at => {
+			var sel = at("CommuSelCtrl3").GetComponent<CommuSelCtrl3>();
+			sel.gift_button = at("CommuSelCtrl3/select_root/button_gift").GetComponent<UIButton>();
+			sel.boost_button = at("CommuSelCtrl3/select_root/button_boost").GetComponent<UIButton>();
+			sel.select_root.SetActive(false);
+		},
+		// The gauges: the active-time bar beside each HP bar; the user panel's two SP gauges (this side's, the other's), each
+		// with its bar and five segment places; the pause button. The relay dialogs are templates the battle copies.
+		["Battle"] = at => {
+			foreach (string g in new[] { "BattleUI2/m_playerGaugePrefab", "BattleUI2/m_enemyGaugePrefab" }) {
+				var time = at(g).GetComponent<ATGauge>();
+				time.m_alias = "time";
+				time.m_gauge = at(g + "/time").GetComponent<UISprite>();
+			}
+			var panel = at("BattleUI2/m_userPanel").GetComponent<BattleUserPanel2>();
+			var sp = panel.GetComponents<SPGauge>();
+			for (int i = 0; i < 2; i++) {
+				var bar = at("BattleUI2/m_userPanel/sp_gauge_" + "rl"[i]);
+				sp[i].m_alias = bar.name;
+				sp[i].m_gauge = bar.GetComponent<UISprite>();
+				sp[i].m_gaugePosition = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<Transform>(bar.transform), t => t.gameObject));
+				sp[i].m_sp_bar_flashPrefab = sp[0].m_sp_bar_flashPrefab;
+			}
+			panel.m_pauseButtonObj = at("BattleUI2/m_userPanel/button_pause");
+			at("BattleUI2/m_relayDlgPrefab").SetActive(false);
+		},
+		// The talk finds the result screen by its root's tag.
+		["CommuEventResult"] = at => at("CommuEventResult").tag = "CommuEventResultRoot",
 	};
 }
