@@ -1,5 +1,6 @@
 // The scene table that Unity's build settings and scene files would give: each scene's name and the objects it holds.
 using System;
+using System.Linq;
 using UnityEngine;
 
 public static class Scenes
@@ -42,9 +43,14 @@ public static class Scenes
 		new[] { "Mission_Top3", "Mission_Top2" },
 		new[] { "Mission_SupportSelect", "Mission_SupportSelectSub:Mission_SupportSelect2", "ADVStd",
 			"Mission_SupportSelectSub/m_ListGrid:UIGrid", "Mission_SupportSelectSub/m_ListGrid:UICenterOnChildEx", "Mission_SupportSelectSub/m_ListCellPrefab:chararoot",
-			"Mission_SupportSelectSub/m_ListCellPrefab/m_cardBase:Card", "Mission_SupportSelectSub/m_ListCellPrefab/m_cardBase/m_speed:CardNum", "Mission_SupportSelectSub/m_ListCellPrefab/m_cardBase/m_level:CardNum", "Mission_SupportSelectSub/m_ListCellPrefab/m_cardBase/m_power:CardNum" },
+			"Mission_SupportSelectSub/m_ListCellPrefab/m_cardBase:Card", "Mission_SupportSelectSub/m_ListCellPrefab/m_cardBase/m_speed:CardNum", "Mission_SupportSelectSub/m_ListCellPrefab/m_cardBase/m_level:CardNum", "Mission_SupportSelectSub/m_ListCellPrefab/m_cardBase/m_power:CardNum",
+			"Mission_SupportSelectSub/m_ListCellPrefab.isPushEnable=true", "Mission_SupportSelectSub/button_return:UIButton>Mission_SupportSelectSub.OnClickReturn",
+			"Mission_SupportSelectSub/m_decknumber:decknumber_status", "Mission_SupportSelectSub/m_decknumber.m_methodName=OnClickAutoSet", "Mission_SupportSelectSub/m_decknumber/button_autoset:UIButton>Mission_SupportSelectSub/m_decknumber.OnClickAutoSet",
+			"Mission_SupportSelectSub/m_freindAllagreement:freind_allagreement", "Mission_SupportSelectSub/m_freindAllagreement.m_methodName=OnClickAllAgreement", "Mission_SupportSelectSub/m_freindAllagreement/m_agreementButton:UIButton>Mission_SupportSelectSub/m_freindAllagreement.OnClickAllAgreement" },
 		new[] { "Pvp_EnemySelect", "Mission_enemySelect:Mission_SupportSelect2" },
-		new[] { "Mission_FinalCheck", "Mission_FinalCheck", "ADVStd" },
+		new[] { "Mission_FinalCheck", "Mission_FinalCheck", "ADVStd", "Mission_FinalCheck/m_GoBottan:UIButton>Mission_FinalCheck.OnClickGo", "Mission_FinalCheck/m_Tactics:UIButton>Mission_FinalCheck.OnClickTactics",
+			"Mission_FinalCheck/arrowL:UIButton>Mission_FinalCheck.OnClickDeckUp", "Mission_FinalCheck/arrowR:UIButton>Mission_FinalCheck.OnClickDeckDown",
+			"Mission_FinalCheck/button_deck:UIButton>Mission_FinalCheck.OnClickGoDeck", "Mission_FinalCheck/button_return:UIButton>Mission_FinalCheck.OnClickReturn" },
 		new[] { "BattleLoad", "BattleLoader2" },
 		new[] { "Battle", "BattleCtrl2", "BattleCtrl2/m_funcObj:BattleCtrl2_Main", "BattleUI2",
 			"BattleUI2/m_waveProgressPrefab:WaveProgressUI", "BattleUI2/m_waveProgressPrefab:TweenCtrl", "BattleUI2/m_charaUIPrefab:CharaUIBase2",
@@ -70,19 +76,37 @@ public static class Scenes
 			"CommuEventResult/event_root/m_itemPrefab/m_countLabel/point:UILabel", "CommuEventResult/event_root/m_itemPrefab/m_countLabel/chance:UILabel" },
 		new[] { "InputComment", "InputComment", "window_inputcomment", "window_inputcomment/m_search:UIButton", "window_inputcomment/m_search:BtnOpe" },
 		new[] { "Changename", "Changename", "window_changename" },
-		new[] { "Character_Top", "Character_Top", "ADVStd" },
+		new[] { "Character_Top", "Character_Top", "ADVStd", "Character_Top/button_return:UIButton>Character_Top.OnClickReturn",
+			"Character_Top/m_deckGameObjects/button_member:UIButton>Character_Top.OnClickMenberSelset", "Character_Top/m_deckGameObjects/button_powerup:UIButton>Character_Top.OnClickCardCat",
+			"Character_Top/m_deckGameObjects/button_sale:UIButton>Character_Top.OnClickCardSale", "Character_Top/m_deckGameObjects/button_cadedit:UIButton>Character_Top.OnClickCADEdit",
+			"Character_Top/m_deckGameObjects/button_tokusei:UIButton>Character_Top.OnClickCardPropertyUp",
+			"Character_Top/m_depotIn:UIButton>Character_Top.OnClickCardDepotIn", "Character_Top/m_depotOut:UIButton>Character_Top.OnClickCardDepotOut",
+			"Character_Top/m_depotGameObjects/button_depotcount:UIButton>Character_Top.OnClickCardDepotCountUp",
+			"Character_Top/m_Coution:window_normal", "Character_Top/m_Coution/m_yes:UIButton>Character_Top.OnClickCoutionOK", "Character_Top/m_Coution/m_no:UIButton>Character_Top.OnClickCoutionNO",
+			"Character_Top/m_Done:window_normal", "Character_Top/m_Done/m_yes:UIButton>Character_Top.OnClickDONE" },
 		new[] { "Character_TopDumy", "Character_TopDumy" },
 		new[] { "Character_CardSelect", "Character_CardSelect", "Character_CardSelect:CardDepotManager",
-			"Character_CardSelect/m_execut:UIButton", "Character_CardSelect/m_execut:UISprite", "Character_CardSelect/m_reset:UIButton",
+			"Character_CardSelect/m_execut:UISprite",
 			"Character_CardSelect/touchBox:UIWidget", "Character_CardSelect/m_ListView:UIScrollView", "Character_CardSelect/m_ListView/horizontalScrollBar:UIScrollBar",
-			"Character_CardSelect/m_skillRootGO:skill_root" },
+			"Character_CardSelect/m_skillRootGO:skill_root",
+			"Character_CardSelect/m_execut:UIButton>Character_CardSelect.OnClickOK", "Character_CardSelect/m_reset:UIButton>Character_CardSelect.OnClickReset",
+			"Character_CardSelect/button_cardreturn:UIButton>Character_CardSelect.OnClickReturn", "Character_CardSelect/m_sortItemBottun:UIButton>Character_CardSelect.OnClickSort",
+			"Character_CardSelect/m_refinementBottun:UIButton>Character_CardSelect.OnClickSelect", "Character_CardSelect/button_lock:UIButton>Character_CardSelect.OnClickLockMode",
+			"Character_CardSelect/m_property:UIButton>Character_CardSelect.OnClickDispProperty",
+			"Character_CardSelect/m_depotOutObjectRoot/button_todeck:UIButton>Character_CardSelect.OnClickToDeck", "Character_CardSelect/m_depotInObjectRoot/button_todepot:UIButton>Character_CardSelect.OnClickToDepot",
+			"Character_CardSelect/m_cationDepotIn/button_yes:UIButton>Character_CardSelect.OnClickDepotIn", "Character_CardSelect/m_cationDepotIn/button_no:UIButton>Character_CardSelect.OnClickDepotInCancel",
+			"Character_CardSelect/m_cationDepotOut/button_yes:UIButton>Character_CardSelect.OnClickDepotOut", "Character_CardSelect/m_cationDepotOut/button_no:UIButton>Character_CardSelect.OnClickDepotOutCancel",
+			"Character_CardSelect/m_ListCellPrefab:card_setting", "Character_CardSelect/m_ListCellPrefab:UIButtonMessage>Character_CardSelect/m_ListCellPrefab.OnPressItem",
+			"Character_CardSelect/m_ListCellPrefab/m_cardBase:Card", "Character_CardSelect/m_ListCellPrefab/m_cardBase/m_speed:CardNum", "Character_CardSelect/m_ListCellPrefab/m_cardBase/m_level:CardNum", "Character_CardSelect/m_ListCellPrefab/m_cardBase/m_power:CardNum" },
 		new[] { "Character_CardDetail", "Character_CardDetail" },
 		new[] { "Character_CharaDetail3", "Character_CharaDetail2", "Character_CADEdit" },
 		new[] { "Character_DepotEdit", "Character_DepotEdit" },
 		new[] { "CharacterCardPowUp", "CharacterCardPowUp", "CharacterCardPowUpGUI", "ADVGacha", "CharacterCardPowUpGUI/m_skillRootGO:skill_root" },
 		new[] { "CharacterCardSale", "CharacterCardSale", "ADVStd", "CharacterCardSale/m_saleRoot:TweenCtrl", "CharacterCardSale/m_exchageRoot:TweenCtrl" },
 		new[] { "CardSort", "CardSort" },
-		new[] { "CardFilter", "CardFilter" },
+		new[] { "CardFilter", "CardFilter", "CardFilter/m_ListGrid:UIGrid", "CardFilter/m_ListCellPrefab:filterbutton_root", "CardFilter/m_ListCellPrefab:UIButtonMessage>CardFilter/m_ListCellPrefab.OnPressItem",
+			"CardFilter/m_ListCellPrefab/m_normal:UIButton", "CardFilter/m_ListCellPrefab/m_selected:UIButton",
+			"CardFilter/button_filterreset:UIButton>CardFilter.OnClickReset", "CardFilter/button_filterok:UIButton>CardFilter.OnClickReturn" },
 		new[] { "Card_Collection", "Card_Collection" },
 		new[] { "FriendTop", "FriendTop", "ADVStd" },
 		new[] { "FriendSearch", "FriendSearch" },
@@ -113,6 +137,8 @@ public static class Scenes
 		Engine.AddBareScript(typeof(playerrank_assets2));
 		// What the code sets when it runs, or loads from a bundle, is empty in the scene.
 		Engine.LeaveEmpty("MsgDlgCore.m_current", "FriendData.playerrank");
+		// The rank badge finds its sprites among its children by name when it wakes.
+		Engine.LeaveEmpty("playerrank_assets2.m_spriteetc", "playerrank_assets2.m_spriteflash");
 		foreach (var scene in Table) {
 			string[] objs = scene[0] == "Boot" ? Boot : scene[1..];
 			var list = new System.Collections.Generic.List<(string, Type)>();
@@ -177,7 +203,64 @@ public static class Scenes
 	}
 
 	// What a path string can't say: plain object creation and field setting, as the scene file holds it.
+	// A character cell (chararoot): its picture and card area are named as the code reads them, and a tap on either goes to
+	// the cell's OnPressItem.
+	static void CharaCell(GameObject cell)
+	{
+		var c = cell.GetComponent<chararoot>();
+		c.m_icon.name = "texture_chara";
+		c.m_cardEmpty.name = "card_empty";
+		foreach (Component part in new Component[] { c.m_icon, c.m_cardEmpty }) {
+			var msg = part.gameObject.AddComponent<UIButtonMessage>();
+			msg.target = cell;
+			msg.functionName = "OnPressItem";
+		}
+	}
+
 	static readonly System.Collections.Generic.Dictionary<string, Action<Func<string, GameObject>>> Builds = new() {
+		// The filter's tabs (each a tab button that hands itself to OnPressTab) and the keys each list mode offers beside
+		// the elements and characters.
+		["CardFilter"] = at => {
+			var cf = at("CardFilter").GetComponent<CardFilter>();
+			var tabs = new[] { CardFilter.CardFilterTabType.CFT_Chara, CardFilter.CardFilterTabType.CFT_Element, CardFilter.CardFilterTabType.CFT_Rarity, CardFilter.CardFilterTabType.CFT_Other };
+			cf.m_Tabs = Array.ConvertAll(tabs, t => {
+				var root = new GameObject("tab_" + t.ToString().Substring(4).ToLower());
+				root.transform.SetParent(cf.transform, false);
+				root.AddComponent<BoxCollider>();
+				var msg = root.AddComponent<UIButtonMessage>();
+				msg.target = cf.gameObject;
+				msg.functionName = "OnPressTab";
+				var tab = (CardFilter.TabGO)Activator.CreateInstance(typeof(CardFilter.TabGO), true);	// as deserialized
+				tab.root = root;
+				tab.button = root.AddComponent<UISprite>();
+				tab.tabtype = t;
+				return tab;
+			});
+			CardFilter.keyenum Key(string name, CardFilter.RefinementKeyNames key, CardFilter.CardFilterTabType tab) => new CardFilter.keyenum { name = name, key = key, tab = tab };
+			var rare = CardFilter.CardFilterTabType.CFT_Rarity;
+			var other = CardFilter.CardFilterTabType.CFT_Other;
+			var common = new[] { Key("N", CardFilter.RefinementKeyNames.Rarity_N, rare), Key("R", CardFilter.RefinementKeyNames.Rarity_R, rare),
+				Key("SR", CardFilter.RefinementKeyNames.Rarity_SR, rare), Key("UR", CardFilter.RefinementKeyNames.Rarity_UR, rare),
+				Key("ロックあり", CardFilter.RefinementKeyNames.Lockon, other), Key("ロックなし", CardFilter.RefinementKeyNames.Lockoff, other) };
+			var material = new[] { Key("装備中", CardFilter.RefinementKeyNames.EquipmentIn, other), Key("未装備", CardFilter.RefinementKeyNames.Unequipped, other),
+				Key("経験値ポイント", CardFilter.RefinementKeyNames.ExpPoint, other) };
+			cf.m_selectKey1Names = cf.m_selectKey3Names = cf.m_selectKey4Names = cf.m_selectKey5Names = cf.m_selectKey6Names = cf.m_selectKey7Names = common;
+			cf.m_selectKey2Names = common.Concat(material).ToArray();
+		},
+		// The card list: its grid, centring point and touch box move with the scroll view; the depot confirmations wait hidden.
+		["Character_CardSelect"] = at => {
+			var cs = at("Character_CardSelect").GetComponent<Character_CardSelect>();
+			foreach (var part in new[] { cs.m_ListGrid, cs.targetPoint, cs.touchBox, cs.mCenter.gameObject }) part.transform.SetParent(cs.m_ListView.transform, false);
+			cs.mCenter.itemCountInPanel = 1;
+			cs.m_cationDepotIn.SetActive(false);
+			cs.m_cationDepotOut.SetActive(false);
+		},
+		// The support, friend and deck lists: their cells, and the buttons that hand on to the screen.
+		["Mission_SupportSelect"] = at => {
+			CharaCell(at("Mission_SupportSelectSub/m_ListCellPrefab"));
+			at("Mission_SupportSelectSub/m_decknumber").GetComponent<decknumber_status>().m_EventTerget = at("Mission_SupportSelectSub");
+			at("Mission_SupportSelectSub/m_freindAllagreement").GetComponent<freind_allagreement>().m_EventTerget = at("Mission_SupportSelectSub");
+		},
 		// The message and error dialogs' windows (one, two and three buttons, plain and with a title, in three sizes):
 		// the prefab's buttons carry their BtnOpe.
 		["Boot"] = at => {
