@@ -88,7 +88,7 @@ public static class Scenes
 		new[] { "Character_CardSelect", "Character_CardSelect", "Character_CardSelect:CardDepotManager",
 			"Character_CardSelect/m_execut:UISprite",
 			"Character_CardSelect/touchBox:UIWidget", "Character_CardSelect/m_ListView:UIScrollView", "Character_CardSelect/m_ListView/horizontalScrollBar:UIScrollBar",
-			"Character_CardSelect/m_skillRootGO:skill_root",
+			"Character_CardSelect/m_skillRootGO:skill_root", "Character_CardSelect/m_cardcounter:cardcounter_root", "Character_CardSelect/m_cardcounter:TweenCtrl",
 			"Character_CardSelect/m_execut:UIButton>Character_CardSelect.OnClickOK", "Character_CardSelect/m_reset:UIButton>Character_CardSelect.OnClickReset",
 			"Character_CardSelect/button_cardreturn:UIButton>Character_CardSelect.OnClickReturn", "Character_CardSelect/m_sortItemBottun:UIButton>Character_CardSelect.OnClickSort",
 			"Character_CardSelect/m_refinementBottun:UIButton>Character_CardSelect.OnClickSelect", "Character_CardSelect/button_lock:UIButton>Character_CardSelect.OnClickLockMode",
@@ -101,8 +101,17 @@ public static class Scenes
 		new[] { "Character_CardDetail", "Character_CardDetail" },
 		new[] { "Character_CharaDetail3", "Character_CharaDetail2", "Character_CADEdit" },
 		new[] { "Character_DepotEdit", "Character_DepotEdit" },
-		new[] { "CharacterCardPowUp", "CharacterCardPowUp", "CharacterCardPowUpGUI", "ADVGacha", "CharacterCardPowUpGUI/m_skillRootGO:skill_root" },
-		new[] { "CharacterCardSale", "CharacterCardSale", "ADVStd", "CharacterCardSale/m_saleRoot:TweenCtrl", "CharacterCardSale/m_exchageRoot:TweenCtrl" },
+		new[] { "CharacterCardPowUp", "CharacterCardPowUp", "CharacterCardPowUpGUI", "ADVGacha", "CharacterCardPowUpGUI/m_skillRootGO:skill_root",
+			"CharacterCardPowUpGUI/m_CardMastor:Card", "CharacterCardPowUpGUI/m_CardMastor/m_speed:CardNum", "CharacterCardPowUpGUI/m_CardMastor/m_level:CardNum", "CharacterCardPowUpGUI/m_CardMastor/m_power:CardNum",
+			"CharacterCardPowUpGUI/m_masterset:UIButton>CharacterCardPowUpGUI.OnClickSelectMastor", "CharacterCardPowUpGUI/m_masterreset:UIButton>CharacterCardPowUpGUI.OnClickReturnMastor", "CharacterCardPowUpGUI/m_execut:UIButton>CharacterCardPowUpGUI.OnClickPowUp", "CharacterCardPowUpGUI/button_return:UIButton>CharacterCardPowUpGUI.OnClickReturn",
+			"CharacterCardPowUpGUI/m_hitBG:UIButton>CharacterCardPowUpGUI.OnClickBG", "CharacterCardPowUpGUI/m_windowCationN/button_yes:UIButton>CharacterCardPowUpGUI.OnClickPowUpOK", "CharacterCardPowUpGUI/m_windowCationN/button_no:UIButton>CharacterCardPowUpGUI.OnClickPowUpNO", "CharacterCardPowUpGUI/m_windowCationSR/button_yes:UIButton>CharacterCardPowUpGUI.OnClickPowUpOK",
+			"CharacterCardPowUpGUI/m_windowCationSR/button_no:UIButton>CharacterCardPowUpGUI.OnClickPowUpNO", "CharacterCardPowUpGUI/m_windowCationTokusei/button_yes:UIButton>CharacterCardPowUpGUI.OnClickPowUpOK", "CharacterCardPowUpGUI/m_windowCationTokusei/button_no:UIButton>CharacterCardPowUpGUI.OnClickPowUpNO", "CharacterCardPowUpGUI/m_windowPowupPoint/button_yes:UIButton>CharacterCardPowUpGUI.OnClickPowUpOK",
+			"CharacterCardPowUpGUI/m_windowPowupPoint/button_no:UIButton>CharacterCardPowUpGUI.OnClickPowUpNO" },
+		new[] { "CharacterCardSale", "CharacterCardSale", "ADVStd", "CharacterCardSale/m_saleRoot:TweenCtrl", "CharacterCardSale/m_exchageRoot:TweenCtrl",
+			"CharacterCardSale/m_execut:UIButton>CharacterCardSale.OnClickGoSale", "CharacterCardSale/m_exchage:UIButton>CharacterCardSale.OnClickGoExchage", "CharacterCardSale/button_toggle:UIButton>CharacterCardSale.OnClickToggle", "CharacterCardSale/button_return:UIButton>CharacterCardSale.OnClickReturn",
+			"CharacterCardSale/m_windowCationN/button_yes:UIButton>CharacterCardSale.OnClickPowUpOK", "CharacterCardSale/m_windowCationN/button_no:UIButton>CharacterCardSale.OnClickPowUpNO", "CharacterCardSale/m_windowCationSR/button_yes:UIButton>CharacterCardSale.OnClickPowUpOK", "CharacterCardSale/m_windowCationSR/button_no:UIButton>CharacterCardSale.OnClickPowUpNO",
+			"CharacterCardSale/m_windowCationSRProperty/button_yes:UIButton>CharacterCardSale.OnClickPowUpOK", "CharacterCardSale/m_windowCationSRProperty/button_no:UIButton>CharacterCardSale.OnClickPowUpNO", "CharacterCardSale/m_windowCationExchangeN/button_yes:UIButton>CharacterCardSale.OnClickPowUpOK", "CharacterCardSale/m_windowCationExchangeN/button_no:UIButton>CharacterCardSale.OnClickPowUpNO",
+			"CharacterCardSale/m_windowCationExchangeSR/button_yes:UIButton>CharacterCardSale.OnClickPowUpOK", "CharacterCardSale/m_windowCationExchangeSR/button_no:UIButton>CharacterCardSale.OnClickPowUpNO", "CharacterCardSale/m_windowCationExchangeSRProperty/button_yes:UIButton>CharacterCardSale.OnClickPowUpOK", "CharacterCardSale/m_windowCationExchangeSRProperty/button_no:UIButton>CharacterCardSale.OnClickPowUpNO" },
 		new[] { "CardSort", "CardSort" },
 		new[] { "CardFilter", "CardFilter", "CardFilter/m_ListGrid:UIGrid", "CardFilter/m_ListCellPrefab:filterbutton_root", "CardFilter/m_ListCellPrefab:UIButtonMessage>CardFilter/m_ListCellPrefab.OnPressItem",
 			"CardFilter/m_ListCellPrefab/m_normal:UIButton", "CardFilter/m_ListCellPrefab/m_selected:UIButton",
@@ -139,6 +148,8 @@ public static class Scenes
 		Engine.LeaveEmpty("MsgDlgCore.m_current", "FriendData.playerrank");
 		// The rank badge finds its sprites among its children by name when it wakes.
 		Engine.LeaveEmpty("playerrank_assets2.m_spriteetc", "playerrank_assets2.m_spriteflash");
+		// The part of a cell last touched, and a list's centring callback, which no list of the game names.
+		Engine.LeaveEmpty("chararoot.m_selectGO", "UICenterOnChildEx.RecenterFinishedCallbackTarget");
 		foreach (var scene in Table) {
 			string[] objs = scene[0] == "Boot" ? Boot : scene[1..];
 			var list = new System.Collections.Generic.List<(string, Type)>();
