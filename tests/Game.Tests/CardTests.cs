@@ -11,32 +11,27 @@ public class CardTests
 	[Fact]
 	public void DeckEditPutsACardIntoASlot()
 	{
-		World.Fresh();
-		World.Login();
-		Character_Top.s_CharacterTopMode = Character_Top.CharacterTopMode.CTM_DECK;
-		Character_Top.s_returnSceneName = "MyPageV2Kicker";
-		SceneManager.LoadScene("Character_Top");
-		Assert.True(World.Until(() => GameObject.Find("Character_CardSelect") != null && TeamInfo.s_inst.m_MemberCardList.Count > 0));
-		Engine.Run(60);
-		World.Tap("Character_Top.OnClickMenberSelset");
-		Assert.True(World.Until(() => GameObject.Find("00_001") != null));
+		OpenSlot2Cards();
+		World.Tap("9008");
+		World.Tap("Character_CardSelect/m_execut");
 		Engine.Run(100);
-		var cell = GameObject.Find("00_001").GetComponent<chararoot>();
-		cell.m_cardEmpty.gameObject.name = "card_empty";	// the cell asset's name for its card area
-		cell.gameObject.SendMessage("OnPressItem", cell.m_cardEmpty.gameObject);
-		Engine.Run(100);
-		var cs = GameObject.Find("Character_CardSelect");
-		var pick = new GameObject("pick").AddComponent<card_setting>();	// the card cell of 9008
-		pick.m_dataIndex = TeamInfo.s_inst.m_MemberCardList.FindIndex(c => c.ID == "9008");
-		pick.m_isLoadDone = true;
-		cs.SendMessage("OnPressItem", pick.gameObject);
-		World.Tap("Character_CardSelect.OnClickOK");
-		Engine.Run(100);
-		World.Tap("Mission_SupportSelectSub.OnClickReturn");
+		World.Tap("Mission_SupportSelectSub/button_return");
 		Engine.Run(200);
 		World.Run(EndPoints.s_inst.deckload());
 		var slot2 = Boomlagoon.JSON.JSONObject.Parse(EndPoints.s_inst.text).GetArray("decks")[0].Obj.GetArray("charas")[1].Obj;
 		Assert.Equal("9008", slot2.GetString("persona_id"));
+	}
+
+	// Deck top → deck screen → slot 2's card area: the card list of chara 2, 9008 on it.
+	static void OpenSlot2Cards()
+	{
+		OpenCardTop(Character_Top.CharacterTopMode.CTM_DECK);
+		World.Tap("button_member");
+		Assert.True(World.Until(() => GameObject.Find("card_empty_00_001") != null));
+		Engine.Run(100);
+		World.Tap("card_empty_00_001");
+		Assert.True(World.Until(() => GameObject.Find("Character_CardSelect/m_ListView/m_ListGrid/9008") != null));
+		Engine.Run(100);
 	}
 
 	// The sort keys' order (descending "_h", mirrored "_l", point cards first only under "_h", newest first, element by
@@ -79,20 +74,14 @@ public class CardTests
 		Assert.True(CardSort.refinementItem(n) && CardSort.refinementItem(sr));
 	}
 
-	// Job 2: the card list loads the detail screen beside it; a long press on 9008's cell shows that card (persona 203): its
-	// level and the level cap the server holds for it.
+	// Job 2: a long press on 9008's cell in a slot's card list shows that card (persona 203): its level and the level cap
+	// the server holds for it.
 	[Fact]
 	public void CardDetailShowsTheCard()
 	{
-		World.Fresh();
-		World.Login();
-		TeamInfo.jsontext = null;	// a static an earlier test's card list may have left
-		Character_CardSelect.s_ListMode = Character_CardSelect.ListMode.LM_NORMAL;
-		OpenCardTop();
-		Assert.True(World.Until(() => Character_CardDetail.SelectIDInfo.inst != null));
-		var cell = new GameObject("cell").AddComponent<card_setting>();
-		cell.m_dataIndex = TeamInfo.s_inst.m_MemberCardList.FindIndex(c => c.ID == "9008");
-		GameObject.Find("Character_CardSelect").SendMessage("OnLongPressItem", cell.gameObject);
+		OpenSlot2Cards();
+		var cell = GameObject.Find("9008").GetComponent<card_setting>();
+		cell.SendMessage("OnLongPressItem", cell.gameObject);	// a long press, which a tap can't give
 		var detail = Character_CardDetail.SelectIDInfo.inst;
 		Assert.True(World.Until(() => detail.m_cardLvMax.text == "40", 300));
 		Assert.Equal("" + TeamInfo.s_inst.m_MemberCardList[cell.m_dataIndex].Level, detail.m_cardLv.text);
@@ -104,42 +93,44 @@ public class CardTests
 		return new TeamInfo.MemberCards { ID = id, name = mst, m_pi = PersonalityInfo.Find(mst), Level = level, create_date = DateTime.Parse(date) };
 	}
 
-	// The card top's sale button → the sale screen in that mode lists the cards → 9006 picked (as a tap on its cell leaves
-	// it) → sell or exchange → OK; the list marks it gone and the server no longer holds it.
+	// The card top's sale button → the sale screen in that mode lists the cards → 9006 and 9008 tapped → sell or exchange →
+	// OK; the list marks them gone and the server no longer holds them.
 	static void PickAndConfirm(int exchange, Character_CardSelect.ListMode mode, string go)
 	{
-		World.Fresh();
-		World.Login();
+		OpenCardTop(Character_Top.CharacterTopMode.CTM_NONE);
 		PlayerPrefs.SetInt("isSaleOrExchage", exchange);
-		OpenCardTop();
 		World.Tap("Character_Top.OnClickCardSale");
 		Assert.True(World.Until(() => GameObject.Find("CharacterCardSale") != null && Character_CardSelect.s_ListMode == mode));
 		Engine.Run(100);
-		var mc = TeamInfo.s_inst.m_MemberCardList.Find(c => c.ID == "9006");
-		mc.PowerUpIndex = 1;
-		GameObject.Find("CharacterCardSale").GetComponent<CharacterCardSale>().selectCount = 1;
-		World.Tap("CharacterCardSale." + go);
+		World.Tap("9006");
+		Engine.Run(120);
+		World.Tap("9008");
+		Engine.Run(120);
+		Assert.Equal(2, GameObject.Find("CharacterCardSale").GetComponent<CharacterCardSale>().selectCount);
+		World.Tap("CharacterCardSale/" + go);
 		Engine.Run(60);
-		World.Tap("CharacterCardSale.OnClickPowUpOK");
+		World.Tap("button_yes");
+		var mc = TeamInfo.s_inst.m_MemberCardList.Find(c => c.ID == "9006");
 		Assert.True(World.Until(() => mc.PowerUpIndex == -3, 600));
 		Assert.DoesNotContain("9006", Personas());
+		Assert.DoesNotContain("9008", Personas());
 	}
 
 	// Job 5 (sale): the other cards stay.
 	[Fact]
 	public void SoldCardLeavesTheList()
 	{
-		PickAndConfirm(0, Character_CardSelect.ListMode.LM_SALE, "OnClickGoSale");
+		PickAndConfirm(0, Character_CardSelect.ListMode.LM_SALE, "m_execut");
 		Assert.Contains("9005", Personas());
 	}
 
-	// Job 5 (exchange): a fresh visit in exchange mode; the player holds the relics of its trait step (is_sel1: one of each
-	// rank) as the screen reads them.
+	// Job 5 (exchange): a fresh visit in exchange mode; for the two cards the player holds the relics of their trait step
+	// (is_sel1: one of each rank a card) as the screen reads them.
 	[Fact]
 	public void ExchangedCardLeavesTheList()
 	{
-		PickAndConfirm(1, Character_CardSelect.ListMode.LM_EXCHANGE, "OnClickGoExchage");
-		Assert.Equal(new long[] { 1, 1, 1 }, new[] { "tokusei_reric01", "tokusei_reric02", "tokusei_reric03" }.Select(i => (long)ParamWatcher.GetItemCount(i)));
+		PickAndConfirm(1, Character_CardSelect.ListMode.LM_EXCHANGE, "m_exchage");
+		Assert.Equal(new long[] { 2, 2, 2 }, new[] { "tokusei_reric01", "tokusei_reric02", "tokusei_reric03" }.Select(i => (long)ParamWatcher.GetItemCount(i)));
 	}
 
 	// Job 4: the card top's power-up button → the power-up screen; with base 9002 and no material its execute button is
@@ -148,11 +139,7 @@ public class CardTests
 	[Fact]
 	public void PowerUpAndTraitRaiseTheCard()
 	{
-		World.Fresh();
-		World.Login();
-		TeamInfo.jsontext = null;	// a static an earlier test's card list may have left
-		Character_CardSelect.s_ListMode = Character_CardSelect.ListMode.LM_NORMAL;
-		OpenCardTop();
+		OpenCardTop(Character_Top.CharacterTopMode.CTM_NONE);
 		World.Tap("Character_Top.OnClickCardCat");
 		Assert.True(World.Until(() => GameObject.Find("CharacterCardPowUpGUI") != null));
 		Engine.Run(300);
@@ -268,9 +255,13 @@ public class CardTests
 		return int.Parse(GameServer.State["personas"].AsArray().First(p => (string)p["persona_id"] == id)["depot_no"].ToString());
 	}
 
-	static void OpenCardTop()
+	// A new player's card top in that mode, its card list loaded beside it.
+	static void OpenCardTop(Character_Top.CharacterTopMode mode)
 	{
-		Character_Top.s_CharacterTopMode = Character_Top.CharacterTopMode.CTM_NONE;
+		World.Fresh();
+		World.Login();
+		Character_Top.s_CharacterTopMode = mode;
+		TeamInfo.jsontext = null;	// a static an earlier test's card list may have left
 		Character_Top.s_returnSceneName = "MyPageV2Kicker";
 		SceneManager.LoadScene("Character_Top");
 		Assert.True(World.Until(() => GameObject.Find("Character_CardSelect") != null && TeamInfo.s_inst.m_MemberCardList.Count > 0));

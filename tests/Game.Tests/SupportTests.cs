@@ -25,14 +25,13 @@ public class SupportTests
 		Assert.True(World.Until(() => GameObject.Find("Mission_SupportSelectSub/m_ListGrid/001") != null && !SceneLoader.s_inst.IsFadeExec()), "supports listed");
 		Assert.Equal(ShortCutCtrl.MissionPh.SupportSel, ShortCutCtrl.missionPh);
 
-		GameObject cell = GameObject.Find("Mission_SupportSelectSub/m_ListGrid/001");
-		Assert.Equal("Ren", cell.GetComponent<chararoot>().m_name.text);
-		GameObject.Find("Mission_SupportSelectSub").SendMessage("OnPressItem", cell);
+		Assert.Equal("Ren", GameObject.Find("Mission_SupportSelectSub/m_ListGrid/001").GetComponent<chararoot>().m_name.text);
+		World.Tap("001/texture_chara");
 		Assert.True(World.Until(() => Mission_FinalCheck.s_inst != null && Mission_FinalCheck.s_inst.m_GoBottan.isEnabled), "final check is up");
 		Assert.Equal(200002, TeamInfo.s_selectSupport);
 
 		int bp = int.Parse(GameServer.State["player"]["bp"].ToString());
-		World.Tap("Mission_FinalCheck.OnClickGo");
+		World.Tap("m_GoBottan");
 		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "BattleLoad"), "battle loading");
 		Assert.Equal("1001", GameServer.State["battle"]["quest_id"].ToString());
 		Assert.Equal(bp - 1, int.Parse(GameServer.State["player"]["bp"].ToString()));
@@ -66,7 +65,7 @@ public class SupportTests
 	{
 		var fc = FinalCheck(Mission_Top2.selectTabNo.Events, "{\"mst_deck_rule_id\":\"dr_akane\",\"total_rare_max\":1}");
 		Assert.Equal("Akane required", fc.m_condition.text);
-		fc.OnClickGo();
+		World.Tap("m_GoBottan");
 		Engine.Run(60);
 		Assert.Null(GameServer.State["battle"]);
 		Assert.Equal("Mission_FinalCheck", SceneManager.GetActiveScene().name);
@@ -83,7 +82,7 @@ public class SupportTests
 	{
 		var fc = FinalCheck(Mission_Top2.selectTabNo.Chapters1, null);
 		GameServer.State["player"]["bp"] = 0;
-		fc.OnClickGo();
+		World.Tap("m_GoBottan");
 		Assert.True(World.Until(() => ErrDlg.IsOpening()), "error dialog");
 		Assert.Equal(MsgDlg.Find("sa_error_4009").m_message, ErrDlg.s_inst.m_core.m_current.m_message.text);
 		World.Answer(1);
