@@ -121,7 +121,9 @@ public static class Scenes
 			"Character_CardSelect/m_cationDepotOut/button_yes:UIButton>Character_CardSelect.OnClickDepotOut", "Character_CardSelect/m_cationDepotOut/button_no:UIButton>Character_CardSelect.OnClickDepotOutCancel",
 			"Character_CardSelect/m_ListCellPrefab:card_setting", "Character_CardSelect/m_ListCellPrefab:UIButtonMessage>Character_CardSelect/m_ListCellPrefab.OnPressItem",
 			"Character_CardSelect/m_ListCellPrefab/m_cardBase:Card", "Character_CardSelect/m_ListCellPrefab/m_cardBase/m_speed:CardNum", "Character_CardSelect/m_ListCellPrefab/m_cardBase/m_level:CardNum", "Character_CardSelect/m_ListCellPrefab/m_cardBase/m_power:CardNum" },
-		new[] { "Character_CardDetail", "Character_CardDetail" },
+		new[] { "Character_CardDetail", "Character_CardDetail", "Character_CardDetail/m_retrun:UIButton>Character_CardDetail.OnClickReturn",
+			"Character_CardDetail/m_normalAppendIconPos/0:UnityEngine.Transform", "Character_CardDetail/m_normalAppendIconPos/1:UnityEngine.Transform",
+			"Character_CardDetail/m_specialAppendIconPos/0:UnityEngine.Transform", "Character_CardDetail/m_specialAppendIconPos/1:UnityEngine.Transform" },
 		new[] { "Character_CharaDetail3", "Character_CharaDetail2", "Character_CADEdit" },
 		new[] { "Character_DepotEdit", "Character_DepotEdit" },
 		new[] { "CharacterCardPowUp", "CharacterCardPowUp", "CharacterCardPowUpGUI", "ADVGacha", "CharacterCardPowUpGUI/m_skillRootGO:skill_root",
@@ -129,7 +131,10 @@ public static class Scenes
 			"CharacterCardPowUpGUI/m_masterset:UIButton>CharacterCardPowUpGUI.OnClickSelectMastor", "CharacterCardPowUpGUI/m_masterreset:UIButton>CharacterCardPowUpGUI.OnClickReturnMastor", "CharacterCardPowUpGUI/m_execut:UIButton>CharacterCardPowUpGUI.OnClickPowUp", "CharacterCardPowUpGUI/button_return:UIButton>CharacterCardPowUpGUI.OnClickReturn",
 			"CharacterCardPowUpGUI/m_hitBG:UIButton>CharacterCardPowUpGUI.OnClickBG", "CharacterCardPowUpGUI/m_windowCationN/button_yes:UIButton>CharacterCardPowUpGUI.OnClickPowUpOK", "CharacterCardPowUpGUI/m_windowCationN/button_no:UIButton>CharacterCardPowUpGUI.OnClickPowUpNO", "CharacterCardPowUpGUI/m_windowCationSR/button_yes:UIButton>CharacterCardPowUpGUI.OnClickPowUpOK",
 			"CharacterCardPowUpGUI/m_windowCationSR/button_no:UIButton>CharacterCardPowUpGUI.OnClickPowUpNO", "CharacterCardPowUpGUI/m_windowCationTokusei/button_yes:UIButton>CharacterCardPowUpGUI.OnClickPowUpOK", "CharacterCardPowUpGUI/m_windowCationTokusei/button_no:UIButton>CharacterCardPowUpGUI.OnClickPowUpNO", "CharacterCardPowUpGUI/m_windowPowupPoint/button_yes:UIButton>CharacterCardPowUpGUI.OnClickPowUpOK",
-			"CharacterCardPowUpGUI/m_windowPowupPoint/button_no:UIButton>CharacterCardPowUpGUI.OnClickPowUpNO" },
+			"CharacterCardPowUpGUI/m_windowPowupPoint/button_no:UIButton>CharacterCardPowUpGUI.OnClickPowUpNO",
+			"CharacterCardPowUpGUI/m_CardGUI:UIPanel", "CharacterCardPowUpGUI/m_InMainGUI:UIPanel", "CharacterCardPowUpGUI/m_InSubGUI:UIPanel" }
+			.Concat(Elements("CharacterCardPowUpGUI/m_CardSources", 10, ":Card", "/m_speed:CardNum", "/m_level:CardNum", "/m_power:CardNum"))
+			.Concat(Elements("CharacterCardPowUpGUI/m_CardSourceTransforms", 10, ":UnityEngine.Transform")).Concat(Elements("CharacterCardPowUpGUI/m_CardSourceTransformsL", 10, ":UnityEngine.Transform")).ToArray(),
 		new[] { "CharacterCardSale", "CharacterCardSale", "ADVStd", "CharacterCardSale/m_saleRoot:TweenCtrl", "CharacterCardSale/m_exchageRoot:TweenCtrl",
 			"CharacterCardSale/m_execut:UIButton>CharacterCardSale.OnClickGoSale", "CharacterCardSale/m_exchage:UIButton>CharacterCardSale.OnClickGoExchage", "CharacterCardSale/button_toggle:UIButton>CharacterCardSale.OnClickToggle", "CharacterCardSale/button_return:UIButton>CharacterCardSale.OnClickReturn",
 			"CharacterCardSale/m_windowCationN/button_yes:UIButton>CharacterCardSale.OnClickPowUpOK", "CharacterCardSale/m_windowCationN/button_no:UIButton>CharacterCardSale.OnClickPowUpNO", "CharacterCardSale/m_windowCationSR/button_yes:UIButton>CharacterCardSale.OnClickPowUpOK", "CharacterCardSale/m_windowCationSR/button_no:UIButton>CharacterCardSale.OnClickPowUpNO",
@@ -152,6 +157,12 @@ public static class Scenes
 		new[] { "UseScriptsInAssetBundle" },
 	};
 
+	// n numbered elements of an array field ("Path/field/0:Class"), each with the same parts.
+	static string[] Elements(string field, int n, params string[] parts)
+	{
+		return Enumerable.Range(0, n).SelectMany(i => parts.Select(p => field + "/" + i + p)).ToArray();
+	}
+
 	// Hands the table to the engine stand-in. Classes that are not in the build yet are left out of their scene.
 	// Beyond "Path[:Class]", an entry may wire or set what the scene file holds:
 	//   "Path:UIButtonMessage>Target.Function"   the button sends Function (with itself) to the object at Target;
@@ -173,6 +184,8 @@ public static class Scenes
 		Engine.LeaveEmpty("playerrank_assets2.m_spriteetc", "playerrank_assets2.m_spriteflash");
 		// The part of a cell last touched, and a list's centring callback, which no list of the game names.
 		Engine.LeaveEmpty("chararoot.m_selectGO", "UICenterOnChildEx.RecenterFinishedCallbackTarget");
+		// A cut-in's own camera, which its time line's first camera command aims; the blank sequence has neither.
+		Engine.LeaveEmpty("CASequence.seqCam");
 		foreach (var scene in Table) {
 			string[] objs = scene[0] == "Boot" ? Boot : scene[1..];
 			var list = new System.Collections.Generic.List<(string, Type)>();
@@ -290,6 +303,18 @@ public static class Scenes
 			cs.mCenter.itemCountInPanel = 1;
 			cs.m_cationDepotIn.SetActive(false);
 			cs.m_cationDepotOut.SetActive(false);
+		},
+		// The result's rank art, back and front, for N, R, SR and UR: hidden until the result shows the base card's rank.
+		["CharacterCardPowUp"] = at => {
+			var gui = at("CharacterCardPowUpGUI").GetComponent<CharacterCardPowUpGUI>();
+			GameObject Art(string name)
+			{
+				var go = new GameObject(name);
+				go.transform.SetParent(gui.transform, false);
+				go.SetActive(false);
+				return go;
+			}
+			gui.m_rankGOs = Array.ConvertAll(new[] { "n", "r", "sr", "ur" }, r => new CharacterCardPowUpGUI.rankGO { BG = Art("rank_" + r + "_bg"), BM = Art("rank_" + r + "_bm"), Name = r });
 		},
 		// The support, friend and deck lists: their cells, and the buttons that hand on to the screen.
 		["Mission_SupportSelect"] = at => {

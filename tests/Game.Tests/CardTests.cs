@@ -133,11 +133,51 @@ public class CardTests
 		Assert.Equal(new long[] { 2, 2, 2 }, new[] { "tokusei_reric01", "tokusei_reric02", "tokusei_reric03" }.Select(i => (long)ParamWatcher.GetItemCount(i)));
 	}
 
-	// Job 4: the card top's power-up button → the power-up screen; with base 9002 and no material its execute button is
-	// off, with 9006 chosen it is on; the merge (cardcombine, through the screen's own send) raises the base's level
-	// as the server's answer says. The trait window's upgrade (tokuseigrow) raises the card's trait level.
+	// Job 4: the deck top's power-up button → base 9004 (N) set → materials 9008 and 9006 tapped → execute → the trait
+	// warning's yes; the merge (cardcombine) raises the base's level as the server answers and takes the two; taps on the
+	// result and the card detail's return bring back the list.
 	[Fact]
-	public void PowerUpAndTraitRaiseTheCard()
+	public void PowerUpWithTwoMaterialsRaisesTheCard()
+	{
+		OpenCardTop(Character_Top.CharacterTopMode.CTM_DECK);
+		World.Tap("button_powerup");
+		Assert.True(World.Until(() => GameObject.Find("CharacterCardPowUpGUI") != null && GameObject.Find("9004") != null));
+		Engine.Run(120);
+		var gui = GameObject.Find("CharacterCardPowUpGUI").GetComponent<CharacterCardPowUpGUI>();
+		TeamInfo.MemberCards Base() => TeamInfo.s_inst.m_MemberCardList.Find(c => c.ID == "9004");
+		int level = Base().Level;
+		World.Tap("9004");
+		Engine.Run(120);
+		World.Tap("m_masterset");
+		Assert.True(World.Until(() => Character_CardSelect.s_ListMode == Character_CardSelect.ListMode.LM_MATERIAL && GameObject.Find("9008") != null));
+		Engine.Run(120);
+		World.Tap("9008");
+		Engine.Run(120);
+		World.Tap("9006");
+		Engine.Run(120);
+		Assert.Equal(2, gui.selectCount);
+		World.Tap("CharacterCardPowUpGUI/m_execut");
+		Engine.Run(240);
+		World.Tap("m_windowCationTokusei/button_yes");
+		Assert.True(World.Until(() => Base().Level > level, 600));
+		Assert.DoesNotContain("9006", Personas());
+		Assert.DoesNotContain("9008", Personas());
+		for (int i = 0; i < 2; i++) {
+			Engine.Run(120);
+			World.Tap("m_hitBG");
+		}
+		Assert.True(World.Until(() => GameObject.Find("m_retrun") != null && gui.ph == 53, 600));	// the card detail up, the result waiting on it
+		Assert.Equal(Base().Level.ToString(), gui.m_level.m_valNew.text);
+		Assert.Equal(Base().Level.ToString(), Character_CardDetail.SelectIDInfo.inst.m_cardLv.text);
+		Engine.Run(60);
+		World.Tap("m_retrun");
+		Assert.True(World.Until(() => gui.ph == 0, 600));
+	}
+
+	// The trait window's upgrade (tokuseigrow) raises the card's trait level; the point card 9009 as the material
+	// (pointcombine) and as the base (pointexchange), through the screen's own send.
+	[Fact]
+	public void TraitAndPointCardsRaiseTheCard()
 	{
 		OpenCardTop(Character_Top.CharacterTopMode.CTM_NONE);
 		World.Tap("Character_Top.OnClickCardCat");
@@ -146,18 +186,8 @@ public class CardTests
 		var gui = GameObject.Find("CharacterCardPowUpGUI").GetComponent<CharacterCardPowUpGUI>();
 		var list = TeamInfo.s_inst.m_MemberCardList;
 		gui.selectPersonaIDIndex = list.FindIndex(c => c.ID == "9002");
-		int level = list[gui.selectPersonaIDIndex].Level;
-		gui.selectCount = 0;
-		Assert.False(gui.m_execut.isEnabled);
-		list.Find(c => c.ID == "9006").PowerUpIndex = 1;
-		gui.selectCount = 1;
-		Assert.True(gui.m_execut.isEnabled);
 		bool done = false;
 		var send = typeof(CharacterCardPowUpGUI).GetMethod("_SendData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-		gui.StartCoroutine((System.Collections.IEnumerator)send.Invoke(gui, new object[] { (Action)(() => done = true) }));
-		Assert.True(World.Until(() => done, 600));
-		Assert.True(list.Find(c => c.ID == "9002").Level > level);
-		Assert.DoesNotContain("9006", Personas());
 
 		Character_CardDetail.SelectIDInfo.cname = "201";
 		gui.m_property.SetLelicInfo("9002", 1);
