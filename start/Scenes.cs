@@ -119,6 +119,7 @@ public static class Scenes
 			"Character_CardSelect/m_depotOutObjectRoot/button_todeck:UIButton>Character_CardSelect.OnClickToDeck", "Character_CardSelect/m_depotInObjectRoot/button_todepot:UIButton>Character_CardSelect.OnClickToDepot",
 			"Character_CardSelect/m_cationDepotIn/button_yes:UIButton>Character_CardSelect.OnClickDepotIn", "Character_CardSelect/m_cationDepotIn/button_no:UIButton>Character_CardSelect.OnClickDepotInCancel",
 			"Character_CardSelect/m_cationDepotOut/button_yes:UIButton>Character_CardSelect.OnClickDepotOut", "Character_CardSelect/m_cationDepotOut/button_no:UIButton>Character_CardSelect.OnClickDepotOutCancel",
+			"Character_CardSelect/m_windowListTitle:window_list_title", "Character_CardSelect/m_windowListTitle/m_ListCellPrefab:depotbase_root",
 			"Character_CardSelect/m_ListCellPrefab:card_setting", "Character_CardSelect/m_ListCellPrefab:UIButtonMessage>Character_CardSelect/m_ListCellPrefab.OnPressItem",
 			"Character_CardSelect/m_ListCellPrefab/m_cardBase:Card", "Character_CardSelect/m_ListCellPrefab/m_cardBase/m_speed:CardNum", "Character_CardSelect/m_ListCellPrefab/m_cardBase/m_level:CardNum", "Character_CardSelect/m_ListCellPrefab/m_cardBase/m_power:CardNum" },
 		new[] { "Character_CardDetail", "Character_CardDetail", "Character_CardDetail/m_retrun:UIButton>Character_CardDetail.OnClickReturn",
@@ -296,13 +297,15 @@ public static class Scenes
 			cf.m_selectKey1Names = cf.m_selectKey3Names = cf.m_selectKey4Names = cf.m_selectKey5Names = cf.m_selectKey6Names = cf.m_selectKey7Names = common;
 			cf.m_selectKey2Names = common.Concat(material).ToArray();
 		},
-		// The card list: its grid, centring point and touch box move with the scroll view; the depot confirmations wait hidden.
+		// The card list: its grid, centring point and touch box move with the scroll view; the depot confirmations and the
+		// depot list wait hidden.
 		["Character_CardSelect"] = at => {
 			var cs = at("Character_CardSelect").GetComponent<Character_CardSelect>();
 			foreach (var part in new[] { cs.m_ListGrid, cs.targetPoint, cs.touchBox, cs.mCenter.gameObject }) part.transform.SetParent(cs.m_ListView.transform, false);
 			cs.mCenter.itemCountInPanel = 1;
 			cs.m_cationDepotIn.SetActive(false);
 			cs.m_cationDepotOut.SetActive(false);
+			cs.m_windowListTitle.gameObject.SetActive(false);
 		},
 		// The result's rank art, back and front, for N, R, SR and UR: hidden until the result shows the base card's rank.
 		["CharacterCardPowUp"] = at => {
