@@ -32,8 +32,15 @@ public static class Scenes
 		new[] { "MyPageV2", "MyPageV2", "MyPageV2/presentIcon/newicon:UISprite", "MyPageV2/presentIcon/num:UILabel", "ADVMPS2", "ADVMPS2/guideWinTwCtrl:TweenCtrl", "ADVMPS2/guideWinTwCtrl/guideBtn:UIButton", "ADVMPS2/guideWinTwCtrl/guideBtn:BtnOpe", "MainMenuMain", "StatusBar" },
 		new[] { "LoginBonus", "LIBonus", "ADVLIBonus", "LIBPanel" },
 		new[] { "Webbase", "Webbase", "Webbase/m_autojoinRoot:autojoin_root3" },
-		new[] { "MenuTop2", "MenuTop", "MenuTop/m_changename:window_changename", "MenuTop/m_changename/m_search:UIButton", "MenuTop/m_changename/m_search:BtnOpe",
-			"MenuTop/m_inputcode:window_inputcode", "MenuTop/m_inputcode/m_search:UIButton", "MenuTop/m_inputcode/m_search:BtnOpe" },
+		new[] { "MenuTop2", "MenuTop", "MenuTop/m_ListGrid:UIGrid", "MenuTop/m_ListGrid/button_playerinformation:button_item", "MenuTop/m_ListGrid/button_stoneinformation:button_item", "MenuTop/m_ListGrid/button_playerrank:button_item", "MenuTop/m_ListGrid/button_presentitem:button_item", "MenuTop/m_ListGrid/button_cardcollection:button_item", "MenuTop/m_ListGrid/button_depot:button_item", "MenuTop/m_ListGrid/button_ranking:button_item", "MenuTop/m_ListGrid/button_reward:button_item", "MenuTop/m_ListGrid/button_changename:button_item", "MenuTop/m_ListGrid/button_input:button_item", "MenuTop/m_ListGrid/button_changephone:button_item", "MenuTop/m_ListGrid/button_notice:button_item", "MenuTop/m_ListGrid/button_help:button_item", "MenuTop/m_ListGrid/button_policy:button_item", "MenuTop/m_ListGrid/button_credit:button_item", "MenuTop/m_ListGrid/button_inquiry:button_item", "MenuTop/m_ListGrid/button_version:button_item", "MenuTop/m_ListGrid/button_option:button_item", "MenuTop/m_ListGrid/button_option2:button_item", "MenuTop/m_ListGrid/button_autojoin:button_item", "MenuTop/m_ListGrid/button_ cache:button_item", "MenuTop/m_ListGrid/button_twitter:button_item", "MenuTop/m_ListGrid/button_every:button_item", "MenuTop/m_ListGrid/button_google:button_item", "MenuTop/m_return:UIButton>MenuTop.OnClickReturn",
+			"MenuTop/m_changename:window_changename", "MenuTop/m_changename/m_search:UIButton>MenuTop/m_changename.OnClickSearch", "MenuTop/m_changename/m_search:BtnOpe", "MenuTop/m_changename/m_search.m_autoDisable=true",
+			"MenuTop/m_changename/m_searchID:UIInput", "MenuTop/m_changename/m_searchID.characterLimit=10", "MenuTop/m_changename/button_close:UIButton>MenuTop/m_changename.OnClickReturn",
+			"MenuTop/m_inputcode:window_inputcode", "MenuTop/m_inputcode/m_search:UIButton>MenuTop/m_inputcode.OnClickSearch", "MenuTop/m_inputcode/m_search:BtnOpe", "MenuTop/m_inputcode/m_search.m_autoDisable=true",
+			"MenuTop/m_inputcode/m_searchID:UIInput", "MenuTop/m_inputcode/m_searchID.characterLimit=16", "MenuTop/m_inputcode/button_close:UIButton>MenuTop/m_inputcode.OnClickReturn",
+			"MenuTop/m_changephone:window_changephone", "MenuTop/m_changephone/button_codegen:UIButton>MenuTop/m_changephone.OnClickCodeGen", "MenuTop/m_changephone/button_close:UIButton>MenuTop/m_changephone.OnClickReturn",
+			"MenuTop/m_playerinformation:window_playerinformation", "MenuTop/m_playerinformation/button_close:UIButton>MenuTop/m_playerinformation.OnClickReturn",
+			"MenuTop/m_stoneinformatiocn:window_stoneinformatiocn", "MenuTop/m_stoneinformatiocn/button_close:UIButton>MenuTop/m_stoneinformatiocn.OnClickReturn",
+			"MenuTop/m_version:window_versioninfo", "MenuTop/m_version/button_close:UIButton>MenuTop/m_version.OnClickReturn" },
 		new[] { "GachaTop3", "GachaTop", "GachaTopGUI", "ADVGacha", "GachaSheet", "GachaBanner" },
 		new[] { "ShopLoader", "ShopLoader", "ShopInfo" },
 		new[] { "ShopTop", "ShopTop", "ADVStd" },
@@ -89,7 +96,10 @@ public static class Scenes
 		new[] { "FriendData", "FriendData" },
 		new[] { "Ranking", "Ranking", "ADVStd", "Ranking/m_SelectRankingsN:UIButton", "Ranking/m_SelectRankingsN:BtnOpe", "Ranking/m_SelectRankingsB:UIButton", "Ranking/m_SelectRankingsB:BtnOpe",
 			"Ranking/m_ListGrid:UIGridEx", "Ranking/m_ListGrid_IE:UIGridEx", "Ranking/m_ListGrid_IL:UIGridEx", "Ranking/m_ListGrid_AC:UIGridEx",
-			"Ranking/m_ListCellPrefabArticleT:article_button", "Ranking/m_ListCellPrefabArticleN:article_button", "Ranking/m_ListCellPrefabArticleP:article_button_pvp",
+			"Ranking/m_ListCellPrefabArticleT:article_button", "Ranking/m_ListCellPrefabArticleT/m_cardBase:Card", "Ranking/m_ListCellPrefabArticleT/m_cardBase/m_speed:CardNum", "Ranking/m_ListCellPrefabArticleT/m_cardBase/m_level:CardNum", "Ranking/m_ListCellPrefabArticleT/m_cardBase/m_power:CardNum", "Ranking/m_ListCellPrefabArticleT/m_ranks/1:UISprite", "Ranking/m_ListCellPrefabArticleT/m_ranks/2:UISprite", "Ranking/m_ListCellPrefabArticleT/m_ranks/3:UISprite",
+			"Ranking/m_ListCellPrefabArticleN:article_button", "Ranking/m_ListCellPrefabArticleN/m_cardBase:Card", "Ranking/m_ListCellPrefabArticleN/m_cardBase/m_speed:CardNum", "Ranking/m_ListCellPrefabArticleN/m_cardBase/m_level:CardNum", "Ranking/m_ListCellPrefabArticleN/m_cardBase/m_power:CardNum", "Ranking/m_ListCellPrefabArticleN/m_ranks/1:UISprite", "Ranking/m_ListCellPrefabArticleN/m_ranks/2:UISprite", "Ranking/m_ListCellPrefabArticleN/m_ranks/3:UISprite",
+			"Ranking/m_ListCellPrefabArticleP:article_button_pvp", "Ranking/m_ListCellPrefabArticleP/m_cardBase:Card", "Ranking/m_ListCellPrefabArticleP/m_cardBase/m_speed:CardNum", "Ranking/m_ListCellPrefabArticleP/m_cardBase/m_level:CardNum", "Ranking/m_ListCellPrefabArticleP/m_cardBase/m_power:CardNum",
+			
 			"Ranking/m_ListCellPrefabCaption:caption_root", "Ranking/m_ListCellPrefabArticleIE:exchange_button", "Ranking/m_ListCellPrefab:giftbase",
 			"Ranking/m_ListCellPrefabArticleAchievement:achievement_button", "Ranking/m_ListCellPrefabArticleAchievementDaily:achievement_button" },
 		new[] { "PresentBox", "PresentBox" },
@@ -113,6 +123,8 @@ public static class Scenes
 		Engine.AddBareScript(typeof(playerrank_assets2));
 		// What the code sets when it runs, or loads from a bundle, is empty in the scene.
 		Engine.LeaveEmpty("MsgDlgCore.m_current", "FriendData.playerrank");
+		// The rank badge takes its sprites from its children's names when it wakes ("sprite_1", "etc", "flash").
+		Engine.LeaveEmpty("playerrank_assets2.m_spriteetc", "playerrank_assets2.m_spriteflash");
 		foreach (var scene in Table) {
 			string[] objs = scene[0] == "Boot" ? Boot : scene[1..];
 			var list = new System.Collections.Generic.List<(string, Type)>();
@@ -186,6 +198,13 @@ public static class Scenes
 					if (b != null && b.GetComponent<BtnOpe>() == null) b.gameObject.AddComponent<BtnOpe>();
 				}
 			}
+		},
+		// The menu's windows open when their item is pressed; the replay and Google Play items are the buttons Start hides.
+		["MenuTop2"] = at => {
+			foreach (var w in new[] { "m_changename", "m_inputcode", "m_changephone", "m_playerinformation", "m_stoneinformatiocn", "m_version" }) at("MenuTop/" + w).SetActive(false);
+			var menu = at("MenuTop").GetComponent<MenuTop>();
+			menu.m_replaySettingButton = at("MenuTop/m_ListGrid/button_every");
+			menu.m_googlePlaySettingButton = at("MenuTop/m_ListGrid/button_google");
 		},
 	};
 }

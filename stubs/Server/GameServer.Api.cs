@@ -957,9 +957,15 @@ public static partial class GameServer
 
 	static JsonObject Ranking(Dictionary<string, string> f)
 	{
-		JsonObject me = new JsonObject { ["user_id"] = Str(Player, "user_id"), ["nickname"] = Str(Player, "nickname"), ["rank_point"] = Num(Player, "rank_point") };
+		// The player's row shows its first chara's card, as the other accounts show their leader's.
+		JsonNode lead = Arr(State, "personas").First(p => Str(p, "persona_id") == Str(Arr(State, "charas")[0], "persona_id"));
+		JsonObject me = new JsonObject { ["user_id"] = Str(Player, "user_id"), ["user_code"] = Str(Player, "user_code"), ["nickname"] = Str(Player, "nickname"), ["rank_point"] = Num(Player, "rank_point"),
+			["mst_persona_id"] = Str(lead, "mst_persona_id"), ["persona_exp"] = Num(lead, "persona_exp") };
 		List<JsonObject> all = Arr(State, "users").Select(u => UserView(u.AsObject())).Append(me).OrderByDescending(u => Num(u, "rank_point")).ToList();
-		for (int i = 0; i < all.Count; i++) all[i]["rank"] = i + 1;
+		for (int i = 0; i < all.Count; i++) {
+			all[i]["rank"] = i + 1;
+			all[i]["point"] = Num(all[i], "rank_point");
+		}
 		string id;
 		f.TryGetValue("mst_ranking_id", out id);
 		JsonObject r = PlayerBundle();
