@@ -1,5 +1,6 @@
 // The scene table that Unity's build settings and scene files would give: each scene's name and the objects it holds.
 using System;
+using System.Linq;
 using UnityEngine;
 
 public static class Scenes
@@ -31,7 +32,7 @@ public static class Scenes
 		new[] { "MyPageV2Kicker", "MyPageV2Kicker", "ADVMPV2K" },
 		new[] { "MyPageV2", "MyPageV2", "MyPageV2/presentIcon/newicon:UISprite", "MyPageV2/presentIcon/num:UILabel", "ADVMPS2", "ADVMPS2/guideWinTwCtrl:TweenCtrl", "ADVMPS2/guideWinTwCtrl/guideBtn:UIButton", "ADVMPS2/guideWinTwCtrl/guideBtn:BtnOpe", "MainMenuMain", "StatusBar" },
 		new[] { "LoginBonus", "LIBonus", "ADVLIBonus", "LIBPanel" },
-		new[] { "Webbase", "Webbase", "Webbase/m_autojoinRoot:autojoin_root3" },
+		new[] { "Webbase", "Webbase", "Webbase/m_return:UISprite", "Webbase/m_return:UIButton>Webbase.OnClickReturn", "Webbase/m_autojoinRoot:autojoin_root3", "Webbase/m_autojoinRoot/m_checks/0:UISprite", "Webbase/m_autojoinRoot/m_checks/1:UISprite", "Webbase/m_autojoinRoot/m_checks/2:UISprite", "Webbase/m_autojoinRoot/autojoin0:UIButton>Webbase/m_autojoinRoot.OnClickState(0)", "Webbase/m_autojoinRoot/autojoin1:UIButton>Webbase/m_autojoinRoot.OnClickState(1)", "Webbase/m_autojoinRoot/autojoin2:UIButton>Webbase/m_autojoinRoot.OnClickState(2)" },
 		new[] { "MenuTop2", "MenuTop", "MenuTop/m_ListGrid:UIGrid", "MenuTop/m_ListGrid/button_playerinformation:button_item", "MenuTop/m_ListGrid/button_stoneinformation:button_item", "MenuTop/m_ListGrid/button_playerrank:button_item", "MenuTop/m_ListGrid/button_presentitem:button_item", "MenuTop/m_ListGrid/button_cardcollection:button_item", "MenuTop/m_ListGrid/button_depot:button_item", "MenuTop/m_ListGrid/button_ranking:button_item", "MenuTop/m_ListGrid/button_reward:button_item", "MenuTop/m_ListGrid/button_changename:button_item", "MenuTop/m_ListGrid/button_input:button_item", "MenuTop/m_ListGrid/button_changephone:button_item", "MenuTop/m_ListGrid/button_notice:button_item", "MenuTop/m_ListGrid/button_help:button_item", "MenuTop/m_ListGrid/button_policy:button_item", "MenuTop/m_ListGrid/button_credit:button_item", "MenuTop/m_ListGrid/button_inquiry:button_item", "MenuTop/m_ListGrid/button_version:button_item", "MenuTop/m_ListGrid/button_option:button_item", "MenuTop/m_ListGrid/button_option2:button_item", "MenuTop/m_ListGrid/button_autojoin:button_item", "MenuTop/m_ListGrid/button_ cache:button_item", "MenuTop/m_ListGrid/button_twitter:button_item", "MenuTop/m_ListGrid/button_every:button_item", "MenuTop/m_ListGrid/button_google:button_item", "MenuTop/m_return:UIButton>MenuTop.OnClickReturn",
 			"MenuTop/m_changename:window_changename", "MenuTop/m_changename/m_search:UIButton>MenuTop/m_changename.OnClickSearch", "MenuTop/m_changename/m_search:BtnOpe", "MenuTop/m_changename/m_search.m_autoDisable=true",
 			"MenuTop/m_changename/m_searchID:UIInput", "MenuTop/m_changename/m_searchID.characterLimit=10", "MenuTop/m_changename/button_close:UIButton>MenuTop/m_changename.OnClickReturn",
@@ -43,9 +44,8 @@ public static class Scenes
 			"MenuTop/m_version:window_versioninfo", "MenuTop/m_version/button_close:UIButton>MenuTop/m_version.OnClickReturn" },
 		new[] { "GachaTop3", "GachaTop", "GachaTopGUI", "ADVGacha", "GachaSheet", "GachaBanner" },
 		new[] { "ShopLoader", "ShopLoader", "ShopInfo" },
-		new[] { "ShopTop", "ShopTop", "ADVStd" },
-		new[] { "Shop", "Shop", "Shop/m_ListGrid:UIGrid", "Shop/m_ListCellPrefab:button_root", "Shop/m_buying:window_buying", "Shop/m_normal:window_normal",
-			"Shop/m_agecheck:window_root_agecheck", "Shop/m_registration:window_root_registration", "Shop/m_registselect:window_root_registselect", "Shop/m_request:window_root_request" },
+		new[] { "ShopTop", "ShopTop", "ADVStd", "ShopTop/button001:UIButton>ShopTop.OnClickButton001", "ShopTop/button002:UIButton>ShopTop.OnClickButton002", "ShopTop/button003:UIButton>ShopTop.OnClickButton003", "ShopTop/button004:UIButton>ShopTop.OnClickButton004", "ShopTop/button005:UIButton>ShopTop.OnClickButton005", "ShopTop/button_return:UIButton>ShopTop.OnClickReturn", "ShopTop/m_Coution:window_normal", "ShopTop/m_Coution/button_no:UIButton>ShopTop.OnClickCoutionNO", "ShopTop/m_Coution/button_yes:UIButton>ShopTop.OnClickCoutionOK", "ShopTop/m_Done:window_normal", "ShopTop/m_Done/button_ok:UIButton>ShopTop.OnClickDONE" },
+		new[] { "Shop", "Shop", "Shop/m_ListGrid:UIGrid", "Shop/m_ListCellPrefab:button_root", "Shop/m_ListCellPrefab:UIButtonMessage>Shop/m_ListCellPrefab.OnPressItem", "Shop/button_return:UIButton>Shop.OnClickReturn", "Shop/button_tradelaw:UIButton>Shop.OnClickTradelaw", "Shop/m_buying:window_buying", "Shop/m_normal:window_normal", "Shop/m_normal/button_ok:UIButton>Shop.OnClickNormal", "Shop/m_request:window_root_request", "Shop/m_request.m_MethodNameYes=OnClickRequestYES", "Shop/m_request.m_MethodNameNo=OnClickRequestNO", "Shop/m_request/button_yes:UIButton>Shop/m_request.OnClickYES", "Shop/m_request/button_no:UIButton>Shop/m_request.OnClickNO", "Shop/m_registselect:window_root_registselect", "Shop/m_registselect.m_MethodNameYes=OnClickRegistselectYES", "Shop/m_registselect.m_MethodNameNo=OnClickRegistselectNO", "Shop/m_registselect/button_yes:UIButton>Shop/m_registselect.OnClickYES", "Shop/m_registselect/button_no:UIButton>Shop/m_registselect.OnClickNO", "Shop/m_registration:window_root_registration", "Shop/m_registration.m_MethodNameYes=OnClickRegistrationYES", "Shop/m_registration.m_MethodNameNo=OnClickRegistrationNO", "Shop/m_registration/button_yes:UIButton>Shop/m_registration.OnClickYES", "Shop/m_registration/button_no:UIButton>Shop/m_registration.OnClickNO", "Shop/m_agecheck:window_root_agecheck", "Shop/m_agecheck.m_MethodNameYes=OnClickAgecheckYES", "Shop/m_agecheck.m_MethodNameNo=OnClickAgecheckNO", "Shop/m_agecheck/button_yes:UIButton>Shop/m_agecheck.OnClickYES", "Shop/m_agecheck/button_no:UIButton>Shop/m_agecheck.OnClickNO" },
 		new[] { "Mission_Top3", "Mission_Top2" },
 		new[] { "Mission_SupportSelect", "Mission_SupportSelectSub:Mission_SupportSelect2", "ADVStd",
 			"Mission_SupportSelectSub/m_ListGrid:UIGrid", "Mission_SupportSelectSub/m_ListGrid:UICenterOnChildEx", "Mission_SupportSelectSub/m_ListCellPrefab:chararoot",
@@ -76,7 +76,7 @@ public static class Scenes
 			"CommuEventResult/event_root/m_itemPrefab/m_nameLabel/point:UILabel", "CommuEventResult/event_root/m_itemPrefab/m_nameLabel/chance:UILabel",
 			"CommuEventResult/event_root/m_itemPrefab/m_countLabel/point:UILabel", "CommuEventResult/event_root/m_itemPrefab/m_countLabel/chance:UILabel" },
 		new[] { "InputComment", "InputComment", "window_inputcomment", "window_inputcomment/m_search:UIButton", "window_inputcomment/m_search:BtnOpe" },
-		new[] { "Changename", "Changename", "window_changename" },
+		new[] { "Changename", "Changename", "window_changename", "window_changename/m_search:UIButton>window_changename.OnClickSearch", "window_changename/m_search:BtnOpe", "window_changename/m_search.m_autoDisable=true", "window_changename/m_searchID:UIInput", "window_changename/m_searchID.characterLimit=10", "window_changename/button_close:UIButton>window_changename.OnClickReturn" },
 		new[] { "Character_Top", "Character_Top", "ADVStd" },
 		new[] { "Character_TopDumy", "Character_TopDumy" },
 		new[] { "Character_CardSelect", "Character_CardSelect", "Character_CardSelect:CardDepotManager",
@@ -91,18 +91,18 @@ public static class Scenes
 		new[] { "CardSort", "CardSort" },
 		new[] { "CardFilter", "CardFilter" },
 		new[] { "Card_Collection", "Card_Collection" },
-		new[] { "FriendTop", "FriendTop", "ADVStd" },
-		new[] { "FriendSearch", "FriendSearch" },
-		new[] { "FriendData", "FriendData" },
-		new[] { "Ranking", "Ranking", "ADVStd", "Ranking/m_SelectRankingsN:UIButton", "Ranking/m_SelectRankingsN:BtnOpe", "Ranking/m_SelectRankingsB:UIButton", "Ranking/m_SelectRankingsB:BtnOpe",
+		new[] { "FriendTop", "FriendTop", "ADVStd", "FriendTop/001/button_friendlist:UIButtonMessage>FriendTop.OnPressItem", "FriendTop/002/button_friendrequest:UIButtonMessage>FriendTop.OnPressItem", "FriendTop/003/button_friendsearch:UIButtonMessage>FriendTop.OnPressItem", "FriendTop/button_return:UIButton>FriendTop.OnClickReturn" },
+		new[] { "FriendSearch", "FriendSearch", "FriendSearch/m_searchID:UIInput", "FriendSearch/m_search:UIButton>FriendSearch.OnClickSearch", "FriendSearch/m_findError/message:UILabel", "FriendSearch/button_return:UIButton>FriendSearch.OnClickReturn" },
+		new[] { "FriendData", "FriendData", "FriendData/m_return:UIButton>FriendData.OnClickReturn", "FriendData/m_friendAgreement:friend_agreement", "FriendData/m_friendAgreement/button_agree:UIButton>FriendData.OnClickAgreement", "FriendData/m_friendAgreement/button_refuse:UIButton>FriendData.OnClickDontAgreement", "FriendData/m_friendRequest:friend_request", "FriendData/m_friendRequest/button_request:UIButton>FriendData.OnClickRequest", "FriendData/m_friendRequestCancel:friend_requestcancel", "FriendData/m_friendRequestCancel/button_requestcancel:UIButton>FriendData.OnClickRequestCancel", "FriendData/m_frinedRemove:frined_remove", "FriendData/m_frinedRemove/button_remove:UIButton>FriendData.OnClickRemove" },
+		new[] { "Ranking", "Ranking", "ADVStd", "Ranking/m_SelectRankingsN:UIButton>Ranking.OnclickNextRanking", "Ranking/m_SelectRankingsN:BtnOpe", "Ranking/m_SelectRankingsB:UIButton>Ranking.OnclickPrevRanking", "Ranking/m_SelectRankingsB:BtnOpe", "Ranking/button_top:UIButton>Ranking.OnClickTop", "Ranking/button_top:BtnOpe", "Ranking/button_top/m_GoTop:UILabel", "Ranking/button_top/m_GoMine:UILabel", "Ranking/button_return:UIButton>Ranking.OnClickReturn", "Ranking/m_itemlistObj:UIButton>Ranking.OnClickOpenSelect", "Ranking/m_itemlistObj:BtnOpe", "Ranking/m_itemlistRootObjs/tab_all:UISprite", "Ranking/m_itemlistRootObjs/tab_all:UnityEngine.BoxCollider", "Ranking/m_itemlistRootObjs/tab_all:UIButtonMessage>Ranking.OnPressTab", "Ranking/m_itemlistRootObjs/tab_item:UISprite", "Ranking/m_itemlistRootObjs/tab_item:UnityEngine.BoxCollider", "Ranking/m_itemlistRootObjs/tab_item:UIButtonMessage>Ranking.OnPressTab", "Ranking/m_itemlistRootObjs/tab_exp:UISprite", "Ranking/m_itemlistRootObjs/tab_exp:UnityEngine.BoxCollider", "Ranking/m_itemlistRootObjs/tab_exp:UIButtonMessage>Ranking.OnPressTab", "Ranking/m_itemlistRootObjs/tab_gift:UISprite", "Ranking/m_itemlistRootObjs/tab_gift:UnityEngine.BoxCollider", "Ranking/m_itemlistRootObjs/tab_gift:UIButtonMessage>Ranking.OnPressTab",
 			"Ranking/m_ListGrid:UIGridEx", "Ranking/m_ListGrid_IE:UIGridEx", "Ranking/m_ListGrid_IL:UIGridEx", "Ranking/m_ListGrid_AC:UIGridEx",
-			"Ranking/m_ListCellPrefabArticleT:article_button", "Ranking/m_ListCellPrefabArticleT/m_cardBase:Card", "Ranking/m_ListCellPrefabArticleT/m_cardBase/m_speed:CardNum", "Ranking/m_ListCellPrefabArticleT/m_cardBase/m_level:CardNum", "Ranking/m_ListCellPrefabArticleT/m_cardBase/m_power:CardNum", "Ranking/m_ListCellPrefabArticleT/m_ranks/1:UISprite", "Ranking/m_ListCellPrefabArticleT/m_ranks/2:UISprite", "Ranking/m_ListCellPrefabArticleT/m_ranks/3:UISprite",
-			"Ranking/m_ListCellPrefabArticleN:article_button", "Ranking/m_ListCellPrefabArticleN/m_cardBase:Card", "Ranking/m_ListCellPrefabArticleN/m_cardBase/m_speed:CardNum", "Ranking/m_ListCellPrefabArticleN/m_cardBase/m_level:CardNum", "Ranking/m_ListCellPrefabArticleN/m_cardBase/m_power:CardNum", "Ranking/m_ListCellPrefabArticleN/m_ranks/1:UISprite", "Ranking/m_ListCellPrefabArticleN/m_ranks/2:UISprite", "Ranking/m_ListCellPrefabArticleN/m_ranks/3:UISprite",
+			"Ranking/m_ListCellPrefabArticleT:article_button", "Ranking/m_ListCellPrefabArticleT:UIButton>Ranking/m_ListCellPrefabArticleT.OnClickInfo", "Ranking/m_ListCellPrefabArticleT/m_cardBase:Card", "Ranking/m_ListCellPrefabArticleT/m_cardBase/m_speed:CardNum", "Ranking/m_ListCellPrefabArticleT/m_cardBase/m_level:CardNum", "Ranking/m_ListCellPrefabArticleT/m_cardBase/m_power:CardNum", "Ranking/m_ListCellPrefabArticleT/m_ranks/1:UISprite", "Ranking/m_ListCellPrefabArticleT/m_ranks/2:UISprite", "Ranking/m_ListCellPrefabArticleT/m_ranks/3:UISprite",
+			"Ranking/m_ListCellPrefabArticleN:article_button", "Ranking/m_ListCellPrefabArticleN:UIButton>Ranking/m_ListCellPrefabArticleN.OnClickInfo", "Ranking/m_ListCellPrefabArticleN/m_cardBase:Card", "Ranking/m_ListCellPrefabArticleN/m_cardBase/m_speed:CardNum", "Ranking/m_ListCellPrefabArticleN/m_cardBase/m_level:CardNum", "Ranking/m_ListCellPrefabArticleN/m_cardBase/m_power:CardNum", "Ranking/m_ListCellPrefabArticleN/m_ranks/1:UISprite", "Ranking/m_ListCellPrefabArticleN/m_ranks/2:UISprite", "Ranking/m_ListCellPrefabArticleN/m_ranks/3:UISprite",
 			"Ranking/m_ListCellPrefabArticleP:article_button_pvp", "Ranking/m_ListCellPrefabArticleP/m_cardBase:Card", "Ranking/m_ListCellPrefabArticleP/m_cardBase/m_speed:CardNum", "Ranking/m_ListCellPrefabArticleP/m_cardBase/m_level:CardNum", "Ranking/m_ListCellPrefabArticleP/m_cardBase/m_power:CardNum",
 			
 			"Ranking/m_ListCellPrefabCaption:caption_root", "Ranking/m_ListCellPrefabArticleIE:exchange_button", "Ranking/m_ListCellPrefab:giftbase",
 			"Ranking/m_ListCellPrefabArticleAchievement:achievement_button", "Ranking/m_ListCellPrefabArticleAchievementDaily:achievement_button" },
-		new[] { "PresentBox", "PresentBox" },
+		new[] { "PresentBox", "PresentBox", "PresentBox/m_ListGrid:UIGrid", "PresentBox/m_ListCellPrefab:PresentButton", "PresentBox/m_ListCellPrefab:UIButtonMessage>PresentBox/m_ListCellPrefab.OnPressItem", "PresentBox/m_Tabs/tab_0:PresentBoxTab", "PresentBox/m_Tabs/tab_0:UIButton>PresentBox/m_Tabs/tab_0.OnPressTab", "PresentBox/m_Tabs/tab_1:PresentBoxTab", "PresentBox/m_Tabs/tab_1:UIButton>PresentBox/m_Tabs/tab_1.OnPressTab", "PresentBox/m_TabAll:PresentBoxTab", "PresentBox/m_TabAll:UIButton>PresentBox/m_TabAll.OnPressTab", "PresentBox/m_PageUp:PresentPageButton", "PresentBox/m_PageUp:UIButtonMessage>PresentBox/m_PageUp.OnPressItem", "PresentBox/m_PageDown:PresentPageButton", "PresentBox/m_PageDown.m_type=Down", "PresentBox/m_PageDown:UIButtonMessage>PresentBox/m_PageDown.OnPressItem", "PresentBox/m_Dialog:PresentBoxDialog", "PresentBox/m_Dialog/button_receive:UIButton>PresentBox.OnClickReceive", "PresentBox/m_Dialog/button_close:UIButton>PresentBox.OnClickDialogClose", "PresentBox/button_receiveall:UIButton>PresentBox.OnClickReceiveAll", "PresentBox/button_return:UIButton>PresentBox.OnClickReturn" },
 		new[] { "UseScriptsInAssetBundle" },
 	};
 
@@ -188,6 +188,20 @@ public static class Scenes
 		throw new ArgumentException("no method " + method + " at " + entry);
 	}
 
+	// A profile page holding its labels, the greeting's question and answer in one box and its plain line in another.
+	static void Page(GameObject page, params UILabel[] labels)
+	{
+		foreach (var l in labels) l.transform.SetParent(page.transform, false);
+		var box = new GameObject("greeting");
+		box.transform.SetParent(page.transform, false);
+		labels[3].transform.SetParent(box.transform, false);
+		labels[4].transform.SetParent(box.transform, false);
+		var only = new GameObject("greeting_only");
+		only.transform.SetParent(page.transform, false);
+		labels[5].transform.SetParent(only.transform, false);
+		page.SetActive(false);
+	}
+
 	// What a path string can't say: plain object creation and field setting, as the scene file holds it.
 	static readonly System.Collections.Generic.Dictionary<string, Action<Func<string, GameObject>>> Builds = new() {
 		// The message and error dialogs' windows (one, two and three buttons, plain and with a title, in three sizes):
@@ -198,6 +212,43 @@ public static class Scenes
 					if (b != null && b.GetComponent<BtnOpe>() == null) b.gameObject.AddComponent<BtnOpe>();
 				}
 			}
+		},
+		["Webbase"] = at => at("Webbase/m_autojoinRoot").SetActive(false),
+		["Shop"] = at => {
+			foreach (var w in new[] { "m_buying", "m_normal", "m_agecheck", "m_registration", "m_registselect", "m_request" }) at("Shop/" + w).SetActive(false);
+			at("Shop/m_request").GetComponent<window_root_request>().m_Target = at("Shop");
+			at("Shop/m_registselect").GetComponent<window_root_registselect>().m_Target = at("Shop");
+			at("Shop/m_registration").GetComponent<window_root_registration>().m_Target = at("Shop");
+			at("Shop/m_agecheck").GetComponent<window_root_agecheck>().m_Target = at("Shop");
+		},
+		// The profile's three pages (friend, PvP, own) hold their labels; each greeting is a question and answer box and a
+		// box for a plain line, which the profile hides when empty. The buttons of each relation show when it is known.
+		["FriendData"] = at => {
+			var d = at("FriendData").GetComponent<FriendData>();
+			Page(d.m_friendRoot, d.m_friendname, d.m_friendID, d.m_lastlogin, d.m_question, d.m_comment, d.m_comment_only);
+			Page(d.m_pvpRoot, d.m_pvp_friendname, d.m_pvp_friendID, d.m_pvp_lastlogin, d.m_pvp_question, d.m_pvp_comment, d.m_pvp_comment_only, d.m_pvp_win, d.m_pvp_number);
+			Page(d.m_playerRoot, d.m_player_name, d.m_player_ID, d.m_player_lastlogin, d.m_player_question, d.m_player_comment, d.m_player_comment_only);
+			foreach (var c in new Component[] { d.m_friendAgreement, d.m_friendRequest, d.m_friendRequestCancel, d.m_frinedRemove }) c.gameObject.SetActive(false);
+		},
+		["FriendSearch"] = at => at("FriendSearch/m_findError").SetActive(false),
+		// The item list's tabs (all, items, experience, gifts); each mode's objects show when the mode is known.
+		["Ranking"] = at => {
+			var r = at("Ranking").GetComponent<Ranking>();
+			r.m_Tabs = new[] { ("tab_all", Ranking.ItemListTabType.ILT_All), ("tab_item", Ranking.ItemListTabType.ILT_Item), ("tab_exp", Ranking.ItemListTabType.ILT_Exp), ("tab_gift", Ranking.ItemListTabType.ILT_Gift) }.Select(t => {
+				var tab = (Ranking.TabGO)Activator.CreateInstance(typeof(Ranking.TabGO), true);
+				tab.root = at("Ranking/m_itemlistRootObjs/" + t.Item1);
+				tab.button = tab.root.GetComponent<UISprite>();
+				tab.tabtype = t.Item2;
+				return tab;
+			}).ToArray();
+			r.m_GoTop = at("Ranking/button_top/m_GoTop").GetComponent<UILabel>();
+			r.m_GoMine = at("Ranking/button_top/m_GoMine").GetComponent<UILabel>();
+			foreach (var o in new[] { r.m_rankingRootObjs, r.m_rankingObjs, r.m_pvpObjs, r.m_exchangeObjs, r.m_achievementObjs, r.m_itemexchangeRootObjs, r.m_itemlistRootObjs }) o.SetActive(false);
+		},
+		// The tabs tell the box which was pressed; the cell is a prefab.
+		["PresentBox"] = at => {
+			foreach (var t in at("PresentBox").GetComponentsInChildren<PresentBoxTab>(true)) t.m_target = at("PresentBox");
+			at("PresentBox/m_ListCellPrefab").SetActive(false);
 		},
 		// The menu's windows open when their item is pressed; the replay and Google Play items are the buttons Start hides.
 		["MenuTop2"] = at => {
