@@ -69,7 +69,7 @@ public class ShopInfo : MonoBehaviour
 	{
 	}
 
-	public IEnumerator init_EndPoints(bool force = false)
+	public IEnumerator init_EndPoints(bool force = true)
 	{
 
 		if(force == true)

@@ -153,7 +153,7 @@ public class ShopTop : MonoBehaviour {
 	{
 		if (isReturn) return;
     if (isAnyDialog) return;
-    if (!ADVCmds.curCam.enabled) return;
+    if (ADVCmds.curCam != null && !ADVCmds.curCam.enabled) return;
 
     // Only BP strictly above max_bp shows the error. BP equal to max_bp still goes on to the
     // recovery sequence.
@@ -188,7 +188,7 @@ public class ShopTop : MonoBehaviour {
 	{
     if (isReturn) return;
     if (isAnyDialog) return;
-    if (!ADVCmds.curCam.enabled) return;
+    if (ADVCmds.curCam != null && !ADVCmds.curCam.enabled) return;
 
     isAnyDialog = true;
 

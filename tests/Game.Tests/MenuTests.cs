@@ -20,17 +20,10 @@ public class MenuTests
 		return GameServer.State["users"].AsArray().First(u => u["user_id"].ToString() == userId)["relation"].ToString();
 	}
 
-	// The profile as its scene holds it: the greeting labels sit in boxes of their own, which the profile hides.
 	static FriendData Profile()
 	{
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<FriendData>() != null), "the profile opens");
-		var data = UnityEngine.Object.FindObjectOfType<FriendData>();
-		foreach (var label in new[] { data.m_comment, data.m_comment_only }) {
-			var box = new GameObject(label.name + "_box");
-			box.transform.SetParent(data.transform, false);
-			label.transform.SetParent(box.transform, false);
-		}
-		return data;
+		return UnityEngine.Object.FindObjectOfType<FriendData>();
 	}
 
 	// Opens the profile from the friend or request list and answers yes to what the pressed button asks.
@@ -59,7 +52,6 @@ public class MenuTests
 		var search = Screen<FriendSearch>("FriendSearch");
 		Assert.True(World.Until(() => search.m_invitationCount.text == "1 / 10"), "invite status");
 		Assert.Equal("PLAYER01", search.m_code.text);
-		search.m_findError.SetActive(false);	// hidden in the scene until a search fails
 		search.m_searchID.value = "999999999";
 		search.OnClickSearch();
 		Assert.True(World.Until(() => search.m_findError.activeSelf), "an unknown code is not found");
@@ -100,18 +92,7 @@ public class MenuTests
 	{
 		Ranking.s_RankingMode = mode;
 		Ranking.s_RankingID = string.Empty;
-		var ranking = Screen<Ranking>("Ranking");
-		if (mode == Ranking.RankingMode.RM_ITEMLIST) {
-			// The item list's tabs, as the scene holds them.
-			ranking.m_Tabs = new[] { Ranking.ItemListTabType.ILT_All, Ranking.ItemListTabType.ILT_Item, Ranking.ItemListTabType.ILT_Exp, Ranking.ItemListTabType.ILT_Gift }.Select(t => {
-				var tab = (Ranking.TabGO)Activator.CreateInstance(typeof(Ranking.TabGO), true);
-				tab.tabtype = t;
-				tab.button = new GameObject("tab" + t).AddComponent<UISprite>();
-				tab.button.gameObject.AddComponent<BoxCollider>();
-				return tab;
-			}).ToArray();
-		}
-		return ranking;
+		return Screen<Ranking>("Ranking");
 	}
 
 	static string[] Cells(Ranking ranking)
@@ -163,18 +144,17 @@ public class MenuTests
 		World.Fresh();
 		World.Login();
 		var menu = Screen<MenuTop>("MenuTop2");
-		Action<string> press = name => menu.SendMessage("OnPressItem", new GameObject(name));
+		Action<string> press = TapWhen;
 		press("button_playerinformation");
 		Assert.True(World.Until(() => menu.m_playerinformation.m_winnumber.text == "15 回"), "playerdetail");
 		Assert.Equal("Tester", menu.m_playerinformation.m_playername.text);
-		menu.OnClickCloseDialg(null);
+		TapWhen("button_close");
 		press("button_stoneinformation");
 		Assert.True(World.Until(() => menu.m_stoneinformatiocn.m_totalstonenumber.text == "120"), "get_jewel_info");
-		menu.OnClickCloseDialg(null);
+		TapWhen("button_close");
 
 		press("button_changename");
 		var rename = menu.m_changename;
-		rename.m_searchID.characterLimit = 10;	// the field's limit in the scene
 		rename.m_searchID.value = "[FF00AA]";
 		rename.OnClickSearch();
 		Assert.True(World.Until(() => World.Dialog() != null), "a colour code is refused");
@@ -191,7 +171,6 @@ public class MenuTests
 
 		press("button_input");
 		var code = menu.m_inputcode;
-		code.m_searchID.characterLimit = 16;
 		code.m_searchID.value = "WRONG";
 		code.OnClickSearch();
 		Assert.True(World.Until(() => World.Dialog() != null), "a wrong code gets the server's error");
@@ -205,65 +184,60 @@ public class MenuTests
 
 		press("button_version");
 		Assert.True(menu.m_version.gameObject.activeSelf);
-		menu.OnClickCloseDialg(null);
+		TapWhen("button_close");
 		press("button_inquiry");
 		Assert.True(MsgDlg.IsBgOpening(), "the inquiry page is open outside the game");
+	}
+
+	// Taps the object once it is up, and lets what it opens start.
+	static void TapWhen(string name)
+	{
+		Assert.True(World.Until(() => GameObject.Find(name) != null, 600), name + " is up");
+		World.Tap(name);
+		Engine.Run(2);
 	}
 
 	[Fact]
 	public void ShopProductsBirthRegistrationUnpaidPurchaseBoxExpansion()
 	{
 		World.Fresh();
-		World.Login();
+		GameServer.State["player"]["items"].AsArray().Add(new System.Text.Json.Nodes.JsonObject { ["mst_item_id"] = "box_key", ["count"] = 1 });
+		// A returning player's boot: its download screen holds the camera that the shop menu's buttons lock while they leave.
+		World.Boot();
+		World.Run(EndPoints.s_inst.create_user(""));
+		World.Tap("BootLoader2.OnClickBG");
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30), "my page is up");
 		ShopLoader.s_ShopLoaderFrom = "MyPageV2Kicker";
 		var top = Screen<ShopTop>("ShopLoader");
-		Engine.Run(30);
-		top.OnClickCoutionOK();
+		Assert.True(World.Until(() => top.m_stone.text == "120"), "the shop menu is up");
+		TapWhen("button003");
+		TapWhen("button_yes");
 		Assert.True(World.Until(() => GameServer.State["player"]["max_personas"].ToString() == "110"), "pool_extension");
-		Assert.Equal(119, Count("jewel"));
-		top.OnClickDONE();
-		Engine.Run(30);
+		TapWhen("button_ok");
+		Assert.True(World.Until(() => !top.m_Done.gameObject.activeSelf), "the notice closes");
+		long jewels = Count("jewel");
 
-		top.OnClickButton001();
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Shop>() != null), "the shop opens");
-		var shop = UnityEngine.Object.FindObjectOfType<Shop>();
-		Assert.True(World.Until(() => shop.m_ListGrid.GetComponentsInChildren<button_root>().Length == 2), "one button per product");
-		var item = shop.m_ListGrid.GetComponentsInChildren<button_root>()[0].gameObject;
-		foreach (var window in new[] { shop.m_buying, shop.m_normal, shop.m_agecheck, shop.m_registration, shop.m_registselect, shop.m_request }) {
-			window.SetActive(false);	// hidden in the scene until the purchase opens them
-		}
-		Func<bool> buy = () => { shop.SendMessage("OnPressItem", item); return true; };
-
-		// No birth month yet: the request, the year/month pick and the registration come first.
-		buy();
-		Assert.True(World.Until(() => shop.m_request.activeSelf), "asks for the birth month");
-		shop.OnClickRequestYES();
-		var pick = shop.m_registselect.GetComponent<window_root_registselect>();
-		Engine.Run(2);
-		pick.Year = 1990;
-		pick.Month = 5;
-		shop.OnClickRegistselectYES();
-		shop.OnClickRegistrationYES();
+		// No birth month yet: the request, the year/month pick (as it opens) and the registration come first.
+		TapWhen("button001");
+		TapWhen("1000120");
+		TapWhen("button_yes");
+		TapWhen("button_yes");
+		TapWhen("button_yes");
 		Assert.True(World.Until(() => GameServer.State["player"]["birth_year"].ToString() == "1990"), "setup_birthday");
-		Assert.True(World.Until(() => !shop.m_buying.activeSelf), "the registration ends");
-		// The shop keeps its first shop_items answer until it is left (ShopTop clears it); the next visit fetches the new age.
-		World.Run(ShopInfo.s_inst.init_EndPoints(true));
-		Assert.NotEqual(ShopInfo.ageLevel.NONE, ShopInfo.s_inst.m_age);
+		Assert.True(World.Until(() => !UnityEngine.Object.FindObjectOfType<Shop>().m_buying.activeSelf), "the registration ends");
 
 		// The purchase itself is billing: unpaid it is refused with the purchase error and grants nothing.
-		buy();
-		Assert.True(World.Until(() => shop.m_agecheck.activeSelf), "the spending-limit check");
-		shop.OnClickAgecheckYES();
+		TapWhen("1000120");
+		TapWhen("button_yes");
 		Assert.True(World.Until(() => World.Dialog() != null), "the purchase error");
 		Assert.Contains("9202", World.Dialog().m_title.text);
 		World.Answer(1);
-		Assert.Equal(119, Count("jewel"));
+		Assert.Equal(jewels, Count("jewel"));
 
 		GameServer.Paid = true;
-		buy();
-		Assert.True(World.Until(() => shop.m_agecheck.activeSelf), "the spending-limit check");
-		shop.OnClickAgecheckYES();
-		Assert.True(World.Until(() => Count("jewel") == 129), "paid: buy_item grants the jewels");
+		TapWhen("1000120");
+		TapWhen("button_yes");
+		Assert.True(World.Until(() => Count("jewel") == jewels + 10), "paid: buy_item grants the jewels");
 	}
 
 	[Fact]

@@ -82,11 +82,11 @@ public class ScreenTests
 		page.OnClickPresent();
 		Assert.True(World.Until(() => PresentBox.s_inst != null && GameObject.Find("present002") != null), "presents listed");
 		Engine.Run(30);		// the loading screen closes
-		World.Tap("present000.OnPressItem");
-		World.Tap("PresentBox.OnClickReceive");
+		World.Tap("present000");
+		World.Tap("button_receive");
 		Assert.True(World.Until(() => GameServer.State["presents"].AsArray().Count == 2 && GameObject.Find("present002") == null), "one received");
 		Assert.Equal(170, ParamWatcher.GetItemCount("jewel"));
-		World.Tap("PresentBox.OnClickReturn");
+		World.Tap("button_return");
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30), "back on my page");
 		page = UnityEngine.Object.FindObjectOfType<MyPageV2>();
 		Assert.Equal("2", page.presentIcon.GetComponentInChildren<UILabel>().text);
@@ -94,9 +94,9 @@ public class ScreenTests
 		page.OnClickPresent();
 		Assert.True(World.Until(() => PresentBox.s_inst != null && GameObject.Find("present001") != null), "presents listed");
 		Engine.Run(30);
-		World.Tap("PresentBox.OnClickReceiveAll");
+		World.Tap("button_receiveall");
 		Assert.True(World.Until(() => GameServer.State["presents"].AsArray().Count == 0 && GameObject.Find("present000") == null), "all received");
-		World.Tap("PresentBox.OnClickReturn");
+		World.Tap("button_return");
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30), "back on my page");
 		Assert.False(UnityEngine.Object.FindObjectOfType<MyPageV2>().presentIcon.activeSelf);
 	}
@@ -142,17 +142,17 @@ public class ScreenTests
 		page.SendMessage("OnClick", new GameObject("button_menu"));
 		Assert.True(World.Until(() => GameObject.Find("MenuTop") != null && !SceneLoader.s_inst.IsFadeExec()), "menu is up");
 		Engine.Run(30);
-		GameObject.Find("MenuTop").SendMessage("OnPressItem", new GameObject("button_autojoin"));
+		World.Tap("button_autojoin");
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<autojoin_root3>() is autojoin_root3 a && a.isActiveAndEnabled), "auto-join page is up");
 		Assert.Equal(new[] { 0, 0, 0 }, autojoin_root3.s_states);
-		UnityEngine.Object.FindObjectOfType<autojoin_root3>().OnClickState(1);
-		World.Tap("Webbase.OnClickReturn");
+		World.Tap("autojoin1");
+		World.Tap("m_return");
 		Assert.True(World.Until(() => GameObject.Find("MenuTop") != null), "back on the menu");
 		Assert.Equal("[0,1,0]", GameServer.State["player"]["autojoin"].ToString());
 
 		autojoin_root3.s_states = null;		// a new start
 		World.Run(EndPoints.s_inst.login());
-		GameObject.Find("MenuTop").SendMessage("OnPressItem", new GameObject("button_autojoin"));
+		World.Tap("button_autojoin");
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<autojoin_root3>() is autojoin_root3 a && a.isActiveAndEnabled), "auto-join page is up");
 		Assert.Equal(new[] { 0, 1, 0 }, autojoin_root3.s_states);
 	}
