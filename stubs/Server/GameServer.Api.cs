@@ -965,6 +965,7 @@ public static partial class GameServer
 		for (int i = 0; i < all.Count; i++) {
 			all[i]["rank"] = i + 1;
 			all[i]["point"] = Num(all[i], "rank_point");
+			all[i]["user_id"] = long.Parse(Str(all[i], "user_id"));	// the rows read it as a number
 		}
 		string id;
 		f.TryGetValue("mst_ranking_id", out id);

@@ -166,8 +166,8 @@ public class MenuTests
 		Assert.Equal("Tester", GameServer.State["player"]["nickname"].ToString());
 		rename.m_searchID.value = "Hanako";
 		rename.OnClickSearch();
-		Assert.True(World.Until(() => GameServer.State["player"]["nickname"].ToString() == "Hanako"), "updatenickname");
-		Assert.Equal("Hanako", ParamWatcher.player.GetString("nickname"));
+		Assert.True(World.Until(() => ParamWatcher.player.GetString("nickname") == "Hanako"), "updatenickname's answer");
+		Assert.Equal("Hanako", GameServer.State["player"]["nickname"].ToString());
 
 		press("button_input");
 		var code = menu.m_inputcode;
