@@ -662,8 +662,8 @@ public partial class BattleCtrl2 : MonoBehaviour
 	{
 		switch (m_procPhase) {
 		case ProcPhase.Relay_Start:
-			m_procPhase = ProcPhase.Relay_Wait;
 			StartCoroutine(RelayReset());
+			m_procPhase = ProcPhase.Relay_Wait;
 			break;
 		case ProcPhase.Relay_Check:
 			StartCoroutine(RelayInterval());

@@ -1,5 +1,6 @@
 // The start: starts the game server stand-in, hands the scene table to the engine stand-in, loads scene 0 and runs frames.
-// Each line on standard input names an object to tap; an empty line lets frames run on; end of input ends the program.
+// Each line on standard input names an object to tap or a field to type into (TypedLine); an empty line lets frames run
+// on; end of input ends the program.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -21,28 +22,14 @@ static class Program
 		string line;
 		while ((line = Console.ReadLine()) != null) {
 			line = line.Trim();
-			if (line.Length > 0) {
-				Tap(line);
+			string wrong = line.Length > 0 ? TypedLine.Do(line) : null;
+			if (wrong != null) {
+				Console.WriteLine("> " + wrong);
 			}
 			Engine.Run(FramesPerStep);
 			Show();
 		}
 		GameServer.Stop();
-	}
-
-	// "Name" taps the object of that name; "Name.Method" sends what a button wired to that handler of the object would
-	// send, since the scenes' own button wiring is not here.
-	static void Tap(string line)
-	{
-		int dot = line.LastIndexOf('.');
-		var go = GameObject.Find(dot > 0 ? line.Substring(0, dot) : line);
-		if (go == null) {
-			Console.WriteLine("> no active object named " + line);
-		} else if (dot > 0) {
-			go.SendMessage(line.Substring(dot + 1), go, SendMessageOptions.DontRequireReceiver);
-		} else {
-			UICamera.Tap(go);
-		}
 	}
 
 	// What a person would read on the screen: the scene and the texts of the active labels.

@@ -49,7 +49,9 @@ public static class Scenes
 		new[] { "Battle", "BattleCtrl2", "BattleCtrl2/m_funcObj:BattleCtrl2_Main", "BattleUI2",
 			"BattleUI2/m_waveProgressPrefab:WaveProgressUI", "BattleUI2/m_waveProgressPrefab:TweenCtrl", "BattleUI2/m_charaUIPrefab:CharaUIBase2",
 			"BattleUI2/m_playerGaugePrefab:HPGauge", "BattleUI2/m_playerGaugePrefab:ATGauge", "BattleUI2/m_enemyGaugePrefab:HPGauge", "BattleUI2/m_enemyGaugePrefab:ATGauge", "BattleUI2/m_popupRootPrefab:PopupRoot", "BattleUI2/m_recoverPrefab:PopupRecover",
-			"ADVBattle", "ADVBattle:UnityEngine.Camera", "ADVBattle/retryWin:BtlRetryWindow", "BtlTouchCtrl", "BattlePVP" },
+			"ADVBattle", "ADVBattle:UnityEngine.Camera", "ADVBattle/retryWin:BtlRetryWindow", "BtlTouchCtrl", "BtlTouchCtrl:SwipeDetector",
+			"BtlTouchCtrl/link_point/1:UnityEngine.Transform", "BtlTouchCtrl/link_point/2:UnityEngine.Transform", "BtlTouchCtrl/link_point/3:UnityEngine.Transform",
+			"BtlTouchCtrl/link_point/4:UnityEngine.Transform", "BtlTouchCtrl/link_point/5:UnityEngine.Transform", "BattlePVP" },
 		new[] { "BattleResult", "_ResultCtrl:BattleResultCtrl" },
 		new[] { "BtlNext", "BtlNextSc" },
 		new[] { "SceneRelay", "SceneRelay" },
@@ -100,11 +102,12 @@ public static class Scenes
 	public static void Register()
 	{
 		// What the asset bundles would hold: the commu and training effect sets are data assets; an SD model (the master's
-		// sdmodel ids, sd_*) holds its top node, which SDModel.Init takes as its anchor; the rank badge reads a number from
-		// its sprites' names, so blank art holds it bare.
+		// sdmodel ids, sd_*) holds its top node, which SDModel.Init takes as its anchor, and the capsule collider that a
+		// touch on a battle character hits; the rank badge reads a number from its sprites' names, so blank art holds it bare.
 		Engine.AddAsset("CommuSel_FxSet", typeof(CommuSel_FxSet));
 		Engine.AddAsset("TrainingSel_FxSet", typeof(CommuSel_FxSet));
 		Engine.AddAssetPart("sd_", "SDCH_Top");
+		Engine.AddAssetComponent("sd_", typeof(CapsuleCollider));
 		Engine.AddBareScript(typeof(playerrank_assets2));
 		foreach (var scene in Table) {
 			string[] objs = scene[0] == "Boot" ? Boot : scene[1..];

@@ -1,4 +1,5 @@
-// Stand-in for NGUI's UICamera: event state read by src, and Tap(go), which delivers a tap as NGUI does (OnPress, OnClick).
+// Stand-in for NGUI's UICamera: event state read by src, and Tap(go), which gives a tap as the host does: mouse button 0 down
+// for a frame and up the next, at the object's screen point, with OnPress/OnClick delivered in those frames as NGUI does.
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
@@ -11,30 +12,61 @@ public class UICamera : MonoBehaviour
 
 	public int eventReceiverMask = -1;
 
-	// A tap reaches an object only through an enabled UICamera listening on its layer (any object when there is none).
+	// A 3D object under the point (its collider, or its children's) is what a ray from that screen point hits. NGUI's events
+	// reach the object only through an enabled UICamera listening on its layer (any object when there is none).
 	public static void Tap(GameObject go)
 	{
+		Touch(go, Vector2.zero);
+	}
+
+	// A swipe from the object: pressed on it, moved by the given screen distance the next frame and released the frame after;
+	// NGUI sends no click for it.
+	public static void Swipe(GameObject go, Vector2 by)
+	{
+		Touch(go, by);
+	}
+
+	static void Touch(GameObject go, Vector2 by)
+	{
 		if (go == null || !go.activeInHierarchy) return;
-		UICamera[] cams = FindObjectsOfType<UICamera>();
-		if (cams != null && cams.Length > 0)
+		bool receives = Receives(go);
+		Vector3 point = Physics.Place(go);
+		MoveTo(point);
+		Input.SetMouseButton(0, true);
+		Engine.Frame(() => {
+			if (receives && go != null) go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		});
+		if (by != Vector2.zero)
 		{
-			UICamera receiver = null;
-			foreach (UICamera cam in cams)
-			{
-				if (cam.enabled && cam.gameObject.activeInHierarchy && (cam.eventReceiverMask & (1 << go.layer)) != 0)
-				{
-					receiver = cam;
-					break;
-				}
-			}
-			if (receiver == null) return;
-			Camera c = receiver.GetComponent<Camera>();
-			if (c != null) currentCamera = c;
+			MoveTo(point + (Vector3)by);
+			Engine.Frame();
 		}
-		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-		if (go == null) return;
-		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-		if (go == null) return;
-		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		Input.SetMouseButton(0, false);
+		Engine.Frame(() => {
+			if (receives && go != null) go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			if (receives && go != null && by == Vector2.zero) go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		});
+	}
+
+	static void MoveTo(Vector3 point)
+	{
+		Input.SetMousePosition(point);
+		lastTouchPosition = point;
+	}
+
+	static bool Receives(GameObject go)
+	{
+		UICamera[] cams = FindObjectsOfType<UICamera>();
+		if (cams == null || cams.Length == 0) return true;
+		foreach (UICamera cam in cams)
+		{
+			if (cam.enabled && cam.gameObject.activeInHierarchy && (cam.eventReceiverMask & (1 << go.layer)) != 0)
+			{
+				Camera c = cam.GetComponent<Camera>();
+				if (c != null) currentCamera = c;
+				return true;
+			}
+		}
+		return false;
 	}
 }

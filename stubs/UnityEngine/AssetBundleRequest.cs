@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.AssetBundleRequest: an asset load from a bundle, done at once.
+// Stand-in for UnityEngine.AssetBundleRequest: an asset load from a bundle, done by the next frame.
 namespace UnityEngine
 {
 	public class AssetBundleRequest : AsyncOperation

@@ -183,7 +183,10 @@ namespace UnityEngine
 			Vector3 v = ScreenToViewport(position);
 			Vector3 near = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane));
 			Vector3 far = ViewportToWorldPoint(new Vector3(v.x, v.y, farClipPlane));
-			return new Ray(near, far - near);
+			Ray ray = new Ray(near, far - near);
+			ray.m_fromScreen = true;
+			ray.m_screen = position;
+			return ray;
 		}
 
 		Vector3 ViewportToScreen(Vector3 v)

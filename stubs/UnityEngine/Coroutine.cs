@@ -46,51 +46,45 @@ namespace UnityEngine
 
 		internal void Step()
 		{
-			while (!m_done)
+			if (m_done)
+				return;
+			if (m_owner.m_destroyed || !m_owner.m_gameObject.activeInHierarchy)
 			{
-				if (m_owner.m_destroyed || !m_owner.m_gameObject.activeInHierarchy)
-				{
-					Stop();
-					return;
-				}
-				bool more;
-				try
-				{
-					more = m_routine.MoveNext();
-				}
-				catch (Exception e)
-				{
-					Debug.LogException(e);
-					more = false;
-				}
-				if (!more)
-				{
-					Finish();
-					return;
-				}
-				object cur = m_routine.Current;
-				m_yieldFrame = Time.frameCount;
-				m_yieldedAtEnd = Engine.s_endOfFrame;
-				if (cur is WaitForSeconds)
-					m_resumeAt = Time.time + ((WaitForSeconds)cur).m_seconds;
-				if (cur is IEnumerator && !(cur is CustomYieldInstruction))
-				{
-					Coroutine child = new Coroutine(m_owner, (IEnumerator)cur, null);
-					Engine.s_coroutines.Add(child);
-					child.Step();
-					cur = child;
-				}
-				m_wait = cur;
-				Coroutine c = cur as Coroutine;
-				if (c == null)
-					return;
-				if (!c.m_done)
-				{
-					c.m_waiters.Add(this);
-					return;
-				}
-				// a nested coroutine that already ended: go on at once
+				Stop();
+				return;
 			}
+			bool more;
+			try
+			{
+				more = m_routine.MoveNext();
+			}
+			catch (Exception e)
+			{
+				Debug.LogException(e);
+				more = false;
+			}
+			if (!more)
+			{
+				Finish();
+				return;
+			}
+			object cur = m_routine.Current;
+			m_yieldFrame = Time.frameCount;
+			m_yieldedAtEnd = Engine.s_endOfFrame;
+			if (cur is WaitForSeconds)
+				m_resumeAt = Time.time + ((WaitForSeconds)cur).m_seconds;
+			if (cur is IEnumerator && !(cur is CustomYieldInstruction))
+			{
+				Coroutine child = new Coroutine(m_owner, (IEnumerator)cur, null);
+				Engine.s_coroutines.Add(child);
+				child.Step();
+				cur = child;
+			}
+			m_wait = cur;
+			// a nested coroutine goes on as soon as it ends; one that already ended lets this one go on next frame
+			Coroutine c = cur as Coroutine;
+			if (c != null && !c.m_done)
+				c.m_waiters.Add(this);
 		}
 
 		void Finish()

@@ -62,8 +62,8 @@ namespace UnityEngine
 			AddScene(name, Array.ConvertAll(objects, o => o.type));
 		}
 
-		// What a missing asset holds: the data class an asset of that name is; a part that art whose name starts so holds;
-		// a script that blank art holds bare.
+		// What a missing asset holds: the data class an asset of that name is; a part or a component that art whose name
+		// starts so holds; a script that blank art holds bare.
 		public static void AddAsset(string name, Type dataClass)
 		{
 			Placeholders.s_dataAssets[name] = dataClass;
@@ -72,6 +72,11 @@ namespace UnityEngine
 		public static void AddAssetPart(string namePrefix, string part)
 		{
 			Placeholders.s_parts[namePrefix] = part;
+		}
+
+		public static void AddAssetComponent(string namePrefix, Type component)
+		{
+			Placeholders.s_components[namePrefix] = component;
 		}
 
 		public static void AddBareScript(Type script)
@@ -101,7 +106,7 @@ namespace UnityEngine
 			return done();
 		}
 
-		// Destroys everything and forgets scenes, time, input, the bundle cache and the prefs cache.
+		// Destroys everything and forgets scenes, time, input, tapped places, the bundle cache and the prefs cache.
 		public static void Reset()
 		{
 			foreach (GameObject go in s_objects.ToArray())
@@ -121,16 +126,26 @@ namespace UnityEngine
 			s_activeScene = "";
 			Time.Reset();
 			Input.Reset();
+			Physics.Reset();
 			PlayerPrefs.Reset();
 			Caching.s_cached.Clear();
 		}
 
 		public static void Frame()
 		{
+			Frame(null);
+		}
+
+		// A frame whose first script is the host's input handler (as NGUI's UICamera, which answers the input the frame
+		// reads before the game's scripts run).
+		public static void Frame(Action input)
+		{
 			ProcessLoads();
 			WWW.WaitPending();
 			Time.Advance(FrameStep);
 			Input.NextFrame();
+			if (input != null)
+				input();
 
 			foreach (MonoBehaviour mb in s_behaviours.ToArray())
 			{
@@ -251,6 +266,9 @@ namespace UnityEngine
 		{
 			while (s_loads.Count > 0)
 			{
+				// the destroys asked before the load have run by the time the scene's objects are made (Unity runs them
+				// at the end of the frame that asked for the load)
+				RunDestroys();
 				PendingLoad p = s_loads[0];
 				s_loads.RemoveAt(0);
 				if (!p.m_additive)

@@ -8,10 +8,11 @@ namespace UnityEngine
 	internal static class Placeholders
 	{
 		// What the missing assets hold, as the start program's table says (Engine.AddAsset…): assets that are a data
-		// class rather than a prefab, by name (an untyped load gives that class); parts that art of a name prefix holds;
-		// scripts that blank art holds bare (as deserialized, no parts), for scripts that read their parts' names.
+		// class rather than a prefab, by name (an untyped load gives that class); parts and components that art of a name
+		// prefix holds; scripts that blank art holds bare (as deserialized, no parts), for scripts that read their parts' names.
 		internal static readonly Dictionary<string, Type> s_dataAssets = new Dictionary<string, Type>();
 		internal static readonly Dictionary<string, string> s_parts = new Dictionary<string, string>();
+		internal static readonly Dictionary<string, Type> s_components = new Dictionary<string, Type>();
 		internal static readonly HashSet<Type> s_bareScripts = new HashSet<Type>();
 
 		// An empty prefab GameObject (outside every scene), a component on one, a blank texture, a TextAsset of the bytes, or a new object of the type.
@@ -27,6 +28,11 @@ namespace UnityEngine
 				{
 					if (name != null && name.StartsWith(part.Key))
 						new GameObject(part.Value, true).transform.SetParent(art.transform, false);
+				}
+				foreach (KeyValuePair<string, Type> component in s_components)
+				{
+					if (name != null && name.StartsWith(component.Key))
+						Engine.NewComponent(art, component.Value);
 				}
 				return art;
 			}

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Ray: an origin and a normalised direction.
+// Stand-in for UnityEngine.Ray: an origin and a normalised direction, and the screen point of a ray from a camera.
 using System;
 
 namespace UnityEngine
@@ -7,11 +7,15 @@ namespace UnityEngine
 	{
 		Vector3 m_origin;
 		Vector3 m_direction;
+		internal bool m_fromScreen;
+		internal Vector3 m_screen;
 
 		public Ray(Vector3 origin, Vector3 direction)
 		{
 			m_origin = origin;
 			m_direction = direction.normalized;
+			m_fromScreen = false;
+			m_screen = Vector3.zero;
 		}
 
 		public Vector3 origin { get { return m_origin; } set { m_origin = value; } }

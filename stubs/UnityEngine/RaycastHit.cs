@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.RaycastHit: what a ray hit (the physics stand-in never reports hits).
+// Stand-in for UnityEngine.RaycastHit: what a ray hit.
 using System;
 
 namespace UnityEngine
@@ -8,6 +8,13 @@ namespace UnityEngine
 		Collider m_collider;
 		float m_distance;
 		Vector3 m_point;
+
+		internal RaycastHit(Collider collider, float distance, Vector3 point)
+		{
+			m_collider = collider;
+			m_distance = distance;
+			m_point = point;
+		}
 
 		public Collider collider { get { return m_collider; } }
 		public float distance { get { return m_distance; } set { m_distance = value; } }

@@ -38,15 +38,18 @@ public class BattleTests
 		}
 	}
 
-	// Taps each ready character of the party (its special once the SP gauge holds one bar) until done.
+	// Taps each ready character of the party (swipes it for its special once the SP gauge holds one bar) until done.
 	static bool Fight(Func<bool> done, int frames = 6000)
 	{
 		for (int i = 0; i < frames && !done(); i++) {
 			if (BattleCtrl2.s_inst != null && BattleCtrl2.s_inst.IsWaveBattleRunning()) {
 				foreach (var cc in BattleCtrl2.GetPlayers(true)) {
-					if (cc == null || !cc.IsActionEnable()) continue;
-					bool sp = BattleCtrl2.s_inst.GetSpGaugeCount(true) >= 1 && cc.IsSpecialMagicUsable();
-					BattleCtrl2.s_inst.SetTouchResult(new BtlTouchCtrl.TouchInfo { type = sp ? BtlTouchCtrl.ActType.Special : BtlTouchCtrl.ActType.Attack, lst = new List<string> { cc.posId } });
+					if (cc == null || !cc.IsActionEnable() || cc.IsTouched()) continue;
+					if (BattleCtrl2.s_inst.GetSpGaugeCount(true) >= 1 && cc.IsSpecialMagicUsable()) {
+						UICamera.Swipe(cc.gameObject, new Vector2(0f, 200f));
+					} else {
+						UICamera.Tap(cc.gameObject);
+					}
 				}
 			}
 			Engine.Frame();

@@ -69,7 +69,7 @@ public class BootTests
 			var win = boot.m_firstDlg.GetComponent<window_invitationcode>();
 			var ope = win.m_search.GetComponent<BtnOpe>();
 			ope.m_autoDisable = true;
-			win.m_searchID.value = "WRONG1";
+			World.Tap("m_searchID=WRONG1");
 			UICamera.Tap(win.m_search.gameObject);
 			win.OnClickCreateUser();
 			Engine.Frame();
@@ -88,7 +88,7 @@ public class BootTests
 			ope.SetActive(true, 1);
 			Assert.True(win.m_search.enabled);
 
-			win.m_searchID.value = "FRIEND01";
+			World.Tap("m_searchID=FRIEND01");
 			win.OnClickCreateUser();
 			UntilMyPage();
 		} finally {

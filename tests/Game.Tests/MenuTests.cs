@@ -61,11 +61,11 @@ public class MenuTests
 		Assert.True(World.Until(() => search.m_invitationCount.text == "1 / 10"), "invite status");
 		Assert.Equal("PLAYER01", search.m_code.text);
 		search.m_findError.SetActive(false);	// hidden in the scene until a search fails
-		search.m_searchID.value = "999999999";
+		World.Tap("m_searchID=999999999");
 		search.OnClickSearch();
 		Assert.True(World.Until(() => search.m_findError.activeSelf), "an unknown code is not found");
 		search.OnClickReturn();
-		search.m_searchID.value = "444444444";
+		World.Tap("m_searchID=444444444");
 		search.OnClickSearch();
 		var data = Profile();
 		Assert.Equal(FriendData.DialogMode.DM_SEARCH_ANYONE, FriendData.s_DialogMode);
@@ -178,29 +178,29 @@ public class MenuTests
 		press("button_changename");
 		var rename = menu.m_changename;
 		rename.m_searchID.characterLimit = 10;	// the field's limit in the scene
-		rename.m_searchID.value = "[FF00AA]";
+		World.Tap("m_changename/m_searchID=[FF00AA]");
 		rename.OnClickSearch();
 		Assert.True(World.Until(() => World.Dialog() != null), "a colour code is refused");
 		World.Answer(1);
 		Assert.Equal("Tester", GameServer.State["player"]["nickname"].ToString());
-		rename.m_searchID.value = "NewNameLong";
+		World.Tap("m_changename/m_searchID=NewNameLong");
 		rename.OnClickSearch();
 		Engine.Run(30);
 		Assert.Equal("Tester", GameServer.State["player"]["nickname"].ToString());
-		rename.m_searchID.value = "Hanako";
+		World.Tap("m_changename/m_searchID=Hanako");
 		rename.OnClickSearch();
-		Assert.True(World.Until(() => GameServer.State["player"]["nickname"].ToString() == "Hanako"), "updatenickname");
-		Assert.Equal("Hanako", ParamWatcher.player.GetString("nickname"));
+		Assert.True(World.Until(() => ParamWatcher.player.GetString("nickname") == "Hanako"), "updatenickname");
+		Assert.Equal("Hanako", GameServer.State["player"]["nickname"].ToString());
 
 		press("button_input");
 		var code = menu.m_inputcode;
 		code.m_searchID.characterLimit = 16;
-		code.m_searchID.value = "WRONG";
+		World.Tap("m_inputcode/m_searchID=WRONG");
 		code.OnClickSearch();
 		Assert.True(World.Until(() => World.Dialog() != null), "a wrong code gets the server's error");
 		Assert.Contains("9502", World.Dialog().m_title.text);
 		World.Answer(1);
-		code.m_searchID.value = "HELLO2024";
+		World.Tap("m_inputcode/m_searchID=HELLO2024");
 		code.OnClickSearch();
 		Assert.True(World.Until(() => World.Dialog() != null), "the serial code's reward");
 		World.Answer(1);

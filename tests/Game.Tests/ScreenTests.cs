@@ -73,6 +73,16 @@ public class ScreenTests
 		Assert.Equal(cards + 1, GameServer.State["personas"].AsArray().Count);
 	}
 
+	// My page's shortcut menu: a tap on its gacha button (pressed and released) closes it and jumps to the gacha.
+	[Fact]
+	public void ShortcutMenuJumps()
+	{
+		MyPage().SendMessage("OnClick", new GameObject("button_cp"));
+		Assert.True(World.Until(() => World.Ph(ShortCutCtrl.s_inst) == 20), "the menu is open");
+		World.Tap("002");
+		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "GachaTop3"), "the gacha");
+	}
+
 	// My page → present box: one present received, then the rest; the server's box empties and my page's count drops.
 	[Fact]
 	public void PresentBoxReceivesOneThenAll()
@@ -87,6 +97,7 @@ public class ScreenTests
 		World.Tap("PresentBox.OnClickReceive");
 		Assert.True(World.Until(() => GameServer.State["presents"].AsArray().Count == 2 && GameObject.Find("present002") == null), "one received");
 		Assert.Equal(170, ParamWatcher.GetItemCount("jewel"));
+		Engine.Run(30);		// the list is made again
 		World.Tap("PresentBox.OnClickReturn");
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30), "back on my page");
 		page = UnityEngine.Object.FindObjectOfType<MyPageV2>();
@@ -97,6 +108,7 @@ public class ScreenTests
 		Engine.Run(30);
 		World.Tap("PresentBox.OnClickReceiveAll");
 		Assert.True(World.Until(() => GameServer.State["presents"].AsArray().Count == 0 && GameObject.Find("present000") == null), "all received");
+		Engine.Run(30);
 		World.Tap("PresentBox.OnClickReturn");
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30), "back on my page");
 		Assert.False(UnityEngine.Object.FindObjectOfType<MyPageV2>().presentIcon.activeSelf);

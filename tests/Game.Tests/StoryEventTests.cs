@@ -84,6 +84,7 @@ public class StoryEventTests
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Mission_Top2>() is Mission_Top2 m && m.m_isLoadEnd));
 		var top = UnityEngine.Object.FindObjectOfType<Mission_Top2>();
 		top.SendMessage("OnPressTab", top.m_tabTraining.gameObject);
+		Engine.Frame();		// the old list's rows go
 		World.Tap("chapter1");
 		var sel = Select();
 		Assert.True(World.Play(() => World.Ph(sel) == 1010 && World.Cmd() == "selChara"));
@@ -124,8 +125,8 @@ public class StoryEventTests
 		Assert.True(World.Play(() => UnityEngine.Object.FindObjectOfType<window_inputcomment>() != null));
 		var win = UnityEngine.Object.FindObjectOfType<window_inputcomment>();
 		win.m_searchID.characterLimit = 64;
-		win.m_searchID.value = "Autumn, for the long evenings and the food";
-		win.OnClickSearch();
+		World.Tap("m_searchID=Autumn, for the long evenings and the food");
+		World.Tap("window_inputcomment.OnClickSearch");
 		Assert.True(World.Play(() => UnityEngine.Object.FindObjectOfType<Mission_Top2>() != null));
 		var topics = GameServer.State["topics"].AsArray();
 		Assert.Equal("Autumn, for the ", (string)topics[topics.Count - 1]["comment"]);
@@ -166,7 +167,7 @@ public class StoryEventTests
 		int status = -1;
 		InputComment.act = (st, s) => status = st;
 		win.m_searchID.characterLimit = 64;
-		win.m_searchID.value = "[FF0000]red";
+		World.Tap("m_searchID=[FF0000]red");
 		win.OnClickSearch();
 		Assert.True(World.Until(() => World.Dialog() != null, 60));
 		World.Answer(1);

@@ -32,18 +32,13 @@ public static class World
 		Run(EndPoints.s_inst.masterdata2());
 	}
 
-	// What a button wired to that handler would send ("Name.Method"), or a tap on the object ("Name").
+	// A line typed as at the start: a tap on the object ("Name"), what a button wired to that handler would send
+	// ("Name.Method"), or text typed into a field and submitted ("Name=text").
 	public static void Tap(string line)
 	{
-		int dot = line.LastIndexOf('.');
-		var go = GameObject.Find(dot > 0 ? line.Substring(0, dot) : line);
-		if (go == null) {
-			throw new InvalidOperationException("no active object named " + line);
-		}
-		if (dot > 0) {
-			go.SendMessage(line.Substring(dot + 1), go, SendMessageOptions.DontRequireReceiver);
-		} else {
-			UICamera.Tap(go);
+		string wrong = TypedLine.Do(line);
+		if (wrong != null) {
+			throw new InvalidOperationException(wrong);
 		}
 	}
 

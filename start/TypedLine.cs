@@ -1,0 +1,29 @@
+// The start's typed lines, which the tests type the same way: "Name" taps the object of that name (NGUI's events, and the
+// ray from its screen point for a 3D object); "Name.Method" sends what a button wired to that handler of the object would
+// send, since the scenes' own button wiring is not here; "Name=text" types text into the object's input field and submits it.
+using UnityEngine;
+
+public static class TypedLine
+{
+	// Does what the line says; gives what went wrong, or null.
+	public static string Do(string line)
+	{
+		int eq = line.IndexOf('=');
+		int dot = eq > 0 ? -1 : line.LastIndexOf('.');
+		string name = eq > 0 ? line.Substring(0, eq) : dot > 0 ? line.Substring(0, dot) : line;
+		var go = GameObject.Find(name);
+		if (go == null) {
+			return "no active object named " + name;
+		}
+		if (eq > 0) {
+			if (!UIInput.Type(go, line.Substring(eq + 1))) {
+				return "no input field that takes typing on " + name;
+			}
+		} else if (dot > 0) {
+			go.SendMessage(line.Substring(dot + 1), go, SendMessageOptions.DontRequireReceiver);
+		} else {
+			UICamera.Tap(go);
+		}
+		return null;
+	}
+}
