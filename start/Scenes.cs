@@ -73,8 +73,9 @@ public static class Scenes
 			"BattleUI2/m_relayDlgPrefab/relayDlg1:BattleRelayDlg", "BattleUI2/m_relayDlgPrefab/relayDlg1/button_bp:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg1.OnClickBpSelect", "BattleUI2/m_relayDlgPrefab/relayDlg1/button_retire:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg1.OnClickRetire",
 			"BattleUI2/m_relayDlgPrefab/relayDlg2:BattleRelayDlg", "BattleUI2/m_relayDlgPrefab/relayDlg2/button_continue:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg2.OnClickContinue", "BattleUI2/m_relayDlgPrefab/relayDlg2/button_retire:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg2.OnClickRetire",
 			"BattleUI2/m_relayDlgPrefab/relayDlg3:BattleRelayDlg", "BattleUI2/m_relayDlgPrefab/relayDlg3/button_bp:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg3.OnClickBpSelect", "BattleUI2/m_relayDlgPrefab/relayDlg3/button_retire:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg3.OnClickRetire",
-			"BattleCtrl2/m_sdCharaPrefab/touch:UnityEngine.CapsuleCollider",
-			"ADVBattle", "ADVBattle:UnityEngine.Camera", "ADVBattle/retryWin:BtlRetryWindow", "BtlTouchCtrl", "BtlTouchCtrl:SwipeDetector", "BattlePVP" },
+			"ADVBattle", "ADVBattle:UnityEngine.Camera", "ADVBattle/retryWin:BtlRetryWindow", "BtlTouchCtrl", "BtlTouchCtrl:SwipeDetector",
+			"BtlTouchCtrl/link_point/1:UnityEngine.Transform", "BtlTouchCtrl/link_point/2:UnityEngine.Transform", "BtlTouchCtrl/link_point/3:UnityEngine.Transform",
+			"BtlTouchCtrl/link_point/4:UnityEngine.Transform", "BtlTouchCtrl/link_point/5:UnityEngine.Transform", "BattlePVP" },
 		new[] { "BattleResult", "_ResultCtrl:BattleResultCtrl" },
 		new[] { "BtlNext", "BtlNextSc" },
 		new[] { "SceneRelay", "SceneRelay" },
@@ -170,11 +171,12 @@ public static class Scenes
 	public static void Register()
 	{
 		// What the asset bundles would hold: the commu and training effect sets are data assets; an SD model (the master's
-		// sdmodel ids, sd_*) holds its top node, which SDModel.Init takes as its anchor; the rank badge reads a number from
-		// its sprites' names, so blank art holds it bare.
+		// sdmodel ids, sd_*) holds its top node, which SDModel.Init takes as its anchor, and the capsule collider that a
+		// touch on a battle character hits; the rank badge reads a number from its sprites' names, so blank art holds it bare.
 		Engine.AddAsset("CommuSel_FxSet", typeof(CommuSel_FxSet));
 		Engine.AddAsset("TrainingSel_FxSet", typeof(CommuSel_FxSet));
 		Engine.AddAssetPart("sd_", "SDCH_Top");
+		Engine.AddAssetComponent("sd_", typeof(CapsuleCollider));
 		Engine.AddBareScript(typeof(playerrank_assets2));
 		// What the code sets when it runs, or loads from a bundle, is empty in the scene.
 		Engine.LeaveEmpty("MsgDlgCore.m_current", "FriendData.playerrank", "BattleUserPanel2.m_spR", "BattleUserPanel2.m_spL");
