@@ -18,6 +18,8 @@ public static partial class GameServer
 
 	// The player's state (stubs/Server/data/player.json as it changes) and the master data (data/master.json).
 	public static JsonObject State { get; private set; }
+	// Where the state is kept between starts: server-state.json in the player data folder (GAME_DATA_DIR, else ./player-data).
+	static string s_statePath;
 	public static JsonObject Master { get; private set; }
 	static string s_masterVersion;
 
@@ -72,7 +74,9 @@ public static partial class GameServer
 
 	static void Load()
 	{
-		State = JsonNode.Parse(File.ReadAllText(Path.Combine(DataDir, "player.json"))).AsObject();
+		string dir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+		s_statePath = Path.Combine(Path.GetFullPath(string.IsNullOrEmpty(dir) ? "player-data" : dir), "server-state.json");
+		State = JsonNode.Parse(File.ReadAllText(File.Exists(s_statePath) ? s_statePath : Path.Combine(DataDir, "player.json"))).AsObject();
 		Paid = false;
 		string masterPath = Path.Combine(DataDir, "master.json");
 		string masterText = File.Exists(masterPath) ? File.ReadAllText(masterPath) : "{}";
@@ -90,6 +94,12 @@ public static partial class GameServer
 				s_fileByName[Md5Hex(Encoding.UTF8.GetBytes(rel + md5))] = f;
 			}
 		}
+	}
+
+	static void Save()
+	{
+		Directory.CreateDirectory(Path.GetDirectoryName(s_statePath));
+		File.WriteAllText(s_statePath, State.ToJsonString());
 	}
 
 	static string Md5Hex(byte[] data)
@@ -130,6 +140,7 @@ public static partial class GameServer
 			string json;
 			lock (s_lock) {
 				json = Call(path.Substring(5), ParseForm(body, ctx.Request.Url.Query)).ToJsonString();
+				Save();
 			}
 			Reply(ctx, 200, "application/json", Encoding.UTF8.GetBytes(json));
 		} else if (path.StartsWith("/assets/")) {

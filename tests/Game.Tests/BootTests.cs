@@ -116,8 +116,8 @@ public class BootTests
 		Assert.Equal(Master.GetObject("mst_chara").GetArray("masterJson").Length, ParamWatcher.mst_chara_array.masterJson.Length);
 	}
 
-	// A battle started at the final check, and the program ended in it: the next start offers to resume it, and the
-	// boot's hand-over takes the saved quest, support and deck back into the battle.
+	// A battle started at the final check, and the program ended in it: the next start (the server's state kept in the
+	// player data folder) offers to resume it, and the boot's hand-over takes the saved quest, support and deck back into the battle.
 	[Fact]
 	public void CrashedBattleIsResumedAtBoot()
 	{
@@ -135,7 +135,10 @@ public class BootTests
 		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "BattleLoad"), "battle loading");
 		string hash = GameServer.State["client_data"]["crash_h0"]["value"].ToString();
 
+		// the next start: a new engine and server stand-in, the same player data folder
 		Engine.Reset();
+		GameServer.Stop();
+		Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Start());
 		Mission_Top2.s_selectQuest = string.Empty;
 		Scenes.Register();
 		World.Boot();
