@@ -151,6 +151,45 @@ public static partial class GameServer
 
 	static void Set(JsonObject o, string key, long value) { o[key] = value; }
 
+	static string Today() { return DateTime.UtcNow.ToString("yyyy-MM-dd"); }
+	static long UnixMs(DateTime t) { return (long)(t.ToUniversalTime() - DateTime.UnixEpoch).TotalMilliseconds; }
+
+	// A daily window of the data, [from, to) hours local time: whether it is open now, and the end of the window open
+	// now or last closed.
+	static bool InWindow(JsonNode hours, out DateTime end)
+	{
+		DateTime now = DateTime.Now;
+		DateTime start = now.Date.AddHours((int)hours[0]);
+		end = now.Date.AddHours((int)hours[1]);
+		if (now < start) end = end.AddDays(-1);
+		return start <= now && now < end;
+	}
+
+	// What the player has seen of a list (gachas, shop products), by id.
+	static bool Seen(string kind, string id) { return Arr(State["seen"].AsObject(), kind).Any(x => x.ToString() == id); }
+	static void MarkSeen(string kind, IEnumerable<string> ids)
+	{
+		foreach (string id in ids.Where(id => !Seen(kind, id)).ToList()) Arr(State["seen"].AsObject(), kind).Add(id);
+	}
+
+	// The entries of a quest in the quest list (every tab), which count its battles and clears.
+	static IEnumerable<JsonObject> ListedQuests(string questId)
+	{
+		return State["quest_list"].AsObject().SelectMany(tab => tab.Value.AsArray()).Where(ch => ch["quests"] is JsonArray)
+			.SelectMany(ch => ch["quests"].AsArray()).Select(q => q.AsObject()).Where(q => Str(q, "mst_stage_id") == questId).ToList();
+	}
+
+	// A chapter list with a quest not yet fought.
+	static bool Unplayed(JsonArray chapters)
+	{
+		return chapters.Any(ch => ch["quests"] is JsonArray && ch["quests"].AsArray().Any(q => Num(q, "battle_num") == 0));
+	}
+
+	static JsonObject MstPersona(JsonObject card)
+	{
+		return NeedFind(Mst("mst_persona"), "mst_persona_id", Str(card, "mst_persona_id"), 1001);
+	}
+
 	static long s_nextId = 0;
 	static string NewId(string prefix) { return prefix + DateTime.UtcNow.Ticks + "_" + (++s_nextId); }
 	static string Now() { return DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"); }
@@ -246,8 +285,14 @@ public static partial class GameServer
 
 	// ---- boot ----
 
+	// An app older than the version the data requires is told to update (1201).
 	static JsonObject CheckServer(Dictionary<string, string> f)
 	{
+		string v;
+		Version have, need;
+		if (f.TryGetValue("app_version", out v) && Version.TryParse(v, out have) && Version.TryParse(Str(State, "required_app_version"), out need) && have < need) {
+			throw new ApiError(1201);
+		}
 		return new JsonObject { ["maintenance"] = false };
 	}
 
@@ -268,6 +313,9 @@ public static partial class GameServer
 			throw new ApiError(6004);
 		}
 		State["uuid"] = uuid;
+		// the account's first day counts as its first login
+		Player["last_login"] = Now();
+		State["player_detail"]["play_start_date"] = UnixMs(DateTime.UtcNow);
 		return new JsonObject { ["user_id"] = Str(Player, "user_id"), ["user_code"] = Str(Player, "user_code") };
 	}
 
@@ -288,17 +336,28 @@ public static partial class GameServer
 			throw new ApiError(3001);
 		}
 		State["session_key"] = Guid.NewGuid().ToString("N");
+		bool firstToday = !Str(Player, "last_login").StartsWith(Today());
 		Player["last_login"] = Now();
+		JsonObject bonus = firstToday ? LoginBonus() : null;
 		JsonObject r = PlayerBundle();
 		r["session_key"] = Str(State, "session_key");
 		r["charas"] = State["charas"].DeepClone();
 		r["personas"] = BoxPersonas();
-		// a login bonus set in the state is reported once
-		if (State["login_bonus"] != null) {
-			r["login_bonus"] = State["login_bonus"].DeepClone();
-			State.Remove("login_bonus");
-		}
+		if (bonus != null) r["login_bonus"] = bonus;
 		return r;
+	}
+
+	// The day's first login: the next day of the week's bonus table, its rewards given to the player.
+	static JsonObject LoginBonus()
+	{
+		JsonArray table = Arr(State, "login_bonus_table");
+		Set(Player, "login_count", Num(Player, "login_count") % table.Count + 1);
+		Set(Player, "total_login_count", Num(Player, "total_login_count") + 1);
+		foreach (JsonNode rw in Arr(table[(int)Num(Player, "login_count") - 1].AsObject(), "rewards")) AddItem(Str(rw, "name"), Num(rw, "count"));
+		return new JsonObject {
+			["login_count"] = Num(Player, "login_count"), ["total_login_count"] = Num(Player, "total_login_count"),
+			["current_rewards"] = table.DeepClone(), ["next_rewards"] = table.DeepClone(),
+		};
 	}
 
 	static JsonObject MasterData(Dictionary<string, string> f)
@@ -365,15 +424,20 @@ public static partial class GameServer
 		// my page's models follow the deck (CModelHolder.SearchDeck reads player.deck)
 		r["deck"] = DeckView(SelectedDeck(0));
 		r["charas"] = State["charas"].DeepClone();
-		r["isnew_gacha"] = false;
-		r["isnew_battle"] = false;
-		r["isnew_duty"] = false;
-		r["isnew_commu"] = false;
-		r["isnew_shop"] = false;
+		JsonObject ql = State["quest_list"].AsObject();
+		r["isnew_gacha"] = Arr(State, "gachas").Any(g => !Seen("gacha", Str(g, "gacha_id")));
+		r["isnew_battle"] = Unplayed(Arr(ql, "event"));
+		r["isnew_duty"] = Unplayed(Arr(ql, "normal")) || Unplayed(Arr(ql, "story"));
+		r["isnew_commu"] = Arr(State, "communities").Any(c => Num(c, "talk_num") == 0);
+		r["isnew_shop"] = Arr(State["shop"].AsObject(), "products").Any(p => !Seen("shop", Str(p, "product_id")));
+		r["friends"] = FriendList("friend")["friends"].DeepClone();
 		r["friendrequest_num"] = Num(FriendStatus(), "recv_request_count");
 		r["giftbox_num"] = Arr(State, "presents").Count;
 		r["isnew_giftbox"] = Arr(State, "presents").Count > 0;
-		r["fever_remain"] = 0;
+		// an event's fever: the time left of its window
+		JsonNode ev = Arr(ql, "event").FirstOrDefault(e => e["fever_hours"] != null);
+		DateTime end;
+		r["fever_remain"] = ev != null && InWindow(ev["fever_hours"], out end) ? (long)(end - DateTime.Now).TotalMilliseconds : 0;
 		return r;
 	}
 
@@ -439,6 +503,7 @@ public static partial class GameServer
 	{
 		JsonObject r = PlayerBundle();
 		r["gachas"] = State["gachas"].DeepClone();
+		MarkSeen("gacha", Arr(State, "gachas").Select(g => Str(g, "gacha_id")));
 		return r;
 	}
 
@@ -447,7 +512,18 @@ public static partial class GameServer
 		JsonObject g = NeedFind(Arr(State, "gachas"), "gacha_id", Need(f, "gacha_id"), 1001);
 		int count = NeedInt(f, "count");
 		if (count < 1) throw new ApiError(1001);
-		AddItem(Str(g, "mst_item_id"), -Num(g, "price") * count);
+		string item = Need(f, "mst_item_id"), free;
+		if (f.TryGetValue("is_free", out free) && free == "true") {
+			// the gacha's free draw, once a day
+			if (g["free_daily"]?.GetValue<bool>() != true || Str(g, "free_date") == Today()) throw new ApiError(1001);
+			g["free_date"] = Today();
+		} else if (item == Str(g, "mst_item_id")) {
+			AddItem(item, -Num(g, "price") * count);
+		} else if (g["tickets"] is JsonArray && Arr(g, "tickets").Any(t => t.ToString() == item)) {
+			AddItem(item, -count);		// a ticket a draw
+		} else {
+			throw new ApiError(1001);
+		}
 		JsonArray pool = Arr(g, "pool");
 		JsonArray rewards = new JsonArray();
 		for (int i = 0; i < count; i++) {
@@ -476,6 +552,7 @@ public static partial class GameServer
 		r["birth_month"] = Num(Player, "birth_month");
 		r["age"] = Num(Player, "birth_year") == 0 ? 0 : DateTime.UtcNow.Year - Num(Player, "birth_year");
 		r["charge_money_this_month"] = Num(Player, "charge_money_this_month");
+		MarkSeen("shop", Arr(shop, "products").Select(p => Str(p, "product_id")));
 		return r;
 	}
 
@@ -485,6 +562,7 @@ public static partial class GameServer
 	static JsonObject BuyItem(Dictionary<string, string> f)
 	{
 		JsonObject p = NeedFind(Arr(State["shop"].AsObject(), "products"), "product_id", Need(f, "product_id"), 9201);
+		if (State["shop"]["sale_stopped"]?.GetValue<bool>() == true) throw new ApiError(2209);
 		if (Num(Player, "birth_year") == 0) throw new ApiError(9202);
 		if (!Paid) throw new ApiError(9202);
 		AddItem("jewel", Num(p, "coin_free"));
@@ -525,8 +603,15 @@ public static partial class GameServer
 			Set(Player, "bp", Num(Player, "max_bp"));
 			break;
 		case "continue":
-		case "commu_shuffle":
 			TakeUseItem(type);
+			break;
+		case "commu_shuffle":
+			// the characters on show move on by one
+			TakeUseItem(type);
+			JsonArray cs = Arr(State, "communities");
+			JsonNode first = cs[0];
+			cs.RemoveAt(0);
+			cs.Add(first);
 			break;
 		case "depot_extension":
 			TakeUseItem(type);
@@ -626,9 +711,16 @@ public static partial class GameServer
 		JsonObject b = NeedFind(Arr(State, "personas"), "persona_id", Need(f, "base_id"), 1001);
 		string[] cards = NeedList(f, "cards");
 		if (cards.Length == 0 || cards.Contains(Str(b, "persona_id"))) throw new ApiError(1001);
-		AddItem("gold", -100 * cards.Length);
+		// each material's master gives its price and the exp it gives
+		List<JsonObject> ms = cards.Select(id => MstPersona(NeedFind(Arr(State, "personas"), "persona_id", id, 1001))).ToList();
+		if (ms.Any(m => Num(m, "is_composite") == 0)) throw new ApiError(1001);
+		long gold = ms.Sum(m => Num(m, "composite_price"));
+		if (Num(Item("gold"), "count") < gold) throw new ApiError(4028);
 		RemoveCards(cards);
-		Set(b, "persona_exp", Num(b, "persona_exp") + 100 * cards.Length);
+		AddItem("gold", -gold);
+		Set(b, "persona_exp", Num(b, "persona_exp") + ms.Sum(m => Num(m, "get_card_exp")));
+		Set(b, "persona_spd_exp", Num(b, "persona_spd_exp") + ms.Sum(m => Num(m, "get_spd_exp")));
+		Set(b, "persona_skill_exp", Num(b, "persona_skill_exp") + ms.Sum(m => Num(m, "get_skill_exp")));
 		return CardsResult(b);
 	}
 
@@ -659,7 +751,11 @@ public static partial class GameServer
 
 	static JsonObject CardSell(Dictionary<string, string> f)
 	{
-		AddItem("gold", 100 * RemoveCards(NeedList(f, "cards")));
+		string[] cards = NeedList(f, "cards");
+		List<JsonObject> ms = cards.Select(id => MstPersona(NeedFind(Arr(State, "personas"), "persona_id", id, 1001))).ToList();
+		if (ms.Any(m => Num(m, "is_sell") == 0)) throw new ApiError(1001);
+		RemoveCards(cards);
+		AddItem("gold", ms.Sum(m => Num(m, "price")));
 		return CardsResult(null);
 	}
 
@@ -685,8 +781,14 @@ public static partial class GameServer
 	static JsonObject TokuseiGrow(Dictionary<string, string> f)
 	{
 		// The client sends the card's persona id under chara_id (window_property passes the selected card's ID).
+		// The next level's step of the trait's grow table asks its items (com_item_set_id); past the last step is the cap.
 		JsonObject c = NeedFind(Arr(State, "personas"), "persona_id", Need(f, "chara_id"), 1001);
-		AddItem("gold", -500);
+		JsonObject t = NeedFind(Mst("mst_tokusei"), "mst_tokusei_id", Str(MstPersona(c), "mst_tokusei_id"), 1001);
+		JsonObject g = Mst("mst_tokusei_grow").Select(x => x.AsObject()).FirstOrDefault(x => Str(x, "tokusei_grow_id") == Str(t, "tokusei_grow_id") && Num(x, "level") == Num(c, "tokusei_lv") + 1);
+		if (g == null) throw new ApiError(1001);
+		List<JsonObject> need = Mst("mst_item_set").Select(x => x.AsObject()).Where(x => Str(x, "item_set_id") == Str(g, "com_item_set_id")).ToList();
+		if (need.Any(x => Num(Item(Str(x, "mst_item_id")), "count") < Num(x, "item_count"))) throw new ApiError(4028);
+		foreach (JsonObject x in need) AddItem(Str(x, "mst_item_id"), -Num(x, "item_count"));
 		Set(c, "tokusei_lv", Num(c, "tokusei_lv") + 1);
 		return CardsResult(c);
 	}
@@ -732,6 +834,7 @@ public static partial class GameServer
 			vs = NeedFind(Arr(State, "users"), "user_id", uid, 6004);
 		}
 		Set(Player, "bp", Num(Player, "bp") - Num(q, "bp"));
+		foreach (JsonObject e in ListedQuests(Str(q, "quest_id"))) Set(e, "battle_num", Num(e, "battle_num") + 1);
 		string battleId = NewId("b");
 		State["battle"] = new JsonObject { ["battle_id"] = battleId, ["quest_id"] = Str(q, "quest_id") };
 		JsonObject r = DeckBundle();
@@ -776,6 +879,7 @@ public static partial class GameServer
 			rewards.Add(new JsonObject { ["reward_type"] = "item", ["name"] = "gold", ["mst_item_id"] = "gold", ["count"] = Num(q, "gold") });
 			foreach (JsonObject c in Arr(State, "charas").Select(x => x.AsObject())) Set(c, "chara_exp", Num(c, "chara_exp") + Num(q, "exp"));
 			State["player_detail"]["win_num"] = Num(State["player_detail"], "win_num") + 1;
+			foreach (JsonObject e in ListedQuests(Str(q, "quest_id"))) Set(e, "clear_num", Num(e, "clear_num") + 1);
 		}
 		State["player_detail"]["battle_num"] = Num(State["player_detail"], "battle_num") + 1;
 		JsonObject r = DeckBundle();
@@ -843,7 +947,7 @@ public static partial class GameServer
 	{
 		JsonObject r = Communities(f);
 		JsonArray cs = Arr(State, "communities");
-		r["communities"] = new JsonArray(cs.Select(c => (JsonNode)Str(c, "mst_chara_id")).ToArray());
+		r["communities"] = new JsonArray(cs.Take((int)Num(State, "commu_show")).Select(c => (JsonNode)Str(c, "mst_chara_id")).ToArray());
 		r["mst_community_area_id"] = cs.Count > 0 ? Str(cs[0], "mst_community_area_id") : "";
 		return r;
 	}
@@ -866,8 +970,9 @@ public static partial class GameServer
 	static JsonObject Trainings(Dictionary<string, string> f)
 	{
 		JsonObject r = PlayerBundle();
-		r["mst_community_area_id"] = "park";
-		r["trainers"] = State["trainers"].DeepClone();
+		JsonArray trainers = Arr(State, "trainers");
+		r["mst_community_area_id"] = trainers.Count > 0 ? Str(trainers[0], "mst_community_area_id") : "";
+		r["trainers"] = trainers.DeepClone();
 		return r;
 	}
 
@@ -878,6 +983,7 @@ public static partial class GameServer
 		if (Need(f, "event_id") != Str(ev, "mst_event_id")) throw new ApiError(1001);
 		JsonObject r = PlayerBundle();
 		foreach (var kv in ev) r[kv.Key] = kv.Value.DeepClone();
+		ChanceTime(ev, r);
 		r["charas"] = State["charas"].DeepClone();
 		foreach (JsonObject c in Arr(r, "charas").Select(x => x.AsObject())) c["commu_count"] = Arr(ev, "communities").Count(x => Str(x, "mst_chara_id") == Str(c, "mst_chara_id"));
 		return r;
@@ -894,10 +1000,17 @@ public static partial class GameServer
 		JsonObject r = PlayerBundle();
 		r["charas"] = State["charas"].DeepClone();
 		r["rewards"] = new JsonArray(new JsonObject { ["reward_type"] = "item", ["name"] = Str(ev, "point_mst_item_id"), ["count"] = Num(c, "point"), ["extstr"] = "" });
-		r["chancetime"] = ev["chancetime"].DeepClone();
-		r["is_chancetime"] = 0;
+		ChanceTime(ev, r);
 		r["community"] = new JsonObject { ["script_url"] = "talk=event&chara=" + Str(c, "mst_chara_id") };
 		return r;
+	}
+
+	// The event's chance time by its daily window: the end (ms) of the window open now or last closed, and whether it is open.
+	static void ChanceTime(JsonObject ev, JsonObject r)
+	{
+		DateTime end;
+		r["is_chancetime"] = InWindow(ev["chance_hours"], out end) ? 1 : 0;
+		r["chancetime"] = UnixMs(end);
 	}
 
 	static JsonObject CommunityEnd(Dictionary<string, string> f)
@@ -907,7 +1020,13 @@ public static partial class GameServer
 		State.Remove("talk");
 		JsonObject c = Find(Arr(State, "communities"), "cid", Str(t, "cid"));
 		JsonObject chara = Find(Arr(State, "charas"), "mst_chara_id", Str(c, "mst_chara_id"));
-		if (chara != null) Set(chara, "dp", Math.Min(Num(chara, "max_dp"), Num(chara, "dp") + 10));
+		// the talk's result (the answer chosen) picks its dp from the talk's data
+		string res;
+		int n;
+		JsonArray up = c["dp_up"] as JsonArray;
+		long dp = f.TryGetValue("result", out res) && int.TryParse(res, out n) && up != null && n >= 0 && n < up.Count ? (long)up[n] : 0;
+		if (chara != null) Set(chara, "dp", Math.Min(Num(chara, "max_dp"), Num(chara, "dp") + dp));
+		Set(c, "talk_num", Num(c, "talk_num") + 1);
 		State["player_detail"]["commu_num"] = Num(State["player_detail"], "commu_num") + 1;
 		JsonObject r = PlayerBundle();
 		r["charas"] = State["charas"].DeepClone();
@@ -919,7 +1038,10 @@ public static partial class GameServer
 	{
 		JsonObject r = PlayerBundle();
 		r["topics"] = State["topics"].DeepClone();
-		r["topic"] = new JsonObject { ["title"] = "Your favorite season", ["require_cp"] = 1, ["script_url"] = "talk=topic&chara=" + Str(Arr(State, "charas")[0], "mst_chara_id") };
+		// the day's theme of the data
+		JsonArray themes = Arr(State, "topic_themes");
+		JsonObject th = themes[DateTime.UtcNow.DayOfYear % themes.Count].AsObject();
+		r["topic"] = new JsonObject { ["title"] = Str(th, "title"), ["require_cp"] = Num(th, "require_cp"), ["script_url"] = "talk=topic&chara=" + Str(th, "mst_chara_id") };
 		return r;
 	}
 
@@ -966,17 +1088,35 @@ public static partial class GameServer
 
 	static JsonObject Ranking(Dictionary<string, string> f)
 	{
-		JsonObject me = new JsonObject { ["user_id"] = Str(Player, "user_id"), ["nickname"] = Str(Player, "nickname"), ["rank_point"] = Num(Player, "rank_point") };
-		List<JsonObject> all = Arr(State, "users").Select(u => UserView(u.AsObject())).Append(me).OrderByDescending(u => Num(u, "rank_point")).ToList();
-		for (int i = 0; i < all.Count; i++) all[i]["rank"] = i + 1;
-		string id;
-		f.TryGetValue("mst_ranking_id", out id);
+		// The ranking kind asked (else the first) orders everyone by its point; a page of ranking_page rows: the top
+		// (jump_top), the page above (arrange "bottom") or below (arrange "top") the anchor target_user_id, else the
+		// player's own place.
+		string id, v;
+		JsonArray kinds = Arr(State, "rankings");
+		JsonObject kind = f.TryGetValue("mst_ranking_id", out id) ? Find(kinds, "mst_ranking_id", id) : null;
+		kind = kind ?? kinds[0].AsObject();
+		JsonObject me = new JsonObject { ["user_id"] = Num(Player, "user_id"), ["user_code"] = Str(Player, "user_code"), ["nickname"] = Str(Player, "nickname"),
+			["level"] = Num(Player, "level"), ["rank_point"] = Num(Player, "rank_point") };
+		List<JsonObject> all = Arr(State, "users").Select(u => UserView(u.AsObject())).Append(me).OrderByDescending(u => Num(u, Str(kind, "point"))).ToList();
+		for (int i = 0; i < all.Count; i++) {
+			all[i]["rank"] = i + 1;
+			all[i]["point"] = Num(all[i], Str(kind, "point"));
+		}
+		int size = (int)Num(State, "ranking_page");
+		string target = f.TryGetValue("target_user_id", out v) ? v : "", arrange = f.TryGetValue("arrange", out v) ? v : "";
+		int at = all.FindIndex(u => Str(u, "user_id") == target);
+		int start = all.IndexOf(me) - size / 2;
+		if (f.TryGetValue("jump_top", out v) && v == "true") start = 0;
+		else if (at >= 0 && arrange == "bottom") start = at - size;
+		else if (at >= 0 && arrange == "top") start = at + 1;
+		start = Math.Max(0, Math.Min(start, all.Count - size));
+		int end = Math.Min(all.Count, start + size);
 		JsonObject r = PlayerBundle();
-		r["accounts"] = new JsonArray(all.Select(x => (JsonNode)x).ToArray());
-		r["exist_higher"] = false;
-		r["exist_lower"] = false;
-		r["current_mst_ranking_id"] = string.IsNullOrEmpty(id) ? "1" : id;
-		r["rankings"] = new JsonArray(new JsonObject { ["mst_ranking_id"] = "1", ["name"] = "rank_point" });
+		r["accounts"] = new JsonArray(all.Skip(start).Take(end - start).Select(x => (JsonNode)x).ToArray());
+		r["exist_higher"] = start > 0 ? 1 : 0;
+		r["exist_lower"] = end < all.Count ? 1 : 0;
+		r["current_mst_ranking_id"] = Str(kind, "mst_ranking_id");
+		r["rankings"] = new JsonArray(kinds.Select(k => (JsonNode)new JsonObject { ["mst_ranking_id"] = Str(k, "mst_ranking_id"), ["label"] = Str(k, "label") }).ToArray());
 		return r;
 	}
 

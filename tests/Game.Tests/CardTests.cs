@@ -133,13 +133,13 @@ public class CardTests
 		Assert.Contains("9005", Personas());
 	}
 
-	// Job 5 (exchange): a fresh visit in exchange mode; the player holds the relics of its trait step (is_sel1: one of each
+	// Job 5 (exchange): a fresh visit in exchange mode; the player gets the relics of its trait step (is_sel1: one of each
 	// rank) as the screen reads them.
 	[Fact]
 	public void ExchangedCardLeavesTheList()
 	{
 		PickAndConfirm(1, Character_CardSelect.ListMode.LM_EXCHANGE, "OnClickGoExchage");
-		Assert.Equal(new long[] { 1, 1, 1 }, new[] { "tokusei_reric01", "tokusei_reric02", "tokusei_reric03" }.Select(i => (long)ParamWatcher.GetItemCount(i)));
+		Assert.Equal(new long[] { 11, 7, 4 }, new[] { "tokusei_reric01", "tokusei_reric02", "tokusei_reric03" }.Select(i => (long)ParamWatcher.GetItemCount(i)));
 	}
 
 	// Job 4: the card top's power-up button → the power-up screen; with base 9002 and no material its execute button is

@@ -146,15 +146,14 @@ public class MenuTests
 		Assert.True(World.Until(() => Cells(ranking).Length == 10), "the first page of the 18 achievements the code builds");
 
 		ranking = RankingIn(Ranking.RankingMode.RM_RANKING);
-		Assert.True(World.Until(() => TeamInfo.jsontext != null && TeamInfo.jsontext.Contains("current_mst_ranking_id")), "the ranking from the server");
-		// One row per account the server ranks, in its rank order (the row's name leads with the rank); from rank 4 the
-		// rank is shown as a number.
-		var accounts = GameServer.State["users"].AsArray().Append(GameServer.State["player"])
-			.OrderByDescending(u => long.Parse(u["rank_point"].ToJsonString())).Select(u => u["nickname"].ToString()).ToArray();
-		Assert.True(World.Until(() => ranking.m_ListGrid.GetComponentsInChildren<article_button>().Length == accounts.Length, 600), "the ranking's rows");
-		var rows = ranking.m_ListGrid.GetComponentsInChildren<article_button>().OrderBy(a => a.name).ToArray();
-		Assert.Equal(accounts, rows.Select(a => a.m_name.text));
-		Assert.Equal("4", rows[3].m_number.text);
+		// A page of three rows around the player, with each row's points; the top; the page below the top page.
+		Func<string> page = () => string.Join(",", ranking.m_ListGrid.GetComponentsInChildren<article_button>().OrderBy(a => a.name).Select(a => a.m_name.text + ":" + a.m_point.text));
+		Assert.True(World.Until(() => page() == "Aoi:1500,Tester:1200,Mio:1100" && !ranking.isLoading, 600), "the player's page");
+		ranking.OnClickTop();
+		Assert.True(World.Until(() => page() == "Sora:2600,Aoi:1500,Tester:1200" && !ranking.isLoading, 600), "the top");
+		ranking.OnclickUpperLowerRanking(new GameObject("999999999999"));
+		Assert.True(World.Until(() => page() == "Mio:1100,Ren:900,Yui:700", 600), "the next page");
+		Assert.Equal("4", ranking.m_ListGrid.GetComponentsInChildren<article_button>().OrderBy(a => a.name).First().m_number.text);
 	}
 
 	[Fact]
@@ -240,11 +239,11 @@ public class MenuTests
 		shop.OnClickRequestYES();
 		var pick = shop.m_registselect.GetComponent<window_root_registselect>();
 		Engine.Run(2);
-		pick.Year = 1990;
+		pick.Year = DateTime.Now.Year - 14;	// an age with a spending limit
 		pick.Month = 5;
 		shop.OnClickRegistselectYES();
 		shop.OnClickRegistrationYES();
-		Assert.True(World.Until(() => GameServer.State["player"]["birth_year"].ToString() == "1990"), "setup_birthday");
+		Assert.True(World.Until(() => GameServer.State["player"]["birth_year"].ToString() == (DateTime.Now.Year - 14).ToString()), "setup_birthday");
 		Assert.True(World.Until(() => !shop.m_buying.activeSelf), "the registration ends");
 		// The shop keeps its first shop_items answer until it is left (ShopTop clears it); the next visit fetches the new age.
 		World.Run(ShopInfo.s_inst.init_EndPoints(true));

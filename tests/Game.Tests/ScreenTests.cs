@@ -72,6 +72,22 @@ public class ScreenTests
 		Assert.Equal(cards + 1, GameServer.State["personas"].AsArray().Count);
 	}
 
+	// The ticket tab's draw is paid with a ticket, not the gacha list's other currencies.
+	[Fact]
+	public void TicketGachaDrawTakesATicket()
+	{
+		var page = MyPage();
+		page.SendMessage("OnClick", new GameObject("button_gacha"));
+		Assert.True(World.Until(() => GameObject.Find("gacha_2") != null));
+		World.Tap("m_tabTicket");
+		Assert.True(World.Until(() => GameObject.Find("gacha_3") != null), "ticket gacha listed");
+		World.Tap("gacha_3");
+		Assert.True(World.Until(() => World.Dialog() != null));
+		World.Answer(2);
+		Assert.True(World.Until(() => ParamWatcher.GetItemCount("gacha_ticket") == 1), "one ticket taken");
+		Assert.Equal(120, ParamWatcher.GetItemCount("jewel"));
+	}
+
 	// My page → present box: one present received, then the rest; the server's box empties and my page's count drops.
 	[Fact]
 	public void PresentBoxReceivesOneThenAll()

@@ -39,6 +39,7 @@ public class StoryEventTests
 	public void CommuEventPlays()
 	{
 		ToMyPage();
+		GameServer.State["event_communities"]["chance_hours"] = System.Text.Json.Nodes.JsonNode.Parse("[0, 48]");	// a window open now
 		string txt = null;
 		World.Run(EndPoints.s_inst.ExCall(EndPoints.s_inst.quests(), (st, t) => txt = t));
 		CommuSelCtrl3.eventNew = true;

@@ -58,13 +58,18 @@ public class StoryTests
 		Assert.Equal(0.5f, sel.charStat1[0].chara_status_root.sprHeart.fillAmount);
 	}
 
-	// A login bonus that the server reports plays its screen through the hub before my page.
+	// The day's first login (the account made on an earlier day) gets the next day of the week's bonus, and its screen
+	// plays through the hub before my page.
 	[Fact]
 	public void LoginBonusPlays()
 	{
 		World.Fresh();
-		GameServer.State["login_bonus"] = System.Text.Json.Nodes.JsonNode.Parse("{\"login_count\":2,\"total_login_count\":9,\"current_rewards\":[{\"name\":\"jewel\",\"assetname\":\"jewel\"},{\"name\":\"gold\",\"assetname\":\"gold\"}]}");
-		World.Login();
+		World.Boot();
+		World.Run(EndPoints.s_inst.create_user(""));
+		GameServer.State["player"]["last_login"] = "2024-04-01 09:00:00";
+		World.Run(EndPoints.s_inst.login());
+		World.Run(EndPoints.s_inst.masterdata2());
+		Assert.Equal(1 + 3, ParamWatcher.GetItemCount("bp_repair_item"));
 		SceneLoader.s_inst.GoMyPageKicker();
 		Assert.True(World.Play(() => UnityEngine.Object.FindObjectOfType<LIBonus>() != null));
 		// the panel's seven day slots, as its scene holds them
@@ -77,8 +82,8 @@ public class StoryTests
 			panel.twc2Item[i] = panel.texItem[i].gameObject.AddComponent<TweenCtrl2>();
 		}
 		Assert.True(World.Play(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() != null));
-		Assert.Contains("   9日目", counts.text);
-		Assert.Contains("   2日目", counts.text);
+		Assert.Contains("  41日目", counts.text);
+		Assert.Contains("   4日目", counts.text);
 		Assert.False(ParamWatcher.loginBonus.ContainsKey("login_bonus"));
 	}
 }
