@@ -479,6 +479,7 @@ public class MyPageV2 : MonoBehaviour {
 						isInfoWebViewOpened = true;
 
 						Webbase.displayMode = Webbase.WebDisplayMode.STARTINFO; 
+						Webbase.callFunc = (GameObject obj, string link) => CallFromInfoWebView(link);
 						Webbase.exitFunc = (GameObject obj) => {
 							SceneLoader.s_inst.FadePostionSet(0, 0);
 							isInfoWebViewOpened = false;

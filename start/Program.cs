@@ -31,9 +31,13 @@ static class Program
 	}
 
 	// "Name" taps the object of that name; "Name.Method" sends what a button wired to that handler of the object would
-	// send, since the scenes' own button wiring is not here.
+	// send, since the scenes' own button wiring is not here; "link:<href>" taps a link of the open web page.
 	static void Tap(string line)
 	{
+		if (line.StartsWith("link:")) {
+			if (!InfoWebView.followLink(line.Substring(5))) Console.WriteLine("> no link " + line.Substring(5) + " on the open page");
+			return;
+		}
 		int dot = line.LastIndexOf('.');
 		var go = GameObject.Find(dot > 0 ? line.Substring(0, dot) : line);
 		if (go == null) {

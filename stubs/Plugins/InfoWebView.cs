@@ -1,6 +1,9 @@
 // Stand-in for the native InfoWebView plug-in (the page view): loads its page over HTTP and reports back by message; nothing is shown.
 using System;
+using System.Collections.Generic;
+using System.Net;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 public static class InfoWebView
@@ -13,6 +16,8 @@ public static class InfoWebView
 	private static string m_sessionKey;
 	private static bool m_hidden = true;
 	private static Rect m_frame;
+	// The links (href) of the page loaded.
+	private static List<string> m_links = new List<string>();
 
 	// The view reports to the GameObject of this name (OnInfoWebViewFinishLoad / OnInfoWebViewError).
 	public static void init(string gameObjectName, string sessionKey)
@@ -44,8 +49,10 @@ public static class InfoWebView
 		if (!m_alive) return;
 		string method = "OnInfoWebViewFinishLoad";
 		string data = url;
+		m_links.Clear();
 		try {
-			s_http.GetStringAsync(WWW.ResolveUrl(url)).GetAwaiter().GetResult();
+			string page = s_http.GetStringAsync(WWW.ResolveUrl(url)).GetAwaiter().GetResult();
+			foreach (Match m in Regex.Matches(page, "href=\"([^\"]*)\"")) m_links.Add(WebUtility.HtmlDecode(m.Groups[1].Value));
 		} catch (Exception e) {
 			Debug.Log("InfoWebView: " + url + ": " + e.Message);
 			method = "OnInfoWebViewError";
@@ -55,9 +62,20 @@ public static class InfoWebView
 		if (go != null) go.SendMessage(method, data, SendMessageOptions.DontRequireReceiver);
 	}
 
+	// A tap on a link of the open page: the view hands its href to the receiver's CallFromInfoWebView, as the native
+	// view does. False when the open page has no such link.
+	public static bool followLink(string href)
+	{
+		GameObject go = m_alive ? GameObject.Find(m_receiver) : null;
+		if (go == null || !m_links.Contains(href)) return false;
+		go.SendMessage("CallFromInfoWebView", href, SendMessageOptions.DontRequireReceiver);
+		return true;
+	}
+
 	public static void release()
 	{
 		m_alive = false;
+		m_links.Clear();
 		m_receiver = null;
 		m_sessionKey = null;
 		m_hidden = true;

@@ -1,4 +1,5 @@
-// Stand-in for the game server: an HttpListener on 127.0.0.1 that answers the API, the asset files and the script/web pages.
+// Stand-in for the game server: an HttpListener on 127.0.0.1 that answers the API, the asset files, the script/web pages and
+// the banner images.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -149,12 +150,20 @@ public static partial class GameServer
 			Reply(ctx, 200, "application/octet-stream", data);
 		} else if (path.StartsWith("/script/") && File.Exists(PagePath(path))) {
 			Reply(ctx, 200, path.EndsWith(".js") ? "text/javascript" : "text/html", File.ReadAllBytes(PagePath(path)));
+		} else if (path.StartsWith("/web/") && File.Exists(WebPath(path))) {
+			Reply(ctx, 200, path.EndsWith(".png") ? "image/png" : "text/html", File.ReadAllBytes(WebPath(path)));
 		} else if (path.StartsWith("/web/") && path.EndsWith(".html")) {
 			string page = Path.GetFileNameWithoutExtension(path);
 			Reply(ctx, 200, "text/html", Encoding.UTF8.GetBytes("<html><body><h1>" + page + "</h1></body></html>\n"));
 		} else {
 			Reply(ctx, 404, "text/plain", Encoding.UTF8.GetBytes("not found"));
 		}
+	}
+
+	// The web pages and banner images: /web/<path> is data/web/<path>.
+	static string WebPath(string path)
+	{
+		return Path.Combine(DataDir, "web", path.Substring("/web/".Length));
 	}
 
 	// The story player's pages: /script/<version>/<file> is data/pages/<file>.

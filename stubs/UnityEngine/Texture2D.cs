@@ -66,10 +66,14 @@ namespace UnityEngine
 		{
 		}
 
-		// Keeps the bytes; the image is not decoded, so the size stays as it was.
+		// Keeps the bytes and takes a PNG's size from its header (IHDR); the pixels are not decoded.
 		public bool LoadImage(byte[] data)
 		{
 			m_image = data;
+			if (data != null && data.Length >= 24 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G') {
+				m_width = data[16] << 24 | data[17] << 16 | data[18] << 8 | data[19];
+				m_height = data[20] << 24 | data[21] << 16 | data[22] << 8 | data[23];
+			}
 			return true;
 		}
 	}

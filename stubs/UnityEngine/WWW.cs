@@ -162,6 +162,7 @@ namespace UnityEngine
 			{
 				Texture2D tex = new Texture2D(2, 2);
 				tex.name = Path.GetFileNameWithoutExtension(m_url);
+				tex.LoadImage(bytes);
 				return tex;
 			}
 		}

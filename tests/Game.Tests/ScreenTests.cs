@@ -72,6 +72,20 @@ public class ScreenTests
 		Assert.Equal(cards + 1, GameServer.State["personas"].AsArray().Count);
 	}
 
+	// The news page that opens over my page after the boot: a tap on its gacha link leads to the gacha.
+	[Fact]
+	public void NewsLinkLeadsToItsScreen()
+	{
+		World.Fresh();
+		World.Login();
+		PlayerPrefs.SetInt("fromboot", 1);
+		SceneLoader.s_inst.GoMyPage();
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Webbase>() != null && InfoWebView.isAliveWebView() == 1), "the news page");
+		Engine.Run(30);
+		World.Tap("link:_menubutton_gacha");
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<GachaTopGUI>() != null), "the gacha");
+	}
+
 	// The ticket tab's draw is paid with a ticket, not the gacha list's other currencies.
 	[Fact]
 	public void TicketGachaDrawTakesATicket()

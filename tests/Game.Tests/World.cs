@@ -32,9 +32,14 @@ public static class World
 		Run(EndPoints.s_inst.masterdata2());
 	}
 
-	// What a button wired to that handler would send ("Name.Method"), or a tap on the object ("Name").
+	// What a button wired to that handler would send ("Name.Method"), a tap on the object ("Name"), or on a link of the
+	// open web page ("link:<href>").
 	public static void Tap(string line)
 	{
+		if (line.StartsWith("link:")) {
+			if (!InfoWebView.followLink(line.Substring(5))) throw new InvalidOperationException("no link " + line);
+			return;
+		}
 		int dot = line.LastIndexOf('.');
 		var go = GameObject.Find(dot > 0 ? line.Substring(0, dot) : line);
 		if (go == null) {
