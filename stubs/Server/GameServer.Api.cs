@@ -1097,6 +1097,8 @@ public static partial class GameServer
 		kind = kind ?? kinds[0].AsObject();
 		JsonObject me = new JsonObject { ["user_id"] = Num(Player, "user_id"), ["user_code"] = Str(Player, "user_code"), ["nickname"] = Str(Player, "nickname"),
 			["level"] = Num(Player, "level"), ["rank_point"] = Num(Player, "rank_point") };
+		JsonArray lead = Arr(DeckView(SelectedDeck(0)), "charas");	// the player's row shows the deck's first card
+		if (lead.Count > 0) foreach (string k in new[] { "mst_chara_id", "mst_persona_id", "persona_exp" }) me[k] = lead[0][k]?.DeepClone();
 		List<JsonObject> all = Arr(State, "users").Select(u => UserView(u.AsObject())).Append(me).OrderByDescending(u => Num(u, Str(kind, "point"))).ToList();
 		for (int i = 0; i < all.Count; i++) {
 			all[i]["rank"] = i + 1;
