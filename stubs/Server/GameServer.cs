@@ -77,7 +77,12 @@ public static partial class GameServer
 	{
 		string dir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
 		s_statePath = Path.Combine(Path.GetFullPath(string.IsNullOrEmpty(dir) ? "player-data" : dir), "server-state.json");
-		State = JsonNode.Parse(File.ReadAllText(File.Exists(s_statePath) ? s_statePath : Path.Combine(DataDir, "player.json"))).AsObject();
+		JsonObject seed = JsonNode.Parse(File.ReadAllText(Path.Combine(DataDir, "player.json"))).AsObject();
+		State = File.Exists(s_statePath) ? JsonNode.Parse(File.ReadAllText(s_statePath)).AsObject() : seed;
+		// a state kept by an older stand-in gets the parts of the seed it lacks
+		foreach (var kv in seed.ToList()) {
+			if (State[kv.Key] == null) State[kv.Key] = kv.Value.DeepClone();
+		}
 		Paid = false;
 		string masterPath = Path.Combine(DataDir, "master.json");
 		string masterText = File.Exists(masterPath) ? File.ReadAllText(masterPath) : "{}";
