@@ -1,6 +1,7 @@
 // The start's typed lines, which the tests type the same way: "Name" taps the object of that name (NGUI's events, and the
 // ray from its screen point for a 3D object); "Name.Method" sends what a button wired to that handler of the object would
-// send, since the scenes' own button wiring is not here; "Name=text" types text into the object's input field and submits it.
+// send, since the scenes' own button wiring is not here; "Name=text" types text into the object's input field and submits it;
+// "link:<href>" taps a link of the open web page.
 using UnityEngine;
 
 public static class TypedLine
@@ -8,6 +9,9 @@ public static class TypedLine
 	// Does what the line says; gives what went wrong, or null.
 	public static string Do(string line)
 	{
+		if (line.StartsWith("link:")) {
+			return InfoWebView.followLink(line.Substring(5)) ? null : "no link " + line.Substring(5) + " on the open page";
+		}
 		int eq = line.IndexOf('=');
 		int dot = eq > 0 ? -1 : line.LastIndexOf('.');
 		string name = eq > 0 ? line.Substring(0, eq) : dot > 0 ? line.Substring(0, dot) : line;

@@ -130,7 +130,7 @@ public class CardTests
 	public void ExchangedCardLeavesTheList()
 	{
 		PickAndConfirm(1, Character_CardSelect.ListMode.LM_EXCHANGE, "m_exchage");
-		Assert.Equal(new long[] { 2, 2, 2 }, new[] { "tokusei_reric01", "tokusei_reric02", "tokusei_reric03" }.Select(i => (long)ParamWatcher.GetItemCount(i)));
+		Assert.Equal(new long[] { 12, 8, 5 }, new[] { "tokusei_reric01", "tokusei_reric02", "tokusei_reric03" }.Select(i => (long)ParamWatcher.GetItemCount(i)));
 	}
 
 	// Job 4: the card top's power-up button → the power-up screen; with base 9002 and no material its execute button is

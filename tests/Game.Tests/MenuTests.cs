@@ -127,15 +127,14 @@ public class MenuTests
 		Assert.True(World.Until(() => Cells(ranking).Length == 10), "the first page of the 18 achievements the code builds");
 
 		ranking = RankingIn(Ranking.RankingMode.RM_RANKING);
-		Assert.True(World.Until(() => TeamInfo.jsontext != null && TeamInfo.jsontext.Contains("current_mst_ranking_id")), "the ranking from the server");
-		// One row per account the server ranks, in its rank order (the row's name leads with the rank); from rank 4 the
-		// rank is shown as a number.
-		var accounts = GameServer.State["users"].AsArray().Append(GameServer.State["player"])
-			.OrderByDescending(u => long.Parse(u["rank_point"].ToJsonString())).Select(u => u["nickname"].ToString()).ToArray();
-		Assert.True(World.Until(() => ranking.m_ListGrid.GetComponentsInChildren<article_button>().Length == accounts.Length, 600), "the ranking's rows");
-		var rows = ranking.m_ListGrid.GetComponentsInChildren<article_button>().OrderBy(a => a.name).ToArray();
-		Assert.Equal(accounts, rows.Select(a => a.m_name.text));
-		Assert.Equal("4", rows[3].m_number.text);
+		// A page of three rows around the player, with each row's points; the top; the page below the top page.
+		Func<string> page = () => string.Join(",", ranking.m_ListGrid.GetComponentsInChildren<article_button>().OrderBy(a => a.name).Select(a => a.m_name.text + ":" + a.m_point.text));
+		Assert.True(World.Until(() => page() == "Aoi:1500,Tester:1200,Mio:1100" && !ranking.isLoading, 600), "the player's page");
+		ranking.OnClickTop();
+		Assert.True(World.Until(() => page() == "Sora:2600,Aoi:1500,Tester:1200" && !ranking.isLoading, 600), "the top");
+		ranking.OnclickUpperLowerRanking(new GameObject("999999999999"));
+		Assert.True(World.Until(() => page() == "Mio:1100,Ren:900,Yui:700", 600), "the next page");
+		Assert.Equal("4", ranking.m_ListGrid.GetComponentsInChildren<article_button>().OrderBy(a => a.name).First().m_number.text);
 	}
 
 	[Fact]
@@ -201,7 +200,6 @@ public class MenuTests
 	public void ShopProductsBirthRegistrationUnpaidPurchaseBoxExpansion()
 	{
 		World.Fresh();
-		GameServer.State["player"]["items"].AsArray().Add(new System.Text.Json.Nodes.JsonObject { ["mst_item_id"] = "box_key", ["count"] = 1 });
 		// A returning player's boot: its download screen holds the camera that the shop menu's buttons lock while they leave.
 		World.Boot();
 		World.Run(EndPoints.s_inst.create_user(""));
@@ -229,7 +227,6 @@ public class MenuTests
 
 		// The purchase itself is billing: unpaid it is refused with the purchase error and grants nothing.
 		TapWhen("1000120");
-		TapWhen("button_yes");
 		Assert.True(World.Until(() => World.Dialog() != null), "the purchase error");
 		Assert.Contains("9202", World.Dialog().m_title.text);
 		World.Answer(1);
@@ -237,7 +234,6 @@ public class MenuTests
 
 		GameServer.Paid = true;
 		TapWhen("1000120");
-		TapWhen("button_yes");
 		Assert.True(World.Until(() => Count("jewel") == jewels + 10), "paid: buy_item grants the jewels");
 	}
 
