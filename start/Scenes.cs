@@ -9,15 +9,20 @@ public static class Scenes
 	// in scene 0, the boot/title scene, the singletons hang under DontDestroyOnLoadObjects.
 	static readonly string[] Boot = {
 		"BootLoader2", "BootLoader2:SoundPRIDELORTypeSet", "BootLoader2:SoundPRIDELORSet",
-		"BootLoader2/m_firstDlg:TweenCtrl", "BootLoader2/m_firstDlg:window_invitationcode", "BootLoader2/m_firstDlg/m_search:UIButton", "BootLoader2/m_firstDlg/m_search:BtnOpe",
-		"BootLoader2/m_downloadPrefab:downloading_root", "BootLoader2/m_downloadPrefab:ADVLoading", "BootLoader2/m_downloadPrefab/m_progress:TweenCtrl", 
+		"BootLoader2/m_titleBG:TweenCtrl", "BootLoader2/m_titleBG:UIButton>BootLoader2.OnClickBG", "BootLoader2/m_titleRoot:TweenCtrl", "BootLoader2/m_titleRoot/button_info:UIButton>BootLoader2.OnClickOpenURL",
+		"BootLoader2/m_titleRoot/button_cache:UIButton>BootLoader2.OnClickCache", "BootLoader2/m_titleBuckup/button_regist:UIButton>BootLoader2.OnClickRegist",
+		"BootLoader2/m_changephone:window_changephone", "BootLoader2/m_changephone/button_codegen:UIButton>BootLoader2/m_changephone.OnClickCodeGen", "BootLoader2/m_changephone/button_close:UIButton>BootLoader2/m_changephone.OnClickReturn2",
+		"BootLoader2/m_firstB1:TweenCtrl", "BootLoader2/m_firstB1/button_new:UIButton>BootLoader2.OnClickNew", "BootLoader2/m_firstB2:TweenCtrl", "BootLoader2/m_firstB2/button_continue:UIButton>BootLoader2.OnClickContinue",
+		"BootLoader2/m_firstDlg:TweenCtrl", "BootLoader2/m_firstDlg:window_invitationcode", "BootLoader2/m_firstDlg/m_search:UIButton>BootLoader2/m_firstDlg.OnClickCreateUser", "BootLoader2/m_firstDlg/m_search:BtnOpe", "BootLoader2/m_firstDlg/m_search.m_autoDisable=true",
+		"BootLoader2/m_firstDlg/m_searchID:UIInput",
+		"BootLoader2/m_downloadPrefab:downloading_root", "BootLoader2/m_downloadPrefab:ADVLoading", "BootLoader2/m_downloadPrefab/m_progress:TweenCtrl", "BootLoader2/m_downloadPrefab.sndFiles={\"files\":[\"voice_0001\"]}",
 		"DontDestroyOnLoadObjects", "DontDestroyOnLoadObjects/SceneLoader", "DontDestroyOnLoadObjects/SceneLoader/m_LoadingGUI2:loading_root", "DontDestroyOnLoadObjects/SceneLoader/m_LoadingGUI2/m_progress:TweenCtrl",
 		"DontDestroyOnLoadObjects/NetworkConfig",
 		"DontDestroyOnLoadObjects/CrashWatch", "DontDestroyOnLoadObjects/SEADMan",
 		"DontDestroyOnLoadObjects/EndPoints", "DontDestroyOnLoadObjects/ParamWatcher", "DontDestroyOnLoadObjects/TeamInfo",
 		"DontDestroyOnLoadObjects/AssetBundleMan", "DontDestroyOnLoadObjects/ShortCutCtrl", "DontDestroyOnLoadObjects/MsgDlg",
-		"DontDestroyOnLoadObjects/ShortCutCtrl/btns/001:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/002:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/003:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/004:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/005:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/006:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/007:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/008:ShortCutBtn",
-		"DontDestroyOnLoadObjects/ShortCutCtrl/btns/009:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/010:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/011:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/012:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/013:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/014:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/015:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/016:ShortCutBtn",
+		"DontDestroyOnLoadObjects/ShortCutCtrl/btns/001:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/001:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/002:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/002:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/003:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/003:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/004:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/004:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/005:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/005:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/006:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/006:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/007:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/007:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/008:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/008:BtnOpe",
+		"DontDestroyOnLoadObjects/ShortCutCtrl/btns/009:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/009:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/010:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/010:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/011:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/011:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/012:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/012:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/013:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/013:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/014:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/014:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/015:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/015:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/016:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/016:BtnOpe",
 		"DontDestroyOnLoadObjects/MsgDlg/m_core:MsgDlgCore", "DontDestroyOnLoadObjects/MsgDlg/m_core/m_windowBPRecover:MsgDlgWindowBPRecover",
 		"DontDestroyOnLoadObjects/MsgDlg/m_core/m_windowBPRecover/m_button1Base:UIButton", "DontDestroyOnLoadObjects/MsgDlg/m_core/m_windowBPRecover/m_button1Base:BtnOpe",
 		"DontDestroyOnLoadObjects/ErrDlg", "DontDestroyOnLoadObjects/GuideWin",
@@ -29,8 +34,17 @@ public static class Scenes
 	static readonly string[][] Table = {
 		new[] { "Boot" },
 		new[] { "MyPageV2Kicker", "MyPageV2Kicker", "ADVMPV2K" },
-		new[] { "MyPageV2", "MyPageV2", "MyPageV2/presentIcon/newicon:UISprite", "MyPageV2/presentIcon/num:UILabel", "ADVMPS2", "ADVMPS2/guideWinTwCtrl:TweenCtrl", "ADVMPS2/guideWinTwCtrl/guideBtn:UIButton", "ADVMPS2/guideWinTwCtrl/guideBtn:BtnOpe", "MainMenuMain", "StatusBar" },
-		new[] { "LoginBonus", "LIBonus", "ADVLIBonus", "LIBPanel" },
+		new[] { "MyPageV2", "MyPageV2", "MyPageV2/presentIcon:UIButton>MyPageV2.OnClickPresent", "MyPageV2/presentIcon/newicon:UISprite", "MyPageV2/presentIcon/num:UILabel", "MyPageV2/goBanner:UIButton>MyPageV2.CBBannerBtn",
+			"ADVMPS2", "ADVMPS2/guideWinTwCtrl:TweenCtrl", "ADVMPS2/guideWinTwCtrl/guideBtn:UIButton>MyPageV2.CBGuideBtn", "ADVMPS2/guideWinTwCtrl/guideBtn:BtnOpe",
+			"StatusBar", "StatusBar/button_bp:UIButtonMessage>MyPageV2.OnClick", "StatusBar/button_bp:BtnOpe", "StatusBar/button_level:UIButtonMessage>MyPageV2.OnClick",
+			"StatusBar/button_cp:UIButtonMessage>MyPageV2.OnClick", "StatusBar/button_cp:UIButton", "StatusBar/button_cp:BtnOpe", "StatusBar/button_cp:BtnElem", "StatusBar/button_cp:ShortCutKicker",
+			"MainMenuMain", "MainMenuMain/grid:UIGrid",
+			"MainMenuMain/grid/01_button_gacha_root:MainMenuItem", "MainMenuMain/grid/01_button_gacha_root/button_gacha:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/02_button_event_root:MainMenuItem", "MainMenuMain/grid/02_button_event_root/button_event:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/03_button_duty_root:MainMenuItem", "MainMenuMain/grid/03_button_duty_root/button_duty:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/04_button_commu_root:MainMenuItem", "MainMenuMain/grid/04_button_commu_root/button_commu:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/05_button_deck_root:MainMenuItem", "MainMenuMain/grid/05_button_deck_root/button_deck:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/06_button_depot_root:MainMenuItem", "MainMenuMain/grid/06_button_depot_root/button_depot:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root:MainMenuItem", "MainMenuMain/grid/07_button_menu_root/button_menu:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/09_button_shop_root:MainMenuItem", "MainMenuMain/grid/09_button_shop_root/button_shop:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/10_button_freind_root:MainMenuItem", "MainMenuMain/grid/10_button_freind_root/button_friend:UIButtonMessage>MyPageV2.OnClick",
+			"MainMenuMain/grid/01_button_gacha_root/count/number:UILabel", "MainMenuMain/grid/10_button_freind_root/count/number:UILabel",
+			"MainMenuMain/grid/07_button_menu_root/menu_items/menu_cardcollection:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_presentitem:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_playerinformation:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_stoneinformation:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_ranking:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_changename:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_changephone:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_help:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_policy:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_credit:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_inquiry:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_input:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_version:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_option:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_autojoin:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_twitter:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_every:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_google:UIButtonMessage>MyPageV2.OnClick" },
+		new[] { "LoginBonus", "LIBonus", "ADVLIBonus", "LIBPanel",
+			"LIBPanel/twc2Item/day1:TweenCtrl2", "LIBPanel/twc2Item/day2:TweenCtrl2", "LIBPanel/twc2Item/day3:TweenCtrl2", "LIBPanel/twc2Item/day4:TweenCtrl2", "LIBPanel/twc2Item/day5:TweenCtrl2", "LIBPanel/twc2Item/day6:TweenCtrl2", "LIBPanel/twc2Item/day7:TweenCtrl2",
+			"LIBPanel/texItem/day1:UITexture", "LIBPanel/texItem/day2:UITexture", "LIBPanel/texItem/day3:UITexture", "LIBPanel/texItem/day4:UITexture", "LIBPanel/texItem/day5:UITexture", "LIBPanel/texItem/day6:UITexture", "LIBPanel/texItem/day7:UITexture" },
 		new[] { "Webbase", "Webbase", "Webbase/m_autojoinRoot:autojoin_root3" },
 		new[] { "MenuTop2", "MenuTop", "MenuTop/m_changename:window_changename", "MenuTop/m_changename/m_search:UIButton", "MenuTop/m_changename/m_search:BtnOpe",
 			"MenuTop/m_inputcode:window_inputcode", "MenuTop/m_inputcode/m_search:UIButton", "MenuTop/m_inputcode/m_search:BtnOpe" },
@@ -168,7 +182,7 @@ public static class Scenes
 			return;
 		}
 		foreach (var mb in target.GetComponents<MonoBehaviour>()) {
-			if (mb.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) == null) continue;
+			if (!Array.Exists(mb.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic), m => m.Name == method)) continue;
 			var list = (System.Collections.Generic.List<EventDelegate>)button.GetComponent(src[1]).GetType().GetField("onClick").GetValue(button.GetComponent(src[1]));
 			list.Add(arg == null ? new EventDelegate(mb, method) : new EventDelegate(mb, method, arg));
 			return;
@@ -180,12 +194,33 @@ public static class Scenes
 	static readonly System.Collections.Generic.Dictionary<string, Action<Func<string, GameObject>>> Builds = new() {
 		// The message and error dialogs' windows (one, two and three buttons, plain and with a title, in three sizes):
 		// the prefab's buttons carry their BtnOpe.
+		// A window is inactive until it opens; its in tween ends in openEnd, its out tween in SetActiveFalse, so only the open
+		// window's buttons (m_button1Base…) are active.
 		["Boot"] = at => {
 			foreach (var w in at("DontDestroyOnLoadObjects").GetComponentsInChildren<MsgDlgWindow>(true)) {
 				foreach (var b in new[] { w.m_button1Base, w.m_button2Base, w.m_button3Base }) {
 					if (b != null && b.GetComponent<BtnOpe>() == null) b.gameObject.AddComponent<BtnOpe>();
 				}
+				foreach (var (group, end) in new[] { (1, "openEnd"), (3, "SetActiveFalse") }) {
+					var tw = w.m_rootTween.gameObject.AddComponent<TweenColor>();
+					tw.tweenGroup = group;
+					tw.duration = 0.2f;
+					tw.enabled = false;
+					tw.onFinished.Add(new EventDelegate(w, end));
+				}
+				w.gameObject.SetActive(false);
 			}
+			at("BootLoader2/m_changephone").SetActive(false);
+		},
+		// The status bar's BP and CP buttons; the banner and the fever effect show when the code turns them on.
+		["MyPageV2"] = at => {
+			var bar = at("StatusBar").GetComponent<StatusBar>();
+			bar.BPBtnOpe = at("StatusBar/button_bp").GetComponent<BtnOpe>();
+			bar.CPBtnOpe = at("StatusBar/button_cp").GetComponent<BtnOpe>();
+			var page = at("MyPageV2").GetComponent<MyPageV2>();
+			page.goBanner.SetActive(false);
+			page.twcFever.gameObject.SetActive(false);
+			page.feverFx.SetActive(false);
 		},
 	};
 }
