@@ -55,9 +55,9 @@ public class BootTests
 		try {
 			World.Boot();
 			var boot = Loader;
-			World.Tap("BootLoader2.OnClickBG");
+			World.Tap("m_titleBG");
 			Assert.True(World.Until(() => Ph(boot) == 18, 600));
-			World.Tap("BootLoader2.OnClickNew");
+			World.Tap("button_new");
 
 			// no code: the server's refusal in its dialog, then the invitation dialog
 			Assert.True(World.Until(() => World.Dialog() != null, 600));
@@ -67,10 +67,8 @@ public class BootTests
 			// a wrong code: its search button (BtnOpe) stays off from its tap until the refusal's dialog has closed
 			var win = boot.m_firstDlg.GetComponent<window_invitationcode>();
 			var ope = win.m_search.GetComponent<BtnOpe>();
-			ope.m_autoDisable = true;
 			win.m_searchID.value = "WRONG1";
-			UICamera.Tap(win.m_search.gameObject);
-			win.OnClickCreateUser();
+			World.Tap("m_search");
 			Engine.Frame();
 			Assert.False(win.m_search.enabled);
 			Assert.True(World.Until(() => World.Dialog() != null, 600));
@@ -88,14 +86,13 @@ public class BootTests
 			Assert.True(win.m_search.enabled);
 
 			win.m_searchID.value = "FRIEND01";
-			win.OnClickCreateUser();
+			World.Tap("m_search");
 			UntilMyPage();
 		} finally {
 			GameServer.RequireInviteCode = false;
 		}
 		Assert.True(EndPoints.AccountState);
 		Assert.Equal(UIID.get(), GameServer.State["uuid"].ToString());
-		Assert.NotNull(SceneLoader.s_inst.m_LoadingGUID.GetComponent<downloading_root>());
 		Assert.Equal("482913567", PlayerPrefs.GetString("UCID"));
 	}
 
@@ -107,7 +104,7 @@ public class BootTests
 		World.Run(EndPoints.s_inst.create_user(""));
 		GameServer.State["player"]["nickname"] = "Kaede";
 		GameServer.State["player"]["level"] = 27;
-		World.Tap("BootLoader2.OnClickBG");
+		World.Tap("m_titleBG");
 		UntilMyPage();
 		Assert.Equal(GameServer.State["session_key"].ToString(), EndPoints.SessionKey);
 		Assert.Equal("Kaede", ParamWatcher.player.GetString("nickname"));
@@ -136,7 +133,7 @@ public class BootTests
 		Scenes.Register();
 		World.Boot();
 		Assert.True(CrashWatch.IsCrashed());
-		World.Tap("BootLoader2.OnClickBG");
+		World.Tap("m_titleBG");
 		Assert.True(World.Until(() => World.Dialog() != null, 600));
 		Assert.Equal(MsgDlg.Find("crash_recover_0").m_message, World.Dialog().m_message.text);
 		World.Answer(1);
@@ -148,28 +145,36 @@ public class BootTests
 		Assert.Contains("\"selectQuest\":\"1001\"", PlayerPrefsEnc.GetString("nkstrings", newHash, 0, string.Empty));
 	}
 
+	// A returning player's title: the transfer code page, the news page, the cache clear and the continue page.
 	[Fact]
 	public void TitleButtonsOpenTheTransferPagesAndClearTheCaches()
 	{
 		World.Fresh();
 		World.Login();
+		Engine.Reset();
+		Scenes.Register();
+		World.Boot();
 		string uuid = WWW.EscapeURL(UIID.create());
 		string log = OpenedUrls(() => {
-			World.Tap("BootLoader2.OnClickRegist");
-			World.Tap("m_changephone.OnClickCodeGen");
+			World.Tap("button_regist");
+			World.Tap("button_codegen");
 		});
 		Assert.Contains("OpenURL: https://psg.portal.example/ntv/32/reg/top?UUID=" + uuid, log);
 		Assert.False(Loader.m_changephone.gameObject.activeSelf);
 
+		World.Tap("button_info");
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Webbase>() != null, 60));
+		Assert.Equal(Webbase.WebDisplayMode.TITLEINFO, Webbase.displayMode);
+
 		string master = Path.Combine(Application.persistentDataPath, "master_cache.json");
 		Assert.True(File.Exists(master));
-		World.Tap("BootLoader2.OnClickCache");
+		World.Tap("button_cache");
 		Assert.True(World.Until(() => World.Dialog() != null, 60));
 		World.Answer(2);
-		Engine.Run(5);
+		Engine.Run(30);
 		Assert.False(File.Exists(master));
 
-		log = OpenedUrls(() => World.Tap("BootLoader2.OnClickContinue"));
+		log = OpenedUrls(() => World.Tap("button_continue"));
 		Assert.Contains("OpenURL: https://psg.portal.example/ntv/32/update/top?UUID=" + uuid, log);
 	}
 

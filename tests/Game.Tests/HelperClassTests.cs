@@ -112,7 +112,7 @@ public class HelperClassTests
 		Assert.Equal(BattleUI2.s_inst.m_damageRoot.transform, root.transform.parent);
 		// in 1 s, then the display time (2 s), then the out
 		Assert.InRange(Seconds(() => outTw.enabled), 2.9f, 3.2f);
-		Assert.True(root != null);
+		Assert.Equal("120", root.GetComponentInChildren<PopupRecover>().m_valueLabel.text);
 		Assert.InRange(Seconds(() => root == null), 0.4f, 0.7f);
 	}
 

@@ -25,12 +25,23 @@ public class ScreenTests
 		}
 	}
 
+	// My page's buttons, read by name: each opens its screen (menu_ranking is no plain "menu", button_friend no "freind" item).
+	[Fact]
+	public void MyPageButtonsOpenTheirScreens()
+	{
+		foreach (var (button, scene) in new[] { ("button_deck", "Character_Top"), ("button_friend", "FriendTop"), ("button_shop", "ShopLoader"), ("menu_ranking", "Ranking") }) {
+			MyPage();
+			World.Tap(button);
+			Assert.True(World.Until(() => SceneManager.GetActiveScene().name == scene), button + " opens " + scene);
+		}
+	}
+
 	// My page → quests → the first chapter → its first quest → support select, with that quest chosen.
 	[Fact]
 	public void QuestListLeadsToSupportSelect()
 	{
-		var page = MyPage();
-		page.SendMessage("OnClick", new GameObject("button_duty"));
+		MyPage();
+		World.Tap("button_duty");
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Mission_Top2>() is Mission_Top2 m && m.m_isLoadEnd), "quest list is up");
 		World.Tap("chapter1");
 		Assert.NotNull(GameObject.Find("quest1"));
@@ -44,21 +55,22 @@ public class ScreenTests
 	[Fact]
 	public void GachaDrawsACard()
 	{
-		var page = MyPage();
-		page.SendMessage("OnClick", new GameObject("button_gacha"));
+		MyPage();
+		World.Tap("button_gacha");
 		Assert.True(World.Until(() => GameObject.Find("gacha_2") != null), "premium gacha listed");
 		var gui = UnityEngine.Object.FindObjectOfType<GachaTopGUI>();
 		int cards = GameServer.State["personas"].AsArray().Count;
 		World.Tap("gacha_2");
 		Assert.True(World.Until(() => World.Dialog() != null));
-		World.Answer(2);		// ガチャを引く
+		Engine.Run(2);
+		World.Tap("m_button2Base");		// ガチャを引く
 		Assert.True(World.Until(() => gui.m_resultButton.gameObject.activeSelf), "drawn card shown");
 		var drawn = GameServer.State["personas"].AsArray();
 		Assert.Equal(cards + 1, drawn.Count);
 		Assert.Equal(PersonalityInfo.Find(drawn[cards]["mst_persona_id"].ToString()).m_name, gui.m_resultName.text);
 		Assert.Equal(95, ParamWatcher.GetItemCount("jewel"));
 		Engine.Run(60);		// the card's art loads
-		UICamera.Tap(gui.m_resultButton.gameObject);
+		World.Tap("m_resultButton");
 		Engine.Run(3);
 		Assert.False(gui.m_resultButton.gameObject.activeSelf);
 
@@ -79,7 +91,7 @@ public class ScreenTests
 		var page = MyPage();
 		var count = page.presentIcon.GetComponentInChildren<UILabel>();
 		Assert.Equal("3", count.text);
-		page.OnClickPresent();
+		World.Tap("presentIcon");
 		Assert.True(World.Until(() => PresentBox.s_inst != null && GameObject.Find("present002") != null), "presents listed");
 		Engine.Run(30);		// the loading screen closes
 		World.Tap("present000.OnPressItem");
@@ -91,7 +103,7 @@ public class ScreenTests
 		page = UnityEngine.Object.FindObjectOfType<MyPageV2>();
 		Assert.Equal("2", page.presentIcon.GetComponentInChildren<UILabel>().text);
 
-		page.OnClickPresent();
+		World.Tap("presentIcon");
 		Assert.True(World.Until(() => PresentBox.s_inst != null && GameObject.Find("present001") != null), "presents listed");
 		Engine.Run(30);
 		World.Tap("PresentBox.OnClickReceiveAll");
@@ -107,7 +119,7 @@ public class ScreenTests
 	public void BPRecoversWithAnItemOnly()
 	{
 		var page = MyPage();
-		page.SendMessage("OnClick", new GameObject("button_bp"));
+		World.Tap("button_bp");
 		Assert.True(World.Until(() => World.Dialog() != null));
 		Assert.Contains("3", ((MsgDlgWindowBPRecover)World.Dialog()).messageBPRecoverE2);		// the items held
 		World.Answer(2);		// 使う
@@ -121,7 +133,7 @@ public class ScreenTests
 			SetItem("bp_repair_item", 0);
 			SetItem("jewel", 0);
 		});
-		page.SendMessage("OnClick", new GameObject("button_bp"));
+		World.Tap("button_bp");
 		Assert.True(World.Until(() => World.Dialog() != null));
 		Assert.Contains("所持感応石：0 個", World.Dialog().m_message.text);
 		World.Answer(2);
@@ -137,9 +149,9 @@ public class ScreenTests
 	[Fact]
 	public void AutoJoinSettingIsSavedAndReadBack()
 	{
-		var page = MyPage();
+		MyPage();
 		autojoin_root3.s_states = null;
-		page.SendMessage("OnClick", new GameObject("button_menu"));
+		World.Tap("button_menu");
 		Assert.True(World.Until(() => GameObject.Find("MenuTop") != null && !SceneLoader.s_inst.IsFadeExec()), "menu is up");
 		Engine.Run(30);
 		GameObject.Find("MenuTop").SendMessage("OnPressItem", new GameObject("button_autojoin"));

@@ -67,15 +67,8 @@ public class StoryTests
 		World.Login();
 		SceneLoader.s_inst.GoMyPageKicker();
 		Assert.True(World.Play(() => UnityEngine.Object.FindObjectOfType<LIBonus>() != null));
-		// the panel's seven day slots, as its scene holds them
 		var panel = UnityEngine.Object.FindObjectOfType<LIBPanel>();
 		var counts = panel.labText;
-		panel.texItem = new UITexture[7];
-		panel.twc2Item = new TweenCtrl2[7];
-		for (int i = 0; i < 7; i++) {
-			panel.texItem[i] = new GameObject("day" + i).AddComponent<UITexture>();
-			panel.twc2Item[i] = panel.texItem[i].gameObject.AddComponent<TweenCtrl2>();
-		}
 		Assert.True(World.Play(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() != null));
 		Assert.Contains("   9日目", counts.text);
 		Assert.Contains("   2日目", counts.text);
