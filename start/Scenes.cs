@@ -48,7 +48,9 @@ public static class Scenes
 		new[] { "Webbase", "Webbase", "Webbase/m_autojoinRoot:autojoin_root3" },
 		new[] { "MenuTop2", "MenuTop", "MenuTop/m_changename:window_changename", "MenuTop/m_changename/m_search:UIButton", "MenuTop/m_changename/m_search:BtnOpe",
 			"MenuTop/m_inputcode:window_inputcode", "MenuTop/m_inputcode/m_search:UIButton", "MenuTop/m_inputcode/m_search:BtnOpe" },
-		new[] { "GachaTop3", "GachaTop", "GachaTopGUI", "ADVGacha", "GachaSheet", "GachaBanner" },
+		// the gacha is left through the shortcut menu: its kicker opens it on a hold in the game, and on a tap here
+		new[] { "GachaTop3", "GachaTop", "GachaTopGUI", "ADVGacha", "GachaSheet", "GachaBanner",
+			"GachaTopGUI/button_cp:UIButton", "GachaTopGUI/button_cp:ShortCutKicker", "GachaTopGUI/button_cp:UIButtonMessage>GachaTopGUI/button_cp.Kick" },
 		new[] { "ShopLoader", "ShopLoader", "ShopInfo" },
 		new[] { "ShopTop", "ShopTop", "ADVStd" },
 		new[] { "Shop", "Shop", "Shop/m_ListGrid:UIGrid", "Shop/m_ListCellPrefab:button_root", "Shop/m_buying:window_buying", "Shop/m_normal:window_normal",
@@ -209,6 +211,11 @@ public static class Scenes
 					tw.onFinished.Add(new EventDelegate(w, end));
 				}
 				w.gameObject.SetActive(false);
+			}
+			// the BP recovery window's three messages each under its root
+			var bp = at("DontDestroyOnLoadObjects/MsgDlg/m_core/m_windowBPRecover").transform;
+			foreach (var k in new[] { "E", "F", "B" }) {
+				foreach (var n in new[] { "", "1", "2", "3" }) bp.Find("m_messageBPRecover" + k + n).SetParent(bp.Find("m_messageRoot" + k), false);
 			}
 			at("BootLoader2/m_changephone").SetActive(false);
 		},
