@@ -79,8 +79,8 @@ namespace UnityEngine
 			s_empty.UnionWith(fields);
 		}
 
-		// What a missing asset holds: the data class an asset of that name is; a part that art whose name starts so holds;
-		// a script that blank art holds bare.
+		// What a missing asset holds: the data class an asset of that name is; a part or a component that art whose name
+		// starts so holds; a script that blank art holds bare.
 		public static void AddAsset(string name, Type dataClass)
 		{
 			Placeholders.s_dataAssets[name] = dataClass;
@@ -89,6 +89,11 @@ namespace UnityEngine
 		public static void AddAssetPart(string namePrefix, string part)
 		{
 			Placeholders.s_parts[namePrefix] = part;
+		}
+
+		public static void AddAssetComponent(string namePrefix, Type component)
+		{
+			Placeholders.s_components[namePrefix] = component;
 		}
 
 		public static void AddBareScript(Type script)
@@ -118,7 +123,7 @@ namespace UnityEngine
 			return done();
 		}
 
-		// Destroys everything and forgets scenes, time, input, the bundle cache and the prefs cache.
+		// Destroys everything and forgets scenes, time, input, tapped places, the bundle cache and the prefs cache.
 		public static void Reset()
 		{
 			foreach (GameObject go in s_objects.ToArray())
@@ -140,16 +145,26 @@ namespace UnityEngine
 			s_activeScene = "";
 			Time.Reset();
 			Input.Reset();
+			Physics.Reset();
 			PlayerPrefs.Reset();
 			Caching.s_cached.Clear();
 		}
 
 		public static void Frame()
 		{
+			Frame(null);
+		}
+
+		// A frame whose first script is the host's input handler (as NGUI's UICamera, which answers the input the frame
+		// reads before the game's scripts run).
+		public static void Frame(Action input)
+		{
 			ProcessLoads();
 			WWW.WaitPending();
 			Time.Advance(FrameStep);
 			Input.NextFrame();
+			if (input != null)
+				input();
 
 			foreach (MonoBehaviour mb in s_behaviours.ToArray())
 			{
@@ -270,6 +285,9 @@ namespace UnityEngine
 		{
 			while (s_loads.Count > 0)
 			{
+				// the destroys asked before the load have run by the time the scene's objects are made (Unity runs them
+				// at the end of the frame that asked for the load)
+				RunDestroys();
 				PendingLoad p = s_loads[0];
 				s_loads.RemoveAt(0);
 				if (!p.m_additive)

@@ -67,7 +67,7 @@ public class BootTests
 			// a wrong code: its search button (BtnOpe) stays off from its tap until the refusal's dialog has closed
 			var win = boot.m_firstDlg.GetComponent<window_invitationcode>();
 			var ope = win.m_search.GetComponent<BtnOpe>();
-			win.m_searchID.value = "WRONG1";
+			World.Tap("m_searchID=WRONG1");
 			World.Tap("m_search");
 			Engine.Frame();
 			Assert.False(win.m_search.enabled);
@@ -85,7 +85,7 @@ public class BootTests
 			ope.SetActive(true, 1);
 			Assert.True(win.m_search.enabled);
 
-			win.m_searchID.value = "FRIEND01";
+			World.Tap("m_searchID=FRIEND01");
 			World.Tap("m_search");
 			UntilMyPage();
 		} finally {
