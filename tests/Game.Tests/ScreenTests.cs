@@ -36,6 +36,22 @@ public class ScreenTests
 		}
 	}
 
+	// The status bar's CP button opens the shortcut menu; my page's own button (001) is off there and leaves it open, the
+	// quest button (004) jumps through the hub to the quest list.
+	[Fact]
+	public void ShortCutMenuJumpsToItsScreen()
+	{
+		MyPage();
+		World.Tap("button_cp");
+		Assert.True(World.Until(() => ShortCutCtrl.IsMenuDispOn()), "shortcut menu is up");
+		Engine.Run(5);
+		World.Tap("001");
+		Engine.Run(30);
+		Assert.True(ShortCutCtrl.IsMenuDispOn());
+		World.Tap("004");
+		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Mission_Top3"), "quest list");
+	}
+
 	// My page → quests → the first chapter → its first quest → support select, with that quest chosen.
 	[Fact]
 	public void QuestListLeadsToSupportSelect()
