@@ -10,15 +10,20 @@ public static class Scenes
 	// in scene 0, the boot/title scene, the singletons hang under DontDestroyOnLoadObjects.
 	static readonly string[] Boot = {
 		"BootLoader2", "BootLoader2:SoundPRIDELORTypeSet", "BootLoader2:SoundPRIDELORSet",
-		"BootLoader2/m_firstDlg:TweenCtrl", "BootLoader2/m_firstDlg:window_invitationcode", "BootLoader2/m_firstDlg/m_search:UIButton", "BootLoader2/m_firstDlg/m_search:BtnOpe",
-		"BootLoader2/m_downloadPrefab:downloading_root", "BootLoader2/m_downloadPrefab:ADVLoading", "BootLoader2/m_downloadPrefab/m_progress:TweenCtrl", 
+		"BootLoader2/m_titleBG:TweenCtrl", "BootLoader2/m_titleBG:UIButton>BootLoader2.OnClickBG", "BootLoader2/m_titleRoot:TweenCtrl", "BootLoader2/m_titleRoot/button_info:UIButton>BootLoader2.OnClickOpenURL",
+		"BootLoader2/m_titleRoot/button_cache:UIButton>BootLoader2.OnClickCache", "BootLoader2/m_titleBuckup/button_regist:UIButton>BootLoader2.OnClickRegist",
+		"BootLoader2/m_changephone:window_changephone", "BootLoader2/m_changephone/button_codegen:UIButton>BootLoader2/m_changephone.OnClickCodeGen", "BootLoader2/m_changephone/button_close:UIButton>BootLoader2/m_changephone.OnClickReturn2",
+		"BootLoader2/m_firstB1:TweenCtrl", "BootLoader2/m_firstB1/button_new:UIButton>BootLoader2.OnClickNew", "BootLoader2/m_firstB2:TweenCtrl", "BootLoader2/m_firstB2/button_continue:UIButton>BootLoader2.OnClickContinue",
+		"BootLoader2/m_firstDlg:TweenCtrl", "BootLoader2/m_firstDlg:window_invitationcode", "BootLoader2/m_firstDlg/m_search:UIButton>BootLoader2/m_firstDlg.OnClickCreateUser", "BootLoader2/m_firstDlg/m_search:BtnOpe", "BootLoader2/m_firstDlg/m_search.m_autoDisable=true",
+		"BootLoader2/m_firstDlg/m_searchID:UIInput",
+		"BootLoader2/m_downloadPrefab:downloading_root", "BootLoader2/m_downloadPrefab:ADVLoading", "BootLoader2/m_downloadPrefab/m_progress:TweenCtrl", "BootLoader2/m_downloadPrefab.sndFiles={\"files\":[\"voice_0001\"]}",
 		"DontDestroyOnLoadObjects", "DontDestroyOnLoadObjects/SceneLoader", "DontDestroyOnLoadObjects/SceneLoader/m_LoadingGUI2:loading_root", "DontDestroyOnLoadObjects/SceneLoader/m_LoadingGUI2/m_progress:TweenCtrl",
 		"DontDestroyOnLoadObjects/NetworkConfig",
 		"DontDestroyOnLoadObjects/CrashWatch", "DontDestroyOnLoadObjects/SEADMan",
 		"DontDestroyOnLoadObjects/EndPoints", "DontDestroyOnLoadObjects/ParamWatcher", "DontDestroyOnLoadObjects/TeamInfo",
 		"DontDestroyOnLoadObjects/AssetBundleMan", "DontDestroyOnLoadObjects/ShortCutCtrl", "DontDestroyOnLoadObjects/MsgDlg",
-		"DontDestroyOnLoadObjects/ShortCutCtrl/btns/001:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/002:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/003:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/004:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/005:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/006:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/007:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/008:ShortCutBtn",
-		"DontDestroyOnLoadObjects/ShortCutCtrl/btns/009:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/010:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/011:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/012:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/013:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/014:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/015:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/016:ShortCutBtn",
+		"DontDestroyOnLoadObjects/ShortCutCtrl/btns/001:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/001:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/002:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/002:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/003:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/003:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/004:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/004:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/005:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/005:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/006:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/006:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/007:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/007:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/008:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/008:BtnOpe",
+		"DontDestroyOnLoadObjects/ShortCutCtrl/btns/009:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/009:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/010:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/010:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/011:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/011:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/012:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/012:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/013:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/013:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/014:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/014:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/015:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/015:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/016:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/016:BtnOpe",
 		"DontDestroyOnLoadObjects/MsgDlg/m_core:MsgDlgCore", "DontDestroyOnLoadObjects/MsgDlg/m_core/m_windowBPRecover:MsgDlgWindowBPRecover",
 		"DontDestroyOnLoadObjects/MsgDlg/m_core/m_windowBPRecover/m_button1Base:UIButton", "DontDestroyOnLoadObjects/MsgDlg/m_core/m_windowBPRecover/m_button1Base:BtnOpe",
 		"DontDestroyOnLoadObjects/ErrDlg", "DontDestroyOnLoadObjects/GuideWin",
@@ -30,8 +35,17 @@ public static class Scenes
 	static readonly string[][] Table = {
 		new[] { "Boot" },
 		new[] { "MyPageV2Kicker", "MyPageV2Kicker", "ADVMPV2K" },
-		new[] { "MyPageV2", "MyPageV2", "MyPageV2/presentIcon/newicon:UISprite", "MyPageV2/presentIcon/num:UILabel", "ADVMPS2", "ADVMPS2/guideWinTwCtrl:TweenCtrl", "ADVMPS2/guideWinTwCtrl/guideBtn:UIButton", "ADVMPS2/guideWinTwCtrl/guideBtn:BtnOpe", "MainMenuMain", "StatusBar" },
+		new[] { "MyPageV2", "MyPageV2", "MyPageV2/presentIcon:UIButton>MyPageV2.OnClickPresent", "MyPageV2/presentIcon/newicon:UISprite", "MyPageV2/presentIcon/num:UILabel", "MyPageV2/goBanner:UIButton>MyPageV2.CBBannerBtn",
+			"ADVMPS2", "ADVMPS2/guideWinTwCtrl:TweenCtrl", "ADVMPS2/guideWinTwCtrl/guideBtn:UIButton>MyPageV2.CBGuideBtn", "ADVMPS2/guideWinTwCtrl/guideBtn:BtnOpe",
+			"StatusBar", "StatusBar/button_bp:UIButtonMessage>MyPageV2.OnClick", "StatusBar/button_bp:BtnOpe", "StatusBar/button_level:UIButtonMessage>MyPageV2.OnClick",
+			"StatusBar/button_cp:UIButtonMessage>MyPageV2.OnClick", "StatusBar/button_cp:UIButton", "StatusBar/button_cp:BtnOpe", "StatusBar/button_cp:BtnElem", "StatusBar/button_cp:ShortCutKicker",
+			"MainMenuMain", "MainMenuMain/grid:UIGrid",
+			"MainMenuMain/grid/01_button_gacha_root:MainMenuItem", "MainMenuMain/grid/01_button_gacha_root/button_gacha:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/02_button_event_root:MainMenuItem", "MainMenuMain/grid/02_button_event_root/button_event:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/03_button_duty_root:MainMenuItem", "MainMenuMain/grid/03_button_duty_root/button_duty:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/04_button_commu_root:MainMenuItem", "MainMenuMain/grid/04_button_commu_root/button_commu:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/05_button_deck_root:MainMenuItem", "MainMenuMain/grid/05_button_deck_root/button_deck:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/06_button_depot_root:MainMenuItem", "MainMenuMain/grid/06_button_depot_root/button_depot:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root:MainMenuItem", "MainMenuMain/grid/07_button_menu_root/button_menu:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/09_button_shop_root:MainMenuItem", "MainMenuMain/grid/09_button_shop_root/button_shop:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/10_button_freind_root:MainMenuItem", "MainMenuMain/grid/10_button_freind_root/button_friend:UIButtonMessage>MyPageV2.OnClick",
+			"MainMenuMain/grid/01_button_gacha_root/count/number:UILabel", "MainMenuMain/grid/10_button_freind_root/count/number:UILabel",
+			"MainMenuMain/grid/07_button_menu_root/menu_items/menu_cardcollection:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_presentitem:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_playerinformation:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_stoneinformation:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_ranking:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_changename:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_changephone:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_help:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_policy:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_credit:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_inquiry:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_input:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_version:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_option:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_autojoin:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_twitter:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_every:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_google:UIButtonMessage>MyPageV2.OnClick" },
 		new[] { "LoginBonus", "LIBonus", "ADVLIBonus", "LIBPanel",
+			"LIBPanel/twc2Item/day1:TweenCtrl2", "LIBPanel/twc2Item/day2:TweenCtrl2", "LIBPanel/twc2Item/day3:TweenCtrl2", "LIBPanel/twc2Item/day4:TweenCtrl2", "LIBPanel/twc2Item/day5:TweenCtrl2", "LIBPanel/twc2Item/day6:TweenCtrl2", "LIBPanel/twc2Item/day7:TweenCtrl2",
+			"LIBPanel/texItem/day1:UITexture", "LIBPanel/texItem/day2:UITexture", "LIBPanel/texItem/day3:UITexture", "LIBPanel/texItem/day4:UITexture", "LIBPanel/texItem/day5:UITexture", "LIBPanel/texItem/day6:UITexture", "LIBPanel/texItem/day7:UITexture",
 			"ADVLIBonus/fadeCtrl:TweenCtrl", "ADVLIBonus/fadeCtrl/in:TweenColor>ADVLIBonus.CBTweenFinish", "ADVLIBonus/fadeCtrl/in.tweenGroup=1", "ADVLIBonus/fadeCtrl/out:TweenColor>ADVLIBonus.CBTweenFinish", "ADVLIBonus/fadeCtrl/out.tweenGroup=2" },
 		new[] { "Webbase", "Webbase", "Webbase/m_return:UISprite", "Webbase/m_return:UIButton>Webbase.OnClickReturn", "Webbase/m_autojoinRoot:autojoin_root3", "Webbase/m_autojoinRoot/m_checks/0:UISprite", "Webbase/m_autojoinRoot/m_checks/1:UISprite", "Webbase/m_autojoinRoot/m_checks/2:UISprite", "Webbase/m_autojoinRoot/autojoin0:UIButton>Webbase/m_autojoinRoot.OnClickState(0)", "Webbase/m_autojoinRoot/autojoin1:UIButton>Webbase/m_autojoinRoot.OnClickState(1)", "Webbase/m_autojoinRoot/autojoin2:UIButton>Webbase/m_autojoinRoot.OnClickState(2)" },
 		new[] { "MenuTop2", "MenuTop", "MenuTop/m_ListGrid:UIGrid", "MenuTop/m_ListGrid/button_playerinformation:button_item", "MenuTop/m_ListGrid/button_stoneinformation:button_item", "MenuTop/m_ListGrid/button_playerrank:button_item", "MenuTop/m_ListGrid/button_presentitem:button_item", "MenuTop/m_ListGrid/button_cardcollection:button_item", "MenuTop/m_ListGrid/button_depot:button_item", "MenuTop/m_ListGrid/button_ranking:button_item", "MenuTop/m_ListGrid/button_reward:button_item", "MenuTop/m_ListGrid/button_changename:button_item", "MenuTop/m_ListGrid/button_input:button_item", "MenuTop/m_ListGrid/button_changephone:button_item", "MenuTop/m_ListGrid/button_notice:button_item", "MenuTop/m_ListGrid/button_help:button_item", "MenuTop/m_ListGrid/button_policy:button_item", "MenuTop/m_ListGrid/button_credit:button_item", "MenuTop/m_ListGrid/button_inquiry:button_item", "MenuTop/m_ListGrid/button_version:button_item", "MenuTop/m_ListGrid/button_option:button_item", "MenuTop/m_ListGrid/button_option2:button_item", "MenuTop/m_ListGrid/button_autojoin:button_item", "MenuTop/m_ListGrid/button_ cache:button_item", "MenuTop/m_ListGrid/button_twitter:button_item", "MenuTop/m_ListGrid/button_every:button_item", "MenuTop/m_ListGrid/button_google:button_item", "MenuTop/m_return:UIButton>MenuTop.OnClickReturn",
@@ -43,7 +57,9 @@ public static class Scenes
 			"MenuTop/m_playerinformation:window_playerinformation", "MenuTop/m_playerinformation/button_close:UIButton>MenuTop/m_playerinformation.OnClickReturn",
 			"MenuTop/m_stoneinformatiocn:window_stoneinformatiocn", "MenuTop/m_stoneinformatiocn/button_close:UIButton>MenuTop/m_stoneinformatiocn.OnClickReturn",
 			"MenuTop/m_version:window_versioninfo", "MenuTop/m_version/button_close:UIButton>MenuTop/m_version.OnClickReturn" },
-		new[] { "GachaTop3", "GachaTop", "GachaTopGUI", "ADVGacha", "GachaSheet", "GachaBanner" },
+		// the gacha is left through the shortcut menu: its kicker opens it on a hold in the game, and on a tap here
+		new[] { "GachaTop3", "GachaTop", "GachaTopGUI", "ADVGacha", "GachaSheet", "GachaBanner",
+			"GachaTopGUI/button_cp:UIButton", "GachaTopGUI/button_cp:ShortCutKicker", "GachaTopGUI/button_cp:UIButtonMessage>GachaTopGUI/button_cp.Kick" },
 		new[] { "ShopLoader", "ShopLoader", "ShopInfo" },
 		new[] { "ShopTop", "ShopTop", "ADVStd", "ShopTop/button001:UIButton>ShopTop.OnClickButton001", "ShopTop/button002:UIButton>ShopTop.OnClickButton002", "ShopTop/button003:UIButton>ShopTop.OnClickButton003", "ShopTop/button004:UIButton>ShopTop.OnClickButton004", "ShopTop/button005:UIButton>ShopTop.OnClickButton005", "ShopTop/button_return:UIButton>ShopTop.OnClickReturn", "ShopTop/m_Coution:window_normal", "ShopTop/m_Coution/button_no:UIButton>ShopTop.OnClickCoutionNO", "ShopTop/m_Coution/button_yes:UIButton>ShopTop.OnClickCoutionOK", "ShopTop/m_Done:window_normal", "ShopTop/m_Done/button_ok:UIButton>ShopTop.OnClickDONE" },
 		new[] { "Shop", "Shop", "Shop/m_ListGrid:UIGrid", "Shop/m_ListCellPrefab:button_root", "Shop/m_ListCellPrefab:UIButtonMessage>Shop/m_ListCellPrefab.OnPressItem", "Shop/button_return:UIButton>Shop.OnClickReturn", "Shop/button_tradelaw:UIButton>Shop.OnClickTradelaw", "Shop/m_buying:window_buying", "Shop/m_normal:window_normal", "Shop/m_normal/button_ok:UIButton>Shop.OnClickNormal", "Shop/m_request:window_root_request", "Shop/m_request.m_MethodNameYes=OnClickRequestYES", "Shop/m_request.m_MethodNameNo=OnClickRequestNO", "Shop/m_request/button_yes:UIButton>Shop/m_request.OnClickYES", "Shop/m_request/button_no:UIButton>Shop/m_request.OnClickNO", "Shop/m_registselect:window_root_registselect", "Shop/m_registselect.m_MethodNameYes=OnClickRegistselectYES", "Shop/m_registselect.m_MethodNameNo=OnClickRegistselectNO", "Shop/m_registselect/button_yes:UIButton>Shop/m_registselect.OnClickYES", "Shop/m_registselect/button_no:UIButton>Shop/m_registselect.OnClickNO", "Shop/m_registration:window_root_registration", "Shop/m_registration.m_MethodNameYes=OnClickRegistrationYES", "Shop/m_registration.m_MethodNameNo=OnClickRegistrationNO", "Shop/m_registration/button_yes:UIButton>Shop/m_registration.OnClickYES", "Shop/m_registration/button_no:UIButton>Shop/m_registration.OnClickNO", "Shop/m_agecheck:window_root_agecheck", "Shop/m_agecheck.m_MethodNameYes=OnClickAgecheckYES", "Shop/m_agecheck.m_MethodNameNo=OnClickAgecheckNO", "Shop/m_agecheck/button_yes:UIButton>Shop/m_agecheck.OnClickYES", "Shop/m_agecheck/button_no:UIButton>Shop/m_agecheck.OnClickNO" },
@@ -239,7 +255,7 @@ public static class Scenes
 			return;
 		}
 		foreach (var mb in target.GetComponents<MonoBehaviour>()) {
-			if (mb.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) == null) continue;
+			if (!Array.Exists(mb.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic), m => m.Name == method)) continue;
 			// a button's onClick, or a tween's onFinished
 			var comp = button.GetComponent(src[1]);
 			var list = (System.Collections.Generic.List<EventDelegate>)(comp.GetType().GetField("onClick") ?? comp.GetType().GetField("onFinished")).GetValue(comp);
@@ -324,12 +340,38 @@ public static class Scenes
 		},
 		// The message and error dialogs' windows (one, two and three buttons, plain and with a title, in three sizes):
 		// the prefab's buttons carry their BtnOpe.
+		// A window is inactive until it opens; its in tween ends in openEnd, its out tween in SetActiveFalse, so only the open
+		// window's buttons (m_button1Base…) are active.
 		["Boot"] = at => {
 			foreach (var w in at("DontDestroyOnLoadObjects").GetComponentsInChildren<MsgDlgWindow>(true)) {
 				foreach (var b in new[] { w.m_button1Base, w.m_button2Base, w.m_button3Base }) {
 					if (b != null && b.GetComponent<BtnOpe>() == null) b.gameObject.AddComponent<BtnOpe>();
 				}
+				foreach (var (group, end) in new[] { (1, "openEnd"), (3, "SetActiveFalse") }) {
+					var tw = w.m_rootTween.gameObject.AddComponent<TweenColor>();
+					tw.tweenGroup = group;
+					tw.duration = 0.2f;
+					tw.enabled = false;
+					tw.onFinished.Add(new EventDelegate(w, end));
+				}
+				w.gameObject.SetActive(false);
 			}
+			// the BP recovery window's three messages each under its root
+			var bp = at("DontDestroyOnLoadObjects/MsgDlg/m_core/m_windowBPRecover").transform;
+			foreach (var k in new[] { "E", "F", "B" }) {
+				foreach (var n in new[] { "", "1", "2", "3" }) bp.Find("m_messageBPRecover" + k + n).SetParent(bp.Find("m_messageRoot" + k), false);
+			}
+			at("BootLoader2/m_changephone").SetActive(false);
+		},
+		// The status bar's BP and CP buttons; the banner and the fever effect show when the code turns them on.
+		["MyPageV2"] = at => {
+			var bar = at("StatusBar").GetComponent<StatusBar>();
+			bar.BPBtnOpe = at("StatusBar/button_bp").GetComponent<BtnOpe>();
+			bar.CPBtnOpe = at("StatusBar/button_cp").GetComponent<BtnOpe>();
+			var page = at("MyPageV2").GetComponent<MyPageV2>();
+			page.goBanner.SetActive(false);
+			page.twcFever.gameObject.SetActive(false);
+			page.feverFx.SetActive(false);
 		},
 		// The talk buttons sit in the choice panel, which shows once a character is picked.
 		["CommuSelect3"] = at => {
