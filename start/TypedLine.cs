@@ -1,7 +1,7 @@
 // The start's typed lines, which the tests type the same way: "Name" taps the object of that name (NGUI's events, and the
 // ray from its screen point for a 3D object); "Name.Method" sends what a button wired to that handler of the object would
 // send, since the scenes' own button wiring is not here; "Name=text" types text into the object's input field and submits it;
-// "link:<href>" taps a link of the open web page.
+// "link:<href>" taps a link of the open web page; "hold:Name" presses the object for a second before it is released.
 using UnityEngine;
 
 public static class TypedLine
@@ -11,6 +11,10 @@ public static class TypedLine
 	{
 		if (line.StartsWith("link:")) {
 			return InfoWebView.followLink(line.Substring(5)) ? null : "no link " + line.Substring(5) + " on the open page";
+		}
+		bool hold = line.StartsWith("hold:");
+		if (hold) {
+			line = line.Substring(5);
 		}
 		int eq = line.IndexOf('=');
 		int dot = eq > 0 ? -1 : line.LastIndexOf('.');
@@ -25,6 +29,8 @@ public static class TypedLine
 			}
 		} else if (dot > 0) {
 			go.SendMessage(line.Substring(dot + 1), go, SendMessageOptions.DontRequireReceiver);
+		} else if (hold) {
+			UICamera.Hold(go);
 		} else {
 			UICamera.Tap(go);
 		}

@@ -16,17 +16,23 @@ public class UICamera : MonoBehaviour
 	// reach the object only through an enabled UICamera listening on its layer (any object when there is none).
 	public static void Tap(GameObject go)
 	{
-		Touch(go, Vector2.zero);
+		Touch(go, Vector2.zero, 0);
 	}
 
 	// A swipe from the object: pressed on it, moved by the given screen distance the next frame and released the frame after;
 	// NGUI sends no click for it.
 	public static void Swipe(GameObject go, Vector2 by)
 	{
-		Touch(go, by);
+		Touch(go, by, 0);
 	}
 
-	static void Touch(GameObject go, Vector2 by)
+	// A press held for a second before it is released, as on a button that acts on a long press.
+	public static void Hold(GameObject go)
+	{
+		Touch(go, Vector2.zero, 30);
+	}
+
+	static void Touch(GameObject go, Vector2 by, int held = 0)
 	{
 		if (go == null || !go.activeInHierarchy) return;
 		bool receives = Receives(go);
@@ -41,6 +47,8 @@ public class UICamera : MonoBehaviour
 			MoveTo(point + (Vector3)by);
 			Engine.Frame();
 		}
+		for (int i = 0; i < held; i++)
+			Engine.Frame();
 		Input.SetMouseButton(0, false);
 		Engine.Frame(() => {
 			if (receives && go != null) go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);

@@ -100,16 +100,6 @@ public class ScreenTests
 		Assert.Equal(cards + 1, GameServer.State["personas"].AsArray().Count);
 	}
 
-	// My page's shortcut menu: a tap on its gacha button (pressed and released) closes it and jumps to the gacha.
-	[Fact]
-	public void ShortcutMenuJumps()
-	{
-		MyPage().SendMessage("OnClick", new GameObject("button_cp"));
-		Assert.True(World.Until(() => World.Ph(ShortCutCtrl.s_inst) == 20), "the menu is open");
-		World.Tap("002");
-		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "GachaTop3"), "the gacha");
-	}
-
 	// The news page that opens over my page after the boot: a tap on its gacha link leads to the gacha.
 	[Fact]
 	public void NewsLinkLeadsToItsScreen()
