@@ -10,15 +10,20 @@ public static class Scenes
 	// in scene 0, the boot/title scene, the singletons hang under DontDestroyOnLoadObjects.
 	static readonly string[] Boot = {
 		"BootLoader2", "BootLoader2:SoundPRIDELORTypeSet", "BootLoader2:SoundPRIDELORSet",
-		"BootLoader2/m_firstDlg:TweenCtrl", "BootLoader2/m_firstDlg:window_invitationcode", "BootLoader2/m_firstDlg/m_search:UIButton", "BootLoader2/m_firstDlg/m_search:BtnOpe",
-		"BootLoader2/m_downloadPrefab:downloading_root", "BootLoader2/m_downloadPrefab:ADVLoading", "BootLoader2/m_downloadPrefab/m_progress:TweenCtrl", 
+		"BootLoader2/m_titleBG:TweenCtrl", "BootLoader2/m_titleBG:UIButton>BootLoader2.OnClickBG", "BootLoader2/m_titleRoot:TweenCtrl", "BootLoader2/m_titleRoot/button_info:UIButton>BootLoader2.OnClickOpenURL",
+		"BootLoader2/m_titleRoot/button_cache:UIButton>BootLoader2.OnClickCache", "BootLoader2/m_titleBuckup/button_regist:UIButton>BootLoader2.OnClickRegist",
+		"BootLoader2/m_changephone:window_changephone", "BootLoader2/m_changephone/button_codegen:UIButton>BootLoader2/m_changephone.OnClickCodeGen", "BootLoader2/m_changephone/button_close:UIButton>BootLoader2/m_changephone.OnClickReturn2",
+		"BootLoader2/m_firstB1:TweenCtrl", "BootLoader2/m_firstB1/button_new:UIButton>BootLoader2.OnClickNew", "BootLoader2/m_firstB2:TweenCtrl", "BootLoader2/m_firstB2/button_continue:UIButton>BootLoader2.OnClickContinue",
+		"BootLoader2/m_firstDlg:TweenCtrl", "BootLoader2/m_firstDlg:window_invitationcode", "BootLoader2/m_firstDlg/m_search:UIButton>BootLoader2/m_firstDlg.OnClickCreateUser", "BootLoader2/m_firstDlg/m_search:BtnOpe", "BootLoader2/m_firstDlg/m_search.m_autoDisable=true",
+		"BootLoader2/m_firstDlg/m_searchID:UIInput",
+		"BootLoader2/m_downloadPrefab:downloading_root", "BootLoader2/m_downloadPrefab:ADVLoading", "BootLoader2/m_downloadPrefab/m_progress:TweenCtrl", "BootLoader2/m_downloadPrefab.sndFiles={\"files\":[\"voice_0001\"]}",
 		"DontDestroyOnLoadObjects", "DontDestroyOnLoadObjects/SceneLoader", "DontDestroyOnLoadObjects/SceneLoader/m_LoadingGUI2:loading_root", "DontDestroyOnLoadObjects/SceneLoader/m_LoadingGUI2/m_progress:TweenCtrl",
 		"DontDestroyOnLoadObjects/NetworkConfig",
 		"DontDestroyOnLoadObjects/CrashWatch", "DontDestroyOnLoadObjects/SEADMan",
 		"DontDestroyOnLoadObjects/EndPoints", "DontDestroyOnLoadObjects/ParamWatcher", "DontDestroyOnLoadObjects/TeamInfo",
 		"DontDestroyOnLoadObjects/AssetBundleMan", "DontDestroyOnLoadObjects/ShortCutCtrl", "DontDestroyOnLoadObjects/MsgDlg",
-		"DontDestroyOnLoadObjects/ShortCutCtrl/btns/001:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/002:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/003:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/004:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/005:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/006:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/007:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/008:ShortCutBtn",
-		"DontDestroyOnLoadObjects/ShortCutCtrl/btns/009:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/010:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/011:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/012:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/013:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/014:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/015:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/016:ShortCutBtn",
+		"DontDestroyOnLoadObjects/ShortCutCtrl/btns/001:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/001:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/002:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/002:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/003:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/003:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/004:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/004:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/005:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/005:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/006:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/006:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/007:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/007:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/008:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/008:BtnOpe",
+		"DontDestroyOnLoadObjects/ShortCutCtrl/btns/009:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/009:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/010:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/010:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/011:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/011:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/012:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/012:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/013:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/013:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/014:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/014:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/015:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/015:BtnOpe", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/016:ShortCutBtn", "DontDestroyOnLoadObjects/ShortCutCtrl/btns/016:BtnOpe",
 		"DontDestroyOnLoadObjects/MsgDlg/m_core:MsgDlgCore", "DontDestroyOnLoadObjects/MsgDlg/m_core/m_windowBPRecover:MsgDlgWindowBPRecover",
 		"DontDestroyOnLoadObjects/MsgDlg/m_core/m_windowBPRecover/m_button1Base:UIButton", "DontDestroyOnLoadObjects/MsgDlg/m_core/m_windowBPRecover/m_button1Base:BtnOpe",
 		"DontDestroyOnLoadObjects/ErrDlg", "DontDestroyOnLoadObjects/GuideWin",
@@ -30,17 +35,34 @@ public static class Scenes
 	static readonly string[][] Table = {
 		new[] { "Boot" },
 		new[] { "MyPageV2Kicker", "MyPageV2Kicker", "ADVMPV2K" },
-		new[] { "MyPageV2", "MyPageV2", "MyPageV2/presentIcon/newicon:UISprite", "MyPageV2/presentIcon/num:UILabel", "ADVMPS2", "ADVMPS2/guideWinTwCtrl:TweenCtrl", "ADVMPS2/guideWinTwCtrl/guideBtn:UIButton", "ADVMPS2/guideWinTwCtrl/guideBtn:BtnOpe", "MainMenuMain", "StatusBar" },
+		new[] { "MyPageV2", "MyPageV2", "MyPageV2/presentIcon:UIButton>MyPageV2.OnClickPresent", "MyPageV2/presentIcon/newicon:UISprite", "MyPageV2/presentIcon/num:UILabel", "MyPageV2/goBanner:UIButton>MyPageV2.CBBannerBtn",
+			"ADVMPS2", "ADVMPS2/guideWinTwCtrl:TweenCtrl", "ADVMPS2/guideWinTwCtrl/guideBtn:UIButton>MyPageV2.CBGuideBtn", "ADVMPS2/guideWinTwCtrl/guideBtn:BtnOpe",
+			"StatusBar", "StatusBar/button_bp:UIButtonMessage>MyPageV2.OnClick", "StatusBar/button_bp:BtnOpe", "StatusBar/button_level:UIButtonMessage>MyPageV2.OnClick",
+			"StatusBar/button_cp:UIButtonMessage>MyPageV2.OnClick", "StatusBar/button_cp:UIButton", "StatusBar/button_cp:BtnOpe", "StatusBar/button_cp:BtnElem", "StatusBar/button_cp:ShortCutKicker",
+			"MainMenuMain", "MainMenuMain/grid:UIGrid",
+			"MainMenuMain/grid/01_button_gacha_root:MainMenuItem", "MainMenuMain/grid/01_button_gacha_root/button_gacha:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/02_button_event_root:MainMenuItem", "MainMenuMain/grid/02_button_event_root/button_event:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/03_button_duty_root:MainMenuItem", "MainMenuMain/grid/03_button_duty_root/button_duty:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/04_button_commu_root:MainMenuItem", "MainMenuMain/grid/04_button_commu_root/button_commu:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/05_button_deck_root:MainMenuItem", "MainMenuMain/grid/05_button_deck_root/button_deck:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/06_button_depot_root:MainMenuItem", "MainMenuMain/grid/06_button_depot_root/button_depot:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root:MainMenuItem", "MainMenuMain/grid/07_button_menu_root/button_menu:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/09_button_shop_root:MainMenuItem", "MainMenuMain/grid/09_button_shop_root/button_shop:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/10_button_freind_root:MainMenuItem", "MainMenuMain/grid/10_button_freind_root/button_friend:UIButtonMessage>MyPageV2.OnClick",
+			"MainMenuMain/grid/01_button_gacha_root/count/number:UILabel", "MainMenuMain/grid/10_button_freind_root/count/number:UILabel",
+			"MainMenuMain/grid/07_button_menu_root/menu_items/menu_cardcollection:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_presentitem:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_playerinformation:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_stoneinformation:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_ranking:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_changename:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_changephone:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_help:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_policy:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_credit:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_inquiry:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_input:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_version:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_option:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_autojoin:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_twitter:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_every:UIButtonMessage>MyPageV2.OnClick", "MainMenuMain/grid/07_button_menu_root/menu_items/menu_google:UIButtonMessage>MyPageV2.OnClick" },
 		new[] { "LoginBonus", "LIBonus", "ADVLIBonus", "LIBPanel",
+			"LIBPanel/twc2Item/day1:TweenCtrl2", "LIBPanel/twc2Item/day2:TweenCtrl2", "LIBPanel/twc2Item/day3:TweenCtrl2", "LIBPanel/twc2Item/day4:TweenCtrl2", "LIBPanel/twc2Item/day5:TweenCtrl2", "LIBPanel/twc2Item/day6:TweenCtrl2", "LIBPanel/twc2Item/day7:TweenCtrl2",
+			"LIBPanel/texItem/day1:UITexture", "LIBPanel/texItem/day2:UITexture", "LIBPanel/texItem/day3:UITexture", "LIBPanel/texItem/day4:UITexture", "LIBPanel/texItem/day5:UITexture", "LIBPanel/texItem/day6:UITexture", "LIBPanel/texItem/day7:UITexture",
 			"ADVLIBonus/fadeCtrl:TweenCtrl", "ADVLIBonus/fadeCtrl/in:TweenColor>ADVLIBonus.CBTweenFinish", "ADVLIBonus/fadeCtrl/in.tweenGroup=1", "ADVLIBonus/fadeCtrl/out:TweenColor>ADVLIBonus.CBTweenFinish", "ADVLIBonus/fadeCtrl/out.tweenGroup=2" },
-		new[] { "Webbase", "Webbase", "Webbase/m_autojoinRoot:autojoin_root3" },
-		new[] { "MenuTop2", "MenuTop", "MenuTop/m_changename:window_changename", "MenuTop/m_changename/m_search:UIButton", "MenuTop/m_changename/m_search:BtnOpe",
-			"MenuTop/m_inputcode:window_inputcode", "MenuTop/m_inputcode/m_search:UIButton", "MenuTop/m_inputcode/m_search:BtnOpe" },
-		new[] { "GachaTop3", "GachaTop", "GachaTopGUI", "ADVGacha", "GachaSheet", "GachaBanner" },
+		new[] { "Webbase", "Webbase", "Webbase/m_return:UISprite", "Webbase/m_return:UIButton>Webbase.OnClickReturn", "Webbase/m_autojoinRoot:autojoin_root3", "Webbase/m_autojoinRoot/m_checks/0:UISprite", "Webbase/m_autojoinRoot/m_checks/1:UISprite", "Webbase/m_autojoinRoot/m_checks/2:UISprite", "Webbase/m_autojoinRoot/autojoin0:UIButton>Webbase/m_autojoinRoot.OnClickState(0)", "Webbase/m_autojoinRoot/autojoin1:UIButton>Webbase/m_autojoinRoot.OnClickState(1)", "Webbase/m_autojoinRoot/autojoin2:UIButton>Webbase/m_autojoinRoot.OnClickState(2)" },
+		new[] { "MenuTop2", "MenuTop", "MenuTop/m_ListGrid:UIGrid", "MenuTop/m_ListGrid/button_playerinformation:button_item", "MenuTop/m_ListGrid/button_stoneinformation:button_item", "MenuTop/m_ListGrid/button_playerrank:button_item", "MenuTop/m_ListGrid/button_presentitem:button_item", "MenuTop/m_ListGrid/button_cardcollection:button_item", "MenuTop/m_ListGrid/button_depot:button_item", "MenuTop/m_ListGrid/button_ranking:button_item", "MenuTop/m_ListGrid/button_reward:button_item", "MenuTop/m_ListGrid/button_changename:button_item", "MenuTop/m_ListGrid/button_input:button_item", "MenuTop/m_ListGrid/button_changephone:button_item", "MenuTop/m_ListGrid/button_notice:button_item", "MenuTop/m_ListGrid/button_help:button_item", "MenuTop/m_ListGrid/button_policy:button_item", "MenuTop/m_ListGrid/button_credit:button_item", "MenuTop/m_ListGrid/button_inquiry:button_item", "MenuTop/m_ListGrid/button_version:button_item", "MenuTop/m_ListGrid/button_option:button_item", "MenuTop/m_ListGrid/button_option2:button_item", "MenuTop/m_ListGrid/button_autojoin:button_item", "MenuTop/m_ListGrid/button_ cache:button_item", "MenuTop/m_ListGrid/button_twitter:button_item", "MenuTop/m_ListGrid/button_every:button_item", "MenuTop/m_ListGrid/button_google:button_item", "MenuTop/m_return:UIButton>MenuTop.OnClickReturn",
+			"MenuTop/m_changename:window_changename", "MenuTop/m_changename/m_search:UIButton>MenuTop/m_changename.OnClickSearch", "MenuTop/m_changename/m_search:BtnOpe", "MenuTop/m_changename/m_search.m_autoDisable=true",
+			"MenuTop/m_changename/m_searchID:UIInput", "MenuTop/m_changename/m_searchID.characterLimit=10", "MenuTop/m_changename/button_close:UIButton>MenuTop/m_changename.OnClickReturn",
+			"MenuTop/m_inputcode:window_inputcode", "MenuTop/m_inputcode/m_search:UIButton>MenuTop/m_inputcode.OnClickSearch", "MenuTop/m_inputcode/m_search:BtnOpe", "MenuTop/m_inputcode/m_search.m_autoDisable=true",
+			"MenuTop/m_inputcode/m_searchID:UIInput", "MenuTop/m_inputcode/m_searchID.characterLimit=16", "MenuTop/m_inputcode/button_close:UIButton>MenuTop/m_inputcode.OnClickReturn",
+			"MenuTop/m_changephone:window_changephone", "MenuTop/m_changephone/button_codegen:UIButton>MenuTop/m_changephone.OnClickCodeGen", "MenuTop/m_changephone/button_close:UIButton>MenuTop/m_changephone.OnClickReturn",
+			"MenuTop/m_playerinformation:window_playerinformation", "MenuTop/m_playerinformation/button_close:UIButton>MenuTop/m_playerinformation.OnClickReturn",
+			"MenuTop/m_stoneinformatiocn:window_stoneinformatiocn", "MenuTop/m_stoneinformatiocn/button_close:UIButton>MenuTop/m_stoneinformatiocn.OnClickReturn",
+			"MenuTop/m_version:window_versioninfo", "MenuTop/m_version/button_close:UIButton>MenuTop/m_version.OnClickReturn" },
+		// the gacha is left through the shortcut menu, which its kicker opens on a hold
+		new[] { "GachaTop3", "GachaTop", "GachaTopGUI", "ADVGacha", "GachaSheet", "GachaBanner",
+			"GachaTopGUI/button_cp:UIButton", "GachaTopGUI/button_cp:ShortCutKicker" },
 		new[] { "ShopLoader", "ShopLoader", "ShopInfo" },
-		new[] { "ShopTop", "ShopTop", "ADVStd" },
-		new[] { "Shop", "Shop", "Shop/m_ListGrid:UIGrid", "Shop/m_ListCellPrefab:button_root", "Shop/m_buying:window_buying", "Shop/m_normal:window_normal",
-			"Shop/m_agecheck:window_root_agecheck", "Shop/m_registration:window_root_registration", "Shop/m_registselect:window_root_registselect", "Shop/m_request:window_root_request" },
+		new[] { "ShopTop", "ShopTop", "ADVStd", "ShopTop/button001:UIButton>ShopTop.OnClickButton001", "ShopTop/button002:UIButton>ShopTop.OnClickButton002", "ShopTop/button003:UIButton>ShopTop.OnClickButton003", "ShopTop/button004:UIButton>ShopTop.OnClickButton004", "ShopTop/button005:UIButton>ShopTop.OnClickButton005", "ShopTop/button_return:UIButton>ShopTop.OnClickReturn", "ShopTop/m_Coution:window_normal", "ShopTop/m_Coution/button_no:UIButton>ShopTop.OnClickCoutionNO", "ShopTop/m_Coution/button_yes:UIButton>ShopTop.OnClickCoutionOK", "ShopTop/m_Done:window_normal", "ShopTop/m_Done/button_ok:UIButton>ShopTop.OnClickDONE" },
+		new[] { "Shop", "Shop", "Shop/m_ListGrid:UIGrid", "Shop/m_ListCellPrefab:button_root", "Shop/m_ListCellPrefab:UIButtonMessage>Shop/m_ListCellPrefab.OnPressItem", "Shop/button_return:UIButton>Shop.OnClickReturn", "Shop/button_tradelaw:UIButton>Shop.OnClickTradelaw", "Shop/m_buying:window_buying", "Shop/m_normal:window_normal", "Shop/m_normal/button_ok:UIButton>Shop.OnClickNormal", "Shop/m_request:window_root_request", "Shop/m_request.m_MethodNameYes=OnClickRequestYES", "Shop/m_request.m_MethodNameNo=OnClickRequestNO", "Shop/m_request/button_yes:UIButton>Shop/m_request.OnClickYES", "Shop/m_request/button_no:UIButton>Shop/m_request.OnClickNO", "Shop/m_registselect:window_root_registselect", "Shop/m_registselect.m_MethodNameYes=OnClickRegistselectYES", "Shop/m_registselect.m_MethodNameNo=OnClickRegistselectNO", "Shop/m_registselect/button_yes:UIButton>Shop/m_registselect.OnClickYES", "Shop/m_registselect/button_no:UIButton>Shop/m_registselect.OnClickNO", "Shop/m_registration:window_root_registration", "Shop/m_registration.m_MethodNameYes=OnClickRegistrationYES", "Shop/m_registration.m_MethodNameNo=OnClickRegistrationNO", "Shop/m_registration/button_yes:UIButton>Shop/m_registration.OnClickYES", "Shop/m_registration/button_no:UIButton>Shop/m_registration.OnClickNO", "Shop/m_agecheck:window_root_agecheck", "Shop/m_agecheck.m_MethodNameYes=OnClickAgecheckYES", "Shop/m_agecheck.m_MethodNameNo=OnClickAgecheckNO", "Shop/m_agecheck/button_yes:UIButton>Shop/m_agecheck.OnClickYES", "Shop/m_agecheck/button_no:UIButton>Shop/m_agecheck.OnClickNO" },
 		new[] { "Mission_Top3", "Mission_Top2" },
 		new[] { "Mission_SupportSelect", "Mission_SupportSelectSub:Mission_SupportSelect2", "ADVStd",
 			"Mission_SupportSelectSub/m_ListGrid:UIGrid", "Mission_SupportSelectSub/m_ListGrid:UICenterOnChildEx", "Mission_SupportSelectSub/m_ListCellPrefab:chararoot",
@@ -67,8 +89,9 @@ public static class Scenes
 			"BattleUI2/m_relayDlgPrefab/relayDlg1:BattleRelayDlg", "BattleUI2/m_relayDlgPrefab/relayDlg1/button_bp:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg1.OnClickBpSelect", "BattleUI2/m_relayDlgPrefab/relayDlg1/button_retire:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg1.OnClickRetire",
 			"BattleUI2/m_relayDlgPrefab/relayDlg2:BattleRelayDlg", "BattleUI2/m_relayDlgPrefab/relayDlg2/button_continue:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg2.OnClickContinue", "BattleUI2/m_relayDlgPrefab/relayDlg2/button_retire:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg2.OnClickRetire",
 			"BattleUI2/m_relayDlgPrefab/relayDlg3:BattleRelayDlg", "BattleUI2/m_relayDlgPrefab/relayDlg3/button_bp:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg3.OnClickBpSelect", "BattleUI2/m_relayDlgPrefab/relayDlg3/button_retire:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg3.OnClickRetire",
-			"BattleCtrl2/m_sdCharaPrefab/touch:UnityEngine.CapsuleCollider",
-			"ADVBattle", "ADVBattle:UnityEngine.Camera", "ADVBattle/retryWin:BtlRetryWindow", "BtlTouchCtrl", "BtlTouchCtrl:SwipeDetector", "BattlePVP" },
+			"ADVBattle", "ADVBattle:UnityEngine.Camera", "ADVBattle/retryWin:BtlRetryWindow", "BtlTouchCtrl", "BtlTouchCtrl:SwipeDetector",
+			"BtlTouchCtrl/link_point/1:UnityEngine.Transform", "BtlTouchCtrl/link_point/2:UnityEngine.Transform", "BtlTouchCtrl/link_point/3:UnityEngine.Transform",
+			"BtlTouchCtrl/link_point/4:UnityEngine.Transform", "BtlTouchCtrl/link_point/5:UnityEngine.Transform", "BattlePVP" },
 		new[] { "BattleResult", "_ResultCtrl:BattleResultCtrl" },
 		new[] { "BtlNext", "BtlNextSc" },
 		new[] { "SceneRelay", "SceneRelay" },
@@ -98,7 +121,7 @@ public static class Scenes
 			"CommuEventResult/event_root/m_itemPrefab/m_nameLabel/point:UILabel", "CommuEventResult/event_root/m_itemPrefab/m_nameLabel/chance:UILabel",
 			"CommuEventResult/event_root/m_itemPrefab/m_countLabel/point:UILabel", "CommuEventResult/event_root/m_itemPrefab/m_countLabel/chance:UILabel" },
 		new[] { "InputComment", "InputComment", "window_inputcomment", "window_inputcomment/m_search:UIButton", "window_inputcomment/m_search:BtnOpe" },
-		new[] { "Changename", "Changename", "window_changename" },
+		new[] { "Changename", "Changename", "window_changename", "window_changename/m_search:UIButton>window_changename.OnClickSearch", "window_changename/m_search:BtnOpe", "window_changename/m_search.m_autoDisable=true", "window_changename/m_searchID:UIInput", "window_changename/m_searchID.characterLimit=10", "window_changename/button_close:UIButton>window_changename.OnClickReturn" },
 		new[] { "Character_Top", "Character_Top", "ADVStd", "Character_Top/button_return:UIButton>Character_Top.OnClickReturn",
 			"Character_Top/m_deckGameObjects/button_member:UIButton>Character_Top.OnClickMenberSelset", "Character_Top/m_deckGameObjects/button_powerup:UIButton>Character_Top.OnClickCardCat",
 			"Character_Top/m_deckGameObjects/button_sale:UIButton>Character_Top.OnClickCardSale", "Character_Top/m_deckGameObjects/button_cadedit:UIButton>Character_Top.OnClickCADEdit",
@@ -146,15 +169,18 @@ public static class Scenes
 			"CardFilter/m_ListCellPrefab/m_normal:UIButton", "CardFilter/m_ListCellPrefab/m_selected:UIButton",
 			"CardFilter/button_filterreset:UIButton>CardFilter.OnClickReset", "CardFilter/button_filterok:UIButton>CardFilter.OnClickReturn" },
 		new[] { "Card_Collection", "Card_Collection" },
-		new[] { "FriendTop", "FriendTop", "ADVStd" },
-		new[] { "FriendSearch", "FriendSearch" },
-		new[] { "FriendData", "FriendData" },
-		new[] { "Ranking", "Ranking", "ADVStd", "Ranking/m_SelectRankingsN:UIButton", "Ranking/m_SelectRankingsN:BtnOpe", "Ranking/m_SelectRankingsB:UIButton", "Ranking/m_SelectRankingsB:BtnOpe",
+		new[] { "FriendTop", "FriendTop", "ADVStd", "FriendTop/001/button_friendlist:UIButtonMessage>FriendTop.OnPressItem", "FriendTop/002/button_friendrequest:UIButtonMessage>FriendTop.OnPressItem", "FriendTop/003/button_friendsearch:UIButtonMessage>FriendTop.OnPressItem", "FriendTop/button_return:UIButton>FriendTop.OnClickReturn" },
+		new[] { "FriendSearch", "FriendSearch", "FriendSearch/m_searchID:UIInput", "FriendSearch/m_search:UIButton>FriendSearch.OnClickSearch", "FriendSearch/m_findError/message:UILabel", "FriendSearch/button_return:UIButton>FriendSearch.OnClickReturn" },
+		new[] { "FriendData", "FriendData", "FriendData/m_charaRoot:chararoot", "FriendData/m_charaRoot/m_cardBase:Card", "FriendData/m_charaRoot/m_cardBase/m_speed:CardNum", "FriendData/m_charaRoot/m_cardBase/m_level:CardNum", "FriendData/m_charaRoot/m_cardBase/m_power:CardNum", "FriendData/m_return:UIButton>FriendData.OnClickReturn", "FriendData/m_friendAgreement:friend_agreement", "FriendData/m_friendAgreement/button_agree:UIButton>FriendData.OnClickAgreement", "FriendData/m_friendAgreement/button_refuse:UIButton>FriendData.OnClickDontAgreement", "FriendData/m_friendRequest:friend_request", "FriendData/m_friendRequest/button_request:UIButton>FriendData.OnClickRequest", "FriendData/m_friendRequestCancel:friend_requestcancel", "FriendData/m_friendRequestCancel/button_requestcancel:UIButton>FriendData.OnClickRequestCancel", "FriendData/m_frinedRemove:frined_remove", "FriendData/m_frinedRemove/button_remove:UIButton>FriendData.OnClickRemove" },
+		new[] { "Ranking", "Ranking", "ADVStd", "Ranking/m_SelectRankingsN:UIButton>Ranking.OnclickNextRanking", "Ranking/m_SelectRankingsN:BtnOpe", "Ranking/m_SelectRankingsB:UIButton>Ranking.OnclickPrevRanking", "Ranking/m_SelectRankingsB:BtnOpe", "Ranking/button_top:UIButton>Ranking.OnClickTop", "Ranking/button_top:BtnOpe", "Ranking/button_top/m_GoTop:UILabel", "Ranking/button_top/m_GoMine:UILabel", "Ranking/button_return:UIButton>Ranking.OnClickReturn", "Ranking/m_itemlistObj:UIButton>Ranking.OnClickOpenSelect", "Ranking/m_itemlistObj:BtnOpe", "Ranking/m_itemlistRootObjs/tab_all:UISprite", "Ranking/m_itemlistRootObjs/tab_all:UnityEngine.BoxCollider", "Ranking/m_itemlistRootObjs/tab_all:UIButtonMessage>Ranking.OnPressTab", "Ranking/m_itemlistRootObjs/tab_item:UISprite", "Ranking/m_itemlistRootObjs/tab_item:UnityEngine.BoxCollider", "Ranking/m_itemlistRootObjs/tab_item:UIButtonMessage>Ranking.OnPressTab", "Ranking/m_itemlistRootObjs/tab_exp:UISprite", "Ranking/m_itemlistRootObjs/tab_exp:UnityEngine.BoxCollider", "Ranking/m_itemlistRootObjs/tab_exp:UIButtonMessage>Ranking.OnPressTab", "Ranking/m_itemlistRootObjs/tab_gift:UISprite", "Ranking/m_itemlistRootObjs/tab_gift:UnityEngine.BoxCollider", "Ranking/m_itemlistRootObjs/tab_gift:UIButtonMessage>Ranking.OnPressTab",
 			"Ranking/m_ListGrid:UIGridEx", "Ranking/m_ListGrid_IE:UIGridEx", "Ranking/m_ListGrid_IL:UIGridEx", "Ranking/m_ListGrid_AC:UIGridEx",
-			"Ranking/m_ListCellPrefabArticleT:article_button", "Ranking/m_ListCellPrefabArticleN:article_button", "Ranking/m_ListCellPrefabArticleP:article_button_pvp",
+			"Ranking/m_ListCellPrefabArticleT:article_button", "Ranking/m_ListCellPrefabArticleT:UIButtonMessage>Ranking/m_ListCellPrefabArticleT.OnClickInfo", "Ranking/m_ListCellPrefabArticleT/m_cardBase:Card", "Ranking/m_ListCellPrefabArticleT/m_cardBase/m_speed:CardNum", "Ranking/m_ListCellPrefabArticleT/m_cardBase/m_level:CardNum", "Ranking/m_ListCellPrefabArticleT/m_cardBase/m_power:CardNum", "Ranking/m_ListCellPrefabArticleT/m_ranks/1:UISprite", "Ranking/m_ListCellPrefabArticleT/m_ranks/2:UISprite", "Ranking/m_ListCellPrefabArticleT/m_ranks/3:UISprite",
+			"Ranking/m_ListCellPrefabArticleN:article_button", "Ranking/m_ListCellPrefabArticleN:UIButtonMessage>Ranking/m_ListCellPrefabArticleN.OnClickInfo", "Ranking/m_ListCellPrefabArticleN/m_cardBase:Card", "Ranking/m_ListCellPrefabArticleN/m_cardBase/m_speed:CardNum", "Ranking/m_ListCellPrefabArticleN/m_cardBase/m_level:CardNum", "Ranking/m_ListCellPrefabArticleN/m_cardBase/m_power:CardNum", "Ranking/m_ListCellPrefabArticleN/m_ranks/1:UISprite", "Ranking/m_ListCellPrefabArticleN/m_ranks/2:UISprite", "Ranking/m_ListCellPrefabArticleN/m_ranks/3:UISprite",
+			"Ranking/m_ListCellPrefabArticleP:article_button_pvp", "Ranking/m_ListCellPrefabArticleP/m_cardBase:Card", "Ranking/m_ListCellPrefabArticleP/m_cardBase/m_speed:CardNum", "Ranking/m_ListCellPrefabArticleP/m_cardBase/m_level:CardNum", "Ranking/m_ListCellPrefabArticleP/m_cardBase/m_power:CardNum",
+			
 			"Ranking/m_ListCellPrefabCaption:caption_root", "Ranking/m_ListCellPrefabArticleIE:exchange_button", "Ranking/m_ListCellPrefab:giftbase",
 			"Ranking/m_ListCellPrefabArticleAchievement:achievement_button", "Ranking/m_ListCellPrefabArticleAchievementDaily:achievement_button" },
-		new[] { "PresentBox", "PresentBox" },
+		new[] { "PresentBox", "PresentBox", "PresentBox/m_ListGrid:UIGrid", "PresentBox/m_ListCellPrefab:PresentButton", "PresentBox/m_ListCellPrefab:UIButtonMessage>PresentBox/m_ListCellPrefab.OnPressItem", "PresentBox/m_Tabs/tab_0:PresentBoxTab", "PresentBox/m_Tabs/tab_0:UIButton>PresentBox/m_Tabs/tab_0.OnPressTab", "PresentBox/m_Tabs/tab_1:PresentBoxTab", "PresentBox/m_Tabs/tab_1:UIButton>PresentBox/m_Tabs/tab_1.OnPressTab", "PresentBox/m_TabAll:PresentBoxTab", "PresentBox/m_TabAll:UIButton>PresentBox/m_TabAll.OnPressTab", "PresentBox/m_PageUp:PresentPageButton", "PresentBox/m_PageUp:UIButtonMessage>PresentBox/m_PageUp.OnPressItem", "PresentBox/m_PageDown:PresentPageButton", "PresentBox/m_PageDown.m_type=Down", "PresentBox/m_PageDown:UIButtonMessage>PresentBox/m_PageDown.OnPressItem", "PresentBox/m_Dialog:PresentBoxDialog", "PresentBox/m_Dialog/button_receive:UIButton>PresentBox.OnClickReceive", "PresentBox/m_Dialog/button_close:UIButton>PresentBox.OnClickDialogClose", "PresentBox/button_receiveall:UIButton>PresentBox.OnClickReceiveAll", "PresentBox/button_return:UIButton>PresentBox.OnClickReturn" },
 		new[] { "UseScriptsInAssetBundle" },
 	};
 
@@ -173,11 +199,12 @@ public static class Scenes
 	public static void Register()
 	{
 		// What the asset bundles would hold: the commu and training effect sets are data assets; an SD model (the master's
-		// sdmodel ids, sd_*) holds its top node, which SDModel.Init takes as its anchor; the rank badge reads a number from
-		// its sprites' names, so blank art holds it bare.
+		// sdmodel ids, sd_*) holds its top node, which SDModel.Init takes as its anchor, and the capsule collider that a
+		// touch on a battle character hits; the rank badge reads a number from its sprites' names, so blank art holds it bare.
 		Engine.AddAsset("CommuSel_FxSet", typeof(CommuSel_FxSet));
 		Engine.AddAsset("TrainingSel_FxSet", typeof(CommuSel_FxSet));
 		Engine.AddAssetPart("sd_", "SDCH_Top");
+		Engine.AddAssetComponent("sd_", typeof(CapsuleCollider));
 		Engine.AddBareScript(typeof(playerrank_assets2));
 		// What the code sets when it runs, or loads from a bundle, is empty in the scene.
 		Engine.LeaveEmpty("MsgDlgCore.m_current", "FriendData.playerrank", "BattleUserPanel2.m_spR", "BattleUserPanel2.m_spL");
@@ -242,7 +269,7 @@ public static class Scenes
 			return;
 		}
 		foreach (var mb in target.GetComponents<MonoBehaviour>()) {
-			if (mb.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) == null) continue;
+			if (!Array.Exists(mb.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic), m => m.Name == method)) continue;
 			// a button's onClick, or a tween's onFinished
 			var comp = button.GetComponent(src[1]);
 			var list = (System.Collections.Generic.List<EventDelegate>)(comp.GetType().GetField("onClick") ?? comp.GetType().GetField("onFinished")).GetValue(comp);
@@ -250,6 +277,20 @@ public static class Scenes
 			return;
 		}
 		throw new ArgumentException("no method " + method + " at " + entry);
+	}
+
+	// A profile page holding its labels, the greeting's question and answer in one box and its plain line in another.
+	static void Page(GameObject page, params UILabel[] labels)
+	{
+		foreach (var l in labels) l.transform.SetParent(page.transform, false);
+		var box = new GameObject("greeting");
+		box.transform.SetParent(page.transform, false);
+		labels[3].transform.SetParent(box.transform, false);
+		labels[4].transform.SetParent(box.transform, false);
+		var only = new GameObject("greeting_only");
+		only.transform.SetParent(page.transform, false);
+		labels[5].transform.SetParent(only.transform, false);
+		page.SetActive(false);
 	}
 
 	// What a path string can't say: plain object creation and field setting, as the scene file holds it.
@@ -327,12 +368,38 @@ public static class Scenes
 		},
 		// The message and error dialogs' windows (one, two and three buttons, plain and with a title, in three sizes):
 		// the prefab's buttons carry their BtnOpe.
+		// A window is inactive until it opens; its in tween ends in openEnd, its out tween in SetActiveFalse, so only the open
+		// window's buttons (m_button1Base…) are active.
 		["Boot"] = at => {
 			foreach (var w in at("DontDestroyOnLoadObjects").GetComponentsInChildren<MsgDlgWindow>(true)) {
 				foreach (var b in new[] { w.m_button1Base, w.m_button2Base, w.m_button3Base }) {
 					if (b != null && b.GetComponent<BtnOpe>() == null) b.gameObject.AddComponent<BtnOpe>();
 				}
+				foreach (var (group, end) in new[] { (1, "openEnd"), (3, "SetActiveFalse") }) {
+					var tw = w.m_rootTween.gameObject.AddComponent<TweenColor>();
+					tw.tweenGroup = group;
+					tw.duration = 0.2f;
+					tw.enabled = false;
+					tw.onFinished.Add(new EventDelegate(w, end));
+				}
+				w.gameObject.SetActive(false);
 			}
+			// the BP recovery window's three messages each under its root
+			var bp = at("DontDestroyOnLoadObjects/MsgDlg/m_core/m_windowBPRecover").transform;
+			foreach (var k in new[] { "E", "F", "B" }) {
+				foreach (var n in new[] { "", "1", "2", "3" }) bp.Find("m_messageBPRecover" + k + n).SetParent(bp.Find("m_messageRoot" + k), false);
+			}
+			at("BootLoader2/m_changephone").SetActive(false);
+		},
+		// The status bar's BP and CP buttons; the banner and the fever effect show when the code turns them on.
+		["MyPageV2"] = at => {
+			var bar = at("StatusBar").GetComponent<StatusBar>();
+			bar.BPBtnOpe = at("StatusBar/button_bp").GetComponent<BtnOpe>();
+			bar.CPBtnOpe = at("StatusBar/button_cp").GetComponent<BtnOpe>();
+			var page = at("MyPageV2").GetComponent<MyPageV2>();
+			page.goBanner.SetActive(false);
+			page.twcFever.gameObject.SetActive(false);
+			page.feverFx.SetActive(false);
 		},
 		// The talk buttons sit in the choice panel, which shows once a character is picked.
 		["CommuSelect3"] = at => {
@@ -363,5 +430,49 @@ public static class Scenes
 		},
 		// The talk finds the result screen by its root's tag.
 		["CommuEventResult"] = at => at("CommuEventResult").tag = "CommuEventResultRoot",
+		["Webbase"] = at => at("Webbase/m_autojoinRoot").SetActive(false),
+		["Shop"] = at => {
+			foreach (var w in new[] { "m_buying", "m_normal", "m_agecheck", "m_registration", "m_registselect", "m_request" }) at("Shop/" + w).SetActive(false);
+			at("Shop/m_request").GetComponent<window_root_request>().m_Target = at("Shop");
+			at("Shop/m_registselect").GetComponent<window_root_registselect>().m_Target = at("Shop");
+			at("Shop/m_registration").GetComponent<window_root_registration>().m_Target = at("Shop");
+			at("Shop/m_agecheck").GetComponent<window_root_agecheck>().m_Target = at("Shop");
+		},
+		// The profile's three pages (friend, PvP, own) hold their labels; each greeting is a question and answer box and a
+		// box for a plain line, which the profile hides when empty. The buttons of each relation show when it is known.
+		["FriendData"] = at => {
+			var d = at("FriendData").GetComponent<FriendData>();
+			Page(d.m_friendRoot, d.m_friendname, d.m_friendID, d.m_lastlogin, d.m_question, d.m_comment, d.m_comment_only);
+			Page(d.m_pvpRoot, d.m_pvp_friendname, d.m_pvp_friendID, d.m_pvp_lastlogin, d.m_pvp_question, d.m_pvp_comment, d.m_pvp_comment_only, d.m_pvp_win, d.m_pvp_number);
+			Page(d.m_playerRoot, d.m_player_name, d.m_player_ID, d.m_player_lastlogin, d.m_player_question, d.m_player_comment, d.m_player_comment_only);
+			foreach (var c in new Component[] { d.m_friendAgreement, d.m_friendRequest, d.m_friendRequestCancel, d.m_frinedRemove }) c.gameObject.SetActive(false);
+		},
+		["FriendSearch"] = at => at("FriendSearch/m_findError").SetActive(false),
+		// The item list's tabs (all, items, experience, gifts); each mode's objects show when the mode is known.
+		["Ranking"] = at => {
+			var r = at("Ranking").GetComponent<Ranking>();
+			r.m_Tabs = new[] { ("tab_all", Ranking.ItemListTabType.ILT_All), ("tab_item", Ranking.ItemListTabType.ILT_Item), ("tab_exp", Ranking.ItemListTabType.ILT_Exp), ("tab_gift", Ranking.ItemListTabType.ILT_Gift) }.Select(t => {
+				var tab = (Ranking.TabGO)Activator.CreateInstance(typeof(Ranking.TabGO), true);
+				tab.root = at("Ranking/m_itemlistRootObjs/" + t.Item1);
+				tab.button = tab.root.GetComponent<UISprite>();
+				tab.tabtype = t.Item2;
+				return tab;
+			}).ToArray();
+			r.m_GoTop = at("Ranking/button_top/m_GoTop").GetComponent<UILabel>();
+			r.m_GoMine = at("Ranking/button_top/m_GoMine").GetComponent<UILabel>();
+			foreach (var o in new[] { r.m_rankingRootObjs, r.m_rankingObjs, r.m_pvpObjs, r.m_exchangeObjs, r.m_achievementObjs, r.m_itemexchangeRootObjs, r.m_itemlistRootObjs }) o.SetActive(false);
+		},
+		// The tabs tell the box which was pressed; the cell is a prefab.
+		["PresentBox"] = at => {
+			foreach (var t in at("PresentBox").GetComponentsInChildren<PresentBoxTab>(true)) t.m_target = at("PresentBox");
+			at("PresentBox/m_ListCellPrefab").SetActive(false);
+		},
+		// The menu's windows open when their item is pressed; the replay and Google Play items are the buttons Start hides.
+		["MenuTop2"] = at => {
+			foreach (var w in new[] { "m_changename", "m_inputcode", "m_changephone", "m_playerinformation", "m_stoneinformatiocn", "m_version" }) at("MenuTop/" + w).SetActive(false);
+			var menu = at("MenuTop").GetComponent<MenuTop>();
+			menu.m_replaySettingButton = at("MenuTop/m_ListGrid/button_every");
+			menu.m_googlePlaySettingButton = at("MenuTop/m_ListGrid/button_google");
+		},
 	};
 }

@@ -1,4 +1,5 @@
-// Stand-in for the game server: an HttpListener on 127.0.0.1 that answers the API, the asset files and the script/web pages.
+// Stand-in for the game server: an HttpListener on 127.0.0.1 that answers the API, the asset files, the script/web pages and
+// the banner images.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,6 +19,8 @@ public static partial class GameServer
 
 	// The player's state (stubs/Server/data/player.json as it changes) and the master data (data/master.json).
 	public static JsonObject State { get; private set; }
+	// Where the state is kept between starts: server-state.json in the player data folder (GAME_DATA_DIR, else ./player-data).
+	static string s_statePath;
 	public static JsonObject Master { get; private set; }
 	static string s_masterVersion;
 
@@ -72,7 +75,14 @@ public static partial class GameServer
 
 	static void Load()
 	{
-		State = JsonNode.Parse(File.ReadAllText(Path.Combine(DataDir, "player.json"))).AsObject();
+		string dir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+		s_statePath = Path.Combine(Path.GetFullPath(string.IsNullOrEmpty(dir) ? "player-data" : dir), "server-state.json");
+		JsonObject seed = JsonNode.Parse(File.ReadAllText(Path.Combine(DataDir, "player.json"))).AsObject();
+		State = File.Exists(s_statePath) ? JsonNode.Parse(File.ReadAllText(s_statePath)).AsObject() : seed;
+		// a state kept by an older stand-in gets the parts of the seed it lacks
+		foreach (var kv in seed.ToList()) {
+			if (State[kv.Key] == null) State[kv.Key] = kv.Value.DeepClone();
+		}
 		Paid = false;
 		string masterPath = Path.Combine(DataDir, "master.json");
 		string masterText = File.Exists(masterPath) ? File.ReadAllText(masterPath) : "{}";
@@ -90,6 +100,12 @@ public static partial class GameServer
 				s_fileByName[Md5Hex(Encoding.UTF8.GetBytes(rel + md5))] = f;
 			}
 		}
+	}
+
+	static void Save()
+	{
+		Directory.CreateDirectory(Path.GetDirectoryName(s_statePath));
+		File.WriteAllText(s_statePath, State.ToJsonString());
 	}
 
 	static string Md5Hex(byte[] data)
@@ -130,6 +146,7 @@ public static partial class GameServer
 			string json;
 			lock (s_lock) {
 				json = Call(path.Substring(5), ParseForm(body, ctx.Request.Url.Query)).ToJsonString();
+				Save();
 			}
 			Reply(ctx, 200, "application/json", Encoding.UTF8.GetBytes(json));
 		} else if (path.StartsWith("/assets/")) {
@@ -138,12 +155,20 @@ public static partial class GameServer
 			Reply(ctx, 200, "application/octet-stream", data);
 		} else if (path.StartsWith("/script/") && File.Exists(PagePath(path))) {
 			Reply(ctx, 200, path.EndsWith(".js") ? "text/javascript" : "text/html", File.ReadAllBytes(PagePath(path)));
+		} else if (path.StartsWith("/web/") && File.Exists(WebPath(path))) {
+			Reply(ctx, 200, path.EndsWith(".png") ? "image/png" : "text/html", File.ReadAllBytes(WebPath(path)));
 		} else if (path.StartsWith("/web/") && path.EndsWith(".html")) {
 			string page = Path.GetFileNameWithoutExtension(path);
 			Reply(ctx, 200, "text/html", Encoding.UTF8.GetBytes("<html><body><h1>" + page + "</h1></body></html>\n"));
 		} else {
 			Reply(ctx, 404, "text/plain", Encoding.UTF8.GetBytes("not found"));
 		}
+	}
+
+	// The web pages and banner images: /web/<path> is data/web/<path>.
+	static string WebPath(string path)
+	{
+		return Path.Combine(DataDir, "web", path.Substring("/web/".Length));
 	}
 
 	// The story player's pages: /script/<version>/<file> is data/pages/<file>.
