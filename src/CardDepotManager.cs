@@ -375,6 +375,7 @@ public class CardDepotManager : MonoBehaviour
 		m.ID = JsonUtil.GetString(card, "persona_id", string.Empty);
 		m.No = index;
 		m.name = JsonUtil.GetString(card,"mst_persona_id",string.Empty);
+		m.m_pi = PersonalityInfo.Find(m.name);
 		m.MaxLevel = 0;
 		m.Level = 0;
 		m.Power = 0;

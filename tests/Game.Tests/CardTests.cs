@@ -243,41 +243,53 @@ public class CardTests
 		Assert.Equal(cc.lstHavePersonas.Count, cc.lstSelPersonas.Count);
 	}
 
-	// Job 6: the card top in depot mode lists the depots; the extension (item_use "depot_extension") adds one; a box card
-	// goes into depot 1 (depotsave 0→1), depot 1 is loaded (depotload) and its older card comes back to the box (1→0).
+	// Job 6: the depot top's extension (item_use "depot_extension") adds a depot; depot-in: 9008 and 9006 tapped → in →
+	// yes → depot 1 (depotsave 0→1); to the depot: depot 1 picked (depotload), its 9007 tapped → out → yes (1→0).
 	[Fact]
 	public void DepotTakesCardsInAndOut()
 	{
-		World.Fresh();
-		World.Login();
-		TeamInfo.jsontext = null;	// a static an earlier test's card list may have left
-		Character_CardSelect.s_ListMode = Character_CardSelect.ListMode.LM_NORMAL;
-		Character_Top.s_CharacterTopMode = Character_Top.CharacterTopMode.CTM_DEPOT;
-		Character_Top.s_returnSceneName = "MenuTop2";
-		SceneManager.LoadScene("Character_Top");
-		var dm = (CardDepotManager)null;
-		Assert.True(World.Until(() => (dm = GameObject.Find("Character_CardSelect")?.GetComponent<CardDepotManager>()) != null && dm.depotListjsonArray != null
-			&& TeamInfo.s_inst.m_MemberCardList.Count > 0));
+		OpenCardTop(Character_Top.CharacterTopMode.CTM_DEPOT);
+		Assert.True(World.Until(() => GameObject.Find("m_depotIn").GetComponent<UIButton>().isEnabled));
+		World.Tap("button_depotcount");
 		Engine.Run(60);
-		Assert.Equal(2, dm.depotListjsonArray.Length);
-		World.Tap("Character_Top.OnClickCardDepotCountUp");
-		World.Tap("Character_Top.OnClickCoutionOK");
-		Assert.True(World.Until(() => dm.depotListjsonArray.Length == 3, 600));
-		Assert.Equal("3", GameServer.State["player"]["depot_count"].ToString());
+		World.Tap("m_Coution/m_yes");
+		Assert.True(World.Until(() => GameServer.State["player"]["depot_count"].ToString() == "3", 600));
+		Assert.True(World.Until(() => GameObject.Find("m_Done/m_yes") != null, 300));
+		World.Tap("m_Done/m_yes");
+		Engine.Run(60);
 
-		dm.depotCardMax = 50;
-		TeamInfo.s_inst.m_MemberCardList.Find(c => c.ID == "9006").PowerUpIndex = 1;
-		World.Run(dm.DepotIn(0, "9006"));
-		Assert.Equal(0, dm.depotEndPointsStaturs);
+		World.Tap("m_depotIn");
+		Assert.True(World.Until(() => Character_CardSelect.s_ListMode == Character_CardSelect.ListMode.LM_DEPOTIN && GameObject.Find("9008") != null));
+		Engine.Run(120);
+		World.Tap("9008");
+		Engine.Run(120);
+		World.Tap("9006");
+		Engine.Run(120);
+		World.Tap("Character_CardSelect/m_execut");
+		Assert.True(World.Until(() => GameObject.Find("m_cationDepotIn/button_yes") != null, 300));
+		World.Tap("m_cationDepotIn/button_yes");
+		Assert.True(World.Until(() => GameObject.Find("000") != null, 300));
+		Engine.Run(60);
+		World.Tap("000");
+		Assert.True(World.Until(() => Depot("9006") == 1 && World.Dialog() != null, 600));
+		Assert.Equal(1, Depot("9008"));
+		World.Tap("m_button1Base");
+		Engine.Run(120);
+
+		World.Tap("button_todepot");
+		Assert.True(World.Until(() => GameObject.Find("000") != null, 300));
+		Engine.Run(60);
+		World.Tap("000");
+		Assert.True(World.Until(() => Character_CardSelect.s_ListMode == Character_CardSelect.ListMode.LM_DEPOTOUT && GameObject.Find("9007") != null));
+		Engine.Run(120);
+		World.Tap("9007");
+		Engine.Run(120);
+		World.Tap("Character_CardSelect/m_execut");
+		Assert.True(World.Until(() => GameObject.Find("m_cationDepotOut/button_yes") != null, 300));
+		World.Tap("m_cationDepotOut/button_yes");
+		Assert.True(World.Until(() => Depot("9007") == 0, 600));
+		Assert.Equal(1, Depot("9008"));
 		Assert.Equal(1, Depot("9006"));
-		World.Run(dm.InitDepotList(1));
-		Assert.Equal(2, dm.m_selectDepotCardCount);
-		int i = dm.lstAllDepotPersonas.FindIndex(p => dm.MakeTeamInfoMemberCards(p.m_index).ID == "9007");
-		dm.lstAllDepotPersonas[i].m_select = 1;
-		dm.deckCardCount = TeamInfo.s_inst.m_MemberCardList.Count;
-		World.Run(dm.DepotOut(i));
-		Assert.Equal(0, Depot("9007"));
-		Assert.Equal(1, dm.getCardCounter("302") + dm.getCardCounter("102"));
 	}
 
 	static int Depot(string id)
