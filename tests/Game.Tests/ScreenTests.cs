@@ -118,8 +118,8 @@ public class ScreenTests
 	[Fact]
 	public void TicketGachaDrawTakesATicket()
 	{
-		var page = MyPage();
-		page.SendMessage("OnClick", new GameObject("button_gacha"));
+		MyPage();
+		World.Tap("button_gacha");
 		Assert.True(World.Until(() => GameObject.Find("gacha_2") != null));
 		World.Tap("m_tabTicket");
 		Assert.True(World.Until(() => GameObject.Find("gacha_3") != null), "ticket gacha listed");

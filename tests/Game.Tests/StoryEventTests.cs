@@ -74,7 +74,7 @@ public class StoryEventTests
 		Mission_Top2.s_selectChapter = -1;		// as a new start has them
 		TeamInfo.jsontext = null;
 		TeamInfo.s_supportjsontext = null;
-		UnityEngine.Object.FindObjectOfType<MyPageV2>().SendMessage("OnClick", new GameObject("button_duty"));
+		World.Tap("button_duty");
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Mission_Top2>() is Mission_Top2 m && m.m_isLoadEnd));
 		var top = UnityEngine.Object.FindObjectOfType<Mission_Top2>();
 		top.SendMessage("OnPressTab", top.m_tabTraining.gameObject);

@@ -33,7 +33,7 @@ public class StoryTests
 		World.Login();
 		SceneLoader.s_inst.GoMyPage();
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30));
-		UnityEngine.Object.FindObjectOfType<MyPageV2>().SendMessage("OnClick", new GameObject("button_commu"));
+		World.Tap("button_commu");
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>() != null));
 		var sel = UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>();
 		Assert.True(World.Play(() => World.Ph(sel) == 10 && World.Cmd() == "selChara"));

@@ -18,7 +18,7 @@ public class SupportTests
 		World.Login();
 		SceneLoader.s_inst.GoMyPage();
 		Assert.True(World.Until(() => Find<MyPageV2>() is MyPageV2 p && p.ph == 30 && p.isGo), "my page is up");
-		Find<MyPageV2>().SendMessage("OnClick", new GameObject("button_duty"));
+		World.Tap("button_duty");
 		Assert.True(World.Until(() => Find<Mission_Top2>() is Mission_Top2 m && m.m_isLoadEnd), "quest list is up");
 		World.Tap("chapter1");
 		World.Tap("quest1");
