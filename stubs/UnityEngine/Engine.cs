@@ -342,7 +342,7 @@ namespace UnityEngine
 								roots.Add(go);
 							}
 						}
-						else if ((part.EndsWith("Prefab") || part.EndsWith("prefab")) && Prefab(go, part) != null)
+						else if ((part.Contains("Prefab") || part.EndsWith("prefab")) && Prefab(go, part) != null)
 						{
 							// a prefab field of the object above: an asset outside the scene that the field holds
 							go = Prefab(go, part);
