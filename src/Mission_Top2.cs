@@ -254,7 +254,7 @@ public class Mission_Top2 : MonoBehaviour
 			if (JsonUtil.GetString(json, "type", string.Empty) == "pvp") {
 				MissionSelect_chapterPVPCell pvp = AddRow(m_chapterPVPCell, "chapter" + (i + 1));
 				pvp.m_win_count.text = string.Empty + JsonUtil.GetInt(json, "win_count", 0);
-				SetButton(pvp, OpenPvp);
+				SetButton(pvp, () => OpenPvp(json));
 				continue;
 			}
 			MissionSelect_chapterCell cell = AddRow(m_chapterCell, "chapter" + (i + 1));
@@ -311,11 +311,16 @@ public class Mission_Top2 : MonoBehaviour
 		}
 	}
 
-	// PvP starts at the ranking of PvP, whose opponent select leads to the final check.
-	void OpenPvp()
+	// PvP starts at the ranking of PvP, whose opponent select leads to the final check; the chapter's quest is the one fought.
+	void OpenPvp(JSONObject json)
 	{
 		if (!CanTap()) {
 			return;
+		}
+		JSONArray quests = json.GetArray("quests");
+		if (quests != null && quests.Length > 0) {
+			s_selectQuest = JsonUtil.GetString(quests[0].Obj, "mst_stage_id", string.Empty);
+			s_selectBP = JsonUtil.GetInt(quests[0].Obj, "bp", 0);
 		}
 		Ranking.s_RankingID = "pvp";
 		Ranking.s_RankingFrom = "Mission_Top3";

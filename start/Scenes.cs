@@ -70,10 +70,13 @@ public static class Scenes
 			"Mission_SupportSelectSub/m_ListCellPrefab.isPushEnable=true", "Mission_SupportSelectSub/button_return:UIButton>Mission_SupportSelectSub.OnClickReturn",
 			"Mission_SupportSelectSub/m_decknumber:decknumber_status", "Mission_SupportSelectSub/m_decknumber.m_methodName=OnClickAutoSet", "Mission_SupportSelectSub/m_decknumber/button_autoset:UIButton>Mission_SupportSelectSub/m_decknumber.OnClickAutoSet",
 			"Mission_SupportSelectSub/m_freindAllagreement:freind_allagreement", "Mission_SupportSelectSub/m_freindAllagreement.m_methodName=OnClickAllAgreement", "Mission_SupportSelectSub/m_freindAllagreement/m_agreementButton:UIButton>Mission_SupportSelectSub/m_freindAllagreement.OnClickAllAgreement" },
-		new[] { "Pvp_EnemySelect", "Mission_enemySelect:Mission_SupportSelect2" },
+		new[] { "Pvp_EnemySelect", "Mission_enemySelect:Mission_SupportSelect2", "Mission_enemySelect/m_ListGrid:UIGrid", "Mission_enemySelect/m_ListGrid:UICenterOnChildEx", "Mission_enemySelect/m_ListCellPrefab:chararoot", "Mission_enemySelect/m_GUIRoot/button_next:UIButton>Mission_enemySelect.OnClickNext", "Mission_enemySelect/m_GUIRoot/button_back:UIButton>Mission_enemySelect.OnClickReturn",
+			"Mission_enemySelect/enemyDeck/0:chararoot", "Mission_enemySelect/enemyDeck/0/m_cardBase:Card", "Mission_enemySelect/enemyDeck/0/m_cardBase/m_speed:CardNum", "Mission_enemySelect/enemyDeck/0/m_cardBase/m_level:CardNum", "Mission_enemySelect/enemyDeck/0/m_cardBase/m_power:CardNum", "Mission_enemySelect/enemyDeck/1:chararoot", "Mission_enemySelect/enemyDeck/1/m_cardBase:Card", "Mission_enemySelect/enemyDeck/1/m_cardBase/m_speed:CardNum", "Mission_enemySelect/enemyDeck/1/m_cardBase/m_level:CardNum", "Mission_enemySelect/enemyDeck/1/m_cardBase/m_power:CardNum", "Mission_enemySelect/enemyDeck/2:chararoot", "Mission_enemySelect/enemyDeck/2/m_cardBase:Card", "Mission_enemySelect/enemyDeck/2/m_cardBase/m_speed:CardNum", "Mission_enemySelect/enemyDeck/2/m_cardBase/m_level:CardNum", "Mission_enemySelect/enemyDeck/2/m_cardBase/m_power:CardNum", "Mission_enemySelect/enemyDeck/3:chararoot", "Mission_enemySelect/enemyDeck/3/m_cardBase:Card", "Mission_enemySelect/enemyDeck/3/m_cardBase/m_speed:CardNum", "Mission_enemySelect/enemyDeck/3/m_cardBase/m_level:CardNum", "Mission_enemySelect/enemyDeck/3/m_cardBase/m_power:CardNum", "Mission_enemySelect/enemyDeck/4:chararoot", "Mission_enemySelect/enemyDeck/4/m_cardBase:Card", "Mission_enemySelect/enemyDeck/4/m_cardBase/m_speed:CardNum", "Mission_enemySelect/enemyDeck/4/m_cardBase/m_level:CardNum", "Mission_enemySelect/enemyDeck/4/m_cardBase/m_power:CardNum" },
 		new[] { "Mission_FinalCheck", "Mission_FinalCheck", "ADVStd", "Mission_FinalCheck/m_GoBottan:UIButton>Mission_FinalCheck.OnClickGo", "Mission_FinalCheck/m_Tactics:UIButton>Mission_FinalCheck.OnClickTactics",
 			"Mission_FinalCheck/arrowL:UIButton>Mission_FinalCheck.OnClickDeckUp", "Mission_FinalCheck/arrowR:UIButton>Mission_FinalCheck.OnClickDeckDown",
-			"Mission_FinalCheck/button_deck:UIButton>Mission_FinalCheck.OnClickGoDeck", "Mission_FinalCheck/button_return:UIButton>Mission_FinalCheck.OnClickReturn" },
+			"Mission_FinalCheck/button_deck:UIButton>Mission_FinalCheck.OnClickGoDeck", "Mission_FinalCheck/button_return:UIButton>Mission_FinalCheck.OnClickReturn",
+			"Mission_FinalCheck/m_Graphs/graph0:chara_data", "Mission_FinalCheck/m_Graphs/graph1:chara_data", "Mission_FinalCheck/m_Graphs/graph2:chara_data", "Mission_FinalCheck/m_Graphs/graph3:chara_data", "Mission_FinalCheck/m_Graphs/graph4:chara_data", "Mission_FinalCheck/m_Graphs/graph5:chara_data", "Mission_FinalCheck/m_Graphs/graph6:chara_data", "Mission_FinalCheck/m_Graphs/graph7:chara_data", "Mission_FinalCheck/m_Graphs/graph8:chara_data", "Mission_FinalCheck/m_Graphs/graph9:chara_data",
+			"Mission_FinalCheck/m_GraphBGs/graphbg0:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg1:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg2:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg3:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg4:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg5:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg6:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg7:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg8:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg9:chara_data" },
 		new[] { "BattleLoad", "BattleLoader2" },
 		new[] { "Battle", "BattleCtrl2", "BattleCtrl2/m_funcObj:BattleCtrl2_Main", "BattleUI2",
 			"BattleUI2/m_waveProgressPrefab:WaveProgressUI", "BattleUI2/m_waveProgressPrefab:TweenCtrl", "BattleUI2/m_charaUIPrefab:CharaUIBase2",
@@ -172,7 +175,7 @@ public static class Scenes
 			"Ranking/m_ListGrid:UIGridEx", "Ranking/m_ListGrid_IE:UIGridEx", "Ranking/m_ListGrid_IL:UIGridEx", "Ranking/m_ListGrid_AC:UIGridEx",
 			"Ranking/m_ListCellPrefabArticleT:article_button", "Ranking/m_ListCellPrefabArticleT:UIButtonMessage>Ranking/m_ListCellPrefabArticleT.OnClickInfo", "Ranking/m_ListCellPrefabArticleT/m_cardBase:Card", "Ranking/m_ListCellPrefabArticleT/m_cardBase/m_speed:CardNum", "Ranking/m_ListCellPrefabArticleT/m_cardBase/m_level:CardNum", "Ranking/m_ListCellPrefabArticleT/m_cardBase/m_power:CardNum", "Ranking/m_ListCellPrefabArticleT/m_ranks/1:UISprite", "Ranking/m_ListCellPrefabArticleT/m_ranks/2:UISprite", "Ranking/m_ListCellPrefabArticleT/m_ranks/3:UISprite",
 			"Ranking/m_ListCellPrefabArticleN:article_button", "Ranking/m_ListCellPrefabArticleN:UIButtonMessage>Ranking/m_ListCellPrefabArticleN.OnClickInfo", "Ranking/m_ListCellPrefabArticleN/m_cardBase:Card", "Ranking/m_ListCellPrefabArticleN/m_cardBase/m_speed:CardNum", "Ranking/m_ListCellPrefabArticleN/m_cardBase/m_level:CardNum", "Ranking/m_ListCellPrefabArticleN/m_cardBase/m_power:CardNum", "Ranking/m_ListCellPrefabArticleN/m_ranks/1:UISprite", "Ranking/m_ListCellPrefabArticleN/m_ranks/2:UISprite", "Ranking/m_ListCellPrefabArticleN/m_ranks/3:UISprite",
-			"Ranking/m_ListCellPrefabArticleP:article_button_pvp", "Ranking/m_ListCellPrefabArticleP/m_cardBase:Card", "Ranking/m_ListCellPrefabArticleP/m_cardBase/m_speed:CardNum", "Ranking/m_ListCellPrefabArticleP/m_cardBase/m_level:CardNum", "Ranking/m_ListCellPrefabArticleP/m_cardBase/m_power:CardNum",
+			"Ranking/m_ListCellPrefabArticleP:article_button_pvp", "Ranking/m_ListCellPrefabArticleP:UIButtonMessage>Ranking/m_ListCellPrefabArticleP.OnPressItem", "Ranking/m_ListCellPrefabArticleP/m_number:UILabel", "Ranking/m_ListCellPrefabArticleP/m_number:TweenColor", "Ranking/m_ListCellPrefabArticleP/m_cardBase:Card", "Ranking/m_ListCellPrefabArticleP/m_cardBase/m_speed:CardNum", "Ranking/m_ListCellPrefabArticleP/m_cardBase/m_level:CardNum", "Ranking/m_ListCellPrefabArticleP/m_cardBase/m_power:CardNum",
 			
 			"Ranking/m_ListCellPrefabCaption:caption_root", "Ranking/m_ListCellPrefabUpper:bottom_root", "Ranking/m_ListCellPrefabUpper:UIButtonMessage>Ranking/m_ListCellPrefabUpper.OnPressItem", "Ranking/m_ListCellPrefabUpper:BtnOpe", "Ranking/m_ListCellPrefabLower:bottom_root", "Ranking/m_ListCellPrefabLower:UIButtonMessage>Ranking/m_ListCellPrefabLower.OnPressItem", "Ranking/m_ListCellPrefabLower:BtnOpe", "Ranking/m_ListCellPrefabArticleIE:exchange_button", "Ranking/m_ListCellPrefab:giftbase",
 			"Ranking/m_ListCellPrefabArticleAchievement:achievement_button", "Ranking/m_ListCellPrefabArticleAchievementDaily:achievement_button" },
@@ -296,7 +299,35 @@ public static class Scenes
 		}
 	}
 
+	// The PvP tactics a list offers (keys are BattleInfo2.NPCCmd names).
+	static void Tactics(KeyNamePrefab k)
+	{
+		k.m_KeyNames = new[] { new KeyNamePrefab.keyname { name = "手動", key = "Manual" }, new KeyNamePrefab.keyname { name = "オート", key = "Auto" } };
+	}
+
 	static readonly System.Collections.Generic.Dictionary<string, Action<Func<string, GameObject>>> Builds = new() {
+		// The final check's places of the two decks' characters and their graphs (four members and the support, twice); a graph's
+		// trait button shows by its sprite, and three icons show the traits that reach it.
+		["Mission_FinalCheck"] = at => {
+			var fc = at("Mission_FinalCheck").GetComponent<Mission_FinalCheck>();
+			Transform[] Places(Transform parent, string name, int n) => Enumerable.Range(0, n).Select(i => {
+				var go = new GameObject(name + i);
+				go.transform.SetParent(parent, false);
+				return go.transform;
+			}).ToArray();
+			fc.m_SDCHPostions = Places(fc.transform, "sdch", 10);
+			fc.m_GraphsRootPostions = Places(fc.transform, "graphroot", 10);
+			fc.m_GraphsBGRootPostions = Places(fc.transform, "graphbgroot", 10);
+			foreach (var g in fc.m_Graphs.Concat(fc.m_GraphBGs)) {
+				var cd = g.GetComponent<chara_data>();
+				cd.m_propertySelect.gameObject.AddComponent<UISprite>();
+				cd.m_property = Places(g.transform, "property", 3).Select(t => t.gameObject.AddComponent<UITexture>()).ToArray();
+			}
+		},
+		["Pvp_EnemySelect"] = at => {
+			CharaCell(at("Mission_enemySelect/m_ListCellPrefab"));
+			Tactics(at("Mission_enemySelect").GetComponent<Mission_SupportSelect2>().m_tacticsKeyNames);
+		},
 		// The filter's tabs (each a tab button that hands itself to OnPressTab) and the keys each list mode offers beside
 		// the elements and characters.
 		["CardFilter"] = at => {
@@ -335,7 +366,7 @@ public static class Scenes
 				Key("スピードが高い", "spd_h"), Key("パワーが高い", "pow_h"), Key("属性", "element") };
 			sort.m_sortKeyCCNames = new[] { Key("レアリティが高い", "rare_h"), Key("レアリティが低い", "rare_l"), Key("属性", "element") };
 			sort.m_selectKey2Names = new[] { new CardSort.keyenum { name = "すべて", key = CardSort.RefinementKeyNames.All } };
-			sort.m_tacticsKeyNames.m_KeyNames = new[] { new KeyNamePrefab.keyname { name = "手動", key = "Manual" }, new KeyNamePrefab.keyname { name = "オート", key = "Auto" } };
+			Tactics(sort.m_tacticsKeyNames);
 		},
 		// The card list: its grid, centring point and touch box move with the scroll view; the depot confirmations wait hidden.
 		["Character_CardSelect"] = at => {
@@ -445,6 +476,7 @@ public static class Scenes
 			}).ToArray();
 			r.m_GoTop = at("Ranking/button_top/m_GoTop").GetComponent<UILabel>();
 			r.m_GoMine = at("Ranking/button_top/m_GoMine").GetComponent<UILabel>();
+			at("Ranking/m_ListCellPrefabArticleP/m_number").AddComponent<TweenColor>().tweenGroup = 1;	// the PvP deck level's strong colour
 			foreach (var o in new[] { r.m_rankingRootObjs, r.m_rankingObjs, r.m_pvpObjs, r.m_exchangeObjs, r.m_achievementObjs, r.m_itemexchangeRootObjs, r.m_itemlistRootObjs }) o.SetActive(false);
 		},
 		// The tabs tell the box which was pressed; the cell is a prefab.

@@ -27,8 +27,8 @@ public class BattleTests
 		World.Run(opponent == 0 ? EndPoints.s_inst.support_select(quest) : EndPoints.s_inst.opponent_list(quest));
 		TeamInfo.jsontext = EndPoints.s_inst.text;
 		TeamInfo.s_selectSupport = opponent;
+		PlayerPrefs.SetString("PVPMyTactics", BattleInfo2.GetNpcCmdTypeStr(tactics));		// as the tactics screen (CardSort) keeps it
 		SceneManager.LoadScene("Mission_FinalCheck");
-		Mission_FinalCheck.pvpTactics = tactics;		// as the tactics screen (CardSort) sets it
 		Assert.True(World.Until(() => Mission_FinalCheck.s_inst != null && Mission_FinalCheck.s_inst.m_GoBottan.isEnabled), "final check is up");
 		World.Tap("Mission_FinalCheck.OnClickGo");
 		Assert.True(World.Until(() => BattleUI2.s_inst != null), "battle scene");
