@@ -322,6 +322,7 @@ public class Mission_Top2 : MonoBehaviour
 			s_selectQuest = JsonUtil.GetString(quests[0].Obj, "mst_stage_id", string.Empty);
 			s_selectBP = JsonUtil.GetInt(quests[0].Obj, "bp", 0);
 		}
+		BattleInfo2.s_inst.SetEventData(json);
 		Ranking.s_RankingID = "pvp";
 		Ranking.s_RankingFrom = "Mission_Top3";
 		Ranking.s_RankingMode = Ranking.RankingMode.RM_PVP;

@@ -67,6 +67,31 @@ public class ScreenTests
 		Assert.Equal(GameServer.State["quest_list"]["normal"][0]["quests"][0]["mst_stage_id"].ToString(), Mission_Top2.s_selectQuest);
 	}
 
+	// The event tab's Arena (the PvP chapter) → the PvP ranking → an opponent → the final check, on the tactics chosen there
+	// (CardSort) → go: the PvP battle against that opponent's deck.
+	[Fact]
+	public void PvpChapterLeadsToItsBattle()
+	{
+		MyPage();
+		World.Tap("button_event");
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Mission_Top2>() is Mission_Top2 m && m.m_isLoadEnd), "quest list is up");
+		World.Tap("chapter4");
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Ranking>() is Ranking r && !r.isLoading && GameObject.Find("100000000000") != null), "PvP ranking is up");
+		World.Tap("100000000000");
+		var rival = UnityEngine.Object.FindObjectOfType<Mission_SupportSelect2>();
+		Assert.True(World.Until(() => rival.enemyName.text == "Aoi"), "the opponent's deck");
+		World.Tap("button_next");
+		Assert.True(World.Until(() => Mission_FinalCheck.s_inst != null && Mission_FinalCheck.s_inst.m_GoBottan.isEnabled), "final check is up");
+		World.Tap("m_Tactics");
+		Assert.True(World.Until(() => GameObject.Find("sort_1") != null), "tactics list");
+		World.Tap("sort_1");
+		Assert.True(World.Until(() => Mission_FinalCheck.s_inst.m_tacticsName.text == "オート"));
+		World.Tap("m_GoBottan");
+		Assert.True(World.Until(() => BattleUI2.s_inst != null), "battle scene");
+		Assert.True(BattleInfo2.s_inst.isPVP && BattleInfo2.s_inst.autoPlayMode, "a PvP battle on its tactics");
+		Assert.Equal("p001", GameServer.State["battle"]["quest_id"].ToString());
+	}
+
 	// My page → gacha → draw once: the drawn card is shown and the server holds it; a draw the player can't pay gets the error dialog.
 	[Fact]
 	public void GachaDrawsACard()

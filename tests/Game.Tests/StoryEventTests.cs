@@ -29,17 +29,17 @@ public class StoryEventTests
 		World.Tap("0");
 	}
 
-	// An event from the quest list: its point talk plays first and is marked read; a character's event talk pays its cost
-	// and gives its points (event_communities, event_community); a new visit turns the server's chance time on.
+	// An event from the quest list (the event tab, the first event's talk button): its point talk plays first and is marked
+	// read; a character's event talk pays its cost and gives its points (event_communities, event_community); a new visit
+	// turns the server's chance time on.
 	[Fact]
 	public void CommuEventPlays()
 	{
 		ToMyPage();
 		GameServer.State["event_communities"]["chance_hours"] = System.Text.Json.Nodes.JsonNode.Parse("[0, 48]");	// a window open now
-		string txt = null;
-		World.Run(EndPoints.s_inst.ExCall(EndPoints.s_inst.quests(), (st, t) => txt = t));
-		CommuSelCtrl3.eventNew = true;
-		SceneLoader.s_inst.GoCommuEventSelect(JSONObject.Parse(txt).GetArray("event")[0].Obj, null);
+		World.Tap("button_event");
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Mission_Top2>() is Mission_Top2 m && m.m_isLoadEnd), "event tab is up");
+		World.Tap("button_sub");
 		Talk();
 		Assert.Equal("talk=event&chara=2", ADVCtrl.s_htmlUrl);
 		var sel = Select();
