@@ -6,7 +6,7 @@ using UnityEngine;
 public static class Scenes
 {
 	// Each object is "[Parent/…/]Name[:Class]": the class is Name when not given. "A/B" makes B a child of A, or,
-	// where B is a GameObject field of A named …Prefab, the prefab that field holds;
+	// where B is a GameObject field of A with Prefab in its name, the prefab that field holds;
 	// in scene 0, the boot/title scene, the singletons hang under DontDestroyOnLoadObjects.
 	static readonly string[] Boot = {
 		"BootLoader2", "BootLoader2:SoundPRIDELORTypeSet", "BootLoader2:SoundPRIDELORSet",
@@ -148,7 +148,8 @@ public static class Scenes
 			"Character_CardSelect/m_ListCellPrefab:card_setting", "Character_CardSelect/m_ListCellPrefab:UIButtonMessage>Character_CardSelect/m_ListCellPrefab.OnPressItem",
 			"Character_CardSelect/m_ListCellPrefab/m_cardBase:Card", "Character_CardSelect/m_ListCellPrefab/m_cardBase/m_speed:CardNum", "Character_CardSelect/m_ListCellPrefab/m_cardBase/m_level:CardNum", "Character_CardSelect/m_ListCellPrefab/m_cardBase/m_power:CardNum" },
 		new[] { "Character_CardDetail", "Character_CardDetail" },
-		new[] { "Character_CharaDetail3", "Character_CharaDetail2", "Character_CADEdit" },
+		new[] { "Character_CharaDetail3", "Character_CharaDetail2", "Character_CharaDetail2/button_return:UIButton>Character_CharaDetail2.OnClickReturn" },
+		new[] { "Character_CADEdit", "Character_CADEdit", "ADVStd" },
 		new[] { "Character_DepotEdit", "Character_DepotEdit" },
 		new[] { "CharacterCardPowUp", "CharacterCardPowUp", "CharacterCardPowUpGUI", "ADVGacha", "CharacterCardPowUpGUI/m_skillRootGO:skill_root",
 			"CharacterCardPowUpGUI/m_CardMastor:Card", "CharacterCardPowUpGUI/m_CardMastor/m_speed:CardNum", "CharacterCardPowUpGUI/m_CardMastor/m_level:CardNum", "CharacterCardPowUpGUI/m_CardMastor/m_power:CardNum",
