@@ -366,7 +366,7 @@ public static class Scenes
 			sort.m_sortKeyNames = new[] { Key("入手順", "create_date"), Key("レベルが高い", "level_h"), Key("レベルが低い", "level_l"), Key("レアリティが高い", "rare_h"), Key("レアリティが低い", "rare_l"),
 				Key("スピードが高い", "spd_h"), Key("パワーが高い", "pow_h"), Key("属性", "element") };
 			sort.m_sortKeyCCNames = new[] { Key("レアリティが高い", "rare_h"), Key("レアリティが低い", "rare_l"), Key("属性", "element") };
-			sort.m_selectKey2Names = new[] { new CardSort.keyenum { name = "すべて", key = CardSort.RefinementKeyNames.All } };
+			sort.m_selectKey2Names = new[] { new CardSort.keyenum { name = "全部", key = CardSort.RefinementKeyNames.All } };
 			Tactics(sort.m_tacticsKeyNames);
 		},
 		// The card list: its grid, centring point and touch box move with the scroll view; the depot confirmations wait hidden.
