@@ -6,7 +6,7 @@ using UnityEngine;
 public static class Scenes
 {
 	// Each object is "[Parent/…/]Name[:Class]": the class is Name when not given. "A/B" makes B a child of A, or,
-	// where B is a GameObject field of A named …Prefab, the prefab that field holds;
+	// where B is a GameObject field of A with Prefab in its name, the prefab that field holds;
 	// in scene 0, the boot/title scene, the singletons hang under DontDestroyOnLoadObjects.
 	static readonly string[] Boot = {
 		"BootLoader2", "BootLoader2:SoundPRIDELORTypeSet", "BootLoader2:SoundPRIDELORSet",
@@ -63,17 +63,20 @@ public static class Scenes
 		new[] { "ShopLoader", "ShopLoader", "ShopInfo" },
 		new[] { "ShopTop", "ShopTop", "ADVStd", "ShopTop/button001:UIButton>ShopTop.OnClickButton001", "ShopTop/button002:UIButton>ShopTop.OnClickButton002", "ShopTop/button003:UIButton>ShopTop.OnClickButton003", "ShopTop/button004:UIButton>ShopTop.OnClickButton004", "ShopTop/button005:UIButton>ShopTop.OnClickButton005", "ShopTop/button_return:UIButton>ShopTop.OnClickReturn", "ShopTop/m_Coution:window_normal", "ShopTop/m_Coution/button_no:UIButton>ShopTop.OnClickCoutionNO", "ShopTop/m_Coution/button_yes:UIButton>ShopTop.OnClickCoutionOK", "ShopTop/m_Done:window_normal", "ShopTop/m_Done/button_ok:UIButton>ShopTop.OnClickDONE" },
 		new[] { "Shop", "Shop", "Shop/m_ListGrid:UIGrid", "Shop/m_ListCellPrefab:button_root", "Shop/m_ListCellPrefab:UIButtonMessage>Shop/m_ListCellPrefab.OnPressItem", "Shop/button_return:UIButton>Shop.OnClickReturn", "Shop/button_tradelaw:UIButton>Shop.OnClickTradelaw", "Shop/m_buying:window_buying", "Shop/m_normal:window_normal", "Shop/m_normal/button_ok:UIButton>Shop.OnClickNormal", "Shop/m_request:window_root_request", "Shop/m_request.m_MethodNameYes=OnClickRequestYES", "Shop/m_request.m_MethodNameNo=OnClickRequestNO", "Shop/m_request/button_yes:UIButton>Shop/m_request.OnClickYES", "Shop/m_request/button_no:UIButton>Shop/m_request.OnClickNO", "Shop/m_registselect:window_root_registselect", "Shop/m_registselect.m_MethodNameYes=OnClickRegistselectYES", "Shop/m_registselect.m_MethodNameNo=OnClickRegistselectNO", "Shop/m_registselect/button_yes:UIButton>Shop/m_registselect.OnClickYES", "Shop/m_registselect/button_no:UIButton>Shop/m_registselect.OnClickNO", "Shop/m_registration:window_root_registration", "Shop/m_registration.m_MethodNameYes=OnClickRegistrationYES", "Shop/m_registration.m_MethodNameNo=OnClickRegistrationNO", "Shop/m_registration/button_yes:UIButton>Shop/m_registration.OnClickYES", "Shop/m_registration/button_no:UIButton>Shop/m_registration.OnClickNO", "Shop/m_agecheck:window_root_agecheck", "Shop/m_agecheck.m_MethodNameYes=OnClickAgecheckYES", "Shop/m_agecheck.m_MethodNameNo=OnClickAgecheckNO", "Shop/m_agecheck/button_yes:UIButton>Shop/m_agecheck.OnClickYES", "Shop/m_agecheck/button_no:UIButton>Shop/m_agecheck.OnClickNO" },
-		new[] { "Mission_Top3", "Mission_Top2" },
+		new[] { "Mission_Top3", "Mission_Top2", "Mission_Top2/m_chapterCell:MissionSelect_chapterCell", "Mission_Top2/m_chapterCell/button_sub:UIButtonMessage>Mission_Top2/m_chapterCell.OnClickSub" },
 		new[] { "Mission_SupportSelect", "Mission_SupportSelectSub:Mission_SupportSelect2", "ADVStd",
 			"Mission_SupportSelectSub/m_ListGrid:UIGrid", "Mission_SupportSelectSub/m_ListGrid:UICenterOnChildEx", "Mission_SupportSelectSub/m_ListCellPrefab:chararoot",
 			"Mission_SupportSelectSub/m_ListCellPrefab/m_cardBase:Card", "Mission_SupportSelectSub/m_ListCellPrefab/m_cardBase/m_speed:CardNum", "Mission_SupportSelectSub/m_ListCellPrefab/m_cardBase/m_level:CardNum", "Mission_SupportSelectSub/m_ListCellPrefab/m_cardBase/m_power:CardNum",
 			"Mission_SupportSelectSub/m_ListCellPrefab.isPushEnable=true", "Mission_SupportSelectSub/button_return:UIButton>Mission_SupportSelectSub.OnClickReturn",
 			"Mission_SupportSelectSub/m_decknumber:decknumber_status", "Mission_SupportSelectSub/m_decknumber.m_methodName=OnClickAutoSet", "Mission_SupportSelectSub/m_decknumber/button_autoset:UIButton>Mission_SupportSelectSub/m_decknumber.OnClickAutoSet",
 			"Mission_SupportSelectSub/m_freindAllagreement:freind_allagreement", "Mission_SupportSelectSub/m_freindAllagreement.m_methodName=OnClickAllAgreement", "Mission_SupportSelectSub/m_freindAllagreement/m_agreementButton:UIButton>Mission_SupportSelectSub/m_freindAllagreement.OnClickAllAgreement" },
-		new[] { "Pvp_EnemySelect", "Mission_enemySelect:Mission_SupportSelect2" },
+		new[] { "Pvp_EnemySelect", "Mission_enemySelect:Mission_SupportSelect2", "Mission_enemySelect/m_ListGrid:UIGrid", "Mission_enemySelect/m_ListGrid:UICenterOnChildEx", "Mission_enemySelect/m_ListCellPrefab:chararoot", "Mission_enemySelect/m_GUIRoot/button_next:UIButton>Mission_enemySelect.OnClickNext", "Mission_enemySelect/m_GUIRoot/button_back:UIButton>Mission_enemySelect.OnClickReturn",
+			"Mission_enemySelect/enemyDeck/0:chararoot", "Mission_enemySelect/enemyDeck/0/m_cardBase:Card", "Mission_enemySelect/enemyDeck/0/m_cardBase/m_speed:CardNum", "Mission_enemySelect/enemyDeck/0/m_cardBase/m_level:CardNum", "Mission_enemySelect/enemyDeck/0/m_cardBase/m_power:CardNum", "Mission_enemySelect/enemyDeck/1:chararoot", "Mission_enemySelect/enemyDeck/1/m_cardBase:Card", "Mission_enemySelect/enemyDeck/1/m_cardBase/m_speed:CardNum", "Mission_enemySelect/enemyDeck/1/m_cardBase/m_level:CardNum", "Mission_enemySelect/enemyDeck/1/m_cardBase/m_power:CardNum", "Mission_enemySelect/enemyDeck/2:chararoot", "Mission_enemySelect/enemyDeck/2/m_cardBase:Card", "Mission_enemySelect/enemyDeck/2/m_cardBase/m_speed:CardNum", "Mission_enemySelect/enemyDeck/2/m_cardBase/m_level:CardNum", "Mission_enemySelect/enemyDeck/2/m_cardBase/m_power:CardNum", "Mission_enemySelect/enemyDeck/3:chararoot", "Mission_enemySelect/enemyDeck/3/m_cardBase:Card", "Mission_enemySelect/enemyDeck/3/m_cardBase/m_speed:CardNum", "Mission_enemySelect/enemyDeck/3/m_cardBase/m_level:CardNum", "Mission_enemySelect/enemyDeck/3/m_cardBase/m_power:CardNum", "Mission_enemySelect/enemyDeck/4:chararoot", "Mission_enemySelect/enemyDeck/4/m_cardBase:Card", "Mission_enemySelect/enemyDeck/4/m_cardBase/m_speed:CardNum", "Mission_enemySelect/enemyDeck/4/m_cardBase/m_level:CardNum", "Mission_enemySelect/enemyDeck/4/m_cardBase/m_power:CardNum" },
 		new[] { "Mission_FinalCheck", "Mission_FinalCheck", "ADVStd", "Mission_FinalCheck/m_GoBottan:UIButton>Mission_FinalCheck.OnClickGo", "Mission_FinalCheck/m_Tactics:UIButton>Mission_FinalCheck.OnClickTactics",
 			"Mission_FinalCheck/arrowL:UIButton>Mission_FinalCheck.OnClickDeckUp", "Mission_FinalCheck/arrowR:UIButton>Mission_FinalCheck.OnClickDeckDown",
-			"Mission_FinalCheck/button_deck:UIButton>Mission_FinalCheck.OnClickGoDeck", "Mission_FinalCheck/button_return:UIButton>Mission_FinalCheck.OnClickReturn" },
+			"Mission_FinalCheck/button_deck:UIButton>Mission_FinalCheck.OnClickGoDeck", "Mission_FinalCheck/button_return:UIButton>Mission_FinalCheck.OnClickReturn",
+			"Mission_FinalCheck/m_Graphs/graph0:chara_data", "Mission_FinalCheck/m_Graphs/graph1:chara_data", "Mission_FinalCheck/m_Graphs/graph2:chara_data", "Mission_FinalCheck/m_Graphs/graph3:chara_data", "Mission_FinalCheck/m_Graphs/graph4:chara_data", "Mission_FinalCheck/m_Graphs/graph5:chara_data", "Mission_FinalCheck/m_Graphs/graph6:chara_data", "Mission_FinalCheck/m_Graphs/graph7:chara_data", "Mission_FinalCheck/m_Graphs/graph8:chara_data", "Mission_FinalCheck/m_Graphs/graph9:chara_data",
+			"Mission_FinalCheck/m_GraphBGs/graphbg0:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg1:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg2:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg3:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg4:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg5:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg6:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg7:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg8:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg9:chara_data" },
 		new[] { "BattleLoad", "BattleLoader2" },
 		new[] { "Battle", "BattleCtrl2", "BattleCtrl2/m_funcObj:BattleCtrl2_Main", "BattleUI2",
 			"BattleUI2/m_waveProgressPrefab:WaveProgressUI", "BattleUI2/m_waveProgressPrefab:TweenCtrl", "BattleUI2/m_charaUIPrefab:CharaUIBase2",
@@ -148,7 +151,8 @@ public static class Scenes
 		new[] { "Character_CardDetail", "Character_CardDetail", "Character_CardDetail/m_retrun:UIButton>Character_CardDetail.OnClickReturn",
 			"Character_CardDetail/m_normalAppendIconPos/0:UnityEngine.Transform", "Character_CardDetail/m_normalAppendIconPos/1:UnityEngine.Transform",
 			"Character_CardDetail/m_specialAppendIconPos/0:UnityEngine.Transform", "Character_CardDetail/m_specialAppendIconPos/1:UnityEngine.Transform" },
-		new[] { "Character_CharaDetail3", "Character_CharaDetail2", "Character_CADEdit" },
+		new[] { "Character_CharaDetail3", "Character_CharaDetail2", "Character_CharaDetail2/button_return:UIButton>Character_CharaDetail2.OnClickReturn" },
+		new[] { "Character_CADEdit", "Character_CADEdit", "ADVStd" },
 		new[] { "Character_DepotEdit", "Character_DepotEdit" },
 		new[] { "CharacterCardPowUp", "CharacterCardPowUp", "CharacterCardPowUpGUI", "ADVGacha", "CharacterCardPowUpGUI/m_skillRootGO:skill_root",
 			"CharacterCardPowUpGUI/m_CardMastor:Card", "CharacterCardPowUpGUI/m_CardMastor/m_speed:CardNum", "CharacterCardPowUpGUI/m_CardMastor/m_level:CardNum", "CharacterCardPowUpGUI/m_CardMastor/m_power:CardNum",
@@ -164,7 +168,9 @@ public static class Scenes
 			"CharacterCardSale/m_windowCationN/button_yes:UIButton>CharacterCardSale.OnClickPowUpOK", "CharacterCardSale/m_windowCationN/button_no:UIButton>CharacterCardSale.OnClickPowUpNO", "CharacterCardSale/m_windowCationSR/button_yes:UIButton>CharacterCardSale.OnClickPowUpOK", "CharacterCardSale/m_windowCationSR/button_no:UIButton>CharacterCardSale.OnClickPowUpNO",
 			"CharacterCardSale/m_windowCationSRProperty/button_yes:UIButton>CharacterCardSale.OnClickPowUpOK", "CharacterCardSale/m_windowCationSRProperty/button_no:UIButton>CharacterCardSale.OnClickPowUpNO", "CharacterCardSale/m_windowCationExchangeN/button_yes:UIButton>CharacterCardSale.OnClickPowUpOK", "CharacterCardSale/m_windowCationExchangeN/button_no:UIButton>CharacterCardSale.OnClickPowUpNO",
 			"CharacterCardSale/m_windowCationExchangeSR/button_yes:UIButton>CharacterCardSale.OnClickPowUpOK", "CharacterCardSale/m_windowCationExchangeSR/button_no:UIButton>CharacterCardSale.OnClickPowUpNO", "CharacterCardSale/m_windowCationExchangeSRProperty/button_yes:UIButton>CharacterCardSale.OnClickPowUpOK", "CharacterCardSale/m_windowCationExchangeSRProperty/button_no:UIButton>CharacterCardSale.OnClickPowUpNO" },
-		new[] { "CardSort", "CardSort" },
+		new[] { "CardSort", "CardSort", "CardSort/m_ListGrid:UIGrid", "CardSort/m_ListGrid:UICenterOnChild", "CardSort/button_return:UIButton>CardSort.OnClickReturn", "CardSort/arw_l:UIButton>CardSort.OnClickArwL", "CardSort/arw_r:UIButton>CardSort.OnClickArwR",
+			"CardSort/m_ListCellPrefab:postionsCell",
+			"CardSort/m_ListCellPrefab/sortbutton_roots/sort_0:sortbutton_root", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_0:UIButtonMessage>CardSort/m_ListCellPrefab/sortbutton_roots/sort_0.OnPressItem", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_0/m_normal:UIButton", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_0/m_selected:UIButton", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_1:sortbutton_root", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_1:UIButtonMessage>CardSort/m_ListCellPrefab/sortbutton_roots/sort_1.OnPressItem", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_1/m_normal:UIButton", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_1/m_selected:UIButton", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_2:sortbutton_root", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_2:UIButtonMessage>CardSort/m_ListCellPrefab/sortbutton_roots/sort_2.OnPressItem", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_2/m_normal:UIButton", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_2/m_selected:UIButton", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_3:sortbutton_root", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_3:UIButtonMessage>CardSort/m_ListCellPrefab/sortbutton_roots/sort_3.OnPressItem", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_3/m_normal:UIButton", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_3/m_selected:UIButton", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_4:sortbutton_root", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_4:UIButtonMessage>CardSort/m_ListCellPrefab/sortbutton_roots/sort_4.OnPressItem", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_4/m_normal:UIButton", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_4/m_selected:UIButton", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_5:sortbutton_root", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_5:UIButtonMessage>CardSort/m_ListCellPrefab/sortbutton_roots/sort_5.OnPressItem", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_5/m_normal:UIButton", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_5/m_selected:UIButton", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_6:sortbutton_root", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_6:UIButtonMessage>CardSort/m_ListCellPrefab/sortbutton_roots/sort_6.OnPressItem", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_6/m_normal:UIButton", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_6/m_selected:UIButton", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_7:sortbutton_root", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_7:UIButtonMessage>CardSort/m_ListCellPrefab/sortbutton_roots/sort_7.OnPressItem", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_7/m_normal:UIButton", "CardSort/m_ListCellPrefab/sortbutton_roots/sort_7/m_selected:UIButton" },
 		new[] { "CardFilter", "CardFilter", "CardFilter/m_ListGrid:UIGrid", "CardFilter/m_ListCellPrefab:filterbutton_root", "CardFilter/m_ListCellPrefab:UIButtonMessage>CardFilter/m_ListCellPrefab.OnPressItem",
 			"CardFilter/m_ListCellPrefab/m_normal:UIButton", "CardFilter/m_ListCellPrefab/m_selected:UIButton",
 			"CardFilter/button_filterreset:UIButton>CardFilter.OnClickReset", "CardFilter/button_filterok:UIButton>CardFilter.OnClickReturn" },
@@ -176,9 +182,9 @@ public static class Scenes
 			"Ranking/m_ListGrid:UIGridEx", "Ranking/m_ListGrid_IE:UIGridEx", "Ranking/m_ListGrid_IL:UIGridEx", "Ranking/m_ListGrid_AC:UIGridEx",
 			"Ranking/m_ListCellPrefabArticleT:article_button", "Ranking/m_ListCellPrefabArticleT:UIButtonMessage>Ranking/m_ListCellPrefabArticleT.OnClickInfo", "Ranking/m_ListCellPrefabArticleT/m_cardBase:Card", "Ranking/m_ListCellPrefabArticleT/m_cardBase/m_speed:CardNum", "Ranking/m_ListCellPrefabArticleT/m_cardBase/m_level:CardNum", "Ranking/m_ListCellPrefabArticleT/m_cardBase/m_power:CardNum", "Ranking/m_ListCellPrefabArticleT/m_ranks/1:UISprite", "Ranking/m_ListCellPrefabArticleT/m_ranks/2:UISprite", "Ranking/m_ListCellPrefabArticleT/m_ranks/3:UISprite",
 			"Ranking/m_ListCellPrefabArticleN:article_button", "Ranking/m_ListCellPrefabArticleN:UIButtonMessage>Ranking/m_ListCellPrefabArticleN.OnClickInfo", "Ranking/m_ListCellPrefabArticleN/m_cardBase:Card", "Ranking/m_ListCellPrefabArticleN/m_cardBase/m_speed:CardNum", "Ranking/m_ListCellPrefabArticleN/m_cardBase/m_level:CardNum", "Ranking/m_ListCellPrefabArticleN/m_cardBase/m_power:CardNum", "Ranking/m_ListCellPrefabArticleN/m_ranks/1:UISprite", "Ranking/m_ListCellPrefabArticleN/m_ranks/2:UISprite", "Ranking/m_ListCellPrefabArticleN/m_ranks/3:UISprite",
-			"Ranking/m_ListCellPrefabArticleP:article_button_pvp", "Ranking/m_ListCellPrefabArticleP/m_cardBase:Card", "Ranking/m_ListCellPrefabArticleP/m_cardBase/m_speed:CardNum", "Ranking/m_ListCellPrefabArticleP/m_cardBase/m_level:CardNum", "Ranking/m_ListCellPrefabArticleP/m_cardBase/m_power:CardNum",
+			"Ranking/m_ListCellPrefabArticleP:article_button_pvp", "Ranking/m_ListCellPrefabArticleP:UIButtonMessage>Ranking/m_ListCellPrefabArticleP.OnPressItem", "Ranking/m_ListCellPrefabArticleP/m_number:UILabel", "Ranking/m_ListCellPrefabArticleP/m_number:TweenColor", "Ranking/m_ListCellPrefabArticleP/m_cardBase:Card", "Ranking/m_ListCellPrefabArticleP/m_cardBase/m_speed:CardNum", "Ranking/m_ListCellPrefabArticleP/m_cardBase/m_level:CardNum", "Ranking/m_ListCellPrefabArticleP/m_cardBase/m_power:CardNum",
 			
-			"Ranking/m_ListCellPrefabCaption:caption_root", "Ranking/m_ListCellPrefabArticleIE:exchange_button", "Ranking/m_ListCellPrefab:giftbase",
+			"Ranking/m_ListCellPrefabCaption:caption_root", "Ranking/m_ListCellPrefabUpper:bottom_root", "Ranking/m_ListCellPrefabUpper:UIButtonMessage>Ranking/m_ListCellPrefabUpper.OnPressItem", "Ranking/m_ListCellPrefabUpper:BtnOpe", "Ranking/m_ListCellPrefabLower:bottom_root", "Ranking/m_ListCellPrefabLower:UIButtonMessage>Ranking/m_ListCellPrefabLower.OnPressItem", "Ranking/m_ListCellPrefabLower:BtnOpe", "Ranking/m_ListCellPrefabArticleIE:exchange_button", "Ranking/m_ListCellPrefab:giftbase",
 			"Ranking/m_ListCellPrefabArticleAchievement:achievement_button", "Ranking/m_ListCellPrefabArticleAchievementDaily:achievement_button" },
 		new[] { "PresentBox", "PresentBox", "PresentBox/m_ListGrid:UIGrid", "PresentBox/m_ListCellPrefab:PresentButton", "PresentBox/m_ListCellPrefab:UIButtonMessage>PresentBox/m_ListCellPrefab.OnPressItem", "PresentBox/m_Tabs/tab_0:PresentBoxTab", "PresentBox/m_Tabs/tab_0:UIButton>PresentBox/m_Tabs/tab_0.OnPressTab", "PresentBox/m_Tabs/tab_1:PresentBoxTab", "PresentBox/m_Tabs/tab_1:UIButton>PresentBox/m_Tabs/tab_1.OnPressTab", "PresentBox/m_TabAll:PresentBoxTab", "PresentBox/m_TabAll:UIButton>PresentBox/m_TabAll.OnPressTab", "PresentBox/m_PageUp:PresentPageButton", "PresentBox/m_PageUp:UIButtonMessage>PresentBox/m_PageUp.OnPressItem", "PresentBox/m_PageDown:PresentPageButton", "PresentBox/m_PageDown.m_type=Down", "PresentBox/m_PageDown:UIButtonMessage>PresentBox/m_PageDown.OnPressItem", "PresentBox/m_Dialog:PresentBoxDialog", "PresentBox/m_Dialog/button_receive:UIButton>PresentBox.OnClickReceive", "PresentBox/m_Dialog/button_close:UIButton>PresentBox.OnClickDialogClose", "PresentBox/button_receiveall:UIButton>PresentBox.OnClickReceiveAll", "PresentBox/button_return:UIButton>PresentBox.OnClickReturn" },
 		new[] { "UseScriptsInAssetBundle" },
@@ -308,7 +314,35 @@ public static class Scenes
 		}
 	}
 
+	// The PvP tactics a list offers (keys are BattleInfo2.NPCCmd names).
+	static void Tactics(KeyNamePrefab k)
+	{
+		k.m_KeyNames = new[] { new KeyNamePrefab.keyname { name = "手動", key = "Manual" }, new KeyNamePrefab.keyname { name = "オート", key = "Auto" } };
+	}
+
 	static readonly System.Collections.Generic.Dictionary<string, Action<Func<string, GameObject>>> Builds = new() {
+		// The final check's places of the two decks' characters and their graphs (four members and the support, twice); a graph's
+		// trait button shows by its sprite, and three icons show the traits that reach it.
+		["Mission_FinalCheck"] = at => {
+			var fc = at("Mission_FinalCheck").GetComponent<Mission_FinalCheck>();
+			Transform[] Places(Transform parent, string name, int n) => Enumerable.Range(0, n).Select(i => {
+				var go = new GameObject(name + i);
+				go.transform.SetParent(parent, false);
+				return go.transform;
+			}).ToArray();
+			fc.m_SDCHPostions = Places(fc.transform, "sdch", 10);
+			fc.m_GraphsRootPostions = Places(fc.transform, "graphroot", 10);
+			fc.m_GraphsBGRootPostions = Places(fc.transform, "graphbgroot", 10);
+			foreach (var g in fc.m_Graphs.Concat(fc.m_GraphBGs)) {
+				var cd = g.GetComponent<chara_data>();
+				cd.m_propertySelect.gameObject.AddComponent<UISprite>();
+				cd.m_property = Places(g.transform, "property", 3).Select(t => t.gameObject.AddComponent<UITexture>()).ToArray();
+			}
+		},
+		["Pvp_EnemySelect"] = at => {
+			CharaCell(at("Mission_enemySelect/m_ListCellPrefab"));
+			Tactics(at("Mission_enemySelect").GetComponent<Mission_SupportSelect2>().m_tacticsKeyNames);
+		},
 		// The filter's tabs (each a tab button that hands itself to OnPressTab) and the keys each list mode offers beside
 		// the elements and characters.
 		["CardFilter"] = at => {
@@ -337,6 +371,17 @@ public static class Scenes
 				Key("経験値ポイント", CardFilter.RefinementKeyNames.ExpPoint, other) };
 			cf.m_selectKey1Names = cf.m_selectKey3Names = cf.m_selectKey4Names = cf.m_selectKey5Names = cf.m_selectKey6Names = cf.m_selectKey7Names = common;
 			cf.m_selectKey2Names = common.Concat(material).ToArray();
+		},
+		// A page of the choice list holds eight buttons that pass a press to the page; the keys each mode offers.
+		["CardSort"] = at => {
+			var sort = at("CardSort").GetComponent<CardSort>();
+			foreach (var b in at("CardSort/m_ListCellPrefab").GetComponentsInChildren<sortbutton_root>(true)) b.m_EventTerget = sort.m_ListCellPrefab;
+			CardSort.keyname Key(string name, string key) => new CardSort.keyname { name = name, key = key };
+			sort.m_sortKeyNames = new[] { Key("入手順", "create_date"), Key("レベルが高い", "level_h"), Key("レベルが低い", "level_l"), Key("レアリティが高い", "rare_h"), Key("レアリティが低い", "rare_l"),
+				Key("スピードが高い", "spd_h"), Key("パワーが高い", "pow_h"), Key("属性", "element") };
+			sort.m_sortKeyCCNames = new[] { Key("レアリティが高い", "rare_h"), Key("レアリティが低い", "rare_l"), Key("属性", "element") };
+			sort.m_selectKey2Names = new[] { new CardSort.keyenum { name = "全部", key = CardSort.RefinementKeyNames.All } };
+			Tactics(sort.m_tacticsKeyNames);
 		},
 		// The card list: its grid, centring point and touch box move with the scroll view; the depot confirmations and the
 		// depot list wait hidden.
@@ -460,6 +505,7 @@ public static class Scenes
 			}).ToArray();
 			r.m_GoTop = at("Ranking/button_top/m_GoTop").GetComponent<UILabel>();
 			r.m_GoMine = at("Ranking/button_top/m_GoMine").GetComponent<UILabel>();
+			at("Ranking/m_ListCellPrefabArticleP/m_number").AddComponent<TweenColor>().tweenGroup = 1;	// the PvP deck level's strong colour
 			foreach (var o in new[] { r.m_rankingRootObjs, r.m_rankingObjs, r.m_pvpObjs, r.m_exchangeObjs, r.m_achievementObjs, r.m_itemexchangeRootObjs, r.m_itemlistRootObjs }) o.SetActive(false);
 		},
 		// The tabs tell the box which was pressed; the cell is a prefab.
