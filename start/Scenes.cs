@@ -89,7 +89,8 @@ public static class Scenes
 			"BattleUI2/m_relayDlgPrefab/relayDlg1:BattleRelayDlg", "BattleUI2/m_relayDlgPrefab/relayDlg1/button_bp:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg1.OnClickBpSelect", "BattleUI2/m_relayDlgPrefab/relayDlg1/button_retire:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg1.OnClickRetire",
 			"BattleUI2/m_relayDlgPrefab/relayDlg2:BattleRelayDlg", "BattleUI2/m_relayDlgPrefab/relayDlg2/button_continue:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg2.OnClickContinue", "BattleUI2/m_relayDlgPrefab/relayDlg2/button_retire:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg2.OnClickRetire",
 			"BattleUI2/m_relayDlgPrefab/relayDlg3:BattleRelayDlg", "BattleUI2/m_relayDlgPrefab/relayDlg3/button_bp:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg3.OnClickBpSelect", "BattleUI2/m_relayDlgPrefab/relayDlg3/button_retire:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg3.OnClickRetire",
-			"ADVBattle", "ADVBattle:UnityEngine.Camera", "ADVBattle/retryWin:BtlRetryWindow", "BtlTouchCtrl", "BtlTouchCtrl:SwipeDetector",
+			"ADVBattle", "ADVBattle:UnityEngine.Camera", "ADVBattle/retryWin:BtlRetryWindow", "ADVBattle/playerLvMeter:ADVPlayerLvMeterB",
+			"BattleUI2/m_screenTap:ScreenTap", "BattleUI2/m_screenTap/m_screenTapObj:UIButtonMessage>BattleUI2/m_screenTap.OnScreenTap", "BtlTouchCtrl", "BtlTouchCtrl:SwipeDetector",
 			"BtlTouchCtrl/link_point/1:UnityEngine.Transform", "BtlTouchCtrl/link_point/2:UnityEngine.Transform", "BtlTouchCtrl/link_point/3:UnityEngine.Transform",
 			"BtlTouchCtrl/link_point/4:UnityEngine.Transform", "BtlTouchCtrl/link_point/5:UnityEngine.Transform", "BattlePVP" },
 		new[] { "BattleResult", "_ResultCtrl:BattleResultCtrl" },
@@ -120,7 +121,7 @@ public static class Scenes
 			"CommuEventResult/event_root/m_itemPrefab:BattleEventResultUI_Item", "CommuEventResult/event_root/m_itemPrefab:TweenCtrl",
 			"CommuEventResult/event_root/m_itemPrefab/m_nameLabel/point:UILabel", "CommuEventResult/event_root/m_itemPrefab/m_nameLabel/chance:UILabel",
 			"CommuEventResult/event_root/m_itemPrefab/m_countLabel/point:UILabel", "CommuEventResult/event_root/m_itemPrefab/m_countLabel/chance:UILabel" },
-		new[] { "InputComment", "InputComment", "window_inputcomment", "window_inputcomment/m_search:UIButton", "window_inputcomment/m_search:BtnOpe" },
+		new[] { "InputComment", "InputComment", "window_inputcomment", "window_inputcomment/m_search:UIButton>window_inputcomment.OnClickSearch", "window_inputcomment/m_search:BtnOpe" },
 		new[] { "Changename", "Changename", "window_changename", "window_changename/m_search:UIButton>window_changename.OnClickSearch", "window_changename/m_search:BtnOpe", "window_changename/m_search.m_autoDisable=true", "window_changename/m_searchID:UIInput", "window_changename/m_searchID.characterLimit=10", "window_changename/button_close:UIButton>window_changename.OnClickReturn" },
 		new[] { "Character_Top", "Character_Top", "ADVStd", "Character_Top/button_return:UIButton>Character_Top.OnClickReturn",
 			"Character_Top/m_deckGameObjects/button_member:UIButton>Character_Top.OnClickMenberSelset", "Character_Top/m_deckGameObjects/button_powerup:UIButton>Character_Top.OnClickCardCat",
@@ -193,6 +194,11 @@ public static class Scenes
 		Engine.AddAsset("TrainingSel_FxSet", typeof(CommuSel_FxSet));
 		Engine.AddAssetPart("sd_", "SDCH_Top");
 		Engine.AddAssetComponent("sd_", typeof(CapsuleCollider));
+		// A talk's stage (stage_*) holds its cameras and the places where characters stand; a talk character's model (the
+		// master's model ids, model_*) the collider that a touch on it hits.
+		Engine.AddAssetPart("stage_", "cams/main", typeof(Camera));
+		foreach (string at in new[] { "left", "center", "right" }) Engine.AddAssetPart("stage_", "ts/" + at);
+		Engine.AddAssetComponent("model_", typeof(CapsuleCollider));
 		Engine.AddBareScript(typeof(playerrank_assets2));
 		// What the code sets when it runs, or loads from a bundle, is empty in the scene.
 		Engine.LeaveEmpty("MsgDlgCore.m_current", "FriendData.playerrank", "BattleUserPanel2.m_spR", "BattleUserPanel2.m_spL");
@@ -381,7 +387,8 @@ public static class Scenes
 			sel.select_root.SetActive(false);
 		},
 		// The gauges: the active-time bar beside each HP bar; the user panel's two SP gauges (this side's, the other's), each
-		// with its bar and five segment places; the pause button. The relay dialogs are templates the battle copies.
+		// with its bar and five segment places; the pause button. The relay dialogs are templates the battle copies; the
+		// player's level meter shows when the result's script asks.
 		["Battle"] = at => {
 			foreach (string g in new[] { "BattleUI2/m_playerGaugePrefab", "BattleUI2/m_enemyGaugePrefab" }) {
 				var time = at(g).GetComponent<ATGauge>();
@@ -399,6 +406,7 @@ public static class Scenes
 			}
 			panel.m_pauseButtonObj = at("BattleUI2/m_userPanel/button_pause");
 			at("BattleUI2/m_relayDlgPrefab").SetActive(false);
+			at("ADVBattle/playerLvMeter").SetActive(false);
 		},
 		// The talk finds the result screen by its root's tag.
 		["CommuEventResult"] = at => at("CommuEventResult").tag = "CommuEventResultRoot",

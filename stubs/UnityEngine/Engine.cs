@@ -86,9 +86,11 @@ namespace UnityEngine
 			Placeholders.s_dataAssets[name] = dataClass;
 		}
 
-		public static void AddAssetPart(string namePrefix, string part)
+		// A part is a path of children ("a/b"), with a component on the last when given.
+		public static void AddAssetPart(string namePrefix, string part, Type component = null)
 		{
-			Placeholders.s_parts[namePrefix] = part;
+			if (!Placeholders.s_parts.Contains((namePrefix, part, component)))
+				Placeholders.s_parts.Add((namePrefix, part, component));
 		}
 
 		public static void AddAssetComponent(string namePrefix, Type component)

@@ -11,7 +11,7 @@ namespace UnityEngine
 		// class rather than a prefab, by name (an untyped load gives that class); parts and components that art of a name
 		// prefix holds; scripts that blank art holds bare (as deserialized, no parts), for scripts that read their parts' names.
 		internal static readonly Dictionary<string, Type> s_dataAssets = new Dictionary<string, Type>();
-		internal static readonly Dictionary<string, string> s_parts = new Dictionary<string, string>();
+		internal static readonly List<(string prefix, string path, Type component)> s_parts = new List<(string, string, Type)>();
 		internal static readonly Dictionary<string, Type> s_components = new Dictionary<string, Type>();
 		internal static readonly HashSet<Type> s_bareScripts = new HashSet<Type>();
 
@@ -24,10 +24,23 @@ namespace UnityEngine
 			if (type == null || type == typeof(Object) || type == typeof(GameObject))
 			{
 				GameObject art = new GameObject(name, true) { m_placeholder = true };
-				foreach (KeyValuePair<string, string> part in s_parts)
+				foreach ((string prefix, string path, Type component) part in s_parts)
 				{
-					if (name != null && name.StartsWith(part.Key))
-						new GameObject(part.Value, true).transform.SetParent(art.transform, false);
+					if (name == null || !name.StartsWith(part.prefix))
+						continue;
+					Transform at = art.transform;
+					foreach (string step in part.path.Split('/'))
+					{
+						Transform next = at.Find(step);
+						if (next == null)
+						{
+							next = new GameObject(step, true).transform;
+							next.SetParent(at, false);
+						}
+						at = next;
+					}
+					if (part.component != null)
+						Engine.NewComponent(at.gameObject, part.component);
 				}
 				foreach (KeyValuePair<string, Type> component in s_components)
 				{

@@ -16,25 +16,41 @@ public class BattleTests
 		return (long)n;
 	}
 
-	// From the final check of a quest (its support chosen) to the battle scene.
-	static void StartBattle(string quest, int opponent = 0, BattleInfo2.NPCCmd tactics = BattleInfo2.NPCCmd.Manual)
+	// From my page to a quest's battle, tapped as at the start: the quest list, the lines given (tab, chapter, quest), the
+	// first support, go.
+	static void StartBattle(params string[] taps)
+	{
+		World.Fresh();
+		World.Login();
+		SceneLoader.s_inst.GoMyPage();
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30), "my page");
+		foreach (string line in taps.Prepend("button_duty").Append("001/texture_chara").Append("m_GoBottan")) {
+			Assert.True(World.Until(() => GameObject.Find(line) is GameObject go && (go.GetComponent<UIButton>()?.isEnabled ?? true)), line);
+			Engine.Run(60);
+			World.Tap(line);
+		}
+		Assert.True(World.Until(() => BattleCtrl2.s_inst != null && BattleCtrl2.s_inst.IsWaveBattleRunning()), "the battle runs");
+	}
+
+	// A PvP battle from its final check, the opponent and tactics chosen.
+	static void StartPvp(string quest, int opponent, BattleInfo2.NPCCmd tactics)
 	{
 		World.Fresh();
 		World.Login();
 		Mission_Top2.s_selectQuest = quest;
-		Mission_Top2.saveTabNo(Mission_Top2.selectTabNo.Chapters1);
-		Mission_FinalCheck.s_FinalCheckMode = opponent == 0 ? Mission_FinalCheck.FinalCheckMode.FCM_NORMAL : Mission_FinalCheck.FinalCheckMode.FCM_PVP;
-		World.Run(opponent == 0 ? EndPoints.s_inst.support_select(quest) : EndPoints.s_inst.opponent_list(quest));
+		Mission_FinalCheck.s_FinalCheckMode = Mission_FinalCheck.FinalCheckMode.FCM_PVP;
+		World.Run(EndPoints.s_inst.opponent_list(quest));
 		TeamInfo.jsontext = EndPoints.s_inst.text;
 		TeamInfo.s_selectSupport = opponent;
 		SceneManager.LoadScene("Mission_FinalCheck");
 		Mission_FinalCheck.pvpTactics = tactics;		// as the tactics screen (CardSort) sets it
 		Assert.True(World.Until(() => Mission_FinalCheck.s_inst != null && Mission_FinalCheck.s_inst.m_GoBottan.isEnabled), "final check is up");
-		World.Tap("Mission_FinalCheck.OnClickGo");
+		World.Tap("m_GoBottan");
 		Assert.True(World.Until(() => BattleUI2.s_inst != null), "battle scene");
 	}
 
-	// Taps each ready character of the party (swipes it for its special once the SP gauge holds one bar) until done.
+	// Taps each ready character of the party by its name, as typed at the start ("CH00 [sd_1]": the holder the battle
+	// names, over its model), and swipes it for its special once the SP gauge holds one bar, until done.
 	static bool Fight(Func<bool> done, int frames = 6000)
 	{
 		for (int i = 0; i < frames && !done(); i++) {
@@ -44,7 +60,7 @@ public class BattleTests
 					if (BattleCtrl2.s_inst.GetSpGaugeCount(true) >= 1 && cc.IsSpecialMagicUsable()) {
 						UICamera.Swipe(cc.gameObject, new Vector2(0f, 200f));
 					} else {
-						UICamera.Tap(cc.gameObject);
+						World.Tap(cc.name);
 					}
 				}
 			}
@@ -53,21 +69,25 @@ public class BattleTests
 		return done();
 	}
 
+	// A quest won by taps: the result's level meter shows the experience gained and waits for a tap; back to the quest list.
 	[Fact]
 	public void QuestBattleIsWonAndRewarded()
 	{
-		StartBattle("1001");
+		StartBattle("chapter1", "quest1");
 		long exp = Num("player.exp"), wins = Num("player_detail.win_num"), charaExp = Num("charas.0.chara_exp");
 		var main = UnityEngine.Object.FindObjectOfType<BattleCtrl2_Main>();
-		Assert.True(World.Until(() => BattleCtrl2.s_inst.IsWaveBattleRunning()), "the first wave starts");
 		CharCtrl2 slime = BattleCtrl2.GetPlayers(false)[0];
 		Assert.True(Fight(() => slime.IsDead()), "the first wave's enemy falls");
 		Assert.True(main.GetActionNo() >= 2);
-		JSONObject result = null;
-		Assert.True(Fight(() => (result = ADVBattle.s_inst?.btlresultdat) != null), "the result screen gets the battle's result");
+		Assert.True(Fight(() => GameObject.Find("playerLvMeter") != null), "the level meter shows");
 		Assert.NotNull(main.GetSpHistory(true));		// a special fired from a full gauge
+		JSONObject result = ADVBattle.s_inst.btlresultdat;
 		Assert.Equal(100, (int)result.GetArray("rewards")[0].Obj.GetNumber("count"));
 		Assert.Equal(exp + 50, (long)result.GetObject("player").GetNumber("exp"));
+		Assert.Equal("50", ADVBattle.s_inst.playerLvMeter.labGetExp.text);
+		Engine.Run(120);		// the count-up
+		Assert.Equal((exp + 50).ToString(), ADVBattle.s_inst.playerLvMeter.labTotalExp.text);
+		World.Tap("playerLvMeter");
 		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Mission_Top3"), "back to the quest list");
 		Assert.Equal(exp + 50, Num("player.exp"));
 		Assert.Equal(charaExp + 50, Num("charas.0.chara_exp"));
@@ -78,7 +98,7 @@ public class BattleTests
 	[Fact]
 	public void QuestBattleLostEndsInBattlelose()
 	{
-		StartBattle("1002");
+		StartBattle("chapter1", "quest2");
 		long battles = Num("player_detail.battle_num"), wins = Num("player_detail.win_num"), exp = Num("player.exp");
 		Assert.True(World.Until(() => GameObject.Find("retryWin(Clone)") != null, 9000), "the party falls and the continue window opens");
 		World.Tap("retryWin(Clone).OnClickWithdraw");
@@ -95,9 +115,8 @@ public class BattleTests
 	[Fact]
 	public void QuestBattleGivenUpFromPause()
 	{
-		StartBattle("1001");
+		StartBattle("chapter1", "quest1");
 		long battles = Num("player_detail.battle_num"), exp = Num("player.exp");
-		Assert.True(World.Until(() => BattleCtrl2.s_inst.IsWaveBattleRunning()));
 		World.Tap("button_pause");
 		Assert.True(World.Until(() => GameObject.Find("button_giveup") != null, 60), "the pause dialog opens");
 		Engine.Run(20);
@@ -114,8 +133,7 @@ public class BattleTests
 	[Fact]
 	public void DamageFollowsAttackDefenseAndElements()
 	{
-		StartBattle("1001");
-		Assert.True(World.Until(() => BattleCtrl2.s_inst.IsWaveBattleRunning()));
+		StartBattle("chapter1", "quest1");
 		CharCtrl2[] p = BattleCtrl2.GetPlayers(true);		// magic, military, spirit
 		CharCtrl2 slime = BattleCtrl2.GetPlayers(false)[0];	// magic
 		var magic = new GameObject("magic").AddComponent<MagicData>();
@@ -144,8 +162,7 @@ public class BattleTests
 	[Fact]
 	public void StatusesKeepTheirTime()
 	{
-		StartBattle("1001");
-		Assert.True(World.Until(() => BattleCtrl2.s_inst.IsWaveBattleRunning()));
+		StartBattle("chapter1", "quest1");
 		CharCtrl2 slime = BattleCtrl2.GetPlayers(false)[0];
 		CharCtrl2 p0 = BattleCtrl2.GetPlayers(true)[0];
 		Assert.True(slime.SetStatus(CharaInfo.Status.Stop, 100f, 0f, 0f, 0));
@@ -165,8 +182,7 @@ public class BattleTests
 	[Fact]
 	public void TurnOrderFollowsAgility()
 	{
-		StartBattle("1001");
-		Assert.True(World.Until(() => BattleCtrl2.s_inst.IsWaveBattleRunning()));
+		StartBattle("chapter1", "quest1");
 		var all = BattleCtrl2.GetPlayers(true).Concat(BattleCtrl2.GetPlayers(false)).ToList();
 		int fastest = all.Max(c => c.agi);
 		Assert.Equal(fastest, BattleCtrl2.s_inst.fastestAgi);
@@ -187,13 +203,13 @@ public class BattleTests
 	[Fact]
 	public void RelayBattleGoesOnToItsNextStage()
 	{
-		StartBattle("r001");
+		StartBattle("m_tabEvents", "chapter2", "quest1");
 		Assert.True(BattleInfo2.s_inst.isRelay);
 		string first = BattleInfo2.s_inst.questInfo.battle_id;
 		long bp = Num("player.bp");
 		Assert.True(Fight(() => GameObject.Find("relayDlg2(Clone)") != null), "the stage is won and the relay dialog offers the next stage");
 		Assert.Equal("5", GameServer.State["battle"]["killenemies"][0].ToString());
-		World.Tap("relayDlg2(Clone)/button_continue");
+		World.Tap("button_continue");
 		Assert.True(World.Until(() => BattleInfo2.s_inst.questInfo.battle_id != first && BattleCtrl2.s_inst.IsWaveBattleRunning()), "the next stage starts");
 		Assert.Equal("r002", GameServer.State["battle"]["quest_id"].ToString());
 		Assert.Equal(bp - 1, Num("player.bp"));
@@ -207,7 +223,7 @@ public class BattleTests
 	[Fact]
 	public void PvpBattleIsFoughtByTheTacticsAndSent()
 	{
-		StartBattle("p001", 200002, BattleInfo2.NPCCmd.Auto);
+		StartPvp("p001", 200002, BattleInfo2.NPCCmd.Auto);
 		long battles = Num("player_detail.battle_num");		// battlepvp has counted nothing yet
 		Assert.True(BattleInfo2.s_inst.isPVP && BattleInfo2.s_inst.autoPlayMode, "a PvP battle on its tactics");
 		Assert.True(World.Until(() => BattleCtrl2.s_inst.IsWaveBattleRunning()));
@@ -215,6 +231,11 @@ public class BattleTests
 		Assert.Equal("2", rival.param.m_id);		// the opponent's deck
 		int partyHp = BattleCtrl2.GetPlayers(true).Sum(c => c.hp);
 		Assert.True(World.Until(() => BattleCtrl2.GetPlayers(true).Sum(c => c.hp) < partyHp && rival.hp < rival.hpmax, 3000), "both sides act untouched");
+		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Ranking" || GameObject.Find("playerLvMeter") != null, 9000), "the battle ends");
+		if (GameObject.Find("playerLvMeter") != null) {
+			Engine.Run(120);
+			World.Tap("playerLvMeter");		// a win's level meter waits for a tap
+		}
 		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Ranking", 9000), "back to the PvP ranking");
 		Assert.Equal(battles + 1, Num("player_detail.battle_num"));
 		Assert.Null(GameServer.State["battle"]);

@@ -14,6 +14,7 @@ public static class World
 		GameServer.Stop();
 		Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Start());
 		Scenes.Register();
+		Mission_Top2.s_selectChapter = -1;		// the quest list opens on its chapters, as at a new start
 	}
 
 	// Loads the boot scene and runs until its title is up.
