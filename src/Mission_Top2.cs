@@ -9,7 +9,7 @@ using Boomlagoon.JSON;
 /// getJSONKeyNameByTabNo(tab), and are kept in TeamInfo.missionjsontext until a battle starts.
 /// A tap on a chapter lists its quests here (s_selectChapter); a tap on a quest keeps it in
 /// s_selectQuest (with its BP and deck count) and goes on to support select. The training tab's
-/// chapter opens the training select instead.
+/// chapter opens the training select instead, its comment entry the comment select.
 /// The tab shown last is kept in PlayerPrefs, once overall and once per list mode (story or event),
 /// so each way in (s_ListMode) starts on the last tab of its own mode.
 /// </summary>
@@ -282,7 +282,8 @@ public class Mission_Top2 : MonoBehaviour
 			return;
 		}
 		if (m_tab == selectTabNo.Training) {
-			GoScene("TrainingSelect");
+			// the tab's comment entry opens the comment select (a comment's talk comes back to this tab)
+			GoScene(JsonUtil.GetString(m_chapters[index].Obj, "type", string.Empty) == "comment" ? "CommentInpSelect" : "TrainingSelect");
 			return;
 		}
 		JSONObject json = m_chapters[index].Obj;

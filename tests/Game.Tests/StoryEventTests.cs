@@ -100,27 +100,31 @@ public class StoryEventTests
 		Assert.Equal(exp + 50, (long)GameServer.State["player"]["exp"]);
 	}
 
-	// Comment select → a character → the topic's talk → a comment over the length limit is cut to it and sent (topicwrite).
+	// The quest list's training tab → its comment entry → a tap on a character on the select's stage → the topic's talk →
+	// a comment over the length limit is cut to it and sent (topicwrite).
 	[Fact]
 	public void CommentIsWritten()
 	{
 		ToMyPage();
-		SceneLoader.s_inst.GoCommentInpSelect();
+		World.Tap("button_duty");
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Mission_Top2>() is Mission_Top2 m && m.m_isLoadEnd));
+		World.Tap("m_tabTraining");
+		Engine.Frame();		// the old list's rows go
+		World.Tap("chapter2");
 		var sel = Select();
 		Assert.True(World.Play(() => World.Ph(sel) == 2010 && World.Cmd() == "selChara"));
-		// a touch on the first character, as the screen's touch handler passes it on
-		UnityEngine.Object.FindObjectOfType<ADVComuSel>().SendMessage("Rcv_SelCharaTouch", "1");
+		World.Tap("1_move/1");
 		Talk();
-		Assert.True(World.Play(() => UnityEngine.Object.FindObjectOfType<window_inputcomment>() != null));
-		var win = UnityEngine.Object.FindObjectOfType<window_inputcomment>();
-		win.m_searchID.characterLimit = 64;
+		string title = ADVCtrl.topic_title;		// the day's topic, which the talk is about
+		int cp = ADVCtrl.require_cp;
+		Assert.True(World.Play(() => GameObject.Find("m_searchID") != null));
 		World.Tap("m_searchID=Autumn, for the long evenings and the food");
-		World.Tap("window_inputcomment.OnClickSearch");
+		World.Tap("m_search");
 		Assert.True(World.Play(() => UnityEngine.Object.FindObjectOfType<Mission_Top2>() != null));
 		var topics = GameServer.State["topics"].AsArray();
 		Assert.Equal("Autumn, for the ", (string)topics[topics.Count - 1]["comment"]);
-		Assert.Equal("Your favorite season", (string)topics[topics.Count - 1]["title"]);
-		Assert.Equal(29, (long)GameServer.State["player"]["cp"]);
+		Assert.Equal(title, (string)topics[topics.Count - 1]["title"]);
+		Assert.Equal(30 - cp, (long)GameServer.State["player"]["cp"]);
 	}
 
 	// The point talk is the highest one the held event points unlock that was not read yet; a read one is kept in the prefs.
@@ -154,9 +158,8 @@ public class StoryEventTests
 		var win = UnityEngine.Object.FindObjectOfType<window_inputcomment>();
 		int status = -1;
 		InputComment.act = (st, s) => status = st;
-		win.m_searchID.characterLimit = 64;
 		World.Tap("m_searchID=[FF0000]red");
-		win.OnClickSearch();
+		World.Tap("m_search");
 		Assert.True(World.Until(() => World.Dialog() != null, 60));
 		World.Answer(1);
 		Assert.True(World.Until(() => status >= 0, 60));
