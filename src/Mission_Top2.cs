@@ -191,6 +191,7 @@ public class Mission_Top2 : MonoBehaviour
 		switch (next) {
 		case "MyPageV2Kicker":	SceneLoader.s_inst.GoMyPageKicker();	break;
 		case "TrainingSelect":	SceneLoader.s_inst.GoTrainingSelect();	break;
+		case "CommentInpSelect":	SceneLoader.s_inst.GoCommentInpSelect();	break;
 		case "shortcut":		ShortCutCtrl.Jump();					break;
 		default:				SceneManager.LoadScene(next);			break;
 		}
