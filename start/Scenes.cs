@@ -50,7 +50,7 @@ public static class Scenes
 		new[] { "Webbase", "Webbase", "Webbase/m_return:UISprite", "Webbase/m_return:UIButton>Webbase.OnClickReturn", "Webbase/m_autojoinRoot:autojoin_root3", "Webbase/m_autojoinRoot/m_checks/0:UISprite", "Webbase/m_autojoinRoot/m_checks/1:UISprite", "Webbase/m_autojoinRoot/m_checks/2:UISprite", "Webbase/m_autojoinRoot/autojoin0:UIButton>Webbase/m_autojoinRoot.OnClickState(0)", "Webbase/m_autojoinRoot/autojoin1:UIButton>Webbase/m_autojoinRoot.OnClickState(1)", "Webbase/m_autojoinRoot/autojoin2:UIButton>Webbase/m_autojoinRoot.OnClickState(2)" },
 		new[] { "MenuTop2", "MenuTop", "MenuTop/m_ListGrid:UIGrid", "MenuTop/m_ListGrid/button_playerinformation:button_item", "MenuTop/m_ListGrid/button_stoneinformation:button_item", "MenuTop/m_ListGrid/button_playerrank:button_item", "MenuTop/m_ListGrid/button_presentitem:button_item", "MenuTop/m_ListGrid/button_cardcollection:button_item", "MenuTop/m_ListGrid/button_depot:button_item", "MenuTop/m_ListGrid/button_ranking:button_item", "MenuTop/m_ListGrid/button_reward:button_item", "MenuTop/m_ListGrid/button_changename:button_item", "MenuTop/m_ListGrid/button_input:button_item", "MenuTop/m_ListGrid/button_changephone:button_item", "MenuTop/m_ListGrid/button_notice:button_item", "MenuTop/m_ListGrid/button_help:button_item", "MenuTop/m_ListGrid/button_policy:button_item", "MenuTop/m_ListGrid/button_credit:button_item", "MenuTop/m_ListGrid/button_inquiry:button_item", "MenuTop/m_ListGrid/button_version:button_item", "MenuTop/m_ListGrid/button_option:button_item", "MenuTop/m_ListGrid/button_option2:button_item", "MenuTop/m_ListGrid/button_autojoin:button_item", "MenuTop/m_ListGrid/button_ cache:button_item", "MenuTop/m_ListGrid/button_twitter:button_item", "MenuTop/m_ListGrid/button_every:button_item", "MenuTop/m_ListGrid/button_google:button_item", "MenuTop/m_return:UIButton>MenuTop.OnClickReturn",
 			"MenuTop/m_changename:window_changename", "MenuTop/m_changename/m_search:UIButton>MenuTop/m_changename.OnClickSearch", "MenuTop/m_changename/m_search:BtnOpe", "MenuTop/m_changename/m_search.m_autoDisable=true",
-			"MenuTop/m_changename/m_searchID:UIInput", "MenuTop/m_changename/m_searchID.characterLimit=10", "MenuTop/m_changename/button_close:UIButton>MenuTop/m_changename.OnClickReturn",
+			"MenuTop/m_changename/m_searchID:UIInput", "MenuTop/m_changename/m_searchID:UIInput.onSubmit>MenuTop/m_changename.OnSubmit", "MenuTop/m_changename/m_searchID.characterLimit=10", "MenuTop/m_changename/button_close:UIButton>MenuTop/m_changename.OnClickReturn",
 			"MenuTop/m_inputcode:window_inputcode", "MenuTop/m_inputcode/m_search:UIButton>MenuTop/m_inputcode.OnClickSearch", "MenuTop/m_inputcode/m_search:BtnOpe", "MenuTop/m_inputcode/m_search.m_autoDisable=true",
 			"MenuTop/m_inputcode/m_searchID:UIInput", "MenuTop/m_inputcode/m_searchID.characterLimit=16", "MenuTop/m_inputcode/button_close:UIButton>MenuTop/m_inputcode.OnClickReturn",
 			"MenuTop/m_changephone:window_changephone", "MenuTop/m_changephone/button_codegen:UIButton>MenuTop/m_changephone.OnClickCodeGen", "MenuTop/m_changephone/button_close:UIButton>MenuTop/m_changephone.OnClickReturn",
@@ -125,8 +125,8 @@ public static class Scenes
 			"CommuEventResult/event_root/m_itemPrefab/m_nameLabel/point:UILabel", "CommuEventResult/event_root/m_itemPrefab/m_nameLabel/chance:UILabel",
 			"CommuEventResult/event_root/m_itemPrefab/m_countLabel/point:UILabel", "CommuEventResult/event_root/m_itemPrefab/m_countLabel/chance:UILabel" },
 		new[] { "InputComment", "InputComment", "window_inputcomment", "window_inputcomment/m_search:UIButton>window_inputcomment.OnClickSearch", "window_inputcomment/m_search:BtnOpe",
-			"window_inputcomment/m_searchID:UIInput", "window_inputcomment/m_searchID.characterLimit=64" },
-		new[] { "Changename", "Changename", "window_changename", "window_changename/m_search:UIButton>window_changename.OnClickSearch", "window_changename/m_search:BtnOpe", "window_changename/m_search.m_autoDisable=true", "window_changename/m_searchID:UIInput", "window_changename/m_searchID.characterLimit=10", "window_changename/button_close:UIButton>window_changename.OnClickReturn" },
+			"window_inputcomment/m_searchID:UIInput", "window_inputcomment/m_searchID:UIInput.onChange>window_inputcomment.OnChengedInput", "window_inputcomment/m_searchID:UIInput.onSubmit>window_inputcomment.OnSubmit", "window_inputcomment/m_searchID.characterLimit=64" },
+		new[] { "Changename", "Changename", "window_changename", "window_changename/m_search:UIButton>window_changename.OnClickSearch", "window_changename/m_search:BtnOpe", "window_changename/m_search.m_autoDisable=true", "window_changename/m_searchID:UIInput", "window_changename/m_searchID:UIInput.onSubmit>window_changename.OnSubmit", "window_changename/m_searchID.characterLimit=10", "window_changename/button_close:UIButton>window_changename.OnClickReturn" },
 		new[] { "Character_Top", "Character_Top", "ADVStd", "Character_Top/button_return:UIButton>Character_Top.OnClickReturn",
 			"Character_Top/m_deckGameObjects/button_member:UIButton>Character_Top.OnClickMenberSelset", "Character_Top/m_deckGameObjects/button_powerup:UIButton>Character_Top.OnClickCardCat",
 			"Character_Top/m_deckGameObjects/button_sale:UIButton>Character_Top.OnClickCardSale", "Character_Top/m_deckGameObjects/button_cadedit:UIButton>Character_Top.OnClickCADEdit",
@@ -178,7 +178,7 @@ public static class Scenes
 			"CardFilter/button_filterreset:UIButton>CardFilter.OnClickReset", "CardFilter/button_filterok:UIButton>CardFilter.OnClickReturn" },
 		new[] { "Card_Collection", "Card_Collection" },
 		new[] { "FriendTop", "FriendTop", "ADVStd", "FriendTop/001/button_friendlist:UIButtonMessage>FriendTop.OnPressItem", "FriendTop/002/button_friendrequest:UIButtonMessage>FriendTop.OnPressItem", "FriendTop/003/button_friendsearch:UIButtonMessage>FriendTop.OnPressItem", "FriendTop/button_return:UIButton>FriendTop.OnClickReturn" },
-		new[] { "FriendSearch", "FriendSearch", "FriendSearch/m_searchID:UIInput", "FriendSearch/m_search:UIButton>FriendSearch.OnClickSearch", "FriendSearch/m_findError/message:UILabel", "FriendSearch/button_return:UIButton>FriendSearch.OnClickReturn" },
+		new[] { "FriendSearch", "FriendSearch", "FriendSearch/m_searchID:UIInput", "FriendSearch/m_searchID:UIInput.onChange>FriendSearch.OnChengedInput", "FriendSearch/m_search:UIButton>FriendSearch.OnClickSearch", "FriendSearch/m_findError/message:UILabel", "FriendSearch/button_return:UIButton>FriendSearch.OnClickReturn" },
 		new[] { "FriendData", "FriendData", "FriendData/m_charaRoot:chararoot", "FriendData/m_charaRoot/m_cardBase:Card", "FriendData/m_charaRoot/m_cardBase/m_speed:CardNum", "FriendData/m_charaRoot/m_cardBase/m_level:CardNum", "FriendData/m_charaRoot/m_cardBase/m_power:CardNum", "FriendData/m_return:UIButton>FriendData.OnClickReturn", "FriendData/m_friendAgreement:friend_agreement", "FriendData/m_friendAgreement/button_agree:UIButton>FriendData.OnClickAgreement", "FriendData/m_friendAgreement/button_refuse:UIButton>FriendData.OnClickDontAgreement", "FriendData/m_friendRequest:friend_request", "FriendData/m_friendRequest/button_request:UIButton>FriendData.OnClickRequest", "FriendData/m_friendRequestCancel:friend_requestcancel", "FriendData/m_friendRequestCancel/button_requestcancel:UIButton>FriendData.OnClickRequestCancel", "FriendData/m_frinedRemove:frined_remove", "FriendData/m_frinedRemove/button_remove:UIButton>FriendData.OnClickRemove" },
 		new[] { "Ranking", "Ranking", "ADVStd", "Ranking/m_SelectRankingsN:UIButton>Ranking.OnclickNextRanking", "Ranking/m_SelectRankingsN:BtnOpe", "Ranking/m_SelectRankingsB:UIButton>Ranking.OnclickPrevRanking", "Ranking/m_SelectRankingsB:BtnOpe", "Ranking/button_top:UIButton>Ranking.OnClickTop", "Ranking/button_top:BtnOpe", "Ranking/button_top/m_GoTop:UILabel", "Ranking/button_top/m_GoMine:UILabel", "Ranking/button_return:UIButton>Ranking.OnClickReturn", "Ranking/m_itemlistObj:UIButton>Ranking.OnClickOpenSelect", "Ranking/m_itemlistObj:BtnOpe", "Ranking/m_itemlistRootObjs/tab_all:UISprite", "Ranking/m_itemlistRootObjs/tab_all:UnityEngine.BoxCollider", "Ranking/m_itemlistRootObjs/tab_all:UIButtonMessage>Ranking.OnPressTab", "Ranking/m_itemlistRootObjs/tab_item:UISprite", "Ranking/m_itemlistRootObjs/tab_item:UnityEngine.BoxCollider", "Ranking/m_itemlistRootObjs/tab_item:UIButtonMessage>Ranking.OnPressTab", "Ranking/m_itemlistRootObjs/tab_exp:UISprite", "Ranking/m_itemlistRootObjs/tab_exp:UnityEngine.BoxCollider", "Ranking/m_itemlistRootObjs/tab_exp:UIButtonMessage>Ranking.OnPressTab", "Ranking/m_itemlistRootObjs/tab_gift:UISprite", "Ranking/m_itemlistRootObjs/tab_gift:UnityEngine.BoxCollider", "Ranking/m_itemlistRootObjs/tab_gift:UIButtonMessage>Ranking.OnPressTab",
 			"Ranking/m_ListGrid:UIGridEx", "Ranking/m_ListGrid_IE:UIGridEx", "Ranking/m_ListGrid_IL:UIGridEx", "Ranking/m_ListGrid_AC:UIGridEx",
@@ -202,6 +202,7 @@ public static class Scenes
 	// Beyond "Path[:Class]", an entry may wire or set what the scene file holds:
 	//   "Path:UIButtonMessage>Target.Function"   the button sends Function (with itself) to the object at Target;
 	//   "Path:UIButton>Target.Method(arg)"       the button's onClick calls Target's Method, with the argument if given;
+	//   "Path:UIInput.onChange>Target.Method"    another list of delegates of that class (a field's onChange, onSubmit);
 	//   "Path.field=value"                       a serialized value (string, number, bool, enum, text asset).
 	// Target is a path of the same scene, or the name of an object already loaded (the singletons).
 	public static void Register()
@@ -234,10 +235,11 @@ public static class Scenes
 			foreach (var obj in objs) {
 				if (obj.Contains('=') || obj.Contains('>')) sets.Add(obj);
 				if (obj.Contains('=')) continue;
-				string[] parts = obj.Split('>')[0].Split(':');
+				string[] parts = obj.Split('>')[0].Replace(".on", ":").Split(':');
 				string cls = parts.Length > 1 ? parts[1] : parts[0].Substring(parts[0].LastIndexOf('/') + 1);
 				var t = Type.GetType(cls + ", Game") ?? Type.GetType(cls + ", Stubs");
-				if (t != null) list.Add((parts[0], t));
+				// a component is made once however many of its lists the entries wire
+				if (t != null && !(obj.Contains('>') && list.Contains((parts[0], t)))) list.Add((parts[0], t));
 			}
 			Engine.AddScene(scene[0], list.ToArray());
 			Builds.TryGetValue(scene[0], out var build);
@@ -283,9 +285,10 @@ public static class Scenes
 		}
 		foreach (var mb in target.GetComponents<MonoBehaviour>()) {
 			if (!Array.Exists(mb.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic), m => m.Name == method)) continue;
-			// a button's onClick, or a tween's onFinished
-			var comp = button.GetComponent(src[1]);
-			var list = (System.Collections.Generic.List<EventDelegate>)(comp.GetType().GetField("onClick") ?? comp.GetType().GetField("onFinished")).GetValue(comp);
+			// a button's onClick, a tween's onFinished, or the list named after the class (an input's "UIInput.onChange")
+			string[] cls = src[1].Split('.');
+			var comp = button.GetComponent(cls[0]);
+			var list = (System.Collections.Generic.List<EventDelegate>)(comp.GetType().GetField(cls.Length > 1 ? cls[1] : "onClick") ?? comp.GetType().GetField("onFinished")).GetValue(comp);
 			list.Add(arg == null ? new EventDelegate(mb, method) : new EventDelegate(mb, method, arg));
 			return;
 		}

@@ -118,11 +118,17 @@ public class StoryEventTests
 		string title = ADVCtrl.topic_title;		// the day's topic, which the talk is about
 		int cp = ADVCtrl.require_cp;
 		Assert.True(World.Play(() => GameObject.Find("m_searchID") != null));
+		// over the field's limit the send button is off
+		int sent = GameServer.State["topics"].AsArray().Count;
 		World.Tap("m_searchID=Autumn, for the long evenings and the food");
+		World.Tap("m_search");
+		Engine.Run(30);
+		Assert.Equal(sent, GameServer.State["topics"].AsArray().Count);
+		World.Tap("m_searchID=Autumn evenings");
 		World.Tap("m_search");
 		Assert.True(World.Play(() => UnityEngine.Object.FindObjectOfType<Mission_Top2>() != null));
 		var topics = GameServer.State["topics"].AsArray();
-		Assert.Equal("Autumn, for the ", (string)topics[topics.Count - 1]["comment"]);
+		Assert.Equal("Autumn evenings", (string)topics[topics.Count - 1]["comment"]);
 		Assert.Equal(title, (string)topics[topics.Count - 1]["title"]);
 		Assert.Equal(30 - cp, (long)GameServer.State["player"]["cp"]);
 	}
