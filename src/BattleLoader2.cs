@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -14,9 +15,18 @@ public class BattleLoader2 : MonoBehaviour
 
 	static string s_talkPlayedBattleId = null;		// talk1を再生したクエスト
 
-	void Start()
+	IEnumerator Start()
 	{
 		BattleInfo2 bi = BattleInfo2.s_inst;
+		// A tutorial battle is the step's own data file, not a server battle.
+		Tutorial.Progress tp = Tutorial.GetProgress();
+		bi.SetTutorialMode(tp != null);
+		if(tp != null) {
+			yield return StartCoroutine(SceneLoader.s_inst.DownloadJson(tp.m_json1Path));
+			BattleInfo2.QuestInitParam param = new BattleInfo2.QuestInitParam();
+			param.m_jsonObj = SceneLoader.s_inst.m_loadedJson;
+			bi.SetQuestIdFromChapter(param);
+		}
 		if(bi.questInfo == null) {
 			bi.InitQuest(QuestInfo.ReadJson(bi.questJson));
 		}
@@ -26,7 +36,7 @@ public class BattleLoader2 : MonoBehaviour
 		if(!string.IsNullOrEmpty(talk) && s_talkPlayedBattleId != qinfo.battle_id) {
 			s_talkPlayedBattleId = qinfo.battle_id;
 			GotoCommuScene(talk, "BattleLoad");
-			return;
+			yield break;
 		}
 
 		bi.stageIndex = 0;

@@ -266,9 +266,10 @@ public class EndPoints : MonoBehaviour
 		}
 	}
 
-	public IEnumerator SetTutorialAdd()
+	// With a step, keeps the tutorial step a save point reached (-1: the end); without, reads the tutorial state.
+	public IEnumerator SetTutorialAdd(object step = null)
 	{
-		yield return Post("SetTutorialAdd");
+		yield return Post("SetTutorialAdd", "step", step);
 		SetDataIfOK();
 	}
 

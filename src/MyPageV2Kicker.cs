@@ -22,6 +22,13 @@ public class MyPageV2Kicker : MonoBehaviour
 			ResumeBattle(CrashWatch.jo0);
 			return;
 		}
+		// A running tutorial step of another screen goes on there.
+		Tutorial.Progress tp = Tutorial.GetProgress();
+		if (tp != null && tp.m_scene != "MyPageV2Kicker") {
+			ADVCore.SetUp();
+			TutorialADV.GoScene(tp);
+			return;
+		}
 		if (!HasLoginBonus()) {
 			GoToNext();
 			return;

@@ -5,9 +5,9 @@ using UnityEngine;
 /// <summary>
 /// The beginners' tutorial, over the steps of TutorialData.
 /// The main tutorial runs while the server's player data says "tutorialend" is 0: its current step is
-/// the one saved in PlayerPrefs (first step when none), or the one reached since the last save point.
-/// Finishing a step with m_savepoint 1 saves the step that follows; finishing the last step saves the
-/// end and tells the server (SetTutorialAdd).
+/// the one the server keeps as "tutorial_step" (first step when none), or the one reached since the last
+/// save point. Finishing a step with m_savepoint 1 saves the step that follows on the server
+/// (SetTutorialAdd); finishing the last step saves the end.
 /// Solo tutorials (one per screen, by keyword) run once each after the main tutorial; each one done is
 /// kept in PlayerPrefs.
 /// </summary>
@@ -26,7 +26,6 @@ public static class Tutorial
 		public string	m_soloKeyward;			// solo tutorials: the screen's keyword
 	}
 
-	private const string KEY_NO = "tutorial_no";
 	private const string KEY_SOLO = "tutorial_solo_";
 	private const int NO_END = -1;
 
@@ -59,7 +58,11 @@ public static class Tutorial
 		if (IsTutorialEnd(true)) {
 			return null;
 		}
-		int no = s_unsavedNo != 0 ? s_unsavedNo : PlayerPrefs.GetInt(KEY_NO, TutorialData.ProgressArray[0].m_no);
+		double saved;
+		if (!ParamWatcher.player.TryGetNumber("tutorial_step", out saved)) {
+			saved = TutorialData.ProgressArray[0].m_no;
+		}
+		int no = s_unsavedNo != 0 ? s_unsavedNo : (int)saved;
 		return Find(TutorialData.ProgressArray, no);
 	}
 
@@ -80,19 +83,14 @@ public static class Tutorial
 			Progress next = idx + 1 < TutorialData.ProgressArray.Length ? TutorialData.ProgressArray[idx + 1] : null;
 			int nextNo = next != null ? next.m_no : NO_END;
 			if (cur.m_savepoint != 0 || next == null) {
-				PlayerPrefs.SetInt(KEY_NO, nextNo);
-				PlayerPrefs.Save();
 				s_unsavedNo = 0;
-			} else {
-				s_unsavedNo = nextNo;
-			}
-
-			if (next == null) {
 				int st = 0;
-				yield return EndPoints.s_inst.StartCoroutine(EndPoints.s_inst.ExCall(EndPoints.s_inst.SetTutorialAdd(), (_st, _txt) => { st = _st; }, true));
+				yield return EndPoints.s_inst.StartCoroutine(EndPoints.s_inst.ExCall(EndPoints.s_inst.SetTutorialAdd(nextNo), (_st, _txt) => { st = _st; }, true));
 				if (st != 0) {
 					yield return EndPoints.s_inst.StartCoroutine(ErrDlg.OpenSAErr(st));
 				}
+			} else {
+				s_unsavedNo = nextNo;
 			}
 		}
 		yield return null;

@@ -83,7 +83,7 @@ public static class TutorialADV
 		return true;
 	}
 
-	private static void GoScene(Tutorial.Progress prog)
+	public static void GoScene(Tutorial.Progress prog)
 	{
 		SceneLoader sl = SceneLoader.s_inst;
 		string scene = prog != null ? prog.m_scene : "MyPageV2Kicker";

@@ -313,20 +313,27 @@ public static partial class GameServer
 			throw new ApiError(6004);
 		}
 		State["uuid"] = uuid;
+		// a new account starts the tutorial from its first step
+		Set(Player, "tutorialend", 0);
+		Player.Remove("tutorial_step");
 		// the account's first day counts as its first login
 		Player["last_login"] = Now();
 		State["player_detail"]["play_start_date"] = UnixMs(DateTime.UtcNow);
 		return new JsonObject { ["user_id"] = Str(Player, "user_id"), ["user_code"] = Str(Player, "user_code") };
 	}
 
-	// Each login's boot calls it to read the tutorial state; a second call in the same session comes from the tutorial's
-	// last step and ends it.
+	// Without a step it only reads the tutorial state (the boot); with one it keeps the step a save point reached, and
+	// step -1 ends the tutorial.
 	static JsonObject SetTutorialAdd(Dictionary<string, string> f)
 	{
-		if (Str(State, "tutorial_session") == Str(State, "session_key")) {
-			Set(Player, "tutorialend", 1);
+		string step;
+		if (f.TryGetValue("step", out step)) {
+			if (step == "-1") {
+				Set(Player, "tutorialend", 1);
+			} else {
+				Set(Player, "tutorial_step", long.Parse(step));
+			}
 		}
-		State["tutorial_session"] = Str(State, "session_key");
 		return PlayerBundle();
 	}
 

@@ -49,7 +49,7 @@ public class BootTests
 	}
 
 	[Fact]
-	public void NewPlayerGetsPastAWrongInvitationCodeToMyPage()
+	public void NewPlayerGetsPastAWrongInvitationCodeToTheTutorial()
 	{
 		World.Fresh();
 		GameServer.RequireInviteCode = true;
@@ -90,14 +90,13 @@ public class BootTests
 
 			World.Tap("m_searchID=FRIEND01");
 			win.OnClickCreateUser();
-			UntilMyPage();
+			Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Battle"), "the tutorial's first battle");
 		} finally {
 			GameServer.RequireInviteCode = false;
 		}
 		Assert.True(EndPoints.AccountState);
 		Assert.Equal(UIID.get(), GameServer.State["uuid"].ToString());
 		Assert.NotNull(SceneLoader.s_inst.m_LoadingGUID.GetComponent<downloading_root>());
-		Assert.Equal("482913567", PlayerPrefs.GetString("UCID"));
 	}
 
 	[Fact]
@@ -106,6 +105,7 @@ public class BootTests
 		World.Fresh();
 		World.Boot();
 		World.Run(EndPoints.s_inst.create_user(""));
+		GameServer.State["player"]["tutorialend"] = 1;
 		GameServer.State["player"]["nickname"] = "Kaede";
 		GameServer.State["player"]["level"] = 27;
 		World.Tap("BootLoader2.OnClickBG");

@@ -203,6 +203,7 @@ public class MenuTests
 		// A returning player's boot: its download screen holds the camera that the shop menu's buttons lock while they leave.
 		World.Boot();
 		World.Run(EndPoints.s_inst.create_user(""));
+		GameServer.State["player"]["tutorialend"] = 1;
 		World.Tap("BootLoader2.OnClickBG");
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30), "my page is up");
 		ShopLoader.s_ShopLoaderFrom = "MyPageV2Kicker";

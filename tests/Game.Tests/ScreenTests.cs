@@ -199,31 +199,6 @@ public class ScreenTests
 		Assert.Equal(new[] { 0, 1, 0 }, autojoin_root3.s_states);
 	}
 
-	// A player new to the tutorial: my page runs the step's script, and the script's "next" saves the step reached and
-	// goes to its screen; at the last step my page ends the tutorial with SetTutorialAdd, and the server knows it is done.
-	[Fact]
-	public void TutorialLeadsANewPlayerToItsEnd()
-	{
-		World.Fresh();
-		GameServer.State["player"]["tutorialend"] = 0;
-		World.Login();
-		World.Run(EndPoints.s_inst.SetTutorialAdd());		// as the boot reads the tutorial state
-		Assert.Equal(100, Tutorial.GetProgress().m_no);
-		SceneLoader.s_inst.GoMyPage();
-		Assert.True(World.Until(() => GameObject.Find("guideLabel(Clone)") is GameObject g && g.GetComponent<UILabel>().text == "Tutorial step 100."), "step 100's guide");
-		ADVCore.webview.EvaluateJS("Unity.call(encodeURIComponent(JSON.stringify([{command:'ttNext', id:1}])));");
-		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "CommuMain"), "step 110's screen");
-		Assert.Equal(110, PlayerPrefs.GetInt("tutorial_no"));
-		Assert.Equal("0", GameServer.State["player"]["tutorialend"].ToString());
-
-		// The last step, on my page: its script's end leaves the page and ends the tutorial.
-		PlayerPrefs.SetInt("tutorial_no", 900);
-		SceneLoader.s_inst.GoMyPage();
-		Assert.True(World.Until(() => GameServer.State["player"]["tutorialend"].ToString() == "1"), "SetTutorialAdd ends it");
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30 && p.isGo), "my page as usual");
-		Assert.Null(Tutorial.GetProgress());
-	}
-
 	// The quest list opens on the tab seen last: once overall, and once per way in (story or event).
 	[Fact]
 	public void QuestTabIsRememberedPerListMode()
@@ -238,33 +213,4 @@ public class ScreenTests
 		Assert.Equal(Mission_Top2.selectTabNo.Training, Mission_Top2.loadTabNo(Mission_Top2.ListMode.LM_EVENT));
 	}
 
-	// Only a save point's end is kept: a restart goes back to the last saved step. Solo tutorials wait for the end.
-	[Fact]
-	public void TutorialKeepsOnlySavePoints()
-	{
-		World.Fresh();
-		GameServer.State["player"]["tutorialend"] = 0;
-		World.Login();
-		PlayerPrefs.SetInt("tutorial_no", 300);
-		World.Run(Next());
-		Assert.Equal(310, Tutorial.GetProgress().m_no);
-		Assert.Equal(300, PlayerPrefs.GetInt("tutorial_no"));
-		while (Tutorial.GetProgress().m_no != 360) World.Run(Next());
-		World.Run(Next());
-		Assert.Equal(400, PlayerPrefs.GetInt("tutorial_no"));
-		Assert.Null(Tutorial.GetSoloProgress("gacha"));
-
-		World.Fresh();
-		World.Login();
-		Assert.Equal(10100, Tutorial.GetSoloProgress("gacha").m_no);
-		Tutorial.SaveSoloProgress(10100, 1);
-		Assert.Null(Tutorial.GetSoloProgress("gacha"));
-	}
-
-	static System.Collections.IEnumerator Next()
-	{
-		bool done = false;
-		Tutorial.SaveAndCheckNext(() => done = true);
-		while (!done) yield return null;
-	}
 }

@@ -60,6 +60,7 @@ public class StoryTests
 		World.Fresh();
 		World.Boot();
 		World.Run(EndPoints.s_inst.create_user(""));
+		GameServer.State["player"]["tutorialend"] = 1;
 		GameServer.State["player"]["last_login"] = "2024-04-01 09:00:00";
 		World.Run(EndPoints.s_inst.login());
 		World.Run(EndPoints.s_inst.masterdata2());

@@ -23,11 +23,13 @@ public static class World
 		Engine.Run(120);
 	}
 
-	// A new player's account, logged in with the master data, as the boot leaves it (the boot itself has its own test).
+	// A new player's account past the tutorial, logged in with the master data, as the boot leaves it (the boot itself
+	// has its own test).
 	public static void Login()
 	{
 		Boot();
 		Run(EndPoints.s_inst.create_user(""));
+		GameServer.State["player"]["tutorialend"] = 1;
 		Run(EndPoints.s_inst.login());
 		Run(EndPoints.s_inst.masterdata2());
 	}
