@@ -860,7 +860,8 @@ public partial class BattleCtrl2 : MonoBehaviour
                     }
 
                     CModelHolder.SDModelInfo sInfo = new CModelHolder.SDModelInfo();
-                    m_model.transform.parent = null;
+                    // Into the holder's pool: the scene load that follows in this frame must not destroy it before the holder takes it back.
+                    m_model.transform.parent = CModelHolder.s_inst.pool;
                     sInfo.go = this.m_model;
                     CModelHolder.s_inst.CmdEntry(CModelHolder.Cmd.SDDest, sInfo);
 

@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// The beginners' tutorial, over the steps of TutorialData.
 /// The main tutorial runs while the server's player data says "tutorialend" is 0: its current step is
-/// the one the server keeps as "tutorial_step" (first step when none), or the one reached since the last
+/// the one the server keeps as "tutorial_step" (first step when none, 0), or the one reached since the last
 /// save point. Finishing a step with m_savepoint 1 saves the step that follows on the server
 /// (SetTutorialAdd); finishing the last step saves the end.
 /// Solo tutorials (one per screen, by keyword) run once each after the main tutorial; each one done is
@@ -59,7 +59,7 @@ public static class Tutorial
 			return null;
 		}
 		double saved;
-		if (!ParamWatcher.player.TryGetNumber("tutorial_step", out saved)) {
+		if (!ParamWatcher.player.TryGetNumber("tutorial_step", out saved) || saved == 0) {
 			saved = TutorialData.ProgressArray[0].m_no;
 		}
 		int no = s_unsavedNo != 0 ? s_unsavedNo : (int)saved;

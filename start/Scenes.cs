@@ -115,7 +115,7 @@ public static class Scenes
 			"Character_Top/m_Coution:window_normal", "Character_Top/m_Coution/m_yes:UIButton>Character_Top.OnClickCoutionOK", "Character_Top/m_Coution/m_no:UIButton>Character_Top.OnClickCoutionNO",
 			"Character_Top/m_Done:window_normal", "Character_Top/m_Done/m_yes:UIButton>Character_Top.OnClickDONE" },
 		new[] { "Character_TopDumy", "Character_TopDumy" },
-		new[] { "Character_CardSelect", "Character_CardSelect", "Character_CardSelect:CardDepotManager",
+		new[] { "Character_CardSelect", "Character_CardSelect", "Character_CardSelect:CardDepotManager", "Character_CardSelect/m_ADVStd:ADVStd",
 			"Character_CardSelect/m_execut:UISprite",
 			"Character_CardSelect/touchBox:UIWidget", "Character_CardSelect/m_ListView:UIScrollView", "Character_CardSelect/m_ListView/horizontalScrollBar:UIScrollBar",
 			"Character_CardSelect/m_skillRootGO:skill_root", "Character_CardSelect/m_cardcounter:cardcounter_root", "Character_CardSelect/m_cardcounter:TweenCtrl",
@@ -308,13 +308,15 @@ public static class Scenes
 			cf.m_selectKey1Names = cf.m_selectKey3Names = cf.m_selectKey4Names = cf.m_selectKey5Names = cf.m_selectKey6Names = cf.m_selectKey7Names = common;
 			cf.m_selectKey2Names = common.Concat(material).ToArray();
 		},
-		// The card list: its grid, centring point and touch box move with the scroll view; the depot confirmations wait hidden.
+		// The card list: its grid, centring point and touch box move with the scroll view; the depot confirmations and the
+		// tutorial's script player wait hidden.
 		["Character_CardSelect"] = at => {
 			var cs = at("Character_CardSelect").GetComponent<Character_CardSelect>();
 			foreach (var part in new[] { cs.m_ListGrid, cs.targetPoint, cs.touchBox, cs.mCenter.gameObject }) part.transform.SetParent(cs.m_ListView.transform, false);
 			cs.mCenter.itemCountInPanel = 1;
 			cs.m_cationDepotIn.SetActive(false);
 			cs.m_cationDepotOut.SetActive(false);
+			cs.m_ADVStd.SetActive(false);		// the tutorial's own script player
 		},
 		// The support, friend and deck lists: their cells, and the buttons that hand on to the screen.
 		["Mission_SupportSelect"] = at => {

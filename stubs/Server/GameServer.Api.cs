@@ -313,9 +313,9 @@ public static partial class GameServer
 			throw new ApiError(6004);
 		}
 		State["uuid"] = uuid;
-		// a new account starts the tutorial from its first step
+		// a new account starts the tutorial from its first step (none saved)
 		Set(Player, "tutorialend", 0);
-		Player.Remove("tutorial_step");
+		Set(Player, "tutorial_step", 0);
 		// the account's first day counts as its first login
 		Player["last_login"] = Now();
 		State["player_detail"]["play_start_date"] = UnixMs(DateTime.UtcNow);

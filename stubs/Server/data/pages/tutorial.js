@@ -1,14 +1,42 @@
-// Stand-in for the tutorial scripts: each step's lines and the commands its screen waits on.
-// ttEnd keeps where the script goes on (a battle's result), ttNext finishes the step and goes to the next one's screen.
+// Stand-in for the tutorial scripts: each step's lines and the commands its screen waits on (by step; the quest list's
+// steps 500 and 510 play none). ttEnd keeps where the script goes on (a battle's result), ttNext finishes the step and
+// goes to the next one's screen; the talks end as talks do ("end"), which finishes their step.
+function guide(text) {
+	return [{ command: "setGuide", text: text }];
+}
+
+function talk(text) {
+	return [{ command: "fadein" }, { command: "text", str: text }, { command: "end" }];
+}
+
 var s_tutoSteps = {
-	100: [{ command: "setGuide", text: "Your first battle! Tap your characters to attack." },
-		{ command: "ttEnd", script: "tutorial101", tag: "battle" }],
-	110: [{ command: "fadein" }, { command: "text", str: "Well fought! Let me show you around." }, { command: "end" }],
-	200: [{ command: "setGuide", text: "This is my page. Here is a small thank-you gift." }, { command: "ttNext" }]
+	100: guide("Your first battle! Tap your characters to attack.").concat([{ command: "ttEnd", script: "tutorial101", tag: "battle" }]),
+	110: talk("Well fought! Let me show you around."),
+	200: guide("This is my page. Here is a small thank-you gift.").concat([{ command: "ttNext" }]),
+	300: guide("Your team: tap the members button."),
+	310: guide("Tap a member to change it."),
+	320: guide("Choose who takes the place."),
+	330: guide("Now tap the member's card."),
+	340: guide("Choose a card and tap OK."),
+	350: guide("Done: tap return."),
+	360: guide("Tap return to go back to my page."),
+	400: guide("Your team is ready. Now pick a quest.").concat([{ command: "ttNext" }]),
+	520: guide("Choose a friend to fight beside you."),
+	530: guide("All set: tap Go!"),
+	600: guide("Your first quest! Win it with your new team.").concat([{ command: "ttEnd", script: "tutorial601", tag: "battle" }]),
+	610: talk("A fine win! Your friends want to talk to you."),
+	700: guide("Talks bring you closer to your friends.").concat([{ command: "ttNext" }]),
+	810: talk("Thanks for talking with me!"),
+	900: [{ command: "fadein" }].concat(guide("That is all. Have fun!"), [{ command: "ttEnd" }])
 };
 
 s_coms.tutorial_step = function (jo) {
-	send(s_tutoSteps[jo.no] || [{ command: "setGuide", text: "Tutorial step " + jo.no + "." }]);
+	if (jo.no == 800) {
+		// the select screen's own choice of a character, then its talk button
+		pick(guide("Now tap the talk button."));
+	} else {
+		send(s_tutoSteps[jo.no] || []);
+	}
 };
 
 // A battle's script goes on at its tags: the battle itself, then its result.
@@ -16,6 +44,6 @@ s_coms.tutorial_tag = function (jo) {
 	if (jo.tag == "battle") {
 		send([{ command: "ttEnd", script: jo.script, tag: "result" }]);
 	} else {
-		send([{ command: "setGuide", text: "You won!" }, { command: "ttEnd", script: jo.script, tag: "end" }]);
+		send(guide("You won!").concat([{ command: "ttEnd", script: jo.script, tag: "end" }]));
 	}
 };

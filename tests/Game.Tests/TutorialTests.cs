@@ -1,0 +1,117 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// Issue 14: a new player plays the tutorial from the start to my page; a start in the middle resumes at the last save point.
+public class TutorialTests
+{
+	static string Saved { get { return GameServer.State["player"]["tutorial_step"]?.ToString(); } }
+
+	// Runs until the step's screen is up.
+	static void At(int step, Func<bool> screen)
+	{
+		Assert.True(World.Until(() => Tutorial.GetProgress()?.m_no == step && screen()), "step " + step + " (at " + Tutorial.GetProgress()?.m_no + ", " + SceneManager.GetActiveScene().name + ")");
+	}
+
+	static Func<bool> Scene(string name)
+	{
+		return () => SceneManager.GetActiveScene().name == name;
+	}
+
+	// Taps each object, as the start does, once it is up.
+	static void Tap(params string[] names)
+	{
+		foreach (string name in names) {
+			Assert.True(World.Until(() => GameObject.Find(name) != null), name);
+			Engine.Run(60);
+			World.Tap(name);
+			Engine.Run(120);
+		}
+	}
+
+	// Taps the party's characters until the battle has gone on to the talk after it.
+	static void Fight(int talkStep)
+	{
+		Assert.True(World.Until(() => {
+			if (BattleCtrl2.s_inst != null && BattleCtrl2.s_inst.IsWaveBattleRunning()) {
+				foreach (var cc in BattleCtrl2.GetPlayers(true)) {
+					if (cc != null && cc.IsActionEnable() && !cc.IsTouched()) World.Tap(cc.name);
+				}
+			}
+			return Tutorial.GetProgress()?.m_no == talkStep && SceneManager.GetActiveScene().name == "CommuMain";
+		}, 6000), "the battle is won");
+	}
+
+	// The talk's line, then its next button.
+	static void Talk()
+	{
+		Assert.True(World.Until(() => ADVCore.ph == 30 && World.Cmd() == "text"), "the talk's line");
+		Tap("hit");
+	}
+
+	[Fact]
+	public void NewPlayerPlaysItFromTheStartToMyPage()
+	{
+		World.Fresh();
+		// a new start of the program: the statics that an earlier test's boot filled start empty
+		ParamWatcher.player.Clear();
+		ParamWatcher.isSetUp = false;
+		ADVCmds.posDic.Clear();
+		World.Boot();
+		World.Tap("BootLoader2.OnClickBG");
+		Assert.True(World.Until(() => World.Ph(UnityEngine.Object.FindObjectOfType<BootLoader2>()) == 18), "the new-player button");
+		World.Tap("BootLoader2.OnClickNew");
+		At(100, Scene("Battle"));
+		Fight(110);
+		Assert.Equal("110", Saved);
+		Talk();		// my page's step 200 goes on to the deck
+		At(300, Scene("Character_Top"));
+		Assert.Equal("300", Saved);
+		Tap("button_member", "001/texture_chara_001", "001/texture_chara_001", "001/card_empty_001", "00000000000000001",
+			"Character_CardSelect/m_execut", "Mission_SupportSelectSub/button_return");
+		At(360, Scene("Character_Top"));
+		Assert.Equal("300", Saved);		// 300 to 350 are no save points
+		Tap("button_return", "chapter1", "quest1", "001/texture_chara");
+		At(530, Scene("Mission_FinalCheck"));
+		Assert.Equal("500", Saved);
+		Tap("m_GoBottan");
+		Fight(610);
+		Talk();		// my page's step 700 goes on to the talk select
+		At(800, () => UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>() != null);
+		Tap("charStat1/0/touch", "button_commu");
+		At(810, Scene("CommuMain"));
+		Talk();
+		Assert.True(World.Until(() => Tutorial.GetProgress() == null && UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30), "my page as usual");
+		Assert.Equal("1", GameServer.State["player"]["tutorialend"].ToString());
+		Assert.Equal("482913567", PlayerPrefs.GetString("UCID"));
+	}
+
+	// Stopped at step 320 (300 saved): the next start goes back to 300's screen.
+	[Fact]
+	public void AStartInTheMiddleResumesAtTheLastSavePoint()
+	{
+		World.Fresh();
+		World.Boot();
+		World.Run(EndPoints.s_inst.create_user(""));
+		GameServer.State["player"]["tutorial_step"] = 300;
+		World.Tap("BootLoader2.OnClickBG");
+		At(300, Scene("Character_Top"));
+		Tap("button_member", "001/texture_chara_001");
+		At(320, Scene("Mission_SupportSelect"));
+
+		// the program ends (its screen closes); the next start: a new engine and server stand-in (the state kept in the
+		// same folder), the statics anew
+		SceneManager.LoadScene("UseScriptsInAssetBundle");
+		Engine.Run(2);
+		Engine.Reset();
+		GameServer.Stop();
+		Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Start());
+		typeof(Tutorial).GetField("s_unsavedNo", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+		Scenes.Register();
+		World.Boot();
+		World.Tap("BootLoader2.OnClickBG");
+		At(300, Scene("Character_Top"));
+	}
+}
