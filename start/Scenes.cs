@@ -136,7 +136,7 @@ public static class Scenes
 			"Character_Top/m_Coution:window_normal", "Character_Top/m_Coution/m_yes:UIButton>Character_Top.OnClickCoutionOK", "Character_Top/m_Coution/m_no:UIButton>Character_Top.OnClickCoutionNO",
 			"Character_Top/m_Done:window_normal", "Character_Top/m_Done/m_yes:UIButton>Character_Top.OnClickDONE" },
 		new[] { "Character_TopDumy", "Character_TopDumy" },
-		new[] { "Character_CardSelect", "Character_CardSelect", "Character_CardSelect:CardDepotManager",
+		new[] { "Character_CardSelect", "Character_CardSelect", "Character_CardSelect:CardDepotManager", "Character_CardSelect/m_ADVStd:ADVStd",
 			"Character_CardSelect/m_execut:UISprite",
 			"Character_CardSelect/touchBox:UIWidget", "Character_CardSelect/m_ListView:UIScrollView", "Character_CardSelect/m_ListView/horizontalScrollBar:UIScrollBar",
 			"Character_CardSelect/m_skillRootGO:skill_root", "Character_CardSelect/m_cardcounter:cardcounter_root", "Character_CardSelect/m_cardcounter:TweenCtrl",
@@ -393,8 +393,8 @@ public static class Scenes
 			sort.m_selectKey2Names = new[] { new CardSort.keyenum { name = "全部", key = CardSort.RefinementKeyNames.All } };
 			Tactics(sort.m_tacticsKeyNames);
 		},
-		// The card list: its grid, centring point and touch box move with the scroll view; the depot confirmations and the
-		// depot list wait hidden.
+		// The card list: its grid, centring point and touch box move with the scroll view; the depot confirmations, the
+		// depot list and the tutorial's script player wait hidden.
 		["Character_CardSelect"] = at => {
 			var cs = at("Character_CardSelect").GetComponent<Character_CardSelect>();
 			foreach (var part in new[] { cs.m_ListGrid, cs.targetPoint, cs.touchBox, cs.mCenter.gameObject }) part.transform.SetParent(cs.m_ListView.transform, false);
@@ -402,6 +402,7 @@ public static class Scenes
 			cs.m_cationDepotIn.SetActive(false);
 			cs.m_cationDepotOut.SetActive(false);
 			cs.m_windowListTitle.gameObject.SetActive(false);
+			cs.m_ADVStd.SetActive(false);		// the tutorial's own script player
 		},
 		// The result's rank art, back and front, for N, R, SR and UR: hidden until the result shows the base card's rank.
 		["CharacterCardPowUp"] = at => {
