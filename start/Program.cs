@@ -32,13 +32,18 @@ static class Program
 		GameServer.Stop();
 	}
 
-	// What a person would read on the screen: the scene and the texts of the active labels.
+	// What a person would read on the screen: the scene, the texts of the active labels and the "new" marks that are on.
 	static void Show()
 	{
 		Console.WriteLine("> scene: " + SceneManager.GetActiveScene().name);
 		foreach (var label in UnityEngine.Object.FindObjectsOfType<UILabel>()) {
 			if (!string.IsNullOrEmpty(label.text)) {
 				Console.WriteLine(">   " + label.name + ": " + label.text.Replace("\n", " "));
+			}
+		}
+		foreach (var sprite in UnityEngine.Object.FindObjectsOfType<UISprite>()) {
+			if (sprite.enabled && (sprite.name.StartsWith("new") || sprite.name.StartsWith("m_new"))) {
+				Console.WriteLine(">   " + sprite.transform.parent.name + ": NEW");
 			}
 		}
 	}
