@@ -100,7 +100,9 @@ public static class Scenes
 		new[] { "BtlNext", "BtlNextSc" },
 		new[] { "SceneRelay", "SceneRelay" },
 		new[] { "CharaGet", "CharaGetCtrl" },
-		new[] { "CommuSelect3", "CommuSelCtrl3", "CommuSelCtrl3/select_root/button_commu:UIButtonMessage>CommuSelCtrl3.CBButton",
+		new[] { "CommuSelect3", "CommuSelCtrl3", "CommuSelCtrl3/button_change:UIButton", "CommuSelCtrl3/button_change:BtnOpe", "CommuSelCtrl3/button_change:BtnElem_MyPageMenu", "CommuSelCtrl3/button_change:UIButtonMessage>CommuSelCtrl3.CBBtn",
+			"CommuSelCtrl3/button_chara:UIButton", "CommuSelCtrl3/button_chara:BtnOpe", "CommuSelCtrl3/button_chara:BtnElem_MyPageMenu", "CommuSelCtrl3/button_chara:UIButtonMessage>CommuSelCtrl3.CBBtn",
+			"CommuSelCtrl3/select_root/button_commu:UIButtonMessage>CommuSelCtrl3.CBButton",
 			"CommuSelCtrl3/select_root/button_gift:UIButton", "CommuSelCtrl3/select_root/button_gift:BtnElem", "CommuSelCtrl3/select_root/button_gift:UIButtonMessage>CommuSelCtrl3.CBButton",
 			"CommuSelCtrl3/select_root/button_boost:UIButton", "CommuSelCtrl3/select_root/button_boost:BtnElem", "CommuSelCtrl3/select_root/button_boost:UIButtonMessage>CommuSelCtrl3.CBButton",
 			"CommuSelCtrl3/button_back:UIButtonMessage>CommuSelCtrl3.CBButton",
@@ -457,11 +459,14 @@ public static class Scenes
 			page.twcFever.gameObject.SetActive(false);
 			page.feverFx.SetActive(false);
 		},
-		// The talk buttons sit in the choice panel, which shows once a character is picked.
+		// The talk buttons sit in the choice panel, which shows once a character is picked; the shuffle and call buttons
+		// are the screen's own (their names tell them apart).
 		["CommuSelect3"] = at => {
 			var sel = at("CommuSelCtrl3").GetComponent<CommuSelCtrl3>();
 			sel.gift_button = at("CommuSelCtrl3/select_root/button_gift").GetComponent<UIButton>();
 			sel.boost_button = at("CommuSelCtrl3/select_root/button_boost").GetComponent<UIButton>();
+			sel.btnShuffle = at("CommuSelCtrl3/button_change").GetComponent<BtnElem_MyPageMenu>();
+			sel.btnCall = at("CommuSelCtrl3/button_chara").GetComponent<BtnElem_MyPageMenu>();
 			sel.select_root.SetActive(false);
 		},
 		// The gauges: the active-time bar beside each HP bar; the user panel's two SP gauges (this side's, the other's), each
