@@ -52,6 +52,26 @@ public class StoryTests
 		Assert.Equal(0.5f, sel.charStat1[0].chara_status_root.sprHeart.fillAmount);
 	}
 
+	// The select's shuffle, confirmed, pays its item and shows the next characters in another place.
+	[Fact]
+	public void CommuShuffleShowsOtherCharacters()
+	{
+		World.Fresh();
+		World.Login();
+		SceneLoader.s_inst.GoMyPage();
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30));
+		World.Tap("button_commu");
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>() != null));
+		var sel = UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>();
+		Assert.True(World.Play(() => World.Ph(sel) == 10 && World.Cmd() == "selChara"));
+		string place = sel.labPlace.text;
+		World.Tap("button_change");
+		Assert.True(World.Until(() => World.Dialog() != null));
+		World.Answer(2);
+		Assert.True(World.Play(() => World.Ph(sel) == 10 && sel.labPlace.text != place), "another place");
+		Assert.Equal(2, ParamWatcher.GetItemCount("shuffle_card"));
+	}
+
 	// The day's first login (the account made on an earlier day) gets the next day of the week's bonus, and its screen
 	// plays through the hub before my page.
 	[Fact]
