@@ -55,10 +55,6 @@ public class TutorialTests
 	public void NewPlayerPlaysItFromTheStartToMyPage()
 	{
 		World.Fresh();
-		// a new start of the program: the statics that an earlier test's boot filled start empty
-		ParamWatcher.player.Clear();
-		ParamWatcher.isSetUp = false;
-		ADVCmds.posDic.Clear();
 		World.Boot();
 		World.Tap("m_titleBG");
 		Assert.True(World.Until(() => World.Ph(UnityEngine.Object.FindObjectOfType<BootLoader2>()) == 18), "the new-player button");

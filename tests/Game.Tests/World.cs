@@ -14,7 +14,11 @@ public static class World
 		GameServer.Stop();
 		Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Start());
 		Scenes.Register();
-		Mission_Top2.s_selectChapter = -1;		// the quest list opens on its chapters, as at a new start
+		// the statics a new start of the program has: an earlier test's boot filled them
+		Mission_Top2.s_selectChapter = -1;
+		ParamWatcher.player.Clear();
+		ParamWatcher.isSetUp = false;
+		ADVCmds.posDic.Clear();
 	}
 
 	// Loads the boot scene and runs until its title is up.
