@@ -411,21 +411,18 @@ public class ParamWatcher : MonoBehaviour
 		return n;
 	}
 
-	// A use type ("continue", "bp_repair", "depot_extension", ...) is paid with the item whose
-	// master "type" names it; the item's "number" is how many one use costs.
-	private static MstItem UseItem(string type)
+	// A use type ("continue", "bp_repair", "depot_extension", ...) is paid with the item that the
+	// settings' "use_items" name for it ("mst_item_id"), "number" of them a use.
+	private static JSONObject UseItem(string type)
 	{
-		if (mst_item_array == null || mst_item_array.masterJson == null) return null;
-		foreach (MstItem mi in mst_item_array.masterJson) {
-			if (mi.type == type) return mi;
-		}
-		return null;
+		JSONObject uses = settings != null ? settings.GetObject("use_items") : null;
+		return uses != null ? uses.GetObject(type) : null;
 	}
 
 	public static string GetUseItemMstID(string type)
 	{
-		MstItem mi = UseItem(type);
-		return mi != null ? mi.mst_item_id : type;
+		JSONObject u = UseItem(type);
+		return u != null ? u.GetString("mst_item_id") : type;
 	}
 
 	public static string GetUseItemName(string type)
@@ -435,8 +432,8 @@ public class ParamWatcher : MonoBehaviour
 
 	public static int GetUseItemCount(string type)
 	{
-		MstItem mi = UseItem(type);
-		return mi != null && mi.number > 0 ? (int)mi.number : 1;
+		JSONObject u = UseItem(type);
+		return u != null && u.GetNumber("number") > 0 ? (int)u.GetNumber("number") : 1;
 	}
 
 	// "cp" is the player's communication points, anything else an item.

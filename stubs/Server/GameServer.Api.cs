@@ -587,12 +587,11 @@ public static partial class GameServer
 		return new JsonObject();
 	}
 
-	// A use takes the master's item of that type, as many as its number (what the client counts and shows); BP is
-	// recovered with the currency.
+	// A use takes the item the settings' use_items name for its type, as many as their number (what the client counts).
 	static void TakeUseItem(string type)
 	{
-		JsonObject mi = NeedFind(Mst("mst_item"), "type", type, 1001);
-		AddItem(Str(mi, "mst_item_id"), -Num(mi, "number"));
+		JsonObject u = State["settings"]["use_items"]?[type]?.AsObject() ?? throw new ApiError(1001);
+		AddItem(Str(u, "mst_item_id"), -Num(u, "number"));
 	}
 
 	static JsonObject ItemUse(Dictionary<string, string> f)
@@ -601,7 +600,7 @@ public static partial class GameServer
 		switch (type) {
 		case "bp_repair":
 			if (Num(Player, "bp") >= Num(Player, "max_bp")) throw new ApiError(2203);
-			AddItem("jewel", -1);
+			TakeUseItem(type);
 			Set(Player, "bp", Num(Player, "max_bp"));
 			break;
 		case "bp_repair_item":

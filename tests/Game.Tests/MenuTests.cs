@@ -212,7 +212,7 @@ public class MenuTests
 		TapWhen("button003");
 		TapWhen("button_yes");
 		Assert.True(World.Until(() => GameServer.State["player"]["max_personas"].ToString() == "105"), "pool_extension");
-		Assert.Equal(2, Count("box_key"));
+		Assert.Equal(119, Count("jewel"));
 		TapWhen("button_ok");
 		Assert.True(World.Until(() => !top.m_Done.gameObject.activeSelf), "the notice closes");
 		long jewels = Count("jewel");
