@@ -92,6 +92,15 @@ public static class Scenes
 			"BattleUI2/m_relayDlgPrefab/relayDlg1:BattleRelayDlg", "BattleUI2/m_relayDlgPrefab/relayDlg1/button_bp:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg1.OnClickBpSelect", "BattleUI2/m_relayDlgPrefab/relayDlg1/button_retire:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg1.OnClickRetire",
 			"BattleUI2/m_relayDlgPrefab/relayDlg2:BattleRelayDlg", "BattleUI2/m_relayDlgPrefab/relayDlg2/button_continue:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg2.OnClickContinue", "BattleUI2/m_relayDlgPrefab/relayDlg2/button_retire:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg2.OnClickRetire",
 			"BattleUI2/m_relayDlgPrefab/relayDlg3:BattleRelayDlg", "BattleUI2/m_relayDlgPrefab/relayDlg3/button_bp:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg3.OnClickBpSelect", "BattleUI2/m_relayDlgPrefab/relayDlg3/button_retire:UIButtonMessage>BattleUI2/m_relayDlgPrefab/relayDlg3.OnClickRetire",
+			"BattleUI2/m_recoverPrefab/in:TweenColor", "BattleUI2/m_recoverPrefab/in.tweenGroup=1", "BattleUI2/m_recoverPrefab/in.duration=1",
+			"BattleUI2/m_recoverPrefab/out:TweenColor", "BattleUI2/m_recoverPrefab/out.tweenGroup=3", "BattleUI2/m_recoverPrefab/out.duration=0.5",
+			"BattleUI2/m_questClearTelopPrefab/in:TweenColor", "BattleUI2/m_questClearTelopPrefab/in.duration=1",
+			"ADVBattle/skillLabel:ADVBtlSkillLabel", "ADVBattle/skillLabel/twcR:TweenCtrl", "ADVBattle/skillLabel/twcR/in:TweenColor", "ADVBattle/skillLabel/twcR/in.tweenGroup=1", "ADVBattle/skillLabel/twcR/in.duration=1",
+			"ADVBattle/skillLabel/twcR/out:TweenColor", "ADVBattle/skillLabel/twcR/out.tweenGroup=3", "ADVBattle/skillLabel/twcR/out.duration=0.5",
+			"ADVBattle/expResultMan:ADVBtlExpResultMan", "ADVBattle/expResultMan/pos_lvup/0:UnityEngine.Transform",
+			"ADVBattle/expResultMan/levelup_root_v3:ADVBtlLevelUpRootV3", "ADVBattle/expResultMan/levelup_root_v3/m_base:TweenCtrl",
+			"ADVBattle/expResultMan/levelup_root_v3/m_base/in:TweenColor", "ADVBattle/expResultMan/levelup_root_v3/m_base/in.tweenGroup=1", "ADVBattle/expResultMan/levelup_root_v3/m_base/in.duration=0.5",
+			"ADVBattle/expResultMan/levelup_root_v3/m_base/out:TweenColor", "ADVBattle/expResultMan/levelup_root_v3/m_base/out.tweenGroup=3", "ADVBattle/expResultMan/levelup_root_v3/m_base/out.duration=0.5",
 			"ADVBattle", "ADVBattle:UnityEngine.Camera", "ADVBattle/retryWin:BtlRetryWindow", "ADVBattle/playerLvMeter:ADVPlayerLvMeterB",
 			"BattleUI2/m_screenTap:ScreenTap", "BattleUI2/m_screenTap/m_screenTapObj:UIButtonMessage>BattleUI2/m_screenTap.OnScreenTap", "BtlTouchCtrl", "BtlTouchCtrl:SwipeDetector",
 			"BtlTouchCtrl/link_point/1:UnityEngine.Transform", "BtlTouchCtrl/link_point/2:UnityEngine.Transform", "BtlTouchCtrl/link_point/3:UnityEngine.Transform",
@@ -473,6 +482,10 @@ public static class Scenes
 		// with its bar and five segment places; the pause button. The relay dialogs are templates the battle copies; the
 		// player's level meter shows when the result's script asks.
 		["Battle"] = at => {
+			// the popups' and notices' tweens wait until they are played
+			foreach (string t in new[] { "BattleUI2/m_recoverPrefab", "BattleUI2/m_questClearTelopPrefab", "ADVBattle/expResultMan/levelup_root_v3" }) {
+				foreach (var tw in at(t).GetComponentsInChildren<UITweener>(true)) tw.enabled = false;
+			}
 			foreach (string g in new[] { "BattleUI2/m_playerGaugePrefab", "BattleUI2/m_enemyGaugePrefab" }) {
 				var time = at(g).GetComponent<ATGauge>();
 				time.m_alias = "time";

@@ -426,18 +426,18 @@ namespace UnityEngine
 					// a field of the component's own class (as loading_root.s_inst) is no nested copy of it: it stays empty
 					if ((f.GetValue(c) as Object) != null || ft.IsAssignableFrom(c.GetType()))
 						continue;
-					// a class that the scene table places is the scene's own object, not a new copy
-					Component placed = isGo ? null : Placed(ft);
-					if (placed != null)
-					{
-						f.SetValue(c, placed);
-						continue;
-					}
 					// a child of that name that the scene table made is the one the field holds
 					Transform held = at.Find(f.Name);
 					if (held != null && (isGo || held.GetComponent(ft) != null))
 					{
 						f.SetValue(c, isGo ? (object)held.gameObject : held.GetComponent(ft));
+						continue;
+					}
+					// a class that the scene table places is the scene's own object, not a new copy
+					Component placed = isGo ? null : Placed(ft);
+					if (placed != null)
+					{
+						f.SetValue(c, placed);
 						continue;
 					}
 					// another scene's own screen, not loaded: the field stays empty until that screen hands itself on

@@ -98,9 +98,6 @@ public class HelperClassTests
 	public void RecoverPopupShowsForItsTimeAfterItsInAndGoesAfterItsOut()
 	{
 		Battle();
-		var prefab = BattleUI2.s_inst.m_recoverPrefab;
-		Tween(prefab, (int)InOut.IN, 1f).enabled = false;
-		Tween(prefab, (int)InOut.OUT, 0.5f).enabled = false;
 		PopupRoot root = BattleUI2.s_inst.CreateRecoverUI("120", BattleCtrl2.GetPlayers(true)[0], Vector3.zero);
 		var tweens = root.GetComponentsInChildren<TweenColor>(true);
 		var inTw = tweens.Single(t => t.tweenGroup == (int)InOut.IN);
@@ -117,7 +114,6 @@ public class HelperClassTests
 	public void ClearBannerEndsWhenItsTweensHaveRun()
 	{
 		Battle();
-		Tween(BattleUI2.s_inst.m_questClearTelopPrefab, 0, 1f).enabled = false;
 		BattleUI2.s_inst.StartQuestFinishTelop(0);
 		// the banner's tween (1 s) restarted by In, then the 0.2 s wait
 		Assert.InRange(Seconds(() => BattleUI2.s_inst.GetQuestFinishTelopResult()), 1.1f, 1.4f);
@@ -128,12 +124,6 @@ public class HelperClassTests
 	{
 		Battle();
 		var label = ADVBattle.s_inst.skillLabel;
-		// the right plate as the scene holds it (the stand-in would lend it another object's TweenCtrl)
-		var plate = new GameObject("plateR");
-		plate.transform.SetParent(label.transform, false);
-		label.twcR = plate.AddComponent<TweenCtrl>();
-		Tween(label.twcR.gameObject, 1, 1f);
-		Tween(label.twcR.gameObject, 3, 0.5f);
 		Assert.False(ADVCmds.ExecCmd(JSONObject.Parse("{\"command\":\"dispSkillName\",\"side\":\"R\",\"name\":\"Fire\",\"info\":\"All foes\",\"wait\":true}")));
 		Assert.Equal("Fire", label.labNameR.text);
 		Assert.Equal("All foes", label.labInfoR.text);
@@ -148,16 +138,7 @@ public class HelperClassTests
 	public void LevelUpNoticeHoldsTheResultUntilItHidesItself()
 	{
 		Battle();
-		// the result's level-up notice and its one anchor, as the scene holds them before the manager starts
 		var man = ADVBattle.s_inst.expResultMan;
-		var baseObj = new GameObject("base");
-		baseObj.transform.SetParent(man.levelup_root_v3.transform, false);
-		Tween(baseObj, 1, 0.5f).enabled = false;
-		Tween(baseObj, 3, 0.5f).enabled = false;
-		man.levelup_root_v3.AddComponent<ADVBtlLevelUpRootV3>().m_base = baseObj.AddComponent<TweenCtrl>();
-		man.levelup_root_v3.SetActive(true);		// a prefab asset, whose Awake has not run
-		man.pos_lvup = new[] { new GameObject("lvpos").transform };
-		typeof(ADVBtlExpResultMan).GetMethod("Awake", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(man, null);
 		var notice = man.lvups[0];
 		Assert.False(notice.gameObject.activeSelf);
 
