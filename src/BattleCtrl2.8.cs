@@ -860,8 +860,7 @@ public partial class BattleCtrl2 : MonoBehaviour
                     }
 
                     CModelHolder.SDModelInfo sInfo = new CModelHolder.SDModelInfo();
-                    // Into the holder's pool: the scene load that follows in this frame must not destroy it before the holder takes it back.
-                    m_model.transform.parent = CModelHolder.s_inst.pool;
+                    m_model.transform.parent = null;
                     sInfo.go = this.m_model;
                     CModelHolder.s_inst.CmdEntry(CModelHolder.Cmd.SDDest, sInfo);
 

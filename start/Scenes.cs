@@ -231,6 +231,8 @@ public static class Scenes
 		foreach (string at in new[] { "left", "center", "right" }) Engine.AddAssetPart("stage_", "ts/" + at);
 		Engine.AddAssetComponent("model_", typeof(CapsuleCollider));
 		Engine.AddBareScript(typeof(playerrank_assets2));
+		// The project's script execution order: the model holder takes back the models a screen returns in the same frame.
+		Engine.SetExecutionOrder(typeof(CModelHolder), 100);
 		// What the code sets when it runs, or loads from a bundle, is empty in the scene.
 		Engine.LeaveEmpty("MsgDlgCore.m_current", "FriendData.playerrank", "BattleUserPanel2.m_spR", "BattleUserPanel2.m_spL");
 		// The rank badge finds its sprites among its children by name when it wakes.

@@ -141,6 +141,7 @@ namespace UnityEngine
 			s_paths.Clear();
 			s_builds.Clear();
 			s_empty.Clear();
+			s_order.Clear();
 			s_loads.Clear();
 			s_destroys.Clear();
 			s_building = false;
@@ -159,6 +160,24 @@ namespace UnityEngine
 
 		// A frame whose first script is the host's input handler (as NGUI's UICamera, which answers the input the frame
 		// reads before the game's scripts run).
+		// The project's script execution order (Unity's project settings): scripts of a later order run after the others.
+		static Dictionary<Type, int> s_order = new Dictionary<Type, int>();
+
+		public static void SetExecutionOrder(Type script, int order)
+		{
+			s_order[script] = order;
+		}
+
+		static MonoBehaviour[] Ordered()
+		{
+			MonoBehaviour[] all = s_behaviours.ToArray();
+			if (s_order.Count == 0)
+				return all;
+			int o;
+			// a stable sort: the same order keeps the order of making
+			return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.OrderBy(all, mb => s_order.TryGetValue(mb.GetType(), out o) ? o : 0));
+		}
+
 		public static void Frame(Action input)
 		{
 			ProcessLoads();
@@ -176,7 +195,7 @@ namespace UnityEngine
 					Call(mb, "Start");
 				}
 			}
-			foreach (MonoBehaviour mb in s_behaviours.ToArray())
+			foreach (MonoBehaviour mb in Ordered())
 			{
 				if (mb.m_started && mb.isActiveAndEnabled)
 					Call(mb, "Update");
