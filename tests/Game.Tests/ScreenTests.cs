@@ -125,6 +125,16 @@ public class ScreenTests
 		Assert.Equal(cards + 1, GameServer.State["personas"].AsArray().Count);
 	}
 
+	// My page's guide carries a link: its button follows it.
+	[Fact]
+	public void GuideLinkLeadsToItsScreen()
+	{
+		MyPage();
+		Assert.True(World.Until(() => GuideWin.s_inst.winText.linkstr != null), "the guide's line");
+		World.Tap("guideBtn");
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<GachaTopGUI>() != null), "the gacha");
+	}
+
 	// The news page that opens over my page after the boot: a tap on its gacha link leads to the gacha.
 	[Fact]
 	public void NewsLinkLeadsToItsScreen()
