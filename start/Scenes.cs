@@ -248,8 +248,8 @@ public static class Scenes
 			foreach (var obj in objs) {
 				if (obj.Contains('=') || obj.Contains('>')) sets.Add(obj);
 				if (obj.Contains('=')) continue;
-				string[] parts = obj.Split('>')[0].Replace(".on", ":").Split(':');
-				string cls = parts.Length > 1 ? parts[1] : parts[0].Substring(parts[0].LastIndexOf('/') + 1);
+				string[] parts = obj.Split('>')[0].Split(':');
+				string cls = parts.Length > 1 ? Wired(parts[1]).cls : parts[0].Substring(parts[0].LastIndexOf('/') + 1);
 				var t = Type.GetType(cls + ", Game") ?? Type.GetType(cls + ", Stubs");
 				// a component is made once however many of its lists the entries wire
 				if (t != null && !(obj.Contains('>') && list.Contains((parts[0], t)))) list.Add((parts[0], t));
@@ -299,13 +299,20 @@ public static class Scenes
 		foreach (var mb in target.GetComponents<MonoBehaviour>()) {
 			if (!Array.Exists(mb.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic), m => m.Name == method)) continue;
 			// a button's onClick, a tween's onFinished, or the list named after the class (an input's "UIInput.onChange")
-			string[] cls = src[1].Split('.');
-			var comp = button.GetComponent(cls[0]);
-			var list = (System.Collections.Generic.List<EventDelegate>)(comp.GetType().GetField(cls.Length > 1 ? cls[1] : "onClick") ?? comp.GetType().GetField("onFinished")).GetValue(comp);
+			var (cls, named) = Wired(src[1]);
+			var comp = button.GetComponent(cls);
+			var list = (System.Collections.Generic.List<EventDelegate>)(comp.GetType().GetField(named ?? "onClick") ?? comp.GetType().GetField("onFinished")).GetValue(comp);
 			list.Add(arg == null ? new EventDelegate(mb, method) : new EventDelegate(mb, method, arg));
 			return;
 		}
 		throw new ArgumentException("no method " + method + " at " + entry);
+	}
+
+	// A wired entry's class and the delegate list it names, if any: "UIInput.onChange" (a class may hold dots itself).
+	static (string cls, string list) Wired(string part)
+	{
+		int on = part.IndexOf(".on");
+		return on < 0 ? (part, null) : (part.Substring(0, on), part.Substring(on + 1));
 	}
 
 	// A profile page holding its labels, the greeting's question and answer in one box and its plain line in another.

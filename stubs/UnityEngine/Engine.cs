@@ -158,8 +158,6 @@ namespace UnityEngine
 			Frame(null);
 		}
 
-		// A frame whose first script is the host's input handler (as NGUI's UICamera, which answers the input the frame
-		// reads before the game's scripts run).
 		// The project's script execution order (Unity's project settings): scripts of a later order run after the others.
 		static Dictionary<Type, int> s_order = new Dictionary<Type, int>();
 
@@ -178,6 +176,8 @@ namespace UnityEngine
 			return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.OrderBy(all, mb => s_order.TryGetValue(mb.GetType(), out o) ? o : 0));
 		}
 
+		// A frame whose first script is the host's input handler (as NGUI's UICamera, which answers the input the frame
+		// reads before the game's scripts run).
 		public static void Frame(Action input)
 		{
 			ProcessLoads();
