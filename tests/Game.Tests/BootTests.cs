@@ -118,17 +118,7 @@ public class BootTests
 	[Fact]
 	public void CrashedBattleIsResumedAtBoot()
 	{
-		World.Fresh();
-		World.Login();
-		Mission_Top2.s_selectQuest = "1001";
-		World.Run(EndPoints.s_inst.support_select("1001"));
-		TeamInfo.jsontext = EndPoints.s_inst.text;
-		TeamInfo.s_selectSupport = 200001;
-		Mission_FinalCheck.s_FinalCheckMode = Mission_FinalCheck.FinalCheckMode.FCM_NORMAL;
-		SceneManager.LoadScene("Mission_FinalCheck");
-		Assert.True(World.Until(() => Mission_FinalCheck.s_inst != null && Mission_FinalCheck.s_inst.m_GoBottan.isEnabled), "final check is up");
-		Engine.Run(30);
-		Mission_FinalCheck.s_inst.OnClickGo();
+		SupportTests.FinalCheck(Mission_Top2.selectTabNo.Chapters1, null).OnClickGo();
 		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "BattleLoad"), "battle loading");
 		string hash = GameServer.State["client_data"]["crash_h0"]["value"].ToString();
 

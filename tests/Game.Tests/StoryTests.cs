@@ -24,10 +24,8 @@ public class StoryTests
 		Assert.True(ADVCore.isReady);
 	}
 
-	// My page → commu select → a character: the talk plays, the choice is taken, communityend reports it, and the
-	// select screen shows the characters' new values.
-	[Fact]
-	public void CommuTalkPlaysAndEnds()
+	// My page's commu button: the select screen, waiting for a character.
+	static CommuSelCtrl3 CommuSelect()
 	{
 		World.Fresh();
 		World.Login();
@@ -37,6 +35,15 @@ public class StoryTests
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>() != null));
 		var sel = UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>();
 		Assert.True(World.Play(() => World.Ph(sel) == 10 && World.Cmd() == "selChara"));
+		return sel;
+	}
+
+	// My page → commu select → a character: the talk plays, the choice is taken, communityend reports it, and the
+	// select screen shows the characters' new values.
+	[Fact]
+	public void CommuTalkPlaysAndEnds()
+	{
+		var sel = CommuSelect();
 		// the first of the two characters, then its talk button
 		World.Tap("charStat1/0/touch");
 		Assert.True(World.Play(() => World.Ph(sel) == 30));
@@ -56,14 +63,7 @@ public class StoryTests
 	[Fact]
 	public void CommuShuffleShowsOtherCharacters()
 	{
-		World.Fresh();
-		World.Login();
-		SceneLoader.s_inst.GoMyPage();
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30));
-		World.Tap("button_commu");
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>() != null));
-		var sel = UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>();
-		Assert.True(World.Play(() => World.Ph(sel) == 10 && World.Cmd() == "selChara"));
+		var sel = CommuSelect();
 		string place = sel.labPlace.text;
 		World.Tap("button_change");
 		Assert.True(World.Until(() => World.Dialog() != null));

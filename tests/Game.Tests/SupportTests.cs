@@ -40,7 +40,7 @@ public class SupportTests
 	}
 
 	// The final check for quest 1001 with the first support, reached as the support list leaves it; tab is the quest list's tab.
-	static Mission_FinalCheck FinalCheck(Mission_Top2.selectTabNo tab, string condition)
+	internal static Mission_FinalCheck FinalCheck(Mission_Top2.selectTabNo tab, string condition)
 	{
 		World.Fresh();
 		World.Login();
