@@ -7,9 +7,65 @@ using UnityEngine.SceneManagement;
 // The test's world: a fresh engine, player data folder and game server stand-in, with the start program's scene table.
 public static class World
 {
-	public static void Fresh()
+	// The tutorial's lines, typed at the start by a new player (README).
+	public const string TutorialLines = "\nm_titleBG\n\nbutton_new\n\n\nCH00 [sd_1]\nCH01 [sd_2]\nCH02 [sd_3]\nCH00 [sd_1]\n\n\nhit\n\n\nbutton_member\n001/texture_chara_001\n001/texture_chara_001\n001/card_empty_001\n00000000000000001\nCharacter_CardSelect/m_execut\nMission_SupportSelectSub/button_return\nbutton_return\n\nchapter1\nquest1\n001/texture_chara\n\nm_GoBottan\n\n\nCH00 [sd_1]\nCH01 [sd_2]\nCH02 [sd_3]\nCH00 [sd_1]\nCH01 [sd_2]\n\n\nhit\n\n\ncharStat1/0/touch\nbutton_commu\n\nhit\n\n\n\n";
+
+	// This test's data folder, and one in which the tutorial was played by its lines, made once a run: both are removed
+	// when the run ends (the test's also when the next test starts).
+	static string s_dir;
+	static string s_played;
+
+	static World()
 	{
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+		AppDomain.CurrentDomain.ProcessExit += (s, e) => {
+			Remove(s_dir);
+			Remove(s_played);
+		};
+	}
+
+	static void Remove(string dir)
+	{
+		if (dir != null && Directory.Exists(dir)) {
+			Directory.Delete(dir, true);
+		}
+	}
+
+	// A returning player's start: the data folder of a player who has played the tutorial, the boot, the title tapped, to
+	// my page.
+	public static void Start()
+	{
+		if (s_played == null) {
+			Fresh();
+			Boot();
+			Type(TutorialLines);
+			GameServer.Stop();
+			s_played = s_dir;
+			s_dir = null;
+		}
+		Fresh(s_played);
+		Boot();
+		Type("\nm_titleBG\n\n\n\n");
+	}
+
+	// Lines typed as at the start: each line is done, then the start's frames run.
+	public static void Type(string lines)
+	{
+		foreach (string line in lines.Split('\n')) {
+			if (line.Length > 0) Tap(line);
+			Engine.Run(120);
+		}
+	}
+
+	// A new world; its data folder a copy of the one given, or empty.
+	public static void Fresh(string from = null)
+	{
+		Remove(s_dir);
+		s_dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(s_dir);
+		foreach (string f in from != null ? Directory.GetFiles(from) : new string[0]) {
+			File.Copy(f, Path.Combine(s_dir, Path.GetFileName(f)));
+		}
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", s_dir);
 		Engine.Reset();
 		GameServer.Stop();
 		Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Start());
@@ -62,7 +118,7 @@ public static class World
 		if (w == null) {
 			throw new InvalidOperationException("no dialog is open");
 		}
-		w.SendMessage("OnClickButton" + n);
+		UICamera.Tap(new[] { w.m_button1Base, w.m_button2Base, w.m_button3Base }[n - 1].gameObject);
 		Until(() => Dialog() != w, 60);
 	}
 
@@ -100,7 +156,7 @@ public static class World
 	{
 		return Until(() => {
 			string cmd = Cmd();
-			if (ADVCore.ph == 30 && (cmd == "text" || cmd == "dispEventResult") && GameObject.Find("nextBtn") != null) Tap("nextBtn.Click");
+			if (ADVCore.ph == 30 && (cmd == "text" || cmd == "dispEventResult") && GameObject.Find("hit") != null) Tap("hit");
 			return done();
 		}, frames);
 	}
