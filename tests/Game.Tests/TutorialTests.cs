@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -90,23 +89,10 @@ public class TutorialTests
 	{
 		World.Fresh();
 		World.Boot();
-		World.Run(EndPoints.s_inst.create_user(""));
-		GameServer.State["player"]["tutorial_step"] = 300;
-		World.Tap("m_titleBG");
-		At(300, Scene("Character_Top"));
-		Tap("button_member", "001/texture_chara_001");
+		World.Type(World.TutorialLines.Substring(0, World.TutorialLines.IndexOf("001/texture_chara_001\n001/card_empty")));
 		At(320, Scene("Mission_SupportSelect"));
-
-		// the program ends (its screen closes); the next start: a new engine and server stand-in (the state kept in the
-		// same folder), the statics anew
-		SceneManager.LoadScene("UseScriptsInAssetBundle");
-		Engine.Run(2);
-		Engine.Reset();
-		GameServer.Stop();
-		Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Start());
-		typeof(Tutorial).GetField("s_unsavedNo", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
-		Scenes.Register();
-		World.Boot();
+		Assert.Equal("300", Saved);
+		World.Restart();
 		World.Tap("m_titleBG");
 		At(300, Scene("Character_Top"));
 	}

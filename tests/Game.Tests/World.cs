@@ -59,12 +59,13 @@ public static class World
 	// A new world; its data folder a copy of the one given, or empty.
 	public static void Fresh(string from = null)
 	{
-		Remove(s_dir);
-		s_dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(s_dir);
+		string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
 		foreach (string f in from != null ? Directory.GetFiles(from) : new string[0]) {
-			File.Copy(f, Path.Combine(s_dir, Path.GetFileName(f)));
+			File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
 		}
+		Remove(s_dir);
+		s_dir = dir;
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", s_dir);
 		Engine.Reset();
 		GameServer.Stop();
@@ -75,6 +76,17 @@ public static class World
 		ParamWatcher.player.Clear();
 		ParamWatcher.isSetUp = false;
 		ADVCmds.posDic.Clear();
+		typeof(Tutorial).GetField("s_unsavedNo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);
+	}
+
+	// The program ended where it is and started again on the same data folder: a new engine, server stand-in and statics.
+	public static void Restart()
+	{
+		SceneManager.LoadScene("UseScriptsInAssetBundle");
+		Engine.Run(2);
+		GameServer.Stop();
+		Fresh(s_dir);
+		Boot();
 	}
 
 	// Loads the boot scene and runs until its title is up.
