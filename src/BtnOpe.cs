@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// Turns a button on and off. Two switches (mode 0: the screen's own, mode 1: BtnElem / BtnHolder)
 /// must both be on for the button to take taps. With m_autoDisable the button also switches itself
-/// off when clicked, so a second tap cannot send the request again, until ReleaseAutoDisable.
+/// off when clicked, so a second tap cannot send the request again, until ReleaseAutoDisable or
+/// until the button is shown again (its window opened anew).
 /// </summary>
 public class BtnOpe : MonoBehaviour
 {
@@ -20,6 +21,11 @@ public class BtnOpe : MonoBehaviour
 
 	protected virtual void OnDestroy()
 	{
+	}
+
+	void OnEnable()
+	{
+		if (m_autoDisabled) ReleaseAutoDisable();
 	}
 
 	void OnClick()
