@@ -509,9 +509,32 @@ public static partial class GameServer
 	static JsonObject Gachas(Dictionary<string, string> f)
 	{
 		JsonObject r = PlayerBundle();
-		r["gachas"] = State["gachas"].DeepClone();
+		JsonArray gachas = new JsonArray();
+		foreach (JsonNode g in Arr(State, "gachas")) gachas.Add(GachaRow(g));
+		r["gachas"] = gachas;
+		// the tickets the player holds that a gacha takes, with their item's master
+		JsonArray tickets = new JsonArray();
+		foreach (JsonNode it in Arr(Player, "items").Where(it => Num(it, "count") > 0 && Arr(State, "gachas").Any(g => Str(g, "gacha_type") == "2" && Str(g, "mst_item_id") == Str(it, "mst_item_id")))) {
+			JsonObject t = Find(Mst("mst_item"), "mst_item_id", Str(it, "mst_item_id")).DeepClone().AsObject();
+			t["count"] = Num(it, "count");
+			tickets.Add(t);
+		}
+		r["tickets"] = tickets;
 		MarkSeen("gacha", Arr(State, "gachas").Select(g => Str(g, "gacha_id")));
 		return r;
+	}
+
+	// A gacha as the list sends it: whether its free draw is left today, whether it is new to the player, the time left
+	// of its fever window, and its step (the draws so far, round its steps).
+	static JsonObject GachaRow(JsonNode g)
+	{
+		JsonObject row = g.DeepClone().AsObject();
+		row["is_free"] = g["free_daily"]?.GetValue<bool>() == true && Str(g, "free_date") != Today();
+		row["is_new"] = !Seen("gacha", Str(g, "gacha_id"));
+		DateTime end;
+		if (g["fever_hours"] != null) row["fever_remain"] = InWindow(g["fever_hours"], out end) ? (long)(end - DateTime.Now).TotalMilliseconds : 0;
+		if (g["steps"] != null) row["step"] = Num(g, "drawn") % Num(g, "steps") + 1;
+		return row;
 	}
 
 	static JsonObject Gacha(Dictionary<string, string> f)
@@ -522,7 +545,7 @@ public static partial class GameServer
 		string item = Need(f, "mst_item_id"), free;
 		if (f.TryGetValue("is_free", out free) && free == "true") {
 			// the gacha's free draw, once a day
-			if (g["free_daily"]?.GetValue<bool>() != true || Str(g, "free_date") == Today()) throw new ApiError(1001);
+			if (g["free_daily"]?.GetValue<bool>() != true || Str(g, "free_date") == Today()) throw new ApiError(4102);
 			g["free_date"] = Today();
 		} else if (item == Str(g, "mst_item_id")) {
 			AddItem(item, -Num(g, "price") * count);
@@ -543,9 +566,18 @@ public static partial class GameServer
 			});
 			rewards.Add(new JsonObject { ["reward_type"] = "persona", ["name"] = mst, ["mst_persona_id"] = mst, ["persona_id"] = id, ["count"] = 1 });
 		}
+		if (g["extra_point"] != null) Set(g, "extra_point", Num(g, "extra_point") + count);
+		// a stamp sheet's next item is stamped by each draw; its last one
+		JsonObject sheet = g["sheet"] as JsonObject;
+		JsonNode stamp = sheet == null ? null : Arr(sheet, "sheet_items").FirstOrDefault(it => Num(it, "is_stamped") == 0);
+		if (stamp != null) {
+			stamp["is_stamped"] = 1;
+			sheet["last_stamp"] = new JsonObject { ["row"] = Num(stamp, "row"), ["col"] = Num(stamp, "col") };
+		}
 		JsonObject r = PlayerBundle();
 		r["rewards"] = rewards;
 		r["personas"] = BoxPersonas();
+		r["gacha"] = GachaRow(g);
 		return r;
 	}
 
