@@ -58,8 +58,18 @@ public static class Scenes
 			"MenuTop/m_stoneinformatiocn:window_stoneinformatiocn", "MenuTop/m_stoneinformatiocn/button_close:UIButton>MenuTop/m_stoneinformatiocn.OnClickReturn",
 			"MenuTop/m_version:window_versioninfo", "MenuTop/m_version/button_close:UIButton>MenuTop/m_version.OnClickReturn" },
 		// the gacha is left through the shortcut menu, which its kicker opens on a hold
-		new[] { "GachaTop3", "GachaTop", "GachaTopGUI", "ADVGacha", "GachaSheet", "GachaBanner",
-			"GachaTopGUI/button_cp:UIButton", "GachaTopGUI/button_cp:ShortCutKicker" },
+		new[] { "GachaTop3", "GachaTop", "GachaTopGUI", "ADVGacha", "GachaBanner",
+			"GachaTopGUI/button_cp:UIButton", "GachaTopGUI/button_cp:ShortCutKicker",
+			"GachaTopGUI/m_tabNormal:Gacha_TopTab", "GachaTopGUI/m_tabNormal:UIButton>GachaTopGUI/m_tabNormal.OnPressTab", "GachaTopGUI/m_tabEvent:Gacha_TopTab", "GachaTopGUI/m_tabEvent:UIButton>GachaTopGUI/m_tabEvent.OnPressTab",
+			"GachaTopGUI/m_tabTicket:Gacha_TopTab", "GachaTopGUI/m_tabTicket:UIButton>GachaTopGUI/m_tabTicket.OnPressTab", "GachaTopGUI/m_tabSpecial:Gacha_TopTab", "GachaTopGUI/m_tabSpecial:UIButton>GachaTopGUI/m_tabSpecial.OnPressTab",
+			"GachaTopGUI/m_ticketGrid:UIGrid", "GachaTopGUI/m_ticketBase:gacha_ticketbase", "GachaTopGUI/m_ticketBase:UIButton", "GachaTopGUI/m_ticketBase:UIButtonMessage>GachaTopGUI/m_ticketBase.OnClickItem",
+			"GachaTopGUI/m_buttonBase:GachaButton", "GachaTopGUI/m_buttonBase:UIButton", "GachaTopGUI/m_buttonBase:BtnOpe", "GachaTopGUI/m_buttonBase:BtnElem", "GachaTopGUI/m_buttonBase:UIButtonMessage>GachaTopGUI.OnClickGachaButton",
+			"GachaBanner/m_infoButton:UIButton", "GachaBanner/m_infoButton:UIButtonMessage>GachaTopGUI.OnClickInfo", "GachaBanner/m_sheetButton:UIButton", "GachaBanner/m_sheetButton:UIButtonMessage>GachaTopGUI.OnClickSheet",
+			"GachaTopGUI/m_premium10:window_premiumgacha10play_title", "GachaTopGUI/m_premium10/button_ok:UIButton>GachaTopGUI.OnClickMultiOK", "GachaTopGUI/m_premium10/button_close:UIButton>GachaTopGUI.OnClickMultiClose",
+			"GachaTopGUI/m_point10:window_pointgacha10play_title", "GachaTopGUI/m_point10/button_ok:UIButton>GachaTopGUI.OnClickMultiOK", "GachaTopGUI/m_point10/button_close:UIButton>GachaTopGUI.OnClickMultiClose",
+			"GachaTopGUI/m_infoPage", "GachaTopGUI/m_infoPage/button_close:UIButton>GachaTopGUI.OnClickInfoClose",
+			"ADVGacha/gscom:GachaSheet", "ADVGacha/gscom:TweenCtrl", "ADVGacha/gscom/anim_comp:TweenCtrl2", "ADVGacha/gscom/position1/stamp:TweenCtrl2", "ADVGacha/gscom/position2/stamp:TweenCtrl2",
+			"ADVGacha/gscom/position3/stamp:TweenCtrl2", "ADVGacha/gscom/position4/stamp:TweenCtrl2", "ADVGacha/gscom/position5/stamp:TweenCtrl2", "ADVGacha/gscom/position6/stamp:TweenCtrl2" },
 		new[] { "ShopLoader", "ShopLoader", "ShopInfo" },
 		new[] { "ShopTop", "ShopTop", "ADVStd", "ShopTop/button001:UIButton>ShopTop.OnClickButton001", "ShopTop/button002:UIButton>ShopTop.OnClickButton002", "ShopTop/button003:UIButton>ShopTop.OnClickButton003", "ShopTop/button004:UIButton>ShopTop.OnClickButton004", "ShopTop/button005:UIButton>ShopTop.OnClickButton005", "ShopTop/button_return:UIButton>ShopTop.OnClickReturn", "ShopTop/m_Coution:window_normal", "ShopTop/m_Coution/button_no:UIButton>ShopTop.OnClickCoutionNO", "ShopTop/m_Coution/button_yes:UIButton>ShopTop.OnClickCoutionOK", "ShopTop/m_Done:window_normal", "ShopTop/m_Done/button_ok:UIButton>ShopTop.OnClickDONE" },
 		new[] { "Shop", "Shop", "Shop/m_ListGrid:UIGrid", "Shop/m_ListCellPrefab:button_root", "Shop/m_ListCellPrefab:UIButtonMessage>Shop/m_ListCellPrefab.OnPressItem", "Shop/button_return:UIButton>Shop.OnClickReturn", "Shop/button_tradelaw:UIButton>Shop.OnClickTradelaw", "Shop/m_buying:window_buying", "Shop/m_normal:window_normal", "Shop/m_normal/button_ok:UIButton>Shop.OnClickNormal", "Shop/m_request:window_root_request", "Shop/m_request.m_MethodNameYes=OnClickRequestYES", "Shop/m_request.m_MethodNameNo=OnClickRequestNO", "Shop/m_request/button_yes:UIButton>Shop/m_request.OnClickYES", "Shop/m_request/button_no:UIButton>Shop/m_request.OnClickNO", "Shop/m_registselect:window_root_registselect", "Shop/m_registselect.m_MethodNameYes=OnClickRegistselectYES", "Shop/m_registselect.m_MethodNameNo=OnClickRegistselectNO", "Shop/m_registselect/button_yes:UIButton>Shop/m_registselect.OnClickYES", "Shop/m_registselect/button_no:UIButton>Shop/m_registselect.OnClickNO", "Shop/m_registration:window_root_registration", "Shop/m_registration.m_MethodNameYes=OnClickRegistrationYES", "Shop/m_registration.m_MethodNameNo=OnClickRegistrationNO", "Shop/m_registration/button_yes:UIButton>Shop/m_registration.OnClickYES", "Shop/m_registration/button_no:UIButton>Shop/m_registration.OnClickNO", "Shop/m_agecheck:window_root_agecheck", "Shop/m_agecheck.m_MethodNameYes=OnClickAgecheckYES", "Shop/m_agecheck.m_MethodNameNo=OnClickAgecheckNO", "Shop/m_agecheck/button_yes:UIButton>Shop/m_agecheck.OnClickYES", "Shop/m_agecheck/button_no:UIButton>Shop/m_agecheck.OnClickNO" },
@@ -514,6 +524,12 @@ public static class Scenes
 			at("ADVBattle/playerLvMeter").SetActive(false);
 		},
 		// The talk finds the result screen by its root's tag.
+		["GachaTop3"] = at => {
+			foreach (string tab in new[] { "m_tabNormal", "m_tabEvent", "m_tabTicket", "m_tabSpecial" }) at("GachaTopGUI/" + tab).GetComponent<Gacha_TopTab>().m_target = at("GachaTopGUI");
+			// a banner's labels sit in the parts that show or hide them
+			var b = at("GachaBanner").GetComponent<GachaBanner>();
+			foreach (var (label, root) in new (Component, GameObject)[] { (b.m_extraPointLabel, b.m_extraPointRoot), (b.m_stepLabel, b.m_stepRoot), (b.m_stepViewstrLabel, b.m_stepViewstrRoot), (b.m_labFeverHour, b.m_goFever), (b.m_labFeverMinutes, b.m_goFever) }) label.transform.SetParent(root.transform, false);
+		},
 		["CommuEventResult"] = at => at("CommuEventResult").tag = "CommuEventResultRoot",
 		["Webbase"] = at => at("Webbase/m_autojoinRoot").SetActive(false),
 		["Shop"] = at => {
