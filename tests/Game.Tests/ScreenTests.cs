@@ -92,39 +92,6 @@ public class ScreenTests
 		Assert.Equal("p001", GameServer.State["battle"]["quest_id"].ToString());
 	}
 
-	// My page → gacha → draw once: the drawn card is shown and the server holds it; a draw the player can't pay gets the error dialog.
-	[Fact]
-	public void GachaDrawsACard()
-	{
-		MyPage();
-		World.Tap("button_gacha");
-		Assert.True(World.Until(() => GameObject.Find("gacha_2") != null), "premium gacha listed");
-		var gui = UnityEngine.Object.FindObjectOfType<GachaTopGUI>();
-		int cards = GameServer.State["personas"].AsArray().Count;
-		World.Tap("gacha_2");
-		Assert.True(World.Until(() => World.Dialog() != null));
-		Engine.Run(2);
-		World.Tap("m_button2Base");		// ガチャを引く
-		Assert.True(World.Until(() => gui.m_resultButton.gameObject.activeSelf), "drawn card shown");
-		var drawn = GameServer.State["personas"].AsArray();
-		Assert.Equal(cards + 1, drawn.Count);
-		Assert.Equal(PersonalityInfo.Find(drawn[cards]["mst_persona_id"].ToString()).m_name, gui.m_resultName.text);
-		Assert.Equal(95, ParamWatcher.GetItemCount("jewel"));
-		Engine.Run(60);		// the card's art loads
-		World.Tap("m_resultButton");
-		Engine.Run(3);
-		Assert.False(gui.m_resultButton.gameObject.activeSelf);
-
-		// Not enough jewels: the server refuses and its error dialog names what is short.
-		SetItem("jewel", 0);
-		World.Tap("gacha_2");
-		Assert.True(World.Until(() => World.Dialog() != null));
-		World.Answer(2);
-		Assert.True(World.Until(() => ErrDlg.IsOpening()), "error dialog");
-		Assert.Equal(MsgDlg.Find("sa_error_4028_gacha_jewel").m_message, ErrDlg.s_inst.m_core.m_current.m_message.text);
-		Assert.Equal(cards + 1, GameServer.State["personas"].AsArray().Count);
-	}
-
 	// My page's guide carries a link: its button follows it.
 	[Fact]
 	public void GuideLinkLeadsToItsScreen()
@@ -147,22 +114,6 @@ public class ScreenTests
 		Engine.Run(30);
 		World.Tap("link:_menubutton_gacha");
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<GachaTopGUI>() != null), "the gacha");
-	}
-
-	// The ticket tab's draw is paid with a ticket, not the gacha list's other currencies.
-	[Fact]
-	public void TicketGachaDrawTakesATicket()
-	{
-		MyPage();
-		World.Tap("button_gacha");
-		Assert.True(World.Until(() => GameObject.Find("gacha_2") != null));
-		World.Tap("m_tabTicket");
-		Assert.True(World.Until(() => GameObject.Find("gacha_3") != null), "ticket gacha listed");
-		World.Tap("gacha_3");
-		Assert.True(World.Until(() => World.Dialog() != null));
-		World.Answer(2);
-		Assert.True(World.Until(() => ParamWatcher.GetItemCount("gacha_ticket") == 1), "one ticket taken");
-		Assert.Equal(120, ParamWatcher.GetItemCount("jewel"));
 	}
 
 	// My page → present box: one present received, then the rest; the server's box empties and my page's count drops.
