@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Application: an Android player whose data folder is GAME_DATA_DIR (else ./player-data).
+// Stand-in for UnityEngine.Application: an Android player whose data folder is GAME_DATA_DIR (else ./player-data); a URL it
+// opens sends the app to the background and back.
 using System;
 using System.IO;
 
@@ -50,6 +51,7 @@ namespace UnityEngine
 		public static void OpenURL(string url)
 		{
 			Debug.Log("OpenURL: " + url);
+			Engine.LeaveAndReturn();
 		}
 
 		public static void Quit()

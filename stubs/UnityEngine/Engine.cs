@@ -145,6 +145,7 @@ namespace UnityEngine
 			s_loads.Clear();
 			s_destroys.Clear();
 			s_building = false;
+			s_awayFrames = 0;
 			s_activeScene = "";
 			Time.Reset();
 			Input.Reset();
@@ -181,6 +182,8 @@ namespace UnityEngine
 		public static void Frame(Action input)
 		{
 			ProcessLoads();
+			if (s_awayFrames > 0)
+				Pause(--s_awayFrames == 1);
 			WWW.WaitPending();
 			Time.Advance(FrameStep);
 			Input.NextFrame();
@@ -212,6 +215,29 @@ namespace UnityEngine
 			s_endOfFrame = false;
 			RunDestroys();
 			s_behaviours.RemoveAll(mb => mb.m_destroyed);
+		}
+
+		// The app sent to the background and back, as a device does when a web page opens outside it: each script of an
+		// active object hears OnApplicationPause(true) at the next frame and OnApplicationPause(false) at the one after.
+		static int s_awayFrames;
+
+		internal static void LeaveAndReturn()
+		{
+			s_awayFrames = 2;
+		}
+
+		static void Pause(bool pause)
+		{
+			foreach (MonoBehaviour mb in s_behaviours.ToArray())
+			{
+				MethodInfo m = FindMethod(mb.GetType(), "OnApplicationPause", 1);
+				if (m == null || m.GetParameters().Length != 1 || mb.m_destroyed || !mb.m_gameObject.activeInHierarchy)
+					continue;
+				// an IEnumerator answer runs as a coroutine, as Unity runs such a message
+				IEnumerator routine = Invoke(mb, m, new object[] { pause }) as IEnumerator;
+				if (routine != null && !mb.m_destroyed)
+					mb.StartCoroutine(routine);
+			}
 		}
 
 		static void RunInvokes()
