@@ -1,5 +1,6 @@
 // Stand-in for NGUI's UICamera: event state read by src, and Tap(go), which gives a tap as the host does: mouse button 0 down
-// for a frame and up the next, at the object's screen point, with OnPress/OnClick delivered in those frames as NGUI does.
+// for a frame and up the next, at the object's screen point, with OnPress/OnClick delivered in those frames as NGUI does
+// (none to an object whose colliders are all off).
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
@@ -35,7 +36,7 @@ public class UICamera : MonoBehaviour
 	static void Touch(GameObject go, Vector2 by, int held = 0)
 	{
 		if (go == null || !go.activeInHierarchy) return;
-		bool receives = Receives(go);
+		bool receives = Receives(go) && Hit(go);
 		Vector3 point = Physics.Place(go);
 		MoveTo(point);
 		Input.SetMouseButton(0, true);
@@ -60,6 +61,13 @@ public class UICamera : MonoBehaviour
 	{
 		Input.SetMousePosition(point);
 		lastTouchPosition = point;
+	}
+
+	// NGUI's ray finds an object by its enabled colliders: one whose colliders are all turned off takes no tap.
+	static bool Hit(GameObject go)
+	{
+		Collider[] colliders = go.GetComponents<Collider>();
+		return colliders.Length == 0 || System.Array.Exists(colliders, c => c.enabled);
 	}
 
 	static bool Receives(GameObject go)
