@@ -1,9 +1,11 @@
-// Stand-in for NGUI's EventDelegate: a callback, or a method of a MonoBehaviour called by name through reflection.
+// Stand-in for NGUI's EventDelegate: a callback, or a method of a MonoBehaviour called by name through reflection; serialized
+// as NGUI's is, so a copied object's delegates call the copy's own scripts.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
+[Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();
