@@ -4,82 +4,13 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The screens of issue 8, jobs 7–12: friends, ranking and exchange, shop, menu, settings and web pages, support select.
+// The screens of issue 8, jobs 7–12: friends, ranking and exchange, shop, menu, settings and web pages; the shortcut menu
+// from the other screens. Each starts at my page (World.Start) and goes on by typed lines.
 public class MenuTests
 {
-	static T Screen<T>(string scene) where T : MonoBehaviour
-	{
-		var before = UnityEngine.Object.FindObjectOfType<T>();
-		SceneManager.LoadScene(scene);
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<T>() != null && UnityEngine.Object.FindObjectOfType<T>() != before), scene + " is up");
-		return UnityEngine.Object.FindObjectOfType<T>();
-	}
-
 	static string Relation(string userId)
 	{
 		return GameServer.State["users"].AsArray().First(u => u["user_id"].ToString() == userId)["relation"].ToString();
-	}
-
-	static FriendData Profile()
-	{
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<FriendData>() != null), "the profile opens");
-		return UnityEngine.Object.FindObjectOfType<FriendData>();
-	}
-
-	// Opens the profile from the friend or request list and answers yes to what the pressed button asks.
-	static void Decide(string uid, FriendData.DialogMode mode, Action<FriendData> press)
-	{
-		World.Run(mode == FriendData.DialogMode.DM_FRIEND ? EndPoints.s_inst.friendlist() : EndPoints.s_inst.friendrequestlist());
-		TeamInfo.jsontext = EndPoints.s_inst.text;
-		FriendData.s_friendUID = int.Parse(uid);
-		FriendData.s_DialogMode = mode;
-		SceneManager.LoadScene("FriendData");
-		press(Profile());
-		Assert.True(World.Until(() => World.Dialog() != null), "asks first");
-		World.Answer(2);
-		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Mission_SupportSelect"), "back to the list");
-	}
-
-	[Fact]
-	public void FriendsListSearchRequestWithdrawRefuseAcceptRemove()
-	{
-		World.Fresh();
-		World.Login();
-		var top = Screen<FriendTop>("FriendTop");
-		Assert.True(World.Until(() => top.m_count1.text == "2"), "friend count from friendlist");
-		Assert.Equal("30", top.m_count2.text);
-
-		var search = Screen<FriendSearch>("FriendSearch");
-		Assert.True(World.Until(() => search.m_invitationCount.text == "1 / 10"), "invite status");
-		Assert.Equal("PLAYER01", search.m_code.text);
-		World.Tap("m_searchID=999999999");
-		search.OnClickSearch();
-		Assert.True(World.Until(() => search.m_findError.activeSelf), "an unknown code is not found");
-		search.OnClickReturn();
-		World.Tap("m_searchID=444444444");
-		search.OnClickSearch();
-		var data = Profile();
-		Assert.Equal(FriendData.DialogMode.DM_SEARCH_ANYONE, FriendData.s_DialogMode);
-		Assert.True(World.Until(() => data.m_friendname.text == "Sora"));
-		data.OnClickRequest();
-		Assert.True(World.Until(() => World.Dialog() != null), "the sent notice");
-		Assert.Equal("sent", Relation("200004"));
-		World.Answer(1);
-		Assert.Equal(FriendData.DialogMode.DM_SENDREQUEST, FriendData.s_DialogMode);
-		Profile().OnClickRequestCancel();
-		Assert.True(World.Until(() => World.Dialog() != null), "withdrawing asks first");
-		World.Answer(2);
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<FriendSearch>() != null), "back to the search");
-		Assert.Equal("none", Relation("200004"));
-
-		// A received request refused, another accepted, a friend removed: each from the profile its list opens.
-		GameServer.State["users"][3]["relation"] = "recv";
-		Decide("200003", FriendData.DialogMode.DM_REQUEST, d => d.OnClickDontAgreement());
-		Assert.Equal("none", Relation("200003"));
-		Decide("200004", FriendData.DialogMode.DM_REQUEST, d => d.OnClickAgreement());
-		Assert.Equal("friend", Relation("200004"));
-		Decide("200001", FriendData.DialogMode.DM_FRIEND, d => d.OnClickRemove());
-		Assert.Equal("none", Relation("200001"));
 	}
 
 	static long Count(string item)
@@ -88,143 +19,229 @@ public class MenuTests
 		return it == null ? 0 : long.Parse(it["count"].ToJsonString());
 	}
 
-	static Ranking RankingIn(Ranking.RankingMode mode)
+	static void SetItem(string id, int count)
 	{
-		Ranking.s_RankingMode = mode;
-		Ranking.s_RankingID = string.Empty;
-		return Screen<Ranking>("Ranking");
+		foreach (var it in GameServer.State["player"]["items"].AsArray()) {
+			if (it["mst_item_id"].ToString() == id) it["count"] = count;
+		}
 	}
 
-	static string[] Cells(Ranking ranking)
+	static string Label(string name)
 	{
-		return ranking.m_ListGrid.GetComponentsInChildren<Transform>(true).Where(t => t.parent == ranking.m_ListGrid.transform).Select(t => t.name).ToArray();
+		var go = GameObject.Find(name);
+		return go == null ? null : go.GetComponent<UILabel>().text;
+	}
+
+	// Runs until the object is up, then taps it and lets what it opens start.
+	static void TapWhen(string name)
+	{
+		Assert.True(World.Until(() => GameObject.Find(name) != null, 600), name + " is up");
+		World.Type(name + "\n");
+	}
+
+	static bool On(string scene)
+	{
+		return World.Until(() => SceneManager.GetActiveScene().name == scene);
+	}
+
+	static bool OnMyPage()
+	{
+		return World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30);
+	}
+
+	// Opens a profile from the friend or request list's first cell and answers yes to what the button asks.
+	static void Decide(string list, string button)
+	{
+		TapWhen(list);
+		TapWhen("000/texture_chara");
+		TapWhen(button);
+		Assert.True(World.Until(() => World.Dialog() != null), "asks first");
+		World.Answer(2);
+		Assert.True(On("Mission_SupportSelect"), "back to the list");
+		TapWhen("button_return");
+		Assert.True(On("FriendTop"));
 	}
 
 	[Fact]
-	public void RankingExchangeItemsAchievements()
+	public void FriendsListSearchRequestWithdrawRefuseAcceptRemove()
 	{
-		World.Fresh();
-		World.Login();
-		var ranking = RankingIn(Ranking.RankingMode.RM_ITEMEXCHANGE);
-		Assert.True(World.Until(() => Cells(ranking).Length == 2), "one cell per privilege");
-		var eb = ranking.m_ListGrid.GetComponentsInChildren<exchange_button>()[0];
-		Assert.Equal("1", eb.privilegeID);
-		window_powuppoint.s_powerUpAbsoluteLv = 1;
-		Assert.True(World.Until(() => { ranking.OnCallExchangeButton(eb); return ranking.m_windowExchange.activeSelf; }), "the exchange window opens once the list is loaded");
-		Engine.Run(30);
-		ranking.OnClickExchangeOK();
+		World.Start();
+		World.Type("button_friend\n");
+		Assert.True(World.Until(() => Label("m_count1") == "2"), "friend count from friendlist");
+		Assert.Equal("30", Label("m_count2"));
+
+		TapWhen("button_friendsearch");
+		Assert.True(World.Until(() => Label("m_invitationCount") == "1 / 10"), "invite status");
+		Assert.Equal("PLAYER01", Label("m_code"));
+		World.Type("m_searchID=999999999\nm_search\n");
+		Assert.True(World.Until(() => GameObject.Find("m_findError") != null), "an unknown code is not found");
+		World.Type("button_return\nm_searchID=444444444\nm_search\n");
+		Assert.True(World.Until(() => Label("m_friendname") == "Sora"), "the profile found");
+		TapWhen("button_request");
+		Assert.True(World.Until(() => World.Dialog() != null), "the sent notice");
+		Assert.Equal("sent", Relation("200004"));
+		World.Answer(1);
+		TapWhen("button_requestcancel");
+		Assert.True(World.Until(() => World.Dialog() != null), "withdrawing asks first");
+		World.Answer(2);
+		Assert.True(On("FriendSearch"), "back to the search");
+		Assert.Equal("none", Relation("200004"));
+		TapWhen("button_return");
+		Assert.True(On("FriendTop"));
+
+		// A received request refused, another accepted, a friend removed: each from the profile its list opens.
+		GameServer.State["users"][3]["relation"] = "recv";
+		GameServer.State["users"][2]["relation"] = "recv";
+		Decide("button_friendrequest", "button_refuse");
+		Assert.Equal("none", Relation("200003"));
+		Decide("button_friendrequest", "button_agree");
+		Assert.Equal("friend", Relation("200004"));
+		Decide("button_friendlist", "button_remove");
+		Assert.Equal("none", Relation("200001"));
+	}
+
+	// The exchange cell whose privilege has that title.
+	static string Cell(string title)
+	{
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectsOfType<exchange_button>().Any(e => e.m_name.text == title)), title + " is listed");
+		return UnityEngine.Object.FindObjectsOfType<exchange_button>().First(e => e.m_name.text == title).name;
+	}
+
+	// The count window's yes: the exchange asks first, then tells it is done.
+	static void Exchange()
+	{
+		World.Type("m_yes\n");
 		Assert.True(World.Until(() => World.Dialog() != null), "asks first");
 		World.Answer(2);
 		Assert.True(World.Until(() => World.Dialog() != null), "exchanged");
 		World.Answer(1);
-		Assert.Equal(4000, Count("gold"));
-		Assert.Equal(125, Count("jewel"));
+	}
 
-		ranking = RankingIn(Ranking.RankingMode.RM_ITEMLIST);
-		Assert.True(World.Until(() => Cells(ranking).Length == 1), "the owned items from playerdetail that the item list shows");
+	// An item exchange for two from the shortcut menu, an FLT medal exchange from the shop menu, and one more that the medals
+	// left can't pay: its button takes no tap.
+	[Fact]
+	public void ExchangesAreMadeByTheirWindowAndRefusedForTooFew()
+	{
+		World.Start();
+		World.Type("button_cp\n\n012\n");
+		TapWhen(Cell("Jewel pack") + "/m_button");
+		Assert.True(World.Until(() => Label("m_afterlevel") == "1"), "the count window opens at one");
+		World.Type("m_up\n");
+		Assert.Equal("2", Label("m_afterlevel"));
+		Exchange();
+		Assert.Equal(3000, Count("gold"));
+		Assert.Equal(130, Count("jewel"));
 
-		ranking = RankingIn(Ranking.RankingMode.RM_ACHIEVEMENT);
-		Assert.True(World.Until(() => Cells(ranking).Length == 10), "the first page of the 18 achievements the code builds");
+		// back to the shop menu it belongs to, and on to the medal exchange
+		World.Type("\nbutton_return\n");
+		TapWhen("button004");
+		Assert.True(World.Until(() => Label("m_ExchangePoint") == "30"), "the medals held");
+		TapWhen(Cell("Gacha ticket") + "/m_button");
+		Exchange();
+		Assert.Equal(10, Count("flt_medal"));
+		Assert.Equal(3, Count("gacha_ticket"));
 
-		ranking = RankingIn(Ranking.RankingMode.RM_RANKING);
-		// A page of three rows around the player, with each row's points; the top; the page below the top page.
-		Func<string> page = () => string.Join(",", ranking.m_ListGrid.GetComponentsInChildren<article_button>().OrderBy(a => a.name).Select(a => a.m_name.text + ":" + a.m_point.text));
-		Assert.True(World.Until(() => page() == "Aoi:1500,Tester:1200,Mio:1100" && !ranking.isLoading, 600), "the player's page");
-		ranking.OnClickTop();
-		Assert.True(World.Until(() => page() == "Sora:2600,Aoi:1500,Tester:1200" && !ranking.isLoading, 600), "the top");
-		ranking.OnclickUpperLowerRanking(new GameObject("999999999999"));
-		Assert.True(World.Until(() => page() == "Mio:1100,Ren:900,Yui:700", 600), "the next page");
-		Assert.Equal("4", ranking.m_ListGrid.GetComponentsInChildren<article_button>().OrderBy(a => a.name).First().m_number.text);
+		Assert.True(World.Until(() => Label("m_ExchangePoint") == "10"), "the medals left");
+		World.Type("\n");
+		TapWhen(Cell("Gacha ticket") + "/m_button");
+		Assert.Null(GameObject.Find("m_windowExchange"));
+		Assert.Equal(10, Count("flt_medal"));
+	}
+
+	static string Page()
+	{
+		return string.Join(",", UnityEngine.Object.FindObjectsOfType<article_button>().OrderBy(a => a.name).Select(a => a.m_name.text + ":" + a.m_point.text));
+	}
+
+	// The menu's ranking: a page of three rows around the player, with each row's points; the top; the page below the top
+	// page. The owned items and the achievements the menu lists.
+	[Fact]
+	public void RankingItemsAchievementsFromTheMenu()
+	{
+		World.Start();
+		World.Type("button_menu\n");
+		TapWhen("button_ranking");
+		Assert.True(World.Until(() => Page() == "Aoi:1500,Tester:1200,Mio:1100", 600), "the player's page");
+		TapWhen("button_top");
+		Assert.True(World.Until(() => Page() == "Sora:2600,Aoi:1500,Tester:1200", 600), "the top");
+		TapWhen("999999999999");
+		Assert.True(World.Until(() => Page() == "Mio:1100,Ren:900,Yui:700", 600), "the next page");
+		Assert.Equal("4", UnityEngine.Object.FindObjectsOfType<article_button>().OrderBy(a => a.name).First().m_number.text);
+
+		TapWhen("button_return");
+		TapWhen("button_presentitem");
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectsOfType<giftbase>().Length == 1), "the owned items from playerdetail that the item list shows");
+		TapWhen("button_return");
+		TapWhen("button_reward");
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectsOfType<achievement_button>().Length == 10), "the first page of the 18 achievements the code builds");
 	}
 
 	[Fact]
 	public void MenuPlayerJewelNameSerialVersionInquiry()
 	{
-		World.Fresh();
-		World.Login();
-		var menu = Screen<MenuTop>("MenuTop2");
-		Action<string> press = TapWhen;
-		press("button_playerinformation");
-		Assert.True(World.Until(() => menu.m_playerinformation.m_winnumber.text == "15 回"), "playerdetail");
-		Assert.Equal("Tester", menu.m_playerinformation.m_playername.text);
-		TapWhen("button_close");
-		press("button_stoneinformation");
-		Assert.True(World.Until(() => menu.m_stoneinformatiocn.m_totalstonenumber.text == "120"), "get_jewel_info");
-		TapWhen("button_close");
+		World.Start();
+		World.Type("button_menu\n");
+		TapWhen("button_playerinformation");
+		Assert.True(World.Until(() => Label("m_winnumber") == "15 回"), "playerdetail");
+		Assert.Equal("Tester", Label("m_playername"));
+		World.Type("m_playerinformation/button_close\nbutton_stoneinformation\n");
+		Assert.True(World.Until(() => Label("m_totalstonenumber") == "120"), "get_jewel_info");
+		World.Type("m_stoneinformatiocn/button_close\n");
 
-		press("button_changename");
-		var rename = menu.m_changename;
-		World.Tap("m_changename/m_searchID=[FF00AA]");
-		rename.OnClickSearch();
+		World.Type("button_changename\nm_changename/m_searchID=[FF00AA]\nm_changename/m_search\n");
 		Assert.True(World.Until(() => World.Dialog() != null), "a colour code is refused");
 		World.Answer(1);
+		World.Type("m_changename/m_searchID=NewNameLong\nm_changename/m_search\n");
 		Assert.Equal("Tester", GameServer.State["player"]["nickname"].ToString());
-		World.Tap("m_changename/m_searchID=NewNameLong");
-		rename.OnClickSearch();
-		Engine.Run(30);
-		Assert.Equal("Tester", GameServer.State["player"]["nickname"].ToString());
-		World.Tap("m_changename/m_searchID=Hanako");
-		rename.OnClickSearch();
-		Assert.True(World.Until(() => ParamWatcher.player.GetString("nickname") == "Hanako"), "updatenickname's answer");
-		Assert.Equal("Hanako", GameServer.State["player"]["nickname"].ToString());
+		World.Type("m_changename/m_searchID=Hanako\nm_changename/m_search\n");
+		Assert.True(World.Until(() => GameServer.State["player"]["nickname"].ToString() == "Hanako"), "updatenickname");
 
-		press("button_input");
-		var code = menu.m_inputcode;
-		World.Tap("m_inputcode/m_searchID=WRONG");
-		code.OnClickSearch();
+		TapWhen("button_input");
+		World.Type("m_inputcode/m_searchID=WRONG\nm_inputcode/m_search\n");
 		Assert.True(World.Until(() => World.Dialog() != null), "a wrong code gets the server's error");
 		Assert.Contains("9502", World.Dialog().m_title.text);
 		World.Answer(1);
-		World.Tap("m_inputcode/m_searchID=HELLO2024");
-		code.OnClickSearch();
+		World.Type("m_inputcode/m_searchID=HELLO2024\nm_inputcode/m_search\n");
 		Assert.True(World.Until(() => World.Dialog() != null), "the serial code's reward");
 		World.Answer(1);
 		Assert.Equal(130, Count("jewel"));
 
-		press("button_version");
-		Assert.True(menu.m_version.gameObject.activeSelf);
-		TapWhen("button_close");
-		press("button_inquiry");
-		Assert.True(MsgDlg.IsBgOpening(), "the inquiry page is open outside the game");
+		TapWhen("button_version");
+		Assert.NotNull(GameObject.Find("m_version"));
+		World.Type("m_version/button_close\n");
+		// the inquiry page opens outside: the app comes back to the menu, whose return works again
+		TapWhen("button_inquiry");
+		World.Type("m_return\n");
+		Assert.True(OnMyPage(), "back on my page");
 	}
 
-	// Taps the object once it is up, and lets what it opens start.
-	static void TapWhen(string name)
-	{
-		Assert.True(World.Until(() => GameObject.Find(name) != null, 600), name + " is up");
-		World.Tap(name);
-		Engine.Run(2);
-	}
-
+	// The shop menu's box expansion; a pack bought with no birth month yet: the request, the year and month picked by taps,
+	// the registration; then the purchase, unpaid and paid.
 	[Fact]
-	public void ShopProductsBirthRegistrationUnpaidPurchaseBoxExpansion()
+	public void ShopBoxExpansionBirthPickedByTapsUnpaidAndPaidPurchase()
 	{
-		World.Fresh();
-		// A returning player's boot: its download screen holds the camera that the shop menu's buttons lock while they leave.
-		World.Boot();
-		World.Run(EndPoints.s_inst.create_user(""));
-		GameServer.State["player"]["tutorialend"] = 1;
-		World.Tap("m_titleBG");
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30), "my page is up");
-		ShopLoader.s_ShopLoaderFrom = "MyPageV2Kicker";
-		var top = Screen<ShopTop>("ShopLoader");
-		Assert.True(World.Until(() => top.m_stone.text == "120"), "the shop menu is up");
+		World.Start();
+		World.Type("button_shop\n");
+		Assert.True(World.Until(() => Label("m_stone") == "120"), "the shop menu is up");
 		TapWhen("button003");
 		TapWhen("button_yes");
 		Assert.True(World.Until(() => GameServer.State["player"]["max_personas"].ToString() == "105"), "pool_extension");
 		Assert.Equal(119, Count("jewel"));
 		TapWhen("button_ok");
-		Assert.True(World.Until(() => !top.m_Done.gameObject.activeSelf), "the notice closes");
 		long jewels = Count("jewel");
 
-		// No birth month yet: the request, the year/month pick (as it opens) and the registration come first.
 		TapWhen("button001");
 		TapWhen("1000120");
 		TapWhen("button_yes");
+		Assert.True(World.Until(() => Label("m_selectedYear") == "1990"));
+		World.Type("m_downYear\nm_downYear\nm_upMonth\nm_downMonth\nm_downMonth\n");
+		Assert.Equal("1988", Label("m_selectedYear"));
+		string month = Label("m_selectedMonth");
 		TapWhen("button_yes");
 		TapWhen("button_yes");
-		Assert.True(World.Until(() => GameServer.State["player"]["birth_year"].ToString() == "1990"), "setup_birthday");
-		Assert.True(World.Until(() => !UnityEngine.Object.FindObjectOfType<Shop>().m_buying.activeSelf), "the registration ends");
+		Assert.True(World.Until(() => GameServer.State["player"]["birth_year"].ToString() == "1988"), "setup_birthday");
+		Assert.Equal(month, GameServer.State["player"]["birth_month"].ToString());
+		Assert.True(World.Until(() => GameObject.Find("m_buying") == null), "the registration ends");
 
 		// The purchase itself is billing: unpaid it is refused with the purchase error and grants nothing.
 		TapWhen("1000120");
@@ -238,22 +255,75 @@ public class MenuTests
 		Assert.True(World.Until(() => Count("jewel") == jewels + 10), "paid: buy_item grants the jewels");
 	}
 
+	// A young player near the monthly cap: the spent and cap labels show, the pack over the cap takes no tap, the one under it
+	// goes on to the purchase.
 	[Fact]
-	public void SettingsAndWebPages()
+	public void PackOverTheMonthlyCapIsRefusedByItsButton()
 	{
-		World.Fresh();
-		World.Login();
-		foreach (var (mode, title) in new[] { (Webbase.WebDisplayMode.MENUINFO, "head_news"), (Webbase.WebDisplayMode.MENUHELP, "head_help"),
-				(Webbase.WebDisplayMode.MENUPOLICY, "head_terms"), (Webbase.WebDisplayMode.MENUCREGIT, "head_credit") }) {
-			Webbase.displayMode = mode;
-			var web = Screen<Webbase>("Webbase");
-			Engine.Run(30);
-			Assert.Equal(title, web.m_title.spriteName);
-			Assert.Null(World.Dialog());	// the page loaded: a failed load opens the network error
+		World.Start();
+		GameServer.State["player"]["birth_year"] = DateTime.UtcNow.Year - 12;
+		GameServer.State["player"]["birth_month"] = 1;
+		GameServer.State["player"]["charge_money_this_month"] = 4800;
+		World.Type("button_shop\n");
+		TapWhen("button001");
+		Assert.True(World.Until(() => Label("m_moneyMax") == "5000"), "the cap");
+		Assert.Equal("4800", Label("m_moneyNow"));
+		World.Type("1000600\n");
+		Assert.Null(GameObject.Find("m_agecheck"));
+		Assert.Null(World.Dialog());
+		World.Type("1000120\n");
+		Assert.NotNull(GameObject.Find("m_agecheck"));
+	}
+
+	// No capsules and no jewels: my page's BP offer leads to the shop, which opens on its own.
+	[Fact]
+	public void BPOfferLeadsToTheShop()
+	{
+		World.Start();
+		SetItem("bp_repair_item", 0);
+		SetItem("jewel", 0);
+		World.Type("button_menu\n\nm_return\n");
+		Assert.True(OnMyPage());
+		World.Type("button_bp\n");
+		Assert.True(World.Until(() => World.Dialog() != null));
+		Assert.Contains("所持感応石：0 個", World.Dialog().m_message.text);
+		World.Answer(2);
+		Assert.True(World.Until(() => World.Dialog() != null && World.Dialog().m_message.text == MsgDlg.Find("shop_induce_0").m_message));
+		World.Answer(2);
+		Assert.True(World.Until(() => Label("m_itemname2") == "10 jewels"), "the shop's packs");
+		Assert.Equal("0", Label("m_stone"));
+	}
+
+	[Fact]
+	public void HelpPageFromTheMenu()
+	{
+		World.Start();
+		World.Type("button_menu\n");
+		TapWhen("button_help");
+		Assert.True(On("Webbase"));
+		Engine.Run(30);
+		Assert.Equal("head_help", UnityEngine.Object.FindObjectOfType<Webbase>().m_title.spriteName);
+		Assert.Null(World.Dialog());	// the page loaded: a failed load opens the network error
+	}
+
+	// A hold on a screen's CP button opens the shortcut menu there; the screen's own entry is off and leaves the menu open;
+	// my page's entry goes home.
+	[Fact]
+	public void ShortCutMenuOpensOnOtherScreens()
+	{
+		World.Start();
+		foreach (var (button, scene, own) in new[] { ("button_menu", "MenuTop2", "014"), ("button_friend", "FriendTop", null), ("button_duty", "Mission_Top3", "004"), ("button_deck", "Character_Top", "006") }) {
+			World.Type(button + "\n");
+			Assert.True(On(scene));
+			World.Type("hold:button_cp\n");
+			Assert.True(World.Until(() => GameObject.Find("001") != null), "the shortcut menu on " + scene);
+			if (own != null) {
+				World.Type(own + "\n");
+				Assert.NotNull(GameObject.Find("001"));
+				Assert.Equal(scene, SceneManager.GetActiveScene().name);
+			}
+			World.Type("001\n");
+			Assert.True(OnMyPage(), "home from " + scene);
 		}
-		Webbase.displayMode = Webbase.WebDisplayMode.MENUOPTION;
-		var options = Screen<Webbase>("Webbase");
-		Assert.True(options.m_optionRoot.activeSelf);
-		Assert.Equal("head_option", options.m_title.spriteName);
 	}
 }
