@@ -37,7 +37,14 @@ public static class World
 		if (s_played == null) {
 			Fresh();
 			Boot();
-			Type(TutorialLines);
+			// as the start does: a line that finds nothing (a tap on a character after its battle was won) is passed over
+			foreach (string line in TutorialLines.Split('\n')) {
+				if (line.Length > 0) TypedLine.Do(line);
+				Engine.Run(120);
+			}
+			if (GameServer.State["player"]["tutorialend"]?.ToString() != "1") {
+				throw new InvalidOperationException("the tutorial's lines did not end it");
+			}
 			GameServer.Stop();
 			s_played = s_dir;
 			s_dir = null;
