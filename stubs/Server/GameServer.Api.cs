@@ -944,8 +944,18 @@ public static partial class GameServer
 	{
 		JsonObject r = PlayerBundle();
 		r["communities"] = State["communities"].DeepClone();
-		r["charas"] = State["charas"].DeepClone();
+		r["charas"] = CharaLevels();
+		// a character's talk costs what its community asks
+		foreach (JsonObject c in Arr(r, "charas").Select(x => x.AsObject())) c["require_cp"] = Num(Find(Arr(State, "communities"), "mst_chara_id", Str(c, "mst_chara_id")) ?? new JsonObject(), "cp");
 		return r;
+	}
+
+	// The characters, each with the level its exp reaches in mst_lvup_chara.
+	static JsonArray CharaLevels()
+	{
+		JsonArray charas = State["charas"].DeepClone().AsArray();
+		foreach (JsonObject c in charas.Select(x => x.AsObject())) c["level"] = Mst("mst_lvup_chara").Where(x => Num(x, "exp") <= Num(c, "chara_exp")).Max(x => Num(x, "lv"));
+		return charas;
 	}
 
 	// The commu select reads "communities" as the ids of the characters on show, and the area they meet in.
@@ -979,6 +989,8 @@ public static partial class GameServer
 		JsonArray trainers = Arr(State, "trainers");
 		r["mst_community_area_id"] = trainers.Count > 0 ? Str(trainers[0], "mst_community_area_id") : "";
 		r["trainers"] = trainers.DeepClone();
+		// a training costs the BP of its quest
+		foreach (JsonObject t in Arr(r, "trainers").Select(x => x.AsObject())) t["require_bp"] = Num(Find(Arr(State, "quests"), "quest_id", Str(t, "mst_trainer_id")) ?? new JsonObject(), "bp");
 		return r;
 	}
 
@@ -1002,11 +1014,14 @@ public static partial class GameServer
 		JsonObject c = NeedFind(Arr(ev, "communities"), "mst_event_community_id", Need(f, "cid"), 4012);
 		if (Num(Player, "cp") < Num(c, "require_cp")) throw new ApiError(4030);
 		Set(Player, "cp", Num(Player, "cp") - Num(c, "require_cp"));
-		AddItem(Str(ev, "point_mst_item_id"), Num(c, "point"));
+		// in chance time the points are multiplied by the settings' bonus (percent)
+		DateTime end;
+		long point = Num(c, "point") * (InWindow(ev["chance_hours"], out end) ? Num(State["settings"], "chancetime_bonus") : 100) / 100;
+		AddItem(Str(ev, "point_mst_item_id"), point);
 		JsonObject r = PlayerBundle();
-		r["charas"] = State["charas"].DeepClone();
-		r["rewards"] = new JsonArray(new JsonObject { ["reward_type"] = "item", ["name"] = Str(ev, "point_mst_item_id"), ["count"] = Num(c, "point"), ["extstr"] = "" });
 		ChanceTime(ev, r);
+		r["charas"] = State["charas"].DeepClone();
+		r["rewards"] = new JsonArray(new JsonObject { ["reward_type"] = "item", ["name"] = Str(ev, "point_mst_item_id"), ["count"] = point, ["extstr"] = "" });
 		r["community"] = new JsonObject { ["script_url"] = "talk=event&chara=" + Str(c, "mst_chara_id") };
 		return r;
 	}
@@ -1031,12 +1046,22 @@ public static partial class GameServer
 		int n;
 		JsonArray up = c["dp_up"] as JsonArray;
 		long dp = f.TryGetValue("result", out res) && int.TryParse(res, out n) && up != null && n >= 0 && n < up.Count ? (long)up[n] : 0;
-		if (chara != null) Set(chara, "dp", Math.Min(Num(chara, "max_dp"), Num(chara, "dp") + dp));
+		long dp0 = chara != null ? Num(chara, "dp") : 0;
+		if (chara != null) {
+			Set(chara, "dp", Math.Min(Num(chara, "max_dp"), dp0 + dp));
+			Set(chara, "chara_exp", Num(chara, "chara_exp") + Num(State, "commu_exp"));
+		}
 		Set(c, "talk_num", Num(c, "talk_num") + 1);
 		State["player_detail"]["commu_num"] = Num(State["player_detail"], "commu_num") + 1;
 		JsonObject r = PlayerBundle();
-		r["charas"] = State["charas"].DeepClone();
+		r["charas"] = CharaLevels();
 		r["rewards"] = new JsonArray();
+		// what the talk gave, for its meters
+		JsonObject got = Find(Arr(r, "charas"), "mst_chara_id", Str(c, "mst_chara_id"));
+		if (got != null) {
+			got["dDp"] = Num(got, "dp") - dp0;
+			got["dChara_exp"] = Num(State, "commu_exp");
+		}
 		return r;
 	}
 
