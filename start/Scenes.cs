@@ -118,7 +118,7 @@ public static class Scenes
 			"CommuSelCtrl3/charStat0/0:CommuSel_CS", "CommuSelCtrl3/charStat0/0/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS", "CommuSelCtrl3/charStat1/0:CommuSel_CS", "CommuSelCtrl3/charStat1/0/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS", "CommuSelCtrl3/charStat1/1:CommuSel_CS", "CommuSelCtrl3/charStat1/1/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS",
 			"CommuSelCtrl3/charStat2/0:CommuSel_CS", "CommuSelCtrl3/charStat2/0/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS", "CommuSelCtrl3/charStat2/1:CommuSel_CS", "CommuSelCtrl3/charStat2/1/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS", "CommuSelCtrl3/charStat2/2:CommuSel_CS", "CommuSelCtrl3/charStat2/2/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS",
 			"ADVComuSel", "ADVComuSel/fadeCtrl:TweenCtrl", "ADVComuSel/fadeCtrl/in:TweenColor>ADVComuSel.CBTweenFinish", "ADVComuSel/fadeCtrl/in.tweenGroup=1", "ADVComuSel/fadeCtrl/out:TweenColor>ADVComuSel.CBTweenFinish", "ADVComuSel/fadeCtrl/out.tweenGroup=2",
-			"ADVComuSel/telop_chance:TweenCtrl", "ADVComuSel/telop_chance:LinkRoot", "ADVComuSel/telop_chance/in:TweenColor>ADVComuSel/telop_chance.Dest", "ADVComuSel/telop_chance/in.tweenGroup=1", "ADVComuSel/telop_chance/in.duration=1",
+			"ADVComuSel/telop_chance:DamagecountRoot", "ADVComuSel/telop_chance:TweenCtrl", "ADVComuSel/telop_chance/in:TweenColor", "ADVComuSel/telop_chance/in.tweenGroup=1", "ADVComuSel/telop_chance/in.duration=1",
 			"CommuSelCtrl3/infobar_title/commu:UILabel", "CommuSelCtrl3/infobar_title/gift:UILabel", "CommuSelCtrl3/infobar_title/training:UILabel",
 			"CommuSelCtrl3/infobar_title/comment:UILabel", "CommuSelCtrl3/infobar_title/event:UILabel", "CommuSelCtrl3/infobar_title/boost:UILabel" },
 		new[] { "CommuEventSelect", "CommuEventSelCtrl" },
@@ -130,8 +130,8 @@ public static class Scenes
 			"ADVCtrl/sel2Ctrl/pos1/at0:UnityEngine.Transform", "ADVCtrl/sel2Ctrl/pos2/at0:UnityEngine.Transform", "ADVCtrl/sel2Ctrl/pos2/at1:UnityEngine.Transform",
 			"ADVCtrl/sel2Ctrl/pos3/at0:UnityEngine.Transform", "ADVCtrl/sel2Ctrl/pos3/at1:UnityEngine.Transform", "ADVCtrl/sel2Ctrl/pos3/at2:UnityEngine.Transform",
 			"ADVCtrl/skip_btn:BtnOpe", "ADVCtrl/skip_btn:UIButton>ADVCtrl.CBSkipBtn", "ADVCtrl/dereMeter:ADVDereMeter", "ADVCtrl/dereMeter/fx/fx_rise:UnityEngine.Transform", "ADVCtrl/dereMeter/fx/fx_full:UnityEngine.Transform",
-			"ADVCtrl/charaLvMeter:ADVCharaLvMeter", "ADVCtrl/charaLvMeter/prefLvUp:TweenCtrl", "ADVCtrl/charaLvMeter/prefLvUp:LinkRoot", "ADVCtrl/charaLvMeter/prefLvUp/in:TweenColor>ADVCtrl/charaLvMeter/prefLvUp.Dest", "ADVCtrl/charaLvMeter/prefLvUp/in.tweenGroup=1", "ADVCtrl/charaLvMeter/prefLvUp/in.duration=1" },
-		new[] { "CommuExTelop", "CommuExTelop", "CommuExTelop/telop:TweenCtrl", "CommuExTelop/telop:LinkRoot", "CommuExTelop/telop/in:TweenColor>CommuExTelop/telop.Dest", "CommuExTelop/telop/in.tweenGroup=1", "CommuExTelop/telop/in.duration=1" },
+			"ADVCtrl/charaLvMeter:ADVCharaLvMeter", "ADVCtrl/charaLvMeter/prefLvUp:DamagecountRoot", "ADVCtrl/charaLvMeter/prefLvUp:TweenCtrl", "ADVCtrl/charaLvMeter/prefLvUp/in:TweenColor", "ADVCtrl/charaLvMeter/prefLvUp/in.tweenGroup=1", "ADVCtrl/charaLvMeter/prefLvUp/in.duration=1" },
+		new[] { "CommuExTelop", "CommuExTelop", "CommuExTelop/telop:DamagecountRoot", "CommuExTelop/telop:TweenCtrl", "CommuExTelop/telop/in:TweenColor", "CommuExTelop/telop/in.tweenGroup=1", "CommuExTelop/telop/in.duration=1" },
 		new[] { "CommuEventResult", "CommuEventResult", "CommuEventResult/event_root:BattleEventResultUI", "CommuEventResult/event_root:TweenCtrl",
 			"CommuEventResult/event_root/m_targetCountLabel:UILabel", "CommuEventResult/event_root/m_targetCountLabel:TweenCtrl",
 			"CommuEventResult/event_root/m_totalCountLabel:UILabel", "CommuEventResult/event_root/m_totalCountLabel:TweenCtrl",
@@ -332,6 +332,14 @@ public static class Scenes
 		page.SetActive(false);
 	}
 
+	// An effect prefab that ends itself: its copy's group 1 plays, and when it has played the copy's DamagecountRoot destroys
+	// it; the scene's own object waits unplayed.
+	static void SelfEnding(GameObject fx)
+	{
+		fx.GetComponent<DamagecountRoot>().damage_twc = fx.GetComponent<TweenCtrl>();
+		foreach (var tw in fx.GetComponentsInChildren<UITweener>(true)) tw.enabled = false;
+	}
+
 	// What a path string can't say: plain object creation and field setting, as the scene file holds it.
 	// A character cell (chararoot): its picture and card area are named as the code reads them, and a tap on either goes to
 	// the cell's OnPressItem.
@@ -490,7 +498,7 @@ public static class Scenes
 			sel.btnCall = at("CommuSelCtrl3/button_chara").GetComponent<BtnElem_MyPageMenu>();
 			sel.select_root.SetActive(false);
 			// the chance time's notice is a prefab: its copy plays and ends itself
-			foreach (var tw in at("ADVComuSel/telop_chance").GetComponentsInChildren<UITweener>(true)) tw.enabled = false;
+			SelfEnding(at("ADVComuSel/telop_chance"));
 		},
 		// The gauges: the active-time bar beside each HP bar; the user panel's two SP gauges (this side's, the other's), each
 		// with its bar and five segment places; the pause button. The relay dialogs are templates the battle copies; the
@@ -522,12 +530,12 @@ public static class Scenes
 		["CommuEventResult"] = at => at("CommuEventResult").tag = "CommuEventResultRoot",
 		// The dere meter's effects (rising, full); the character's level-up effect is a prefab whose copy plays and ends itself.
 		["CommuMain"] = at => {
-			foreach (var tw in at("ADVCtrl/charaLvMeter/prefLvUp").GetComponentsInChildren<UITweener>(true)) tw.enabled = false;
+			SelfEnding(at("ADVCtrl/charaLvMeter/prefLvUp"));
 		},
 		// The extra talk's telop, found by its root's tag, is a prefab whose copy plays and ends itself.
 		["CommuExTelop"] = at => {
 			at("CommuExTelop").tag = "CommuExTelopRoot";
-			foreach (var tw in at("CommuExTelop/telop").GetComponentsInChildren<UITweener>(true)) tw.enabled = false;
+			SelfEnding(at("CommuExTelop/telop"));
 		},
 		["Webbase"] = at => at("Webbase/m_autojoinRoot").SetActive(false),
 		["Shop"] = at => {

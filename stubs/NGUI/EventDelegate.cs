@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
-// serialized, as NGUI's is: a copied object's delegates call the copy's own components
-[Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();
