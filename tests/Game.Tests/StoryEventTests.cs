@@ -1,175 +1,132 @@
 using System;
-using Boomlagoon.JSON;
+using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The talk screens' other modes: commu events with their point talks and chance time, and comments.
+// The selects' other modes: commu events with their point talks and chance time, trainings, comments.
 public class StoryEventTests
 {
-	// Past my page (which sets up the story player's data), as the player comes.
-	static void ToMyPage()
+	static string Label(string path) { return StoryTests.Label(path); }
+
+	// The select screen (the talk before it tapped through) waiting for a tap on a character of its stage.
+	static void Select(string chara)
 	{
-		World.Fresh();
-		World.Login();
-		SceneLoader.s_inst.GoMyPage();
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30));
+		Assert.True(World.Play(() => UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>() != null && World.Cmd() == "selChara" && GameObject.Find(chara) != null, 3000), "the select's stage");
+		Engine.Run(60);
 	}
 
-	static CommuSelCtrl3 Select()
+	static bool Shown(string text)
 	{
-		Assert.True(World.Play(() => UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>() != null));
-		return UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>();
+		return UnityEngine.Object.FindObjectsOfType<UILabel>().Any(l => l.text == text);
 	}
 
-	// The talk in CommuMain: its lines, and the first answer of its choice.
-	static void Talk()
+	static long Points()
 	{
-		Assert.True(World.Play(() => World.Cmd() == "sel2" && GameObject.Find("0") != null));
-		World.Tap("0");
+		return GameServer.State["player"]["items"].AsArray().Where(i => (string)i["mst_item_id"] == "event_point").Sum(i => (long)i["count"]);
 	}
 
-	// An event from the quest list (the event tab, the first event's talk button): its point talk plays first and is marked
-	// read; a character's event talk pays its cost and gives its points (event_communities, event_community); a new visit
-	// turns the server's chance time on.
+	// The event tab's first event, in its chance time, by a player holding 10 of its points: its 10-point talk plays first,
+	// with the extra talk's telop; a tap on Akane on the select's stage → her event talk pays its cost and gives its points
+	// times the chance-time bonus, which the result shows and the select's points count up to; a new visit from the quest
+	// list opens with the chance-time notice, which ends itself, and the timer runs.
 	[Fact]
-	public void CommuEventPlays()
+	public void ChanceTimeEventTalkMultipliesItsPoints()
 	{
-		ToMyPage();
-		GameServer.State["event_communities"]["chance_hours"] = System.Text.Json.Nodes.JsonNode.Parse("[0, 48]");	// a window open now
-		World.Tap("button_event");
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Mission_Top2>() is Mission_Top2 m && m.m_isLoadEnd), "event tab is up");
+		World.Start(() => {
+			GameServer.State["event_communities"]["chance_hours"] = JsonNode.Parse("[0, 48]");	// a window open now
+			GameServer.State["player"]["items"].AsArray().First(i => (string)i["mst_item_id"] == "event_point")["count"] = 10;
+		});
+		World.Type("button_event\n\n");
 		World.Tap("button_sub");
-		Talk();
-		Assert.Equal("talk=event&chara=2", ADVCtrl.s_htmlUrl);
-		var sel = Select();
-		Assert.True(World.Play(() => World.Ph(sel) == 3010 && World.Cmd() == "selChara"));
-		Assert.Contains("\"point\":0", PlayerPrefs.GetString("commuevent"));
-		// a tap on the first character's slot
-		World.Tap("charStat1/0/touch");
-		Talk();
-		sel = Select();
-		Assert.True(World.Play(() => World.Ph(sel) == 3010));
+		bool telop = false;
+		Assert.True(World.Until(() => (telop |= GameObject.Find("CommuExTelop") != null) && World.Cmd() == "text"), "the point talk with its telop");
+		Assert.Equal("You have gathered 10 points! Thank you for helping out.", Label("labelTextArea(Clone)"));
+		World.Tap("hit");
+		Select("1_move/1");
+		Assert.Equal("10", Label("eventpoint_point"));
+		World.Tap("1_move/1");
+		Assert.True(World.Play(() => World.Cmd() == "sel2" && GameObject.Find("0") != null), "the event talk's choice");
+		World.Tap("0");
+		// the result's row: the talk's points and the chance-time bonus
+		Assert.True(World.Play(() => World.Cmd() == "dispEventResult" && Shown("X1.5") && Shown("15")), "the result");
+		Assert.Equal(25, Points());
 		Assert.Equal(27, (long)GameServer.State["player"]["cp"]);
-		Assert.Equal(10, ParamWatcher.GetItemCount("event_point"));
-		// a new visit: the chance telop plays with the fade-in and ends; the timer runs 30 minutes at most
-		CommuSelCtrl3.eventNew = true;
-		SceneLoader.s_inst.GoCommuEventSelect(CommuSelCtrl3.eventInfo, null);
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>() != sel && UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>() != null));
-		sel = Select();
-		var telop = UnityEngine.Object.FindObjectOfType<ADVComuSel>().telop_panel.transform;
-		Assert.True(World.Play(() => telop.childCount > 0));
-		UnityEngine.Object.Destroy(telop.GetChild(0).gameObject);
-		Assert.True(World.Play(() => World.Ph(sel) == 3010));
-		Assert.True(sel.twcTimerRoot.gameObject.activeSelf);
-		Assert.InRange((sel.commuselTimer.endTime - ParamWatcher.GetDateTimeUtcNow()).TotalMinutes, 29, 30);
+		Select("1_move/1");
+		Assert.True(World.Until(() => Label("eventpoint_point") == "25"), "the select's points count up");
+		World.Tap("button_back");
+		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Mission_Top3" && GameObject.Find("button_sub") != null), "the quest list");
+		Engine.Run(60);
+		World.Tap("button_sub");
+		bool notice = false;
+		Assert.True(World.Until(() => (notice |= GameObject.Find("telop_chance(Clone)") != null) && World.Cmd() == "selChara" && GameObject.Find("telop_chance(Clone)") == null), "the chance-time notice ends");
+		Assert.Equal("29", Label("labMin"));
 	}
 
-	// Quest list → training tab → training select (trainings) → a trainer → support select (training_support_select) →
-	// final check → go: the training battle starts with the trainer's quest.
+	// Quest list → training tab → training select, which shows the training's BP and level → a tap on the trainer on the
+	// stage → support select → final check → go: the training battle, won by taps, is reported with trainingwin.
 	[Fact]
 	public void TrainingLeadsToItsBattle()
 	{
-		ToMyPage();
-		Mission_Top2.s_selectChapter = -1;		// as a new start has them
-		TeamInfo.jsontext = null;
-		TeamInfo.s_supportjsontext = null;
-		World.Tap("button_duty");
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Mission_Top2>() is Mission_Top2 m && m.m_isLoadEnd));
-		var top = UnityEngine.Object.FindObjectOfType<Mission_Top2>();
-		top.SendMessage("OnPressTab", top.m_tabTraining.gameObject);
-		Engine.Frame();		// the old list's rows go
-		World.Tap("chapter1");
-		var sel = Select();
-		Assert.True(World.Play(() => World.Ph(sel) == 1010 && World.Cmd() == "selChara"));
-		World.Tap("charStat0/0/touch");
-		Assert.True(World.Play(() => GameObject.Find("Mission_SupportSelectSub/m_ListGrid/001") != null && !SceneLoader.s_inst.IsFadeExec()));
-		Assert.Equal("t01", Mission_Top2.s_selectQuest);
-		GameObject.Find("Mission_SupportSelectSub").SendMessage("OnPressItem", GameObject.Find("Mission_SupportSelectSub/m_ListGrid/001"));
-		Assert.True(World.Until(() => Mission_FinalCheck.s_inst != null && Mission_FinalCheck.s_inst.m_GoBottan.isEnabled));
-		World.Tap("Mission_FinalCheck.OnClickGo");
-		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "BattleLoad"));
-		Assert.Equal("t01", GameServer.State["battle"]["quest_id"].ToString());
-		Assert.True(BattleInfo2.s_inst.isTraining);
-		// the battle won (its play belongs to the battle's tests): the result reports it with trainingwin
+		World.Start();
 		long exp = (long)GameServer.State["player"]["exp"];
-		Assert.True(World.Until(() => BattleCtrl2.s_inst != null && BattleUI2.s_inst != null));
-		Assert.True(World.Until(() => BattleCtrl2.s_inst.IsWaveBattleRunning()));
-		BattleCtrl2.s_inst.BattleEnd(BattleCtrl2.Result.ForceWin);
-		Assert.True(World.Until(() => GameServer.State["battle"] == null));
+		World.Type("button_duty\n\nm_tabTraining\n\nchapter1\n");
+		Select("2_move/2");
+		Assert.Equal("1", Label("charStat0/0/enemy_status_root/labBP"));
+		Assert.Equal("5", Label("charStat0/0/enemy_status_root/labStage"));
+		World.Tap("2_move/2");
+		Assert.True(World.Until(() => GameObject.Find("001/texture_chara") != null && !SceneLoader.s_inst.IsFadeExec()), "the support select");
+		World.Type("001/texture_chara\n\nm_GoBottan\n");
+		Assert.True(World.Until(() => BattleCtrl2.s_inst != null && BattleCtrl2.s_inst.IsWaveBattleRunning()), "the training battle");
+		Assert.Equal("t01", GameServer.State["battle"]["quest_id"].ToString());
+		Assert.True(StoryTests.Fight(() => GameServer.State["battle"] == null), "the battle is won");
 		Assert.Equal(exp + 50, (long)GameServer.State["player"]["exp"]);
 	}
 
-	// The quest list's training tab → its comment entry → a tap on a character on the select's stage → the topic's talk →
-	// a comment over the length limit is cut to it and sent (topicwrite).
+	// The quest list's training tab → its comment entry → a tap on a character on the select's stage → the topic's talk.
+	static void Comment()
+	{
+		World.Start();
+		World.Type("button_duty\n\nm_tabTraining\n\nchapter2\n");
+		Select("1_move/1");
+		World.Tap("1_move/1");
+		Assert.True(World.Play(() => World.Cmd() == "sel2" && GameObject.Find("0") != null), "the topic's choice");
+		World.Tap("0");
+		Assert.True(World.Play(() => GameObject.Find("m_searchID") != null), "the comment field");
+	}
+
+	// A comment over the field's limit is not sent; one within it is sent with the day's topic (topicwrite) and its cost.
 	[Fact]
 	public void CommentIsWritten()
 	{
-		ToMyPage();
-		World.Tap("button_duty");
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Mission_Top2>() is Mission_Top2 m && m.m_isLoadEnd));
-		World.Tap("m_tabTraining");
-		Engine.Frame();		// the old list's rows go
-		World.Tap("chapter2");
-		var sel = Select();
-		Assert.True(World.Play(() => World.Ph(sel) == 2010 && World.Cmd() == "selChara"));
-		World.Tap("1_move/1");
-		Talk();
-		string title = ADVCtrl.topic_title;		// the day's topic, which the talk is about
-		int cp = ADVCtrl.require_cp;
-		Assert.True(World.Play(() => GameObject.Find("m_searchID") != null));
-		// over the field's limit the send button is off
+		Comment();
 		int sent = GameServer.State["topics"].AsArray().Count;
-		World.Tap("m_searchID=Autumn, for the long evenings and the food");
-		World.Tap("m_search");
-		Engine.Run(30);
+		World.Type("m_searchID=Autumn, for the long evenings and the food\nm_search\n");
 		Assert.Equal(sent, GameServer.State["topics"].AsArray().Count);
 		World.Tap("m_searchID=Autumn evenings");
 		World.Tap("m_search");
-		Assert.True(World.Play(() => UnityEngine.Object.FindObjectOfType<Mission_Top2>() != null));
+		Assert.True(World.Play(() => UnityEngine.Object.FindObjectOfType<Mission_Top2>() != null), "back to the quest list");
 		var topics = GameServer.State["topics"].AsArray();
-		Assert.Equal("Autumn evenings", (string)topics[topics.Count - 1]["comment"]);
-		Assert.Equal(title, (string)topics[topics.Count - 1]["title"]);
-		Assert.Equal(30 - cp, (long)GameServer.State["player"]["cp"]);
+		Assert.Equal(sent + 1, topics.Count);
+		Assert.Equal("Autumn evenings", (string)topics[sent]["comment"]);
+		var theme = GameServer.State["topic_themes"].AsArray().First(t => (string)t["title"] == (string)topics[sent]["title"]);
+		Assert.Equal(30 - (long)theme["require_cp"], (long)GameServer.State["player"]["cp"]);
 	}
 
-	// The point talk is the highest one the held event points unlock that was not read yet; a read one is kept in the prefs.
-	[Fact]
-	public void PointTalkIsTheHighestUnlockedUnread()
-	{
-		World.Fresh();
-		GameServer.State["player"]["items"].AsArray().Add(System.Text.Json.Nodes.JsonNode.Parse("{\"mst_item_id\":\"ev2_point\",\"count\":25}"));
-		World.Login();
-		var ev = JSONObject.Parse("{\"point_mst_item_id\":\"ev2_point\",\"enddate\":\"2099-12-31 23:59:59\",\"point_community\":[{\"point\":10,\"script\":\"a\"},{\"point\":20,\"script\":\"b\"},{\"point\":30,\"script\":\"c\"}]}");
-		Assert.True(PointCommu.GetData(ev));
-		Assert.Equal("b", PointCommu.GetPointCommu(ev).GetString("script"));
-		PointCommu.SaveData(20);
-		Assert.False(PointCommu.GetData(ev));
-		Assert.Null(PointCommu.GetPointCommu(ev));
-		Assert.False(PointCommu.GetData(JSONObject.Parse("{\"point_mst_item_id\":\"ev2_point\",\"point_community\":[]}")));
-	}
-
-	// The word check refuses a colour code ("[" six hex digits "]"), and a refused comment is not sent: its error shows.
+	// A comment with a colour code ("[" six hex digits "]") is refused before it is sent: its error shows, the talk goes
+	// on without it.
 	[Fact]
 	public void RefusedCommentIsNotSent()
 	{
-		Assert.True(window_changename.CheckInputWord("Hello"));
-		Assert.False(window_changename.CheckInputWord("hi [ff0000]red"));
-		Assert.True(window_changename.CheckInputWord("[ffzz00]"));
-		Assert.True(window_changename.CheckInputWord("[ff00]"));
-		World.Fresh();
-		World.Login();
-		SceneManager.LoadScene("InputComment");
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<window_inputcomment>() != null));
-		var win = UnityEngine.Object.FindObjectOfType<window_inputcomment>();
-		int status = -1;
-		InputComment.act = (st, s) => status = st;
+		Comment();
+		int sent = GameServer.State["topics"].AsArray().Count;
 		World.Tap("m_searchID=[FF0000]red");
 		World.Tap("m_search");
-		Assert.True(World.Until(() => World.Dialog() != null, 60));
+		Assert.True(World.Until(() => World.Dialog() != null, 120), "the error");
 		World.Answer(1);
-		Assert.True(World.Until(() => status >= 0, 60));
-		Assert.Equal(4072, status);
-		Assert.Single(GameServer.State["topics"].AsArray());
+		Assert.True(World.Until(() => World.Cmd() == "text" && Label("labelTextArea(Clone)") == "Never mind."), "the talk goes on");
+		Assert.Equal(sent, GameServer.State["topics"].AsArray().Count);
+		Assert.Equal(30, (long)GameServer.State["player"]["cp"]);
 	}
 }

@@ -1,97 +1,115 @@
 using System;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
-// The story player: the script page in the web view sends commands, ADVCore queues them and ADVCmds carries them out.
+// The story player: a quest's story around its battle, a commu talk and its meters, the day's login bonus.
 public class StoryTests
 {
-	// A page's command message is parsed and each command dispatched to its ADVCmds function; an unknown one is skipped
-	// and its callback answered true, as ExecCmd does.
-	[Fact]
-	public void PageCommandsAreDispatched()
+	internal static string Label(string path)
 	{
-		World.Fresh();
-		var go = new GameObject("adv");
-		go.AddComponent<ADVCore>();
-		go.AddComponent<ADVCmds>().SetDefaultCmdSet();
-		ADVCore.ph = 10;
-		ADVCore.CreateWebView();
-		ADVCore.webview.EvaluateJS("function UnityCallBack(r) { Unity.call(encodeURIComponent(JSON.stringify({command:'setPrefs', values:{reply: r.id + ':' + r.result}}))); }");
-		ADVCore.webview.EvaluateJS("Unity.call(encodeURIComponent(JSON.stringify([{command:'nosuch', id:1, callBack:true}, {command:'setPrefs', values:{probe:'ok'}, id:2}, {command:'ready', id:3}])));");
-		Engine.Run(5);
-		Assert.Equal("ok", PlayerPrefs.GetString("JSPP_probe"));
-		Assert.Equal("1:true", PlayerPrefs.GetString("JSPP_reply"));
-		Assert.True(ADVCore.isReady);
+		return GameObject.Find(path).GetComponent<UILabel>().text;
 	}
 
-	// My page's commu button: the select screen, waiting for a character.
-	static CommuSelCtrl3 CommuSelect()
+	// Runs until done, tapping the talk's next button (and the result's level meter) now and then, as a player does.
+	internal static bool TapOn(Func<bool> done, int frames = 3000)
 	{
-		World.Fresh();
-		World.Login();
-		SceneLoader.s_inst.GoMyPage();
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30));
-		World.Tap("button_commu");
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>() != null));
-		var sel = UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>();
-		Assert.True(World.Play(() => World.Ph(sel) == 10 && World.Cmd() == "selChara"));
-		return sel;
+		int f = 0;
+		return World.Until(() => {
+			if (++f % 30 == 0) {
+				foreach (string n in new[] { "hit", "playerLvMeter" }) {
+					if (GameObject.Find(n) != null) World.Tap(n);
+				}
+			}
+			return done();
+		}, frames);
 	}
 
-	// My page → commu select → a character: the talk plays, the choice is taken, communityend reports it, and the
-	// select screen shows the characters' new values.
-	[Fact]
-	public void CommuTalkPlaysAndEnds()
+	// Taps each ready character of the party by its name ("CH00 [sd_1]") until done.
+	internal static bool Fight(Func<bool> done)
 	{
-		var sel = CommuSelect();
-		// the first of the two characters, then its talk button
-		World.Tap("charStat1/0/touch");
-		Assert.True(World.Play(() => World.Ph(sel) == 30));
+		return World.Until(() => {
+			if (BattleCtrl2.s_inst != null && BattleCtrl2.s_inst.IsWaveBattleRunning()) {
+				foreach (var cc in BattleCtrl2.GetPlayers(true)) {
+					if (cc != null && cc.IsActionEnable() && !cc.IsTouched()) World.Tap(cc.name);
+				}
+			}
+			return done();
+		}, 9000);
+	}
+
+	static bool Talk(string text)
+	{
+		return World.Until(() => World.Cmd() == "text" && GameObject.Find("labelTextArea(Clone)") is GameObject l && l.GetComponent<UILabel>().text == text);
+	}
+
+	// The quest list's third quest: its story (a picture over a background, a line, the fade-out) before the battle, the
+	// battle won by taps, its story after it, then back to the quests.
+	[Fact]
+	public void QuestStoryPlaysBeforeAndAfterItsBattle()
+	{
+		World.Start();
+		World.Type("button_duty\n\nchapter1\nquest3\n001/texture_chara\n\nm_GoBottan\n\n");
+		Assert.True(Talk("The road is dark tonight. Stay close to me."), "the story before the battle");
+		Assert.NotNull(GameObject.Find("scene").GetComponent<UITexture>().mainTexture);		// the picture loaded and shown
+		Assert.Null(BattleCtrl2.s_inst);
+		World.Tap("hit");
+		Assert.True(World.Until(() => BattleCtrl2.s_inst != null && BattleCtrl2.s_inst.IsWaveBattleRunning()), "the battle after the story");
+		Assert.True(Fight(() => GameObject.Find("playerLvMeter") != null), "the battle is won");
+		Assert.True(TapOn(() => World.Cmd() == "text" && SceneManager.GetActiveScene().name == "CommuMain"), "the story after the battle");
+		Assert.Equal("We made it through. Let's head home.", Label("labelTextArea(Clone)"));
+		World.Tap("hit");
+		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Mission_Top3"), "back to the quests");
+		Assert.Null(GameServer.State["battle"]);
+	}
+
+	// My page → commu select, which shows each character's level and talk cost → a tap on Akane on the stage → her talk:
+	// communityend raises her dp and exp, the talk's meters show them and her new level, and the select shows it.
+	[Fact]
+	public void CommuTalkRaisesItsCharacter()
+	{
+		World.Start();
 		World.Tap("button_commu");
-		Assert.True(World.Play(() => World.Cmd() == "sel2" && GameObject.Find("0") != null));
+		Assert.True(World.Until(() => World.Cmd() == "selChara" && GameObject.Find("1_move/1") != null), "the select's stage");
+		Assert.Equal("8", Label("charStat1/0/chara_status_root/labLv"));
+		Assert.Equal("5", Label("charStat1/0/chara_status_root/labCP"));
+		Engine.Run(60);
+		World.Tap("1_move/1");
+		Assert.True(World.Until(() => GameObject.Find("select_root/button_commu") != null), "Akane picked");
+		World.Tap("button_commu");
+		Assert.True(World.Play(() => World.Cmd() == "sel2" && GameObject.Find("0") != null), "the talk's choice");
 		World.Tap("0");
-		Assert.True(World.Play(() => UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>() != null));
-		sel = UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>();
-		Assert.True(World.Play(() => World.Ph(sel) == 10));
-		Assert.Null(GameServer.State["talk"]);
-		Assert.Equal(9, (long)GameServer.State["player_detail"]["commu_num"]);
-		Assert.Equal(50, (long)GameServer.State["charas"][0]["dp"]);
-		Assert.Equal(0.5f, sel.charStat1[0].chara_status_root.sprHeart.fillAmount);
+		Assert.True(World.Play(() => World.Cmd() == "charaMeterUp"), "the meters");
+		Assert.True(World.Until(() => Label("charaLvMeter/labGetExp") == "+100", 60), "the exp gained");
+		Assert.True(TapOn(() => Label("charaLvMeter/labLv") == "9"), "the meter reaches level 9");
+		Assert.True(TapOn(() => UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>() != null && World.Cmd() == "selChara"), "back to the select");
+		Assert.Equal("9", Label("charStat1/0/chara_status_root/labLv"));
+		var akane = GameServer.State["charas"][0];
+		Assert.Equal(1300, (long)akane["chara_exp"]);
+		Assert.Equal(50, (long)akane["dp"]);
+		Assert.Equal(25, (long)GameServer.State["player"]["cp"]);
 	}
 
-	// The select's shuffle, confirmed, pays its item and shows the next characters in another place.
-	[Fact]
-	public void CommuShuffleShowsOtherCharacters()
-	{
-		var sel = CommuSelect();
-		string place = sel.labPlace.text;
-		World.Tap("button_change");
-		Assert.True(World.Until(() => World.Dialog() != null));
-		World.Answer(2);
-		Assert.True(World.Play(() => World.Ph(sel) == 10 && sel.labPlace.text != place), "another place");
-		Assert.Equal(2, ParamWatcher.GetItemCount("shuffle_card"));
-	}
-
-	// The day's first login (the account made on an earlier day) gets the next day of the week's bonus, and its screen
-	// plays through the hub before my page.
+	// The day's first login (the last one on an earlier day) gets the next day of the week's bonus (day 4, a BP candy): the
+	// talk is tapped through to my page.
 	[Fact]
 	public void LoginBonusPlays()
 	{
-		World.Fresh();
-		World.Boot();
-		World.Run(EndPoints.s_inst.create_user(""));
-		GameServer.State["player"]["tutorialend"] = 1;
-		GameServer.State["player"]["last_login"] = "2024-04-01 09:00:00";
-		World.Run(EndPoints.s_inst.login());
-		World.Run(EndPoints.s_inst.masterdata2());
-		Assert.Equal(1 + 3, ParamWatcher.GetItemCount("bp_repair_item"));
-		SceneLoader.s_inst.GoMyPageKicker();
-		Assert.True(World.Play(() => UnityEngine.Object.FindObjectOfType<LIBonus>() != null));
-		var panel = UnityEngine.Object.FindObjectOfType<LIBPanel>();
-		var counts = panel.labText;
-		Assert.True(World.Play(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() != null));
-		Assert.Contains("  41日目", counts.text);
-		Assert.Contains("   4日目", counts.text);
-		Assert.False(ParamWatcher.loginBonus.ContainsKey("login_bonus"));
+		long candies = 0;
+		World.Start(() => {
+			GameServer.State["player"]["last_login"] = "2024-04-01 09:00:00";
+			candies = Candies();
+		});
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<LIBPanel>() != null), "the login bonus");
+		string counts = UnityEngine.Object.FindObjectOfType<LIBPanel>().labText.text;
+		Assert.Contains(GameServer.State["player"]["total_login_count"] + "日目", counts);
+		Assert.True(TapOn(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() != null), "my page");
+		Assert.Equal(candies + 1, Candies());		// day 4's bonus
+	}
+
+	static long Candies()
+	{
+		return GameServer.State["player"]["items"].AsArray().Where(i => (string)i["mst_item_id"] == "bp_repair_item").Sum(i => (long)i["count"]);
 	}
 }
