@@ -36,7 +36,7 @@ public class StoryEventTests
 	{
 		World.Start(() => {
 			GameServer.State["event_communities"]["chance_hours"] = JsonNode.Parse("[0, 48]");	// a window open now
-			GameServer.State["player"]["items"].AsArray().First(i => (string)i["mst_item_id"] == "event_point")["count"] = 10;
+			GameServer.State["player"]["items"].AsArray().First(i => (string)i["mst_item_id"] == "event_point")["count"] = 10L;
 		});
 		World.Type("button_event\n\n");
 		World.Tap("button_sub");

@@ -91,6 +91,34 @@ public class StoryTests
 		Assert.Equal(25, (long)GameServer.State["player"]["cp"]);
 	}
 
+	// The select's shuffle pays the item the settings name for it, after a confirmation that counts it down; with none left
+	// it is refused.
+	[Fact]
+	public void CommuShuffleIsPaidAndRefusedWithoutItsItem()
+	{
+		World.Start(() => Item("shuffle_card")["count"] = 1L);
+		World.Tap("button_commu");
+		Assert.True(World.Until(() => World.Cmd() == "selChara" && GameObject.Find("1_move/1") != null), "the select");
+		World.Tap("button_change");
+		Assert.True(World.Until(() => World.Dialog() != null), "the confirmation");
+		Assert.EndsWith("1 [C84D04]→ 0", World.Dialog().m_message.text);
+		World.Answer(2);
+		Assert.True(World.Until(() => (long)Item("shuffle_card")["count"] == 0), "paid");
+		World.Type("\n\n");
+		Assert.True(World.Until(() => World.Cmd() == "selChara" && !MsgDlg.IsBgOpening()), "the select again");
+		string shown = GameServer.State["communities"].ToJsonString();
+		World.Tap("button_change");
+		Assert.True(World.Until(() => World.Dialog() != null), "the refusal");
+		Assert.Contains("足りません", World.Dialog().m_message.text);
+		World.Answer(1);
+		Assert.Equal(shown, GameServer.State["communities"].ToJsonString());
+	}
+
+	static System.Text.Json.Nodes.JsonNode Item(string id)
+	{
+		return GameServer.State["player"]["items"].AsArray().First(i => (string)i["mst_item_id"] == id);
+	}
+
 	// The day's first login (the last one on an earlier day) gets the next day of the week's bonus (day 4, a BP candy): the
 	// talk is tapped through to my page.
 	[Fact]
@@ -110,6 +138,6 @@ public class StoryTests
 
 	static long Candies()
 	{
-		return GameServer.State["player"]["items"].AsArray().Where(i => (string)i["mst_item_id"] == "bp_repair_item").Sum(i => (long)i["count"]);
+		return (long)Item("bp_repair_item")["count"];
 	}
 }
