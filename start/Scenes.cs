@@ -528,10 +528,8 @@ public static class Scenes
 		},
 		// The talk finds the result screen by its root's tag.
 		["CommuEventResult"] = at => at("CommuEventResult").tag = "CommuEventResultRoot",
-		// The dere meter's effects (rising, full); the character's level-up effect is a prefab whose copy plays and ends itself.
-		["CommuMain"] = at => {
-			SelfEnding(at("ADVCtrl/charaLvMeter/prefLvUp"));
-		},
+		// The character's level-up effect is a prefab whose copy plays and ends itself.
+		["CommuMain"] = at => SelfEnding(at("ADVCtrl/charaLvMeter/prefLvUp")),
 		// The extra talk's telop, found by its root's tag, is a prefab whose copy plays and ends itself.
 		["CommuExTelop"] = at => {
 			at("CommuExTelop").tag = "CommuExTelopRoot";

@@ -37,7 +37,10 @@ public static class World
 		if (s_played == null) {
 			Fresh();
 			Boot();
-			Type(TutorialLines);
+			Type(TutorialLines, true);
+			if (Tutorial.GetProgress() != null) {
+				throw new InvalidOperationException("the tutorial's lines stopped at step " + Tutorial.GetProgress().m_no);
+			}
 			GameServer.Stop();
 			s_played = s_dir;
 			s_dir = null;
@@ -48,11 +51,14 @@ public static class World
 		Type("\nm_titleBG\n\n\n\n");
 	}
 
-	// Lines typed as at the start: each line is done, then the start's frames run.
-	public static void Type(string lines)
+	// Lines typed as at the start: each line is done, then the start's frames run. A line that names nothing active throws,
+	// unless the start's own way is asked (it only reports it and goes on: the tutorial's last tap on a character is left
+	// over when the battle's rolls win it a tap sooner).
+	public static void Type(string lines, bool goOn = false)
 	{
 		foreach (string line in lines.Split('\n')) {
-			if (line.Length > 0) Tap(line);
+			if (line.Length > 0 && !goOn) Tap(line);
+			else if (line.Length > 0) TypedLine.Do(line);
 			Engine.Run(120);
 		}
 	}
