@@ -128,6 +128,7 @@ public static class Scenes
 			"CommuSelCtrl3/charStat0/0:CommuSel_CS", "CommuSelCtrl3/charStat0/0/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS", "CommuSelCtrl3/charStat1/0:CommuSel_CS", "CommuSelCtrl3/charStat1/0/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS", "CommuSelCtrl3/charStat1/1:CommuSel_CS", "CommuSelCtrl3/charStat1/1/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS",
 			"CommuSelCtrl3/charStat2/0:CommuSel_CS", "CommuSelCtrl3/charStat2/0/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS", "CommuSelCtrl3/charStat2/1:CommuSel_CS", "CommuSelCtrl3/charStat2/1/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS", "CommuSelCtrl3/charStat2/2:CommuSel_CS", "CommuSelCtrl3/charStat2/2/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS",
 			"ADVComuSel", "ADVComuSel/fadeCtrl:TweenCtrl", "ADVComuSel/fadeCtrl/in:TweenColor>ADVComuSel.CBTweenFinish", "ADVComuSel/fadeCtrl/in.tweenGroup=1", "ADVComuSel/fadeCtrl/out:TweenColor>ADVComuSel.CBTweenFinish", "ADVComuSel/fadeCtrl/out.tweenGroup=2",
+			"ADVComuSel/telop_chance:DamagecountRoot", "ADVComuSel/telop_chance:TweenCtrl", "ADVComuSel/telop_chance/in:TweenColor", "ADVComuSel/telop_chance/in.tweenGroup=1", "ADVComuSel/telop_chance/in.duration=1",
 			"CommuSelCtrl3/infobar_title/commu:UILabel", "CommuSelCtrl3/infobar_title/gift:UILabel", "CommuSelCtrl3/infobar_title/training:UILabel",
 			"CommuSelCtrl3/infobar_title/comment:UILabel", "CommuSelCtrl3/infobar_title/event:UILabel", "CommuSelCtrl3/infobar_title/boost:UILabel" },
 		new[] { "CommuEventSelect", "CommuEventSelCtrl" },
@@ -137,8 +138,10 @@ public static class Scenes
 			"ADVCtrl/nextBtn:ADVNextBtn", "ADVCtrl/nextBtn/hit:UnityEngine.BoxCollider", "ADVCtrl/nextBtn/hit:UIButtonMessage>ADVCtrl/nextBtn.CBNxtBtn",
 			"ADVCtrl/sel2Ctrl:ADVSel2Ctrl", "ADVCtrl/sel2Ctrl/selprefab:ADVSel2", "ADVCtrl/sel2Ctrl/selprefab:UnityEngine.BoxCollider",
 			"ADVCtrl/sel2Ctrl/pos1/at0:UnityEngine.Transform", "ADVCtrl/sel2Ctrl/pos2/at0:UnityEngine.Transform", "ADVCtrl/sel2Ctrl/pos2/at1:UnityEngine.Transform",
-			"ADVCtrl/sel2Ctrl/pos3/at0:UnityEngine.Transform", "ADVCtrl/sel2Ctrl/pos3/at1:UnityEngine.Transform", "ADVCtrl/sel2Ctrl/pos3/at2:UnityEngine.Transform" },
-		new[] { "CommuExTelop", "CommuExTelop" },
+			"ADVCtrl/sel2Ctrl/pos3/at0:UnityEngine.Transform", "ADVCtrl/sel2Ctrl/pos3/at1:UnityEngine.Transform", "ADVCtrl/sel2Ctrl/pos3/at2:UnityEngine.Transform",
+			"ADVCtrl/skip_btn:BtnOpe", "ADVCtrl/skip_btn:UIButton>ADVCtrl.CBSkipBtn", "ADVCtrl/dereMeter:ADVDereMeter", "ADVCtrl/dereMeter/fx/fx_rise:UnityEngine.Transform", "ADVCtrl/dereMeter/fx/fx_full:UnityEngine.Transform",
+			"ADVCtrl/charaLvMeter:ADVCharaLvMeter", "ADVCtrl/charaLvMeter/prefLvUp:DamagecountRoot", "ADVCtrl/charaLvMeter/prefLvUp:TweenCtrl", "ADVCtrl/charaLvMeter/prefLvUp/in:TweenColor", "ADVCtrl/charaLvMeter/prefLvUp/in.tweenGroup=1", "ADVCtrl/charaLvMeter/prefLvUp/in.duration=1" },
+		new[] { "CommuExTelop", "CommuExTelop", "CommuExTelop/telop:DamagecountRoot", "CommuExTelop/telop:TweenCtrl", "CommuExTelop/telop/in:TweenColor", "CommuExTelop/telop/in.tweenGroup=1", "CommuExTelop/telop/in.duration=1" },
 		new[] { "CommuEventResult", "CommuEventResult", "CommuEventResult/event_root:BattleEventResultUI", "CommuEventResult/event_root:TweenCtrl",
 			"CommuEventResult/event_root/m_targetCountLabel:UILabel", "CommuEventResult/event_root/m_targetCountLabel:TweenCtrl",
 			"CommuEventResult/event_root/m_totalCountLabel:UILabel", "CommuEventResult/event_root/m_totalCountLabel:TweenCtrl",
@@ -339,6 +342,14 @@ public static class Scenes
 		page.SetActive(false);
 	}
 
+	// An effect prefab that ends itself: its copy's group 1 plays, and when it has played the copy's DamagecountRoot destroys
+	// it; the scene's own object waits unplayed.
+	static void SelfEnding(GameObject fx)
+	{
+		fx.GetComponent<DamagecountRoot>().damage_twc = fx.GetComponent<TweenCtrl>();
+		foreach (var tw in fx.GetComponentsInChildren<UITweener>(true)) tw.enabled = false;
+	}
+
 	// What a path string can't say: plain object creation and field setting, as the scene file holds it.
 	// A character cell (chararoot): its picture and card area are named as the code reads them, and a tap on either goes to
 	// the cell's OnPressItem.
@@ -496,6 +507,8 @@ public static class Scenes
 			sel.btnShuffle = at("CommuSelCtrl3/button_change").GetComponent<BtnElem_MyPageMenu>();
 			sel.btnCall = at("CommuSelCtrl3/button_chara").GetComponent<BtnElem_MyPageMenu>();
 			sel.select_root.SetActive(false);
+			// the chance time's notice is a prefab: its copy plays and ends itself
+			SelfEnding(at("ADVComuSel/telop_chance"));
 		},
 		// The gauges: the active-time bar beside each HP bar; the user panel's two SP gauges (this side's, the other's), each
 		// with its bar and five segment places; the pause button. The relay dialogs are templates the battle copies; the
@@ -531,6 +544,13 @@ public static class Scenes
 			foreach (var (label, root) in new (Component, GameObject)[] { (b.m_extraPointLabel, b.m_extraPointRoot), (b.m_stepLabel, b.m_stepRoot), (b.m_stepViewstrLabel, b.m_stepViewstrRoot), (b.m_labFeverHour, b.m_goFever), (b.m_labFeverMinutes, b.m_goFever) }) label.transform.SetParent(root.transform, false);
 		},
 		["CommuEventResult"] = at => at("CommuEventResult").tag = "CommuEventResultRoot",
+		// The character's level-up effect is a prefab whose copy plays and ends itself.
+		["CommuMain"] = at => SelfEnding(at("ADVCtrl/charaLvMeter/prefLvUp")),
+		// The extra talk's telop, found by its root's tag, is a prefab whose copy plays and ends itself.
+		["CommuExTelop"] = at => {
+			at("CommuExTelop").tag = "CommuExTelopRoot";
+			SelfEnding(at("CommuExTelop/telop"));
+		},
 		["Webbase"] = at => at("Webbase/m_autojoinRoot").SetActive(false),
 		// The spent and cap labels show under their root, which the shop hides for a player with no cap; a pack's button is
 		// the cell's own collider, which the shop turns off over the cap.

@@ -31,34 +31,34 @@ public static class World
 	}
 
 	// A returning player's start: the data folder of a player who has played the tutorial, the boot, the title tapped, to
-	// my page.
-	public static void Start()
+	// my page. The server's data may be set first for the case (as a server's data would be).
+	public static void Start(Action data = null)
 	{
 		if (s_played == null) {
 			Fresh();
 			Boot();
-			// as the start does: a line that finds nothing (a tap on a character after its battle was won) is passed over
-			foreach (string line in TutorialLines.Split('\n')) {
-				if (line.Length > 0) TypedLine.Do(line);
-				Engine.Run(120);
-			}
-			if (GameServer.State["player"]["tutorialend"]?.ToString() != "1") {
-				throw new InvalidOperationException("the tutorial's lines did not end it");
+			Type(TutorialLines, true);
+			if (Tutorial.GetProgress() != null) {
+				throw new InvalidOperationException("the tutorial's lines stopped at step " + Tutorial.GetProgress().m_no);
 			}
 			GameServer.Stop();
 			s_played = s_dir;
 			s_dir = null;
 		}
 		Fresh(s_played);
+		data?.Invoke();
 		Boot();
 		Type("\nm_titleBG\n\n\n\n");
 	}
 
-	// Lines typed as at the start: each line is done, then the start's frames run.
-	public static void Type(string lines)
+	// Lines typed as at the start: each line is done, then the start's frames run. A line that names nothing active throws,
+	// unless the start's own way is asked (it only reports it and goes on: the tutorial's last tap on a character is left
+	// over when the battle's rolls win it a tap sooner).
+	public static void Type(string lines, bool goOn = false)
 	{
 		foreach (string line in lines.Split('\n')) {
-			if (line.Length > 0) Tap(line);
+			if (line.Length > 0 && !goOn) Tap(line);
+			else if (line.Length > 0) TypedLine.Do(line);
 			Engine.Run(120);
 		}
 	}
