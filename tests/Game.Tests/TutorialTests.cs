@@ -56,8 +56,7 @@ public class TutorialTests
 		World.Fresh();
 		World.Boot();
 		World.Tap("m_titleBG");
-		Assert.True(World.Until(() => World.Ph(UnityEngine.Object.FindObjectOfType<BootLoader2>()) == 18), "the new-player button");
-		World.Tap("button_new");
+		Tap("button_new");
 		At(100, Scene("Battle"));
 		Fight(110);
 		Assert.Equal("110", Saved);
