@@ -185,7 +185,8 @@ namespace UnityEngine
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
 			List<Component> res = new List<Component>();
-			Collect(m_transform, type, includeInactive, res, true);
+			// the object itself is searched even when inactive, as in Unity; only inactive children are left out
+			Collect(m_transform, type, includeInactive, res, true, true);
 			// a placeholder holds what is asked of it, as the asset would have (in itself or a child)
 			return res.Count > 0 ? res[0] : m_placeholder ? GetComponent(type) : null;
 		}
@@ -244,10 +245,10 @@ namespace UnityEngine
 			return all.Length > 0 ? all[0] : default(T);
 		}
 
-		static void Collect(Transform t, Type type, bool includeInactive, List<Component> res, bool firstOnly)
+		static void Collect(Transform t, Type type, bool includeInactive, List<Component> res, bool firstOnly, bool self = false)
 		{
 			GameObject go = t.m_gameObject;
-			if (go.m_destroyed || (!includeInactive && !go.activeInHierarchy))
+			if (go.m_destroyed || (!includeInactive && !self && !go.activeInHierarchy))
 				return;
 			foreach (Component c in go.m_components)
 			{
