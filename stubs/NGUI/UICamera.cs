@@ -12,6 +12,12 @@ public class UICamera : MonoBehaviour
 
 	public int eventReceiverMask = -1;
 
+	// NGUI's UICamera requires the camera it sends events for.
+	void Awake()
+	{
+		if (GetComponent<Camera>() == null) gameObject.AddComponent<Camera>();
+	}
+
 	// A 3D object under the point (its collider, or its children's) is what a ray from that screen point hits. NGUI's events
 	// reach the object only through an enabled UICamera listening on its layer (any object when there is none).
 	public static void Tap(GameObject go)
@@ -39,6 +45,7 @@ public class UICamera : MonoBehaviour
 		Vector3 point = Physics.Place(go);
 		MoveTo(point);
 		Input.SetMouseButton(0, true);
+		Input.SetTouches(new Touch { position = point, phase = TouchPhase.Began });	// a finger on the screen, as on the device
 		Engine.Frame(() => {
 			if (receives && go != null) go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 		});
@@ -50,6 +57,7 @@ public class UICamera : MonoBehaviour
 		for (int i = 0; i < held; i++)
 			Engine.Frame();
 		Input.SetMouseButton(0, false);
+		Input.SetTouches();
 		Engine.Frame(() => {
 			if (receives && go != null) go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 			if (receives && go != null && by == Vector2.zero) go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
