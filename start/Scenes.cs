@@ -101,7 +101,7 @@ public static class Scenes
 			"ADVBattle/expResultMan/levelup_root_v3:ADVBtlLevelUpRootV3", "ADVBattle/expResultMan/levelup_root_v3/m_base:TweenCtrl",
 			"ADVBattle/expResultMan/levelup_root_v3/m_base/in:TweenColor", "ADVBattle/expResultMan/levelup_root_v3/m_base/in.tweenGroup=1", "ADVBattle/expResultMan/levelup_root_v3/m_base/in.duration=0.5",
 			"ADVBattle/expResultMan/levelup_root_v3/m_base/out:TweenColor", "ADVBattle/expResultMan/levelup_root_v3/m_base/out.tweenGroup=3", "ADVBattle/expResultMan/levelup_root_v3/m_base/out.duration=0.5",
-			"ADVBattle", "ADVBattle:UnityEngine.Camera", "ADVBattle/retryWin:BtlRetryWindow", "ADVBattle/playerLvMeter:ADVPlayerLvMeterB",
+			"ADVBattle", "ADVBattle:UnityEngine.Camera", "ADVBattle/retryWin:BtlRetryWindow", "ADVBattle/retryWin/button_withdraw:UIButtonMessage>ADVBattle/retryWin.OnClickWithdraw", "ADVBattle/retryWin/button_continue:UIButtonMessage>ADVBattle/retryWin.OnClickContinue", "ADVBattle/playerLvMeter:ADVPlayerLvMeterB",
 			"BattleUI2/m_screenTap:ScreenTap", "BattleUI2/m_screenTap/m_screenTapObj:UIButtonMessage>BattleUI2/m_screenTap.OnScreenTap", "BtlTouchCtrl", "BtlTouchCtrl:SwipeDetector",
 			"BtlTouchCtrl/link_point/1:UnityEngine.Transform", "BtlTouchCtrl/link_point/2:UnityEngine.Transform", "BtlTouchCtrl/link_point/3:UnityEngine.Transform",
 			"BtlTouchCtrl/link_point/4:UnityEngine.Transform", "BtlTouchCtrl/link_point/5:UnityEngine.Transform", "BattlePVP" },
@@ -159,12 +159,15 @@ public static class Scenes
 			"Character_CardSelect/m_cationDepotIn/button_yes:UIButton>Character_CardSelect.OnClickDepotIn", "Character_CardSelect/m_cationDepotIn/button_no:UIButton>Character_CardSelect.OnClickDepotInCancel",
 			"Character_CardSelect/m_cationDepotOut/button_yes:UIButton>Character_CardSelect.OnClickDepotOut", "Character_CardSelect/m_cationDepotOut/button_no:UIButton>Character_CardSelect.OnClickDepotOutCancel",
 			"Character_CardSelect/m_windowListTitle:window_list_title", "Character_CardSelect/m_windowListTitle/m_ListCellPrefab:depotbase_root",
-			"Character_CardSelect/m_ListCellPrefab:card_setting", "Character_CardSelect/m_ListCellPrefab:UIButtonMessage>Character_CardSelect/m_ListCellPrefab.OnPressItem",
+			"Character_CardSelect/m_ListCellPrefab:card_setting", "Character_CardSelect/m_ListCellPrefab:UIDragScrollViewEx",
 			"Character_CardSelect/m_ListCellPrefab/m_cardBase:Card", "Character_CardSelect/m_ListCellPrefab/m_cardBase/m_speed:CardNum", "Character_CardSelect/m_ListCellPrefab/m_cardBase/m_level:CardNum", "Character_CardSelect/m_ListCellPrefab/m_cardBase/m_power:CardNum" },
 		new[] { "Character_CardDetail", "Character_CardDetail", "Character_CardDetail/m_retrun:UIButton>Character_CardDetail.OnClickReturn",
 			"Character_CardDetail/m_normalAppendIconPos/0:UnityEngine.Transform", "Character_CardDetail/m_normalAppendIconPos/1:UnityEngine.Transform",
 			"Character_CardDetail/m_specialAppendIconPos/0:UnityEngine.Transform", "Character_CardDetail/m_specialAppendIconPos/1:UnityEngine.Transform" },
-		new[] { "Character_CharaDetail3", "Character_CharaDetail2", "Character_CharaDetail2/button_return:UIButton>Character_CharaDetail2.OnClickReturn" },
+		new[] { "Character_CharaDetail3", "Character_CharaDetail2", "Character_CharaDetail2/button_return:UIButton>Character_CharaDetail2.OnClickReturn" }
+			.Concat(new[] { "Costume", "HP1", "HP2" }.SelectMany(p => new[] { "Character_CharaDetail2/booster_" + p.ToLower() + ":UIButton>Character_CharaDetail2.OnClickBoosterCard_" + p,
+				"Character_CharaDetail2/booster_" + p.ToLower() + "/m_touch:UISprite", "Character_CharaDetail2/booster_" + p.ToLower() + "/m_card:Card",
+				"Character_CharaDetail2/booster_" + p.ToLower() + "/m_card/m_speed:CardNum", "Character_CharaDetail2/booster_" + p.ToLower() + "/m_card/m_level:CardNum", "Character_CharaDetail2/booster_" + p.ToLower() + "/m_card/m_power:CardNum" })).ToArray(),
 		new[] { "Character_CADEdit", "Character_CADEdit", "ADVStd" },
 		new[] { "Character_DepotEdit", "Character_DepotEdit" },
 		new[] { "CharacterCardPowUp", "CharacterCardPowUp", "CharacterCardPowUpGUI", "ADVGacha", "CharacterCardPowUpGUI/m_skillRootGO:skill_root",
@@ -241,6 +244,8 @@ public static class Scenes
 		Engine.LeaveEmpty("chararoot.m_selectGO", "UICenterOnChildEx.RecenterFinishedCallbackTarget");
 		// A cut-in's own camera, which its time line's first camera command aims; the blank sequence has neither.
 		Engine.LeaveEmpty("CASequence.seqCam");
+		// A list cell's press goes to the scroll view it sits in and, as a tap or a long press, to the cell it names.
+		Engine.LeaveEmpty("UIDragScrollViewEx.scrollView", "UIDragScrollViewEx.draggablePanel", "UIDragScrollViewEx.m_MessageTarget", "UIDragScrollViewEx.m_DragTarget");
 		foreach (var scene in Table) {
 			string[] objs = scene[0] == "Boot" ? Boot : scene[1..];
 			var list = new System.Collections.Generic.List<(string, Type)>();
@@ -330,18 +335,25 @@ public static class Scenes
 	}
 
 	// What a path string can't say: plain object creation and field setting, as the scene file holds it.
-	// A character cell (chararoot): its picture and card area are named as the code reads them, and a tap on either goes to
-	// the cell's OnPressItem.
-	static void CharaCell(GameObject cell)
+	// A character cell (chararoot): its picture and card area are named as the code reads them, and a tap or a long press
+	// on either goes to the cell (OnPressItem, OnLongPressItem); the list's grid sits in its scroll view.
+	static void CharaCell(GameObject cell, Transform grid)
 	{
 		var c = cell.GetComponent<chararoot>();
 		c.m_icon.name = "texture_chara";
 		c.m_cardEmpty.name = "card_empty";
-		foreach (Component part in new Component[] { c.m_icon, c.m_cardEmpty }) {
-			var msg = part.gameObject.AddComponent<UIButtonMessage>();
-			msg.target = cell;
-			msg.functionName = "OnPressItem";
-		}
+		foreach (Component part in new Component[] { c.m_icon, c.m_cardEmpty }) Press(part.gameObject, cell);
+		var view = new GameObject("m_ListView").AddComponent<UIScrollView>();
+		view.transform.SetParent(grid.parent, false);
+		grid.SetParent(view.transform, false);
+	}
+
+	// A list cell's part whose press a drag scroll view hands to the cell.
+	static void Press(GameObject part, GameObject cell)
+	{
+		var drag = part.GetComponent<UIDragScrollViewEx>() ?? part.AddComponent<UIDragScrollViewEx>();
+		drag.m_MessageTarget = cell;
+		drag.isClickDragReset = true;
 	}
 
 	// The PvP tactics a list offers (keys are BattleInfo2.NPCCmd names).
@@ -370,7 +382,7 @@ public static class Scenes
 			}
 		},
 		["Pvp_EnemySelect"] = at => {
-			CharaCell(at("Mission_enemySelect/m_ListCellPrefab"));
+			CharaCell(at("Mission_enemySelect/m_ListCellPrefab"), at("Mission_enemySelect/m_ListGrid").transform);
 			Tactics(at("Mission_enemySelect").GetComponent<Mission_SupportSelect2>().m_tacticsKeyNames);
 		},
 		// The filter's tabs (each a tab button that hands itself to OnPressTab) and the keys each list mode offers beside
@@ -423,6 +435,7 @@ public static class Scenes
 			cs.m_cationDepotOut.SetActive(false);
 			cs.m_windowListTitle.gameObject.SetActive(false);
 			cs.m_ADVStd.SetActive(false);		// the tutorial's own script player
+			Press(at("Character_CardSelect/m_ListCellPrefab"), at("Character_CardSelect/m_ListCellPrefab"));
 		},
 		// The result's rank art, back and front, for N, R, SR and UR: hidden until the result shows the base card's rank.
 		["CharacterCardPowUp"] = at => {
@@ -438,7 +451,7 @@ public static class Scenes
 		},
 		// The support, friend and deck lists: their cells, and the buttons that hand on to the screen.
 		["Mission_SupportSelect"] = at => {
-			CharaCell(at("Mission_SupportSelectSub/m_ListCellPrefab"));
+			CharaCell(at("Mission_SupportSelectSub/m_ListCellPrefab"), at("Mission_SupportSelectSub/m_ListGrid").transform);
 			at("Mission_SupportSelectSub/m_decknumber").GetComponent<decknumber_status>().m_EventTerget = at("Mission_SupportSelectSub");
 			at("Mission_SupportSelectSub/m_freindAllagreement").GetComponent<freind_allagreement>().m_EventTerget = at("Mission_SupportSelectSub");
 		},
@@ -516,6 +529,10 @@ public static class Scenes
 		// The talk finds the result screen by its root's tag.
 		["CommuEventResult"] = at => at("CommuEventResult").tag = "CommuEventResultRoot",
 		["Webbase"] = at => at("Webbase/m_autojoinRoot").SetActive(false),
+		// The character's three booster slots (costume, HP 1 and 2), each a button holding its card and the touch mark of an
+		// empty slot.
+		["Character_CharaDetail3"] = at => at("Character_CharaDetail2").GetComponent<Character_CharaDetail2>().m_boosters = Array.ConvertAll(new[] { "costume", "hp1", "hp2" },
+			p => new Character_CharaDetail2.Booster { m_position = p, m_card = at("Character_CharaDetail2/booster_" + p + "/m_card").GetComponent<Card>(), m_touch = at("Character_CharaDetail2/booster_" + p + "/m_touch").GetComponent<UISprite>() }),
 		["Shop"] = at => {
 			foreach (var w in new[] { "m_buying", "m_normal", "m_agecheck", "m_registration", "m_registselect", "m_request" }) at("Shop/" + w).SetActive(false);
 			at("Shop/m_request").GetComponent<window_root_request>().m_Target = at("Shop");
