@@ -65,6 +65,7 @@ public class EndPoints : MonoBehaviour
 		public string tokusei;
 		public Member[] charas;
 		public string[] lock_personas;	// null leaves the locks as they are
+		public bool is_selected;		// the deck the player is on
 	}
 
 	void Awake()
@@ -301,7 +302,7 @@ public class EndPoints : MonoBehaviour
 	// ---- cards / deck ----
 
 	public IEnumerator deckload() { return Post("deckload"); }
-	public IEnumerator decksave(decksave_arg arg) { return Post("decksave", "deck_no", arg.deck_no, "leader", arg.leader, "tactics", arg.tactics, "tokusei", arg.tokusei, "charas", arg.charas, "lock_personas", arg.lock_personas); }
+	public IEnumerator decksave(decksave_arg arg) { return Post("decksave", "deck_no", arg.deck_no, "leader", arg.leader, "tactics", arg.tactics, "tokusei", arg.tokusei, "charas", arg.charas, "lock_personas", arg.lock_personas, "is_selected", arg.is_selected); }
 	public IEnumerator depotlist() { return Post("depotlist"); }
 	public IEnumerator depotload(int depot_no) { return Post("depotload", "depot_no", depot_no); }
 	public IEnumerator depotsave(int depot_no, int move_no, string[] personas) { return Post("depotsave", "depot_no", depot_no, "move_no", move_no, "personas", personas); }

@@ -520,6 +520,7 @@ public class TeamInfo : MonoBehaviour
 		for (int d = 0; d < DeckCount; d++) {
 			EndPoints.decksave_arg arg = new EndPoints.decksave_arg();
 			arg.deck_no = d + 1;
+			arg.is_selected = d == Math.Max(0, DeckNo);
 			JSONObject deck = decks != null && d < decks.Length ? decks[d].Obj : null;
 			arg.tactics = deck != null ? JsonUtil.GetStringForce(deck, "tactics", string.Empty) : string.Empty;
 			arg.tokusei = deck != null ? JsonUtil.GetStringForce(deck, "tokusei", string.Empty) : string.Empty;
@@ -567,6 +568,7 @@ public class TeamInfo : MonoBehaviour
 		if (upload && changed) {
 			EndPoints.decksave_arg arg = new EndPoints.decksave_arg();
 			arg.deck_no = Math.Max(0, DeckNo) + 1;
+			arg.is_selected = true;
 			arg.lock_personas = locked.ToArray();
 			int st = 0;
 			string txt = null;

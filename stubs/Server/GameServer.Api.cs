@@ -229,7 +229,7 @@ public static partial class GameServer
 			JsonObject chara = Find(Arr(State, "charas"), "mst_chara_id", Str(m, "mst_chara_id"));
 			JsonObject card = Find(Arr(State, "personas"), "persona_id", Str(m, "persona_id"));
 			if (chara != null) {
-				foreach (string k in new[] { "chara_exp", "dp", "max_dp", "tokusei_lv", "is_tokusei" }) m[k] = chara[k]?.DeepClone();
+				foreach (string k in new[] { "chara_exp", "dp", "max_dp", "tokusei_lv", "is_tokusei", "boosters" }) m[k] = chara[k]?.DeepClone();
 			}
 			if (card != null) {
 				foreach (string k in new[] { "mst_persona_id", "persona_exp", "persona_spd_exp", "persona_skill_exp", "persona_max_level" }) m[k] = card[k]?.DeepClone();
@@ -256,15 +256,15 @@ public static partial class GameServer
 		JsonObject r = PlayerBundle();
 		r["deck"] = DeckView(SelectedDeck(0));
 		r["decks"] = new JsonArray(Arr(State, "decks").Select(d => (JsonNode)DeckView(d.AsObject())).ToArray());
-		r["charas"] = State["charas"].DeepClone();
+		r["charas"] = State["charas"].DeepClone();	// each with the boosters it holds, in a deck or not
 		r["personas"] = BoxPersonas();
 		return r;
 	}
 
 	static bool InAnyDeck(string personaId)
 	{
-		return Arr(State, "decks").Any(d => Arr(d.AsObject(), "charas").Any(m => Str(m, "persona_id") == personaId ||
-			m["boosters"] is JsonArray && m["boosters"].AsArray().Any(b => Str(b, "persona_id") == personaId)));
+		return Arr(State, "decks").Any(d => Arr(d.AsObject(), "charas").Any(m => Str(m, "persona_id") == personaId)) ||
+			Arr(State, "charas").Any(c => c["boosters"] is JsonArray && c["boosters"].AsArray().Any(b => Str(b, "persona_id") == personaId));
 	}
 
 	// Takes cards out of the box for sale, exchange or combining: each must exist, be unlocked and be in no deck.
@@ -644,12 +644,12 @@ public static partial class GameServer
 			if (members == null) throw new ApiError(1001);
 			JsonArray charas = new JsonArray();
 			foreach (JsonObject m in members.Select(x => x.AsObject())) {
-				NeedFind(Arr(State, "charas"), "mst_chara_id", Str(m, "mst_chara_id"), 1001);
+				JsonObject chara = NeedFind(Arr(State, "charas"), "mst_chara_id", Str(m, "mst_chara_id"), 1001);
 				NeedFind(Arr(State, "personas"), "persona_id", Str(m, "persona_id"), 1001);
 				charas.Add(new JsonObject {
 					["mst_chara_id"] = Str(m, "mst_chara_id"), ["persona_id"] = Str(m, "persona_id"), ["position"] = charas.Count + 1,
-					["boosters"] = m["boosters"] is JsonArray ? m["boosters"].DeepClone() : new JsonArray(),
 				});
+				if (m["boosters"] is JsonArray) chara["boosters"] = m["boosters"].DeepClone();	// a character's boosters go with it to every deck
 			}
 			deck["charas"] = charas;
 		}
@@ -661,7 +661,8 @@ public static partial class GameServer
 			HashSet<string> set = new HashSet<string>(NeedList(f, "lock_personas"));
 			foreach (JsonObject p in Arr(State, "personas").Select(x => x.AsObject())) p["locked"] = set.Contains(Str(p, "persona_id"));
 		}
-		Set(State, "selected_deck", Num(deck, "deck_num"));
+		string selected;
+		if (f.TryGetValue("is_selected", out selected) && selected == "true") Set(State, "selected_deck", Num(deck, "deck_num"));
 		return DeckBundle();
 	}
 
