@@ -175,7 +175,11 @@ public static class Scenes
 			"CharacterCardPowUpGUI/m_masterset:UIButton>CharacterCardPowUpGUI.OnClickSelectMastor", "CharacterCardPowUpGUI/m_masterreset:UIButton>CharacterCardPowUpGUI.OnClickReturnMastor", "CharacterCardPowUpGUI/m_execut:UIButton>CharacterCardPowUpGUI.OnClickPowUp", "CharacterCardPowUpGUI/button_return:UIButton>CharacterCardPowUpGUI.OnClickReturn",
 			"CharacterCardPowUpGUI/m_hitBG:UIButton>CharacterCardPowUpGUI.OnClickBG", "CharacterCardPowUpGUI/m_windowCationN/button_yes:UIButton>CharacterCardPowUpGUI.OnClickPowUpOK", "CharacterCardPowUpGUI/m_windowCationN/button_no:UIButton>CharacterCardPowUpGUI.OnClickPowUpNO", "CharacterCardPowUpGUI/m_windowCationSR/button_yes:UIButton>CharacterCardPowUpGUI.OnClickPowUpOK",
 			"CharacterCardPowUpGUI/m_windowCationSR/button_no:UIButton>CharacterCardPowUpGUI.OnClickPowUpNO", "CharacterCardPowUpGUI/m_windowCationTokusei/button_yes:UIButton>CharacterCardPowUpGUI.OnClickPowUpOK", "CharacterCardPowUpGUI/m_windowCationTokusei/button_no:UIButton>CharacterCardPowUpGUI.OnClickPowUpNO", "CharacterCardPowUpGUI/m_windowPowupPoint/button_yes:UIButton>CharacterCardPowUpGUI.OnClickPowUpOK",
-			"CharacterCardPowUpGUI/m_windowPowupPoint/button_no:UIButton>CharacterCardPowUpGUI.OnClickPowUpNO",
+			"CharacterCardPowUpGUI/m_windowPowupPoint/button_no:UIButton>CharacterCardPowUpGUI.OnClickPowUpNO", "CharacterCardPowUpGUI/m_windowPowupPoint:window_powuppoint",
+			"CharacterCardPowUpGUI/m_windowPowupPoint/m_up:UIButton", "CharacterCardPowUpGUI/m_windowPowupPoint/m_up:UIEventTrigger.onPress>CharacterCardPowUpGUI/m_windowPowupPoint.OnPressUplv", "CharacterCardPowUpGUI/m_windowPowupPoint/m_up:UIEventTrigger.onRelease>CharacterCardPowUpGUI/m_windowPowupPoint.OnReleaseUplv",
+			"CharacterCardPowUpGUI/m_windowPowupPoint/m_down:UIButton", "CharacterCardPowUpGUI/m_windowPowupPoint/m_down:UIEventTrigger.onPress>CharacterCardPowUpGUI/m_windowPowupPoint.OnPressDownlv", "CharacterCardPowUpGUI/m_windowPowupPoint/m_down:UIEventTrigger.onRelease>CharacterCardPowUpGUI/m_windowPowupPoint.OnReleaseDownlv",
+			"CharacterCardPowUpGUI/m_windowPowupPoint/m_max:UIButton>CharacterCardPowUpGUI/m_windowPowupPoint.OnClickMaxlv",
+			"CharacterCardPowUpGUI/m_property:window_property", "CharacterCardPowUpGUI/m_property/m_execPropertyUp:UIButton>CharacterCardPowUpGUI/m_property.OnClickPropertyUp",
 			"CharacterCardPowUpGUI/m_CardGUI:UIPanel", "CharacterCardPowUpGUI/m_InMainGUI:UIPanel", "CharacterCardPowUpGUI/m_InSubGUI:UIPanel" }
 			.Concat(Elements("CharacterCardPowUpGUI/m_CardSources", 10, ":Card", "/m_speed:CardNum", "/m_level:CardNum", "/m_power:CardNum"))
 			.Concat(Elements("CharacterCardPowUpGUI/m_CardSourceTransforms", 10, ":UnityEngine.Transform")).Concat(Elements("CharacterCardPowUpGUI/m_CardSourceTransformsL", 10, ":UnityEngine.Transform")).ToArray(),
@@ -448,6 +452,10 @@ public static class Scenes
 				return go;
 			}
 			gui.m_rankGOs = Array.ConvertAll(new[] { "n", "r", "sr", "ur" }, r => new CharacterCardPowUpGUI.rankGO { BG = Art("rank_" + r + "_bg"), BM = Art("rank_" + r + "_bm"), Name = r });
+			// the point window's yes and no are its own buttons
+			var point = gui.m_windowPowupPoint.GetComponent<window_powuppoint>();
+			point.m_yes = at("CharacterCardPowUpGUI/m_windowPowupPoint/button_yes").GetComponent<UIButton>();
+			point.m_no = at("CharacterCardPowUpGUI/m_windowPowupPoint/button_no").GetComponent<UIButton>();
 		},
 		// The support, friend and deck lists: their cells, and the buttons that hand on to the screen.
 		["Mission_SupportSelect"] = at => {
@@ -529,6 +537,22 @@ public static class Scenes
 		// The talk finds the result screen by its root's tag.
 		["CommuEventResult"] = at => at("CommuEventResult").tag = "CommuEventResultRoot",
 		["Webbase"] = at => at("Webbase/m_autojoinRoot").SetActive(false),
+		// The trait panel's two steps, each with its text, levels, lock and the place its relic cost shows.
+		["Character_CardDetail"] = at => {
+			var pw = at("Character_CardDetail").GetComponent<Character_CardDetail>().m_Property;
+			pw.m_propertys = Enumerable.Range(0, 2).Select(i => {
+				var root = new GameObject("property" + i);
+				root.transform.SetParent(pw.m_propertysRoot.transform, false);
+				GameObject Part(string name)
+				{
+					var go = new GameObject(name);
+					go.transform.SetParent(root.transform, false);
+					return go;
+				}
+				return new property_window.property { m_rootObject = root, m_subObject = Part("sub"), m_text = Part("text").AddComponent<UILabel>(), m_nowLv = Part("nowLv").AddComponent<UILabel>(),
+					m_maxLv = Part("maxLv").AddComponent<UILabel>(), m_relicPosition = Part("relic"), m_lock = Part("lock") };
+			}).ToArray();
+		},
 		// The character's three booster slots (costume, HP 1 and 2), each a button holding its card and the touch mark of an
 		// empty slot.
 		["Character_CharaDetail3"] = at => at("Character_CharaDetail2").GetComponent<Character_CharaDetail2>().m_boosters = Array.ConvertAll(new[] { "costume", "hp1", "hp2" },

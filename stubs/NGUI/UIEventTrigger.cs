@@ -1,10 +1,17 @@
-// Stand-in for NGUI's UIEventTrigger: on click runs its onClick list through EventDelegate.
+// Stand-in for NGUI's UIEventTrigger: on click runs its onClick list, on a press and its release their lists, through EventDelegate.
 using System.Collections.Generic;
 using UnityEngine;
 
 public class UIEventTrigger : MonoBehaviour
 {
 	public List<EventDelegate> onClick = new List<EventDelegate>();
+	public List<EventDelegate> onPress = new List<EventDelegate>();
+	public List<EventDelegate> onRelease = new List<EventDelegate>();
+
+	void OnPress(bool pressed)
+	{
+		EventDelegate.Execute(pressed ? onPress : onRelease);
+	}
 
 	void OnClick()
 	{
