@@ -64,6 +64,8 @@ public static class Scenes
 		new[] { "ShopTop", "ShopTop", "ADVStd", "ShopTop/button001:UIButton>ShopTop.OnClickButton001", "ShopTop/button002:UIButton>ShopTop.OnClickButton002", "ShopTop/button003:UIButton>ShopTop.OnClickButton003", "ShopTop/button004:UIButton>ShopTop.OnClickButton004", "ShopTop/button005:UIButton>ShopTop.OnClickButton005", "ShopTop/button_return:UIButton>ShopTop.OnClickReturn", "ShopTop/m_Coution:window_normal", "ShopTop/m_Coution/button_no:UIButton>ShopTop.OnClickCoutionNO", "ShopTop/m_Coution/button_yes:UIButton>ShopTop.OnClickCoutionOK", "ShopTop/m_Done:window_normal", "ShopTop/m_Done/button_ok:UIButton>ShopTop.OnClickDONE" },
 		new[] { "Shop", "Shop", "Shop/m_ListGrid:UIGrid", "Shop/m_ListCellPrefab:button_root", "Shop/m_ListCellPrefab:UIButtonMessage>Shop/m_ListCellPrefab.OnPressItem", "Shop/button_return:UIButton>Shop.OnClickReturn", "Shop/button_tradelaw:UIButton>Shop.OnClickTradelaw", "Shop/m_buying:window_buying", "Shop/m_normal:window_normal", "Shop/m_normal/button_ok:UIButton>Shop.OnClickNormal", "Shop/m_request:window_root_request", "Shop/m_request.m_MethodNameYes=OnClickRequestYES", "Shop/m_request.m_MethodNameNo=OnClickRequestNO", "Shop/m_request/button_yes:UIButton>Shop/m_request.OnClickYES", "Shop/m_request/button_no:UIButton>Shop/m_request.OnClickNO", "Shop/m_registselect:window_root_registselect", "Shop/m_registselect.m_MethodNameYes=OnClickRegistselectYES", "Shop/m_registselect.m_MethodNameNo=OnClickRegistselectNO", "Shop/m_registselect/button_yes:UIButton>Shop/m_registselect.OnClickYES", "Shop/m_registselect/button_no:UIButton>Shop/m_registselect.OnClickNO", "Shop/m_registration:window_root_registration", "Shop/m_registration.m_MethodNameYes=OnClickRegistrationYES", "Shop/m_registration.m_MethodNameNo=OnClickRegistrationNO", "Shop/m_registration/button_yes:UIButton>Shop/m_registration.OnClickYES", "Shop/m_registration/button_no:UIButton>Shop/m_registration.OnClickNO", "Shop/m_agecheck:window_root_agecheck", "Shop/m_agecheck.m_MethodNameYes=OnClickAgecheckYES", "Shop/m_agecheck.m_MethodNameNo=OnClickAgecheckNO", "Shop/m_agecheck/button_yes:UIButton>Shop/m_agecheck.OnClickYES", "Shop/m_agecheck/button_no:UIButton>Shop/m_agecheck.OnClickNO" },
 		new[] { "Mission_Top3", "Mission_Top2", "Mission_Top2/m_chapterCell:MissionSelect_chapterCell", "Mission_Top2/m_chapterCell/button_sub:UIButtonMessage>Mission_Top2/m_chapterCell.OnClickSub" },
+		// the quest select that the support select goes back to: the quest list, on the chapter the player came from
+		new[] { "Mission_QuestSelect2", "Mission_Top2", "Mission_Top2/m_chapterCell:MissionSelect_chapterCell", "Mission_Top2/m_chapterCell/button_sub:UIButtonMessage>Mission_Top2/m_chapterCell.OnClickSub" },
 		new[] { "Mission_SupportSelect", "Mission_SupportSelectSub:Mission_SupportSelect2", "ADVStd",
 			"Mission_SupportSelectSub/m_ListGrid:UIGrid", "Mission_SupportSelectSub/m_ListGrid:UICenterOnChildEx", "Mission_SupportSelectSub/m_ListCellPrefab:chararoot",
 			"Mission_SupportSelectSub/m_ListCellPrefab/m_cardBase:Card", "Mission_SupportSelectSub/m_ListCellPrefab/m_cardBase/m_speed:CardNum", "Mission_SupportSelectSub/m_ListCellPrefab/m_cardBase/m_level:CardNum", "Mission_SupportSelectSub/m_ListCellPrefab/m_cardBase/m_power:CardNum",
@@ -76,7 +78,8 @@ public static class Scenes
 			"Mission_FinalCheck/arrowL:UIButton>Mission_FinalCheck.OnClickDeckUp", "Mission_FinalCheck/arrowR:UIButton>Mission_FinalCheck.OnClickDeckDown",
 			"Mission_FinalCheck/button_deck:UIButton>Mission_FinalCheck.OnClickGoDeck", "Mission_FinalCheck/button_return:UIButton>Mission_FinalCheck.OnClickReturn",
 			"Mission_FinalCheck/m_Graphs/graph0:chara_data", "Mission_FinalCheck/m_Graphs/graph1:chara_data", "Mission_FinalCheck/m_Graphs/graph2:chara_data", "Mission_FinalCheck/m_Graphs/graph3:chara_data", "Mission_FinalCheck/m_Graphs/graph4:chara_data", "Mission_FinalCheck/m_Graphs/graph5:chara_data", "Mission_FinalCheck/m_Graphs/graph6:chara_data", "Mission_FinalCheck/m_Graphs/graph7:chara_data", "Mission_FinalCheck/m_Graphs/graph8:chara_data", "Mission_FinalCheck/m_Graphs/graph9:chara_data",
-			"Mission_FinalCheck/m_GraphBGs/graphbg0:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg1:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg2:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg3:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg4:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg5:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg6:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg7:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg8:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg9:chara_data" },
+			"Mission_FinalCheck/m_GraphBGs/graphbg0:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg1:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg2:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg3:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg4:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg5:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg6:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg7:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg8:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg9:chara_data" }
+			.Concat(Enumerable.Range(0, 10).Select(i => "Mission_FinalCheck/m_Graphs/graph" + i + "/m_propertySelect:UIButton>Mission_FinalCheck/m_Graphs/graph" + i + ".OnClickPropertySelect")).ToArray(),
 		new[] { "BattleLoad", "BattleLoader2" },
 		new[] { "Battle", "BattleCtrl2", "BattleCtrl2/m_funcObj:BattleCtrl2_Main", "BattleUI2",
 			"BattleUI2/m_waveProgressPrefab:WaveProgressUI", "BattleUI2/m_waveProgressPrefab:TweenCtrl", "BattleUI2/m_charaUIPrefab:CharaUIBase2",
@@ -367,8 +370,9 @@ public static class Scenes
 	}
 
 	static readonly System.Collections.Generic.Dictionary<string, Action<Func<string, GameObject>>> Builds = new() {
-		// The final check's places of the two decks' characters and their graphs (four members and the support, twice); a graph's
-		// trait button shows by its sprite, and three icons show the traits that reach it.
+		// The final check's places of the two decks' characters (each deck's five under its root, a third root for the deck
+		// coming in) and their graphs (four members and the support, twice); a graph's trait button shows by its sprite and
+		// tells the screen, and three icons show the traits that reach it.
 		["Mission_FinalCheck"] = at => {
 			var fc = at("Mission_FinalCheck").GetComponent<Mission_FinalCheck>();
 			Transform[] Places(Transform parent, string name, int n) => Enumerable.Range(0, n).Select(i => {
@@ -376,12 +380,14 @@ public static class Scenes
 				go.transform.SetParent(parent, false);
 				return go.transform;
 			}).ToArray();
-			fc.m_SDCHPostions = Places(fc.transform, "sdch", 10);
+			fc.m_SDCHRootPostions = Places(fc.transform, "sdchroot", 3);
+			fc.m_SDCHPostions = Places(fc.m_SDCHRootPostions[0], "sdch", 5).Concat(Places(fc.m_SDCHRootPostions[1], "sdch", 5)).ToArray();
 			fc.m_GraphsRootPostions = Places(fc.transform, "graphroot", 10);
 			fc.m_GraphsBGRootPostions = Places(fc.transform, "graphbgroot", 10);
 			foreach (var g in fc.m_Graphs.Concat(fc.m_GraphBGs)) {
 				var cd = g.GetComponent<chara_data>();
 				cd.m_propertySelect.gameObject.AddComponent<UISprite>();
+				cd.m_sendMassageGO = fc.gameObject;
 				cd.m_property = Places(g.transform, "property", 3).Select(t => t.gameObject.AddComponent<UITexture>()).ToArray();
 			}
 		},
