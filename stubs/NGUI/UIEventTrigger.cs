@@ -1,4 +1,5 @@
-// Stand-in for NGUI's UIEventTrigger: on click runs its onClick list, on a press and its release their lists, through EventDelegate.
+// Stand-in for NGUI's UIEventTrigger: on click runs its onClick list, on a press its onPress list and on the release its
+// onRelease list, through EventDelegate.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,13 +9,13 @@ public class UIEventTrigger : MonoBehaviour
 	public List<EventDelegate> onPress = new List<EventDelegate>();
 	public List<EventDelegate> onRelease = new List<EventDelegate>();
 
-	void OnPress(bool pressed)
-	{
-		EventDelegate.Execute(pressed ? onPress : onRelease);
-	}
-
 	void OnClick()
 	{
 		EventDelegate.Execute(onClick);
+	}
+
+	void OnPress(bool pressed)
+	{
+		EventDelegate.Execute(pressed ? onPress : onRelease);
 	}
 }
