@@ -251,6 +251,8 @@ public static class Scenes
 		Engine.LeaveEmpty("chararoot.m_selectGO", "UICenterOnChildEx.RecenterFinishedCallbackTarget");
 		// A cut-in's own camera, which its time line's first camera command aims; the blank sequence has neither.
 		Engine.LeaveEmpty("CASequence.seqCam");
+		// The battle's retry window is a prefab that the battle copies when the party falls.
+		Engine.HoldsPrefab("retryWin");
 		// A list cell's press goes to the scroll view it sits in and, as a tap or a long press, to the cell it names.
 		Engine.LeaveEmpty("UIDragScrollViewEx.scrollView", "UIDragScrollViewEx.draggablePanel", "UIDragScrollViewEx.m_MessageTarget", "UIDragScrollViewEx.m_DragTarget");
 		foreach (var scene in Table) {

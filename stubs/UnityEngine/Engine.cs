@@ -79,6 +79,14 @@ namespace UnityEngine
 			s_empty.UnionWith(fields);
 		}
 
+		// GameObject fields that hold a prefab though their name doesn't say so: a child of that name is an asset outside the scene.
+		static HashSet<string> s_prefabs = new HashSet<string>();
+
+		public static void HoldsPrefab(params string[] fields)
+		{
+			s_prefabs.UnionWith(fields);
+		}
+
 		// What a missing asset holds: the data class an asset of that name is; a part or a component that art whose name
 		// starts so holds; a script that blank art holds bare.
 		public static void AddAsset(string name, Type dataClass)
@@ -141,6 +149,7 @@ namespace UnityEngine
 			s_paths.Clear();
 			s_builds.Clear();
 			s_empty.Clear();
+			s_prefabs.Clear();
 			s_order.Clear();
 			s_loads.Clear();
 			s_destroys.Clear();
@@ -363,7 +372,7 @@ namespace UnityEngine
 								roots.Add(go);
 							}
 						}
-						else if ((part.Contains("Prefab") || part.EndsWith("prefab")) && Prefab(go, part) != null)
+						else if ((part.Contains("Prefab") || part.EndsWith("prefab") || s_prefabs.Contains(part)) && Prefab(go, part) != null)
 						{
 							// a prefab field of the object above: an asset outside the scene that the field holds
 							go = Prefab(go, part);
