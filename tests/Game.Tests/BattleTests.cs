@@ -6,7 +6,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The battle of issue 6: a quest battle won and lost, PvP, relay, and the formulas and turn order beneath them.
+// The battle of issue 6: a quest battle won, lost (withdrawn by the retry window's button) and given up, the relay, and the
+// formulas and turn order beneath them. Each starts at my page (World.Start) and goes on by typed lines; PvP is ScreenTests'.
 public class BattleTests
 {
 	static long Num(string path)
@@ -20,33 +21,13 @@ public class BattleTests
 	// first support, go.
 	static void StartBattle(params string[] taps)
 	{
-		World.Fresh();
-		World.Login();
-		SceneLoader.s_inst.GoMyPage();
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30), "my page");
+		World.Start();
 		foreach (string line in taps.Prepend("button_duty").Append("001/texture_chara").Append("m_GoBottan")) {
 			Assert.True(World.Until(() => GameObject.Find(line) is GameObject go && (go.GetComponent<UIButton>()?.isEnabled ?? true)), line);
 			Engine.Run(60);
 			World.Tap(line);
 		}
 		Assert.True(World.Until(() => BattleCtrl2.s_inst != null && BattleCtrl2.s_inst.IsWaveBattleRunning()), "the battle runs");
-	}
-
-	// A PvP battle from its final check, the opponent and tactics chosen.
-	static void StartPvp(string quest, int opponent, BattleInfo2.NPCCmd tactics)
-	{
-		World.Fresh();
-		World.Login();
-		Mission_Top2.s_selectQuest = quest;
-		Mission_FinalCheck.s_FinalCheckMode = Mission_FinalCheck.FinalCheckMode.FCM_PVP;
-		World.Run(EndPoints.s_inst.opponent_list(quest));
-		TeamInfo.jsontext = EndPoints.s_inst.text;
-		TeamInfo.s_selectSupport = opponent;
-		PlayerPrefs.SetString("PVPMyTactics", BattleInfo2.GetNpcCmdTypeStr(tactics));		// as the tactics screen (CardSort) keeps it
-		SceneManager.LoadScene("Mission_FinalCheck");
-		Assert.True(World.Until(() => Mission_FinalCheck.s_inst != null && Mission_FinalCheck.s_inst.m_GoBottan.isEnabled), "final check is up");
-		World.Tap("m_GoBottan");
-		Assert.True(World.Until(() => BattleUI2.s_inst != null), "battle scene");
 	}
 
 	// Taps each ready character of the party by its name, as typed at the start ("CH00 [sd_1]": the holder the battle
@@ -101,7 +82,7 @@ public class BattleTests
 		StartBattle("chapter1", "quest2");
 		long battles = Num("player_detail.battle_num"), wins = Num("player_detail.win_num"), exp = Num("player.exp");
 		Assert.True(World.Until(() => GameObject.Find("retryWin(Clone)") != null, 9000), "the party falls and the continue window opens");
-		World.Tap("retryWin(Clone).OnClickWithdraw");
+		World.Type("button_withdraw\n");
 		Assert.True(World.Until(() => World.Dialog() != null, 300));
 		World.Answer(2);
 		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Mission_Top3"), "back to the quest list");
@@ -136,7 +117,7 @@ public class BattleTests
 		StartBattle("chapter1", "quest1");
 		CharCtrl2[] p = BattleCtrl2.GetPlayers(true);		// magic, military, spirit
 		CharCtrl2 slime = BattleCtrl2.GetPlayers(false)[0];	// magic
-		var magic = new GameObject("magic").AddComponent<MagicData>();
+		MagicData magic = p[0].GetNormalMagic();	// at a fixed roll
 		magic.m_power = 1f;
 		magic.m_damageMin = magic.m_damageMax = 1f;
 		Func<CharCtrl2, float> plain = cc => cc.offense + 100f - slime.defense / 2f;
@@ -218,26 +199,5 @@ public class BattleTests
 		CharCtrl2 boss = BattleCtrl2.GetPlayers(false)[0];
 		Assert.Equal("6", boss.enemyId);
 		Assert.False(boss.IsDead());
-	}
-
-	[Fact]
-	public void PvpBattleIsFoughtByTheTacticsAndSent()
-	{
-		StartPvp("p001", 200002, BattleInfo2.NPCCmd.Auto);
-		long battles = Num("player_detail.battle_num");		// battlepvp has counted nothing yet
-		Assert.True(BattleInfo2.s_inst.isPVP && BattleInfo2.s_inst.autoPlayMode, "a PvP battle on its tactics");
-		Assert.True(World.Until(() => BattleCtrl2.s_inst.IsWaveBattleRunning()));
-		CharCtrl2 rival = BattleCtrl2.GetPlayers(false)[0];
-		Assert.Equal("2", rival.param.m_id);		// the opponent's deck
-		int partyHp = BattleCtrl2.GetPlayers(true).Sum(c => c.hp);
-		Assert.True(World.Until(() => BattleCtrl2.GetPlayers(true).Sum(c => c.hp) < partyHp && rival.hp < rival.hpmax, 3000), "both sides act untouched");
-		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Ranking" || GameObject.Find("playerLvMeter") != null, 9000), "the battle ends");
-		if (GameObject.Find("playerLvMeter") != null) {
-			Engine.Run(120);
-			World.Tap("playerLvMeter");		// a win's level meter waits for a tap
-		}
-		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Ranking", 9000), "back to the PvP ranking");
-		Assert.Equal(battles + 1, Num("player_detail.battle_num"));
-		Assert.Null(GameServer.State["battle"]);
 	}
 }

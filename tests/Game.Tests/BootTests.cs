@@ -118,7 +118,7 @@ public class BootTests
 	[Fact]
 	public void CrashedBattleIsResumedAtBoot()
 	{
-		SupportTests.FinalCheck(Mission_Top2.selectTabNo.Chapters1, null).OnClickGo();
+		SupportTests.FinalCheck().OnClickGo();
 		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "BattleLoad"), "battle loading");
 		string hash = GameServer.State["client_data"]["crash_h0"]["value"].ToString();
 
@@ -136,7 +136,7 @@ public class BootTests
 		World.Answer(1);
 		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "BattleLoad"), "back into the battle");
 		Assert.Equal("1001", BattleInfo2.s_inst.questId);
-		Assert.Equal(200001, BattleInfo2.s_inst.supportUserId);
+		Assert.Equal(200002, BattleInfo2.s_inst.supportUserId);
 		Assert.Equal("1001", Mission_Top2.s_selectQuest);
 		Assert.Equal(1, (int)CrashWatch.jo0.GetNumber("cnt"));
 		Assert.NotEqual(hash, GameServer.State["client_data"]["crash_h0"]["value"].ToString());

@@ -83,9 +83,9 @@ public class StoryEventTests
 		var sel = Select();
 		Assert.True(World.Play(() => World.Ph(sel) == 1010 && World.Cmd() == "selChara"));
 		World.Tap("charStat0/0/touch");
-		Assert.True(World.Play(() => GameObject.Find("Mission_SupportSelectSub/m_ListGrid/001") != null && !SceneLoader.s_inst.IsFadeExec()));
+		Assert.True(World.Play(() => GameObject.Find("m_ListGrid/001") != null && !SceneLoader.s_inst.IsFadeExec()));
 		Assert.Equal("t01", Mission_Top2.s_selectQuest);
-		GameObject.Find("Mission_SupportSelectSub").SendMessage("OnPressItem", GameObject.Find("Mission_SupportSelectSub/m_ListGrid/001"));
+		GameObject.Find("Mission_SupportSelectSub").SendMessage("OnPressItem", GameObject.Find("m_ListGrid/001"));
 		Assert.True(World.Until(() => Mission_FinalCheck.s_inst != null && Mission_FinalCheck.s_inst.m_GoBottan.isEnabled));
 		World.Tap("Mission_FinalCheck.OnClickGo");
 		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "BattleLoad"));

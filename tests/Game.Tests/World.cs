@@ -75,6 +75,7 @@ public static class World
 		ParamWatcher.player.Clear();
 		ParamWatcher.isSetUp = false;
 		ADVCmds.posDic.Clear();
+		TeamInfo.jsontext = TeamInfo.missionjsontext = TeamInfo.s_supportjsontext = null;
 	}
 
 	// Loads the boot scene and runs until its title is up.
