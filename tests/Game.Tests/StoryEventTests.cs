@@ -113,7 +113,7 @@ public class StoryEventTests
 		World.Tap("chapter2");
 		var sel = Select();
 		Assert.True(World.Play(() => World.Ph(sel) == 2010 && World.Cmd() == "selChara"));
-		World.Tap("1_move/1");
+		World.Tap("akane_move/akane");
 		Talk();
 		string title = ADVCtrl.topic_title;		// the day's topic, which the talk is about
 		int cp = ADVCtrl.require_cp;
