@@ -89,16 +89,20 @@ public class CardTests
 		Assert.Equal(new[] { "9004:hp1", "9006:hp2" }, boosters.OrderBy(b => b));
 	}
 
-	// Job 13 (filter): the filter's rarity tab keeps SR cards only.
+	// Job 13 (filter): in the power-up list, the filter's rarity tab keeps R cards only; reset, its character tab keeps
+	// Kaito's only.
 	[Fact]
-	public void FilterByRarityTab()
+	public void FilterByRarityTabAndByCharacter()
 	{
-		OpenSlot2Cards();
-		Taps("m_refinementBottun", "tab_rarity");
-		Assert.True(World.Until(() => GameObject.Find("CardFilter/m_ListGrid/011") != null), "the rarity keys");
-		Assert.Equal("SR", GameObject.Find("CardFilter/m_ListGrid/011").GetComponentInChildren<UILabel>().text);
-		Taps("CardFilter/m_ListGrid/011", "button_filterok");
-		Assert.True(World.Until(() => GameObject.Find("m_ListGrid/9005") == null && GameObject.Find("m_ListGrid/9008") != null), "SR cards only");
+		World.Start();
+		Taps("button_deck", "button_powerup", "m_refinementBottun", "tab_rarity");
+		Assert.Equal("R", GameObject.Find("CardFilter/m_ListGrid/010").GetComponentInChildren<UILabel>().text);
+		Taps("CardFilter/m_ListGrid/010", "button_filterok");
+		Assert.True(World.Until(() => GameObject.Find("m_ListGrid/9003") == null && GameObject.Find("m_ListGrid/9006") != null), "R cards only");
+		Taps("m_refinementBottun", "button_filterreset", "tab_chara");
+		Assert.Equal("Kaito", GameObject.Find("CardFilter/m_ListGrid/006").GetComponentInChildren<UILabel>().text);
+		Taps("CardFilter/m_ListGrid/006", "button_filterok");
+		Assert.True(World.Until(() => GameObject.Find("m_ListGrid/9006") == null && GameObject.Find("m_ListGrid/9002") != null), "Kaito's cards only");
 	}
 
 	// Job 15: base 9004, materials 9008 and 9006, execute, the trait warning's yes: the base's level rises as the server
