@@ -229,16 +229,34 @@ public static partial class GameServer
 			JsonObject chara = Find(Arr(State, "charas"), "mst_chara_id", Str(m, "mst_chara_id"));
 			JsonObject card = Find(Arr(State, "personas"), "persona_id", Str(m, "persona_id"));
 			if (chara != null) {
-				foreach (string k in new[] { "chara_exp", "dp", "max_dp", "tokusei_lv", "is_tokusei", "boosters" }) m[k] = chara[k]?.DeepClone();
+				foreach (string k in new[] { "chara_exp", "dp", "max_dp", "tokusei_lv", "is_tokusei" }) m[k] = chara[k]?.DeepClone();
+				m["boosters"] = Boosters(chara);
 			}
 			if (card != null) {
-				foreach (string k in new[] { "mst_persona_id", "persona_exp", "persona_spd_exp", "persona_skill_exp", "persona_max_level" }) m[k] = card[k]?.DeepClone();
+				foreach (string k in CardKeys) m[k] = card[k]?.DeepClone();
 			}
 			m["is_support"] = false;
 		}
 		d["is_selected"] = Num(deck, "deck_num") == Num(State, "selected_deck");
 		d["deck_lv"] = Arr(d, "charas").Sum(m => Num(m, "persona_exp") / 100 + 1);
 		return d;
+	}
+
+	static readonly string[] CardKeys = { "mst_persona_id", "persona_exp", "persona_spd_exp", "persona_skill_exp", "persona_max_level" };
+
+	// A character's boosters as the client reads them: each slot with its card's master id and experience.
+	static JsonArray Boosters(JsonObject chara)
+	{
+		JsonArray r = new JsonArray();
+		foreach (JsonObject b in (chara["boosters"] as JsonArray ?? new JsonArray()).Select(x => x.AsObject())) {
+			JsonObject v = b.DeepClone().AsObject();
+			JsonObject card = Find(Arr(State, "personas"), "persona_id", Str(b, "persona_id"));
+			if (card != null) {
+				foreach (string k in CardKeys) v[k] = card[k]?.DeepClone();
+			}
+			r.Add(v);
+		}
+		return r;
 	}
 
 	static JsonObject SelectedDeck(int deckNo)
@@ -256,7 +274,11 @@ public static partial class GameServer
 		JsonObject r = PlayerBundle();
 		r["deck"] = DeckView(SelectedDeck(0));
 		r["decks"] = new JsonArray(Arr(State, "decks").Select(d => (JsonNode)DeckView(d.AsObject())).ToArray());
-		r["charas"] = State["charas"].DeepClone();	// each with the boosters it holds, in a deck or not
+		r["charas"] = new JsonArray(Arr(State, "charas").Select(c => {		// each with the boosters it holds, in a deck or not
+			JsonObject v = c.DeepClone().AsObject();
+			v["boosters"] = Boosters(c.AsObject());
+			return (JsonNode)v;
+		}).ToArray());
 		r["personas"] = BoxPersonas();
 		return r;
 	}

@@ -75,13 +75,15 @@ public class CardTests
 		Assert.Equal("1", Label("m_cardLv"));
 	}
 
-	// Job 12 (boosters): Akane's detail by a long press, her second HP slot tapped, 9006 picked: back on the deck screen and
-	// saved, she holds it beside the 9004 she had.
+	// Job 12 (boosters): Akane's detail by a long press shows the power of the 9004 she holds; her second HP slot tapped,
+	// 9006 picked: back on the deck screen and saved, she holds it beside the 9004.
 	[Fact]
 	public void BoosterSlotIsSetAndSaved()
 	{
 		World.Start();
-		Taps("button_deck", "button_member", "hold:texture_chara_00_000", "booster_hp2");
+		Taps("button_deck", "button_member", "hold:texture_chara_00_000");
+		Assert.True(World.Until(() => GameObject.Find("m_boosterPowerLabel") != null && Label("m_boosterPowerLabel") == "100"), "9004's power");
+		TapWhen("booster_hp2");
 		Assert.True(World.Until(() => Character_CardSelect.s_ListMode == Character_CardSelect.ListMode.LM_BOOSTERDECK && GameObject.Find("m_ListGrid/9006") != null), "the booster's card list");
 		Taps("9006", "Character_CardSelect/m_execut", "Character_CharaDetail2/button_return", "Mission_SupportSelectSub/button_return");
 		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Character_Top"), "saved, back to the deck top");
