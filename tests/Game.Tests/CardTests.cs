@@ -144,6 +144,19 @@ public class CardTests
 		Assert.True(Num(Persona("9009"), "point") < 2000);
 	}
 
+	// Job 15 (point exchange): the list sorted by level (point cards first), the point card 9009 as the base, 9008 (material
+	// only) into it: pointexchange adds 9008's card exp to its points and takes 9008.
+	[Fact]
+	public void PointExchangeTakesACardIntoThePointCard()
+	{
+		World.Start();
+		Taps("button_deck", "button_powerup", "m_sortItemBottun", "sort_1", "9009", "m_masterset");
+		Assert.True(World.Until(() => Character_CardSelect.s_ListMode == Character_CardSelect.ListMode.LM_MATERIAL && GameObject.Find("m_ListGrid/9008") != null), "the materials");
+		Taps("9008", "CharacterCardPowUpGUI/m_execut", "m_windowCationTokusei/button_yes");
+		Assert.True(World.Until(() => Persona("9008") == null, 600), "pointexchange");
+		Assert.Equal(2300, Num(Persona("9009"), "point"));
+	}
+
 	// Job 16: the trait power-up of 9006 by its button: its trait level rises and the relics are paid; the next level asks
 	// more relics than are left, and its button takes no tap.
 	[Fact]
