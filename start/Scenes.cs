@@ -74,6 +74,8 @@ public static class Scenes
 		new[] { "ShopTop", "ShopTop", "ADVStd", "ShopTop/button001:UIButton>ShopTop.OnClickButton001", "ShopTop/button002:UIButton>ShopTop.OnClickButton002", "ShopTop/button003:UIButton>ShopTop.OnClickButton003", "ShopTop/button004:UIButton>ShopTop.OnClickButton004", "ShopTop/button005:UIButton>ShopTop.OnClickButton005", "ShopTop/button_return:UIButton>ShopTop.OnClickReturn", "ShopTop/m_Coution:window_normal", "ShopTop/m_Coution/button_no:UIButton>ShopTop.OnClickCoutionNO", "ShopTop/m_Coution/button_yes:UIButton>ShopTop.OnClickCoutionOK", "ShopTop/m_Done:window_normal", "ShopTop/m_Done/button_ok:UIButton>ShopTop.OnClickDONE" },
 		new[] { "Shop", "Shop", "ShopInfo", "Shop/button_cp:UIButton", "Shop/button_cp:ShortCutKicker", "Shop/m_ListGrid:UIGrid", "Shop/m_ListCellPrefab:button_root", "Shop/m_ListCellPrefab:UnityEngine.BoxCollider", "Shop/m_ListCellPrefab:UIButton", "Shop/m_ListCellPrefab:UIButtonMessage>Shop/m_ListCellPrefab.OnPressItem", "Shop/button_return:UIButton>Shop.OnClickReturn", "Shop/button_tradelaw:UIButton>Shop.OnClickTradelaw", "Shop/m_buying:window_buying", "Shop/m_normal:window_normal", "Shop/m_normal/button_ok:UIButton>Shop.OnClickNormal", "Shop/m_request:window_root_request", "Shop/m_request.m_MethodNameYes=OnClickRequestYES", "Shop/m_request.m_MethodNameNo=OnClickRequestNO", "Shop/m_request/button_yes:UIButton>Shop/m_request.OnClickYES", "Shop/m_request/button_no:UIButton>Shop/m_request.OnClickNO", "Shop/m_registselect:window_root_registselect", "Shop/m_registselect.m_MethodNameYes=OnClickRegistselectYES", "Shop/m_registselect.m_MethodNameNo=OnClickRegistselectNO", "Shop/m_registselect/button_yes:UIButton>Shop/m_registselect.OnClickYES", "Shop/m_registselect/button_no:UIButton>Shop/m_registselect.OnClickNO", "Shop/m_registselect/m_upYear:UIButton", "Shop/m_registselect/m_upYear:UIEventTrigger.onPress>Shop/m_registselect.OnPressUpYear", "Shop/m_registselect/m_upYear:UIEventTrigger.onRelease>Shop/m_registselect.OnReleaseUpYear", "Shop/m_registselect/m_downYear:UIButton", "Shop/m_registselect/m_downYear:UIEventTrigger.onPress>Shop/m_registselect.OnPressDownYear", "Shop/m_registselect/m_downYear:UIEventTrigger.onRelease>Shop/m_registselect.OnReleaseDownYear", "Shop/m_registselect/m_upMonth:UIButton", "Shop/m_registselect/m_upMonth:UIEventTrigger.onPress>Shop/m_registselect.OnPressUpMonth", "Shop/m_registselect/m_upMonth:UIEventTrigger.onRelease>Shop/m_registselect.OnReleaseUpMonth", "Shop/m_registselect/m_downMonth:UIButton", "Shop/m_registselect/m_downMonth:UIEventTrigger.onPress>Shop/m_registselect.OnPressDownMonth", "Shop/m_registselect/m_downMonth:UIEventTrigger.onRelease>Shop/m_registselect.OnReleaseDownMonth", "Shop/m_registration:window_root_registration", "Shop/m_registration.m_MethodNameYes=OnClickRegistrationYES", "Shop/m_registration.m_MethodNameNo=OnClickRegistrationNO", "Shop/m_registration/button_yes:UIButton>Shop/m_registration.OnClickYES", "Shop/m_registration/button_no:UIButton>Shop/m_registration.OnClickNO", "Shop/m_agecheck:window_root_agecheck", "Shop/m_agecheck.m_MethodNameYes=OnClickAgecheckYES", "Shop/m_agecheck.m_MethodNameNo=OnClickAgecheckNO", "Shop/m_agecheck/button_yes:UIButton>Shop/m_agecheck.OnClickYES", "Shop/m_agecheck/button_no:UIButton>Shop/m_agecheck.OnClickNO" },
 		new[] { "Mission_Top3", "Mission_Top2", "Mission_Top2/button_cp:UIButton", "Mission_Top2/button_cp:ShortCutKicker", "Mission_Top2/m_chapterCell:MissionSelect_chapterCell", "Mission_Top2/m_chapterCell/button_sub:UIButtonMessage>Mission_Top2/m_chapterCell.OnClickSub" },
+		// the quest select that the support select goes back to: the quest list, on the chapter the player came from
+		new[] { "Mission_QuestSelect2", "Mission_Top2", "Mission_Top2/m_chapterCell:MissionSelect_chapterCell", "Mission_Top2/m_chapterCell/button_sub:UIButtonMessage>Mission_Top2/m_chapterCell.OnClickSub" },
 		new[] { "Mission_SupportSelect", "Mission_SupportSelectSub:Mission_SupportSelect2", "ADVStd",
 			"Mission_SupportSelectSub/m_ListGrid:UIGrid", "Mission_SupportSelectSub/m_ListGrid:UICenterOnChildEx", "Mission_SupportSelectSub/m_ListCellPrefab:chararoot",
 			"Mission_SupportSelectSub/m_ListCellPrefab/m_cardBase:Card", "Mission_SupportSelectSub/m_ListCellPrefab/m_cardBase/m_speed:CardNum", "Mission_SupportSelectSub/m_ListCellPrefab/m_cardBase/m_level:CardNum", "Mission_SupportSelectSub/m_ListCellPrefab/m_cardBase/m_power:CardNum",
@@ -86,7 +88,8 @@ public static class Scenes
 			"Mission_FinalCheck/arrowL:UIButton>Mission_FinalCheck.OnClickDeckUp", "Mission_FinalCheck/arrowR:UIButton>Mission_FinalCheck.OnClickDeckDown",
 			"Mission_FinalCheck/button_deck:UIButton>Mission_FinalCheck.OnClickGoDeck", "Mission_FinalCheck/button_return:UIButton>Mission_FinalCheck.OnClickReturn",
 			"Mission_FinalCheck/m_Graphs/graph0:chara_data", "Mission_FinalCheck/m_Graphs/graph1:chara_data", "Mission_FinalCheck/m_Graphs/graph2:chara_data", "Mission_FinalCheck/m_Graphs/graph3:chara_data", "Mission_FinalCheck/m_Graphs/graph4:chara_data", "Mission_FinalCheck/m_Graphs/graph5:chara_data", "Mission_FinalCheck/m_Graphs/graph6:chara_data", "Mission_FinalCheck/m_Graphs/graph7:chara_data", "Mission_FinalCheck/m_Graphs/graph8:chara_data", "Mission_FinalCheck/m_Graphs/graph9:chara_data",
-			"Mission_FinalCheck/m_GraphBGs/graphbg0:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg1:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg2:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg3:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg4:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg5:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg6:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg7:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg8:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg9:chara_data" },
+			"Mission_FinalCheck/m_GraphBGs/graphbg0:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg1:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg2:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg3:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg4:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg5:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg6:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg7:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg8:chara_data", "Mission_FinalCheck/m_GraphBGs/graphbg9:chara_data" }
+			.Concat(Enumerable.Range(0, 10).Select(i => "Mission_FinalCheck/m_Graphs/graph" + i + "/m_propertySelect:UIButton>Mission_FinalCheck/m_Graphs/graph" + i + ".OnClickPropertySelect")).ToArray(),
 		new[] { "BattleLoad", "BattleLoader2" },
 		new[] { "Battle", "BattleCtrl2", "BattleCtrl2/m_funcObj:BattleCtrl2_Main", "BattleUI2",
 			"BattleUI2/m_waveProgressPrefab:WaveProgressUI", "BattleUI2/m_waveProgressPrefab:TweenCtrl", "BattleUI2/m_charaUIPrefab:CharaUIBase2",
@@ -111,7 +114,7 @@ public static class Scenes
 			"ADVBattle/expResultMan/levelup_root_v3:ADVBtlLevelUpRootV3", "ADVBattle/expResultMan/levelup_root_v3/m_base:TweenCtrl",
 			"ADVBattle/expResultMan/levelup_root_v3/m_base/in:TweenColor", "ADVBattle/expResultMan/levelup_root_v3/m_base/in.tweenGroup=1", "ADVBattle/expResultMan/levelup_root_v3/m_base/in.duration=0.5",
 			"ADVBattle/expResultMan/levelup_root_v3/m_base/out:TweenColor", "ADVBattle/expResultMan/levelup_root_v3/m_base/out.tweenGroup=3", "ADVBattle/expResultMan/levelup_root_v3/m_base/out.duration=0.5",
-			"ADVBattle", "ADVBattle:UnityEngine.Camera", "ADVBattle/retryWin:BtlRetryWindow", "ADVBattle/playerLvMeter:ADVPlayerLvMeterB",
+			"ADVBattle", "ADVBattle:UnityEngine.Camera", "ADVBattle/retryWin:BtlRetryWindow", "ADVBattle/retryWin/button_withdraw:UIButtonMessage>ADVBattle/retryWin.OnClickWithdraw", "ADVBattle/retryWin/button_continue:UIButtonMessage>ADVBattle/retryWin.OnClickContinue", "ADVBattle/playerLvMeter:ADVPlayerLvMeterB",
 			"BattleUI2/m_screenTap:ScreenTap", "BattleUI2/m_screenTap/m_screenTapObj:UIButtonMessage>BattleUI2/m_screenTap.OnScreenTap", "BtlTouchCtrl", "BtlTouchCtrl:SwipeDetector",
 			"BtlTouchCtrl/link_point/1:UnityEngine.Transform", "BtlTouchCtrl/link_point/2:UnityEngine.Transform", "BtlTouchCtrl/link_point/3:UnityEngine.Transform",
 			"BtlTouchCtrl/link_point/4:UnityEngine.Transform", "BtlTouchCtrl/link_point/5:UnityEngine.Transform", "BattlePVP" },
@@ -172,12 +175,15 @@ public static class Scenes
 			"Character_CardSelect/m_cationDepotIn/button_yes:UIButton>Character_CardSelect.OnClickDepotIn", "Character_CardSelect/m_cationDepotIn/button_no:UIButton>Character_CardSelect.OnClickDepotInCancel",
 			"Character_CardSelect/m_cationDepotOut/button_yes:UIButton>Character_CardSelect.OnClickDepotOut", "Character_CardSelect/m_cationDepotOut/button_no:UIButton>Character_CardSelect.OnClickDepotOutCancel",
 			"Character_CardSelect/m_windowListTitle:window_list_title", "Character_CardSelect/m_windowListTitle/m_ListCellPrefab:depotbase_root",
-			"Character_CardSelect/m_ListCellPrefab:card_setting", "Character_CardSelect/m_ListCellPrefab:UIButtonMessage>Character_CardSelect/m_ListCellPrefab.OnPressItem",
+			"Character_CardSelect/m_ListCellPrefab:card_setting", "Character_CardSelect/m_ListCellPrefab:UIDragScrollViewEx",
 			"Character_CardSelect/m_ListCellPrefab/m_cardBase:Card", "Character_CardSelect/m_ListCellPrefab/m_cardBase/m_speed:CardNum", "Character_CardSelect/m_ListCellPrefab/m_cardBase/m_level:CardNum", "Character_CardSelect/m_ListCellPrefab/m_cardBase/m_power:CardNum" },
 		new[] { "Character_CardDetail", "Character_CardDetail", "Character_CardDetail/button_cp:UIButton", "Character_CardDetail/button_cp:ShortCutKicker", "Character_CardDetail/m_retrun:UIButton>Character_CardDetail.OnClickReturn",
 			"Character_CardDetail/m_normalAppendIconPos/0:UnityEngine.Transform", "Character_CardDetail/m_normalAppendIconPos/1:UnityEngine.Transform",
 			"Character_CardDetail/m_specialAppendIconPos/0:UnityEngine.Transform", "Character_CardDetail/m_specialAppendIconPos/1:UnityEngine.Transform" },
-		new[] { "Character_CharaDetail3", "Character_CharaDetail2", "Character_CharaDetail2/button_cp:UIButton", "Character_CharaDetail2/button_cp:ShortCutKicker", "Character_CharaDetail2/button_return:UIButton>Character_CharaDetail2.OnClickReturn" },
+		new[] { "Character_CharaDetail3", "Character_CharaDetail2", "Character_CharaDetail2/button_cp:UIButton", "Character_CharaDetail2/button_cp:ShortCutKicker", "Character_CharaDetail2/button_return:UIButton>Character_CharaDetail2.OnClickReturn" }
+			.Concat(new[] { "Costume", "HP1", "HP2" }.SelectMany(p => new[] { "Character_CharaDetail2/booster_" + p.ToLower() + ":UIButton>Character_CharaDetail2.OnClickBoosterCard_" + p,
+				"Character_CharaDetail2/booster_" + p.ToLower() + "/m_touch:UISprite", "Character_CharaDetail2/booster_" + p.ToLower() + "/m_card:Card",
+				"Character_CharaDetail2/booster_" + p.ToLower() + "/m_card/m_speed:CardNum", "Character_CharaDetail2/booster_" + p.ToLower() + "/m_card/m_level:CardNum", "Character_CharaDetail2/booster_" + p.ToLower() + "/m_card/m_power:CardNum" })).ToArray(),
 		new[] { "Character_CADEdit", "Character_CADEdit", "ADVStd" },
 		new[] { "Character_DepotEdit", "Character_DepotEdit" },
 		new[] { "CharacterCardPowUp", "CharacterCardPowUp", "CharacterCardPowUpGUI", "ADVGacha", "CharacterCardPowUpGUI/m_skillRootGO:skill_root",
@@ -185,7 +191,11 @@ public static class Scenes
 			"CharacterCardPowUpGUI/m_masterset:UIButton>CharacterCardPowUpGUI.OnClickSelectMastor", "CharacterCardPowUpGUI/m_masterreset:UIButton>CharacterCardPowUpGUI.OnClickReturnMastor", "CharacterCardPowUpGUI/m_execut:UIButton>CharacterCardPowUpGUI.OnClickPowUp", "CharacterCardPowUpGUI/button_return:UIButton>CharacterCardPowUpGUI.OnClickReturn",
 			"CharacterCardPowUpGUI/m_hitBG:UIButton>CharacterCardPowUpGUI.OnClickBG", "CharacterCardPowUpGUI/m_windowCationN/button_yes:UIButton>CharacterCardPowUpGUI.OnClickPowUpOK", "CharacterCardPowUpGUI/m_windowCationN/button_no:UIButton>CharacterCardPowUpGUI.OnClickPowUpNO", "CharacterCardPowUpGUI/m_windowCationSR/button_yes:UIButton>CharacterCardPowUpGUI.OnClickPowUpOK",
 			"CharacterCardPowUpGUI/m_windowCationSR/button_no:UIButton>CharacterCardPowUpGUI.OnClickPowUpNO", "CharacterCardPowUpGUI/m_windowCationTokusei/button_yes:UIButton>CharacterCardPowUpGUI.OnClickPowUpOK", "CharacterCardPowUpGUI/m_windowCationTokusei/button_no:UIButton>CharacterCardPowUpGUI.OnClickPowUpNO", "CharacterCardPowUpGUI/m_windowPowupPoint/button_yes:UIButton>CharacterCardPowUpGUI.OnClickPowUpOK",
-			"CharacterCardPowUpGUI/m_windowPowupPoint/button_no:UIButton>CharacterCardPowUpGUI.OnClickPowUpNO",
+			"CharacterCardPowUpGUI/m_windowPowupPoint/button_no:UIButton>CharacterCardPowUpGUI.OnClickPowUpNO", "CharacterCardPowUpGUI/m_windowPowupPoint:window_powuppoint",
+			"CharacterCardPowUpGUI/m_windowPowupPoint/m_up:UIButton", "CharacterCardPowUpGUI/m_windowPowupPoint/m_up:UIEventTrigger.onPress>CharacterCardPowUpGUI/m_windowPowupPoint.OnPressUplv", "CharacterCardPowUpGUI/m_windowPowupPoint/m_up:UIEventTrigger.onRelease>CharacterCardPowUpGUI/m_windowPowupPoint.OnReleaseUplv",
+			"CharacterCardPowUpGUI/m_windowPowupPoint/m_down:UIButton", "CharacterCardPowUpGUI/m_windowPowupPoint/m_down:UIEventTrigger.onPress>CharacterCardPowUpGUI/m_windowPowupPoint.OnPressDownlv", "CharacterCardPowUpGUI/m_windowPowupPoint/m_down:UIEventTrigger.onRelease>CharacterCardPowUpGUI/m_windowPowupPoint.OnReleaseDownlv",
+			"CharacterCardPowUpGUI/m_windowPowupPoint/m_max:UIButton>CharacterCardPowUpGUI/m_windowPowupPoint.OnClickMaxlv",
+			"CharacterCardPowUpGUI/m_property:window_property", "CharacterCardPowUpGUI/m_property/m_execPropertyUp:UIButton>CharacterCardPowUpGUI/m_property.OnClickPropertyUp",
 			"CharacterCardPowUpGUI/m_CardGUI:UIPanel", "CharacterCardPowUpGUI/m_InMainGUI:UIPanel", "CharacterCardPowUpGUI/m_InSubGUI:UIPanel" }
 			.Concat(Elements("CharacterCardPowUpGUI/m_CardSources", 10, ":Card", "/m_speed:CardNum", "/m_level:CardNum", "/m_power:CardNum"))
 			.Concat(Elements("CharacterCardPowUpGUI/m_CardSourceTransforms", 10, ":UnityEngine.Transform")).Concat(Elements("CharacterCardPowUpGUI/m_CardSourceTransformsL", 10, ":UnityEngine.Transform")).ToArray(),
@@ -254,6 +264,10 @@ public static class Scenes
 		Engine.LeaveEmpty("chararoot.m_selectGO", "UICenterOnChildEx.RecenterFinishedCallbackTarget");
 		// A cut-in's own camera, which its time line's first camera command aims; the blank sequence has neither.
 		Engine.LeaveEmpty("CASequence.seqCam");
+		// The battle's retry window is a prefab that the battle copies when the party falls.
+		Engine.HoldsPrefab("retryWin");
+		// A list cell's press goes to the scroll view it sits in and, as a tap or a long press, to the cell it names.
+		Engine.LeaveEmpty("UIDragScrollViewEx.scrollView", "UIDragScrollViewEx.draggablePanel", "UIDragScrollViewEx.m_MessageTarget", "UIDragScrollViewEx.m_DragTarget");
 		foreach (var scene in Table) {
 			string[] objs = scene[0] == "Boot" ? Boot : scene[1..];
 			var list = new System.Collections.Generic.List<(string, Type)>();
@@ -351,18 +365,25 @@ public static class Scenes
 	}
 
 	// What a path string can't say: plain object creation and field setting, as the scene file holds it.
-	// A character cell (chararoot): its picture and card area are named as the code reads them, and a tap on either goes to
-	// the cell's OnPressItem.
-	static void CharaCell(GameObject cell)
+	// A character cell (chararoot): its picture and card area are named as the code reads them, and a tap or a long press
+	// on either goes to the cell (OnPressItem, OnLongPressItem); the list's grid sits in its scroll view.
+	static void CharaCell(GameObject cell, Transform grid)
 	{
 		var c = cell.GetComponent<chararoot>();
 		c.m_icon.name = "texture_chara";
 		c.m_cardEmpty.name = "card_empty";
-		foreach (Component part in new Component[] { c.m_icon, c.m_cardEmpty }) {
-			var msg = part.gameObject.AddComponent<UIButtonMessage>();
-			msg.target = cell;
-			msg.functionName = "OnPressItem";
-		}
+		foreach (Component part in new Component[] { c.m_icon, c.m_cardEmpty }) Press(part.gameObject, cell);
+		var view = new GameObject("m_ListView").AddComponent<UIScrollView>();
+		view.transform.SetParent(grid.parent, false);
+		grid.SetParent(view.transform, false);
+	}
+
+	// A list cell's part whose press a drag scroll view hands to the cell.
+	static void Press(GameObject part, GameObject cell)
+	{
+		var drag = part.GetComponent<UIDragScrollViewEx>() ?? part.AddComponent<UIDragScrollViewEx>();
+		drag.m_MessageTarget = cell;
+		drag.isClickDragReset = true;
 	}
 
 	// The PvP tactics a list offers (keys are BattleInfo2.NPCCmd names).
@@ -372,8 +393,9 @@ public static class Scenes
 	}
 
 	static readonly System.Collections.Generic.Dictionary<string, Action<Func<string, GameObject>>> Builds = new() {
-		// The final check's places of the two decks' characters and their graphs (four members and the support, twice); a graph's
-		// trait button shows by its sprite, and three icons show the traits that reach it.
+		// The final check's places of the two decks' characters (each deck's five under its root, a third root for the deck
+		// coming in) and their graphs (four members and the support, twice); a graph's trait button shows by its sprite and
+		// tells the screen, and three icons show the traits that reach it.
 		["Mission_FinalCheck"] = at => {
 			var fc = at("Mission_FinalCheck").GetComponent<Mission_FinalCheck>();
 			Transform[] Places(Transform parent, string name, int n) => Enumerable.Range(0, n).Select(i => {
@@ -381,17 +403,19 @@ public static class Scenes
 				go.transform.SetParent(parent, false);
 				return go.transform;
 			}).ToArray();
-			fc.m_SDCHPostions = Places(fc.transform, "sdch", 10);
+			fc.m_SDCHRootPostions = Places(fc.transform, "sdchroot", 3);
+			fc.m_SDCHPostions = Places(fc.m_SDCHRootPostions[0], "sdch", 5).Concat(Places(fc.m_SDCHRootPostions[1], "sdch", 5)).ToArray();
 			fc.m_GraphsRootPostions = Places(fc.transform, "graphroot", 10);
 			fc.m_GraphsBGRootPostions = Places(fc.transform, "graphbgroot", 10);
 			foreach (var g in fc.m_Graphs.Concat(fc.m_GraphBGs)) {
 				var cd = g.GetComponent<chara_data>();
 				cd.m_propertySelect.gameObject.AddComponent<UISprite>();
+				cd.m_sendMassageGO = fc.gameObject;
 				cd.m_property = Places(g.transform, "property", 3).Select(t => t.gameObject.AddComponent<UITexture>()).ToArray();
 			}
 		},
 		["Pvp_EnemySelect"] = at => {
-			CharaCell(at("Mission_enemySelect/m_ListCellPrefab"));
+			CharaCell(at("Mission_enemySelect/m_ListCellPrefab"), at("Mission_enemySelect/m_ListGrid").transform);
 			Tactics(at("Mission_enemySelect").GetComponent<Mission_SupportSelect2>().m_tacticsKeyNames);
 		},
 		// The filter's tabs (each a tab button that hands itself to OnPressTab) and the keys each list mode offers beside
@@ -444,6 +468,7 @@ public static class Scenes
 			cs.m_cationDepotOut.SetActive(false);
 			cs.m_windowListTitle.gameObject.SetActive(false);
 			cs.m_ADVStd.SetActive(false);		// the tutorial's own script player
+			Press(at("Character_CardSelect/m_ListCellPrefab"), at("Character_CardSelect/m_ListCellPrefab"));
 		},
 		// The result's rank art, back and front, for N, R, SR and UR: hidden until the result shows the base card's rank.
 		["CharacterCardPowUp"] = at => {
@@ -456,10 +481,14 @@ public static class Scenes
 				return go;
 			}
 			gui.m_rankGOs = Array.ConvertAll(new[] { "n", "r", "sr", "ur" }, r => new CharacterCardPowUpGUI.rankGO { BG = Art("rank_" + r + "_bg"), BM = Art("rank_" + r + "_bm"), Name = r });
+			// the point window's yes and no are its own buttons
+			var point = gui.m_windowPowupPoint.GetComponent<window_powuppoint>();
+			point.m_yes = at("CharacterCardPowUpGUI/m_windowPowupPoint/button_yes").GetComponent<UIButton>();
+			point.m_no = at("CharacterCardPowUpGUI/m_windowPowupPoint/button_no").GetComponent<UIButton>();
 		},
 		// The support, friend and deck lists: their cells, and the buttons that hand on to the screen.
 		["Mission_SupportSelect"] = at => {
-			CharaCell(at("Mission_SupportSelectSub/m_ListCellPrefab"));
+			CharaCell(at("Mission_SupportSelectSub/m_ListCellPrefab"), at("Mission_SupportSelectSub/m_ListGrid").transform);
 			at("Mission_SupportSelectSub/m_decknumber").GetComponent<decknumber_status>().m_EventTerget = at("Mission_SupportSelectSub");
 			at("Mission_SupportSelectSub/m_freindAllagreement").GetComponent<freind_allagreement>().m_EventTerget = at("Mission_SupportSelectSub");
 		},
@@ -552,6 +581,26 @@ public static class Scenes
 			SelfEnding(at("CommuExTelop/telop"));
 		},
 		["Webbase"] = at => at("Webbase/m_autojoinRoot").SetActive(false),
+		// The trait panel's two steps, each with its text, levels, lock and the place its relic cost shows.
+		["Character_CardDetail"] = at => {
+			var pw = at("Character_CardDetail").GetComponent<Character_CardDetail>().m_Property;
+			pw.m_propertys = Enumerable.Range(0, 2).Select(i => {
+				var root = new GameObject("property" + i);
+				root.transform.SetParent(pw.m_propertysRoot.transform, false);
+				GameObject Part(string name)
+				{
+					var go = new GameObject(name);
+					go.transform.SetParent(root.transform, false);
+					return go;
+				}
+				return new property_window.property { m_rootObject = root, m_subObject = Part("sub"), m_text = Part("text").AddComponent<UILabel>(), m_nowLv = Part("nowLv").AddComponent<UILabel>(),
+					m_maxLv = Part("maxLv").AddComponent<UILabel>(), m_relicPosition = Part("relic"), m_lock = Part("lock") };
+			}).ToArray();
+		},
+		// The character's three booster slots (costume, HP 1 and 2), each a button holding its card and the touch mark of an
+		// empty slot.
+		["Character_CharaDetail3"] = at => at("Character_CharaDetail2").GetComponent<Character_CharaDetail2>().m_boosters = Array.ConvertAll(new[] { "costume", "hp1", "hp2" },
+			p => new Character_CharaDetail2.Booster { m_position = p, m_card = at("Character_CharaDetail2/booster_" + p + "/m_card").GetComponent<Card>(), m_touch = at("Character_CharaDetail2/booster_" + p + "/m_touch").GetComponent<UISprite>() }),
 		// The spent and cap labels show under their root, which the shop hides for a player with no cap; a pack's button is
 		// the cell's own collider, which the shop turns off over the cap.
 		["Shop"] = at => {

@@ -44,16 +44,16 @@ public class StoryEventTests
 		Assert.True(World.Until(() => (telop |= GameObject.Find("CommuExTelop") != null) && World.Cmd() == "text"), "the point talk with its telop");
 		Assert.Equal("You have gathered 10 points! Thank you for helping out.", Label("labelTextArea(Clone)"));
 		World.Tap("hit");
-		Select("1_move/1");
+		Select("akane_move/akane");
 		Assert.Equal("10", Label("eventpoint_point"));
-		World.Tap("1_move/1");
+		World.Tap("akane_move/akane");
 		Assert.True(World.Play(() => World.Cmd() == "sel2" && GameObject.Find("0") != null), "the event talk's choice");
 		World.Tap("0");
 		// the result's row: the talk's points and the chance-time bonus
 		Assert.True(World.Play(() => World.Cmd() == "dispEventResult" && Shown("X1.5") && Shown("15")), "the result");
 		Assert.Equal(25, Points());
 		Assert.Equal(27, (long)GameServer.State["player"]["cp"]);
-		Select("1_move/1");
+		Select("akane_move/akane");
 		Assert.True(World.Until(() => Label("eventpoint_point") == "25"), "the select's points count up");
 		World.Tap("button_back");
 		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Mission_Top3" && GameObject.Find("button_sub") != null), "the quest list");
@@ -72,10 +72,10 @@ public class StoryEventTests
 		World.Start();
 		long exp = (long)GameServer.State["player"]["exp"];
 		World.Type("button_duty\n\nm_tabTraining\n\nchapter1\n");
-		Select("2_move/2");
+		Select("kaito_move/kaito");
 		Assert.Equal("1", Label("charStat0/0/enemy_status_root/labBP"));
 		Assert.Equal("5", Label("charStat0/0/enemy_status_root/labStage"));
-		World.Tap("2_move/2");
+		World.Tap("kaito_move/kaito");
 		Assert.True(World.Until(() => GameObject.Find("001/texture_chara") != null && !SceneLoader.s_inst.IsFadeExec()), "the support select");
 		World.Type("001/texture_chara\n\nm_GoBottan\n");
 		Assert.True(World.Until(() => BattleCtrl2.s_inst != null && BattleCtrl2.s_inst.IsWaveBattleRunning()), "the training battle");
@@ -89,8 +89,8 @@ public class StoryEventTests
 	{
 		World.Start();
 		World.Type("button_duty\n\nm_tabTraining\n\nchapter2\n");
-		Select("1_move/1");
-		World.Tap("1_move/1");
+		Select("akane_move/akane");
+		World.Tap("akane_move/akane");
 		Assert.True(World.Play(() => World.Cmd() == "sel2" && GameObject.Find("0") != null), "the topic's choice");
 		World.Tap("0");
 		Assert.True(World.Play(() => GameObject.Find("m_searchID") != null), "the comment field");

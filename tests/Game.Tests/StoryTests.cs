@@ -71,11 +71,11 @@ public class StoryTests
 	{
 		World.Start();
 		World.Tap("button_commu");
-		Assert.True(World.Until(() => World.Cmd() == "selChara" && GameObject.Find("1_move/1") != null), "the select's stage");
+		Assert.True(World.Until(() => World.Cmd() == "selChara" && GameObject.Find("akane_move/akane") != null), "the select's stage");
 		Assert.Equal("8", Label("charStat1/0/chara_status_root/labLv"));
 		Assert.Equal("5", Label("charStat1/0/chara_status_root/labCP"));
 		Engine.Run(60);
-		World.Tap("1_move/1");
+		World.Tap("akane_move/akane");
 		Assert.True(World.Until(() => GameObject.Find("select_root/button_commu") != null), "Akane picked");
 		World.Tap("button_commu");
 		Assert.True(World.Play(() => World.Cmd() == "sel2" && GameObject.Find("0") != null), "the talk's choice");
@@ -98,7 +98,7 @@ public class StoryTests
 	{
 		World.Start(() => Item("shuffle_card")["count"] = 1L);
 		World.Tap("button_commu");
-		Assert.True(World.Until(() => World.Cmd() == "selChara" && GameObject.Find("1_move/1") != null), "the select");
+		Assert.True(World.Until(() => World.Cmd() == "selChara" && GameObject.Find("akane_move/akane") != null), "the select");
 		World.Tap("button_change");
 		Assert.True(World.Until(() => World.Dialog() != null), "the confirmation");
 		Assert.EndsWith("1 [C84D04]→ 0", World.Dialog().m_message.text);

@@ -83,6 +83,7 @@ public static class World
 		ParamWatcher.player.Clear();
 		ParamWatcher.isSetUp = false;
 		ADVCmds.posDic.Clear();
+		TeamInfo.jsontext = TeamInfo.missionjsontext = TeamInfo.s_supportjsontext = null;
 		typeof(Tutorial).GetField("s_unsavedNo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);
 	}
 
