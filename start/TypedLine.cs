@@ -1,6 +1,5 @@
 // The start's typed lines, which the tests type the same way: "Name" taps the object of that name (NGUI's events, and the
-// ray from its screen point for a 3D object); "Name.Method" sends what a button wired to that handler of the object would
-// send, since the scenes' own button wiring is not here; "Name=text" types text into the object's input field and submits it;
+// ray from its screen point for a 3D object); "Name=text" types text into the object's input field and submits it;
 // "link:<href>" taps a link of the open web page; "hold:Name" presses the object for a second before it is released.
 using UnityEngine;
 
@@ -17,8 +16,7 @@ public static class TypedLine
 			line = line.Substring(5);
 		}
 		int eq = line.IndexOf('=');
-		int dot = eq > 0 ? -1 : line.LastIndexOf('.');
-		string name = eq > 0 ? line.Substring(0, eq) : dot > 0 ? line.Substring(0, dot) : line;
+		string name = eq > 0 ? line.Substring(0, eq) : line;
 		var go = GameObject.Find(name);
 		if (go == null) {
 			return "no active object named " + name;
@@ -27,8 +25,6 @@ public static class TypedLine
 			if (!UIInput.Type(go, line.Substring(eq + 1))) {
 				return "no input field that takes typing on " + name;
 			}
-		} else if (dot > 0) {
-			go.SendMessage(line.Substring(dot + 1), go, SendMessageOptions.DontRequireReceiver);
 		} else if (hold) {
 			UICamera.Hold(go);
 		} else {

@@ -115,8 +115,8 @@ public static class World
 		Run(EndPoints.s_inst.masterdata2());
 	}
 
-	// A line typed as at the start: a tap on the object ("Name"), what a button wired to that handler would send
-	// ("Name.Method"), or text typed into a field and submitted ("Name=text").
+	// A line typed as at the start: a tap on the object ("Name"), a hold ("hold:Name"), text typed into a field and
+	// submitted ("Name=text"), or a link followed ("link:<href>").
 	public static void Tap(string line)
 	{
 		string wrong = TypedLine.Do(line);
