@@ -102,6 +102,9 @@ public static class Scenes
 			"ADVBattle/expResultMan/levelup_root_v3/m_base/in:TweenColor", "ADVBattle/expResultMan/levelup_root_v3/m_base/in.tweenGroup=1", "ADVBattle/expResultMan/levelup_root_v3/m_base/in.duration=0.5",
 			"ADVBattle/expResultMan/levelup_root_v3/m_base/out:TweenColor", "ADVBattle/expResultMan/levelup_root_v3/m_base/out.tweenGroup=3", "ADVBattle/expResultMan/levelup_root_v3/m_base/out.duration=0.5",
 			"ADVBattle", "ADVBattle:UnityEngine.Camera", "ADVBattle/retryWin:BtlRetryWindow", "ADVBattle/playerLvMeter:ADVPlayerLvMeterB",
+			// the level-up effect: its group 1 tween's finish destroys it (LinkRoot.Dest), which the meter waits for
+			"ADVBattle/playerLvMeter/prefLvUp:LinkRoot", "ADVBattle/playerLvMeter/prefLvUp:TweenCtrl",
+			"ADVBattle/playerLvMeter/prefLvUp/in:TweenColor>ADVBattle/playerLvMeter/prefLvUp.Dest", "ADVBattle/playerLvMeter/prefLvUp/in.tweenGroup=1", "ADVBattle/playerLvMeter/prefLvUp/in.duration=1",
 			"BattleUI2/m_screenTap:ScreenTap", "BattleUI2/m_screenTap/m_screenTapObj:UIButtonMessage>BattleUI2/m_screenTap.OnScreenTap", "BtlTouchCtrl", "BtlTouchCtrl:SwipeDetector",
 			"BtlTouchCtrl/link_point/1:UnityEngine.Transform", "BtlTouchCtrl/link_point/2:UnityEngine.Transform", "BtlTouchCtrl/link_point/3:UnityEngine.Transform",
 			"BtlTouchCtrl/link_point/4:UnityEngine.Transform", "BtlTouchCtrl/link_point/5:UnityEngine.Transform", "BattlePVP" },
@@ -127,6 +130,9 @@ public static class Scenes
 			"ADVCtrl/nextBtn:ADVNextBtn", "ADVCtrl/nextBtn/hit:UnityEngine.BoxCollider", "ADVCtrl/nextBtn/hit:UIButtonMessage>ADVCtrl/nextBtn.CBNxtBtn",
 			"ADVCtrl/sel2Ctrl:ADVSel2Ctrl", "ADVCtrl/sel2Ctrl/selprefab:ADVSel2", "ADVCtrl/sel2Ctrl/selprefab:UnityEngine.BoxCollider",
 			"ADVCtrl/sel2Ctrl/pos1/at0:UnityEngine.Transform", "ADVCtrl/sel2Ctrl/pos2/at0:UnityEngine.Transform", "ADVCtrl/sel2Ctrl/pos2/at1:UnityEngine.Transform",
+			// the character's level meter; its level-up effect ends itself as the battle's does
+			"ADVCtrl/charaLvMeter:ADVCharaLvMeter", "ADVCtrl/charaLvMeter/prefLvUp:LinkRoot", "ADVCtrl/charaLvMeter/prefLvUp:TweenCtrl",
+			"ADVCtrl/charaLvMeter/prefLvUp/in:TweenColor>ADVCtrl/charaLvMeter/prefLvUp.Dest", "ADVCtrl/charaLvMeter/prefLvUp/in.tweenGroup=1", "ADVCtrl/charaLvMeter/prefLvUp/in.duration=1",
 			"ADVCtrl/sel2Ctrl/pos3/at0:UnityEngine.Transform", "ADVCtrl/sel2Ctrl/pos3/at1:UnityEngine.Transform", "ADVCtrl/sel2Ctrl/pos3/at2:UnityEngine.Transform" },
 		new[] { "CommuExTelop", "CommuExTelop" },
 		new[] { "CommuEventResult", "CommuEventResult", "CommuEventResult/event_root:BattleEventResultUI", "CommuEventResult/event_root:TweenCtrl",

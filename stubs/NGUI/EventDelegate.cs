@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
+// Serializable as NGUI's is: a copy made by Instantiate calls the copy's own parts.
+[Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();

@@ -363,9 +363,9 @@ namespace UnityEngine
 								roots.Add(go);
 							}
 						}
-						else if ((part.Contains("Prefab") || part.EndsWith("prefab")) && Prefab(go, part) != null)
+						else if ((part.Contains("Prefab") || part.EndsWith("prefab") || part.StartsWith("pref")) && Prefab(go, part) != null)
 						{
-							// a prefab field of the object above: an asset outside the scene that the field holds
+							// a prefab field of the object above (…Prefab, …prefab, pref…): an asset outside the scene that the field holds
 							go = Prefab(go, part);
 						}
 						else
