@@ -197,11 +197,15 @@ public static partial class GameServer
 	// What most answers carry: the player, the settings and the friend counts.
 	static JsonObject PlayerBundle()
 	{
-		return new JsonObject {
+		JsonObject r = new JsonObject {
 			["player"] = Player.DeepClone(),
 			["settings"] = State["settings"].DeepClone(),
 			["friend_status"] = FriendStatus(),
 		};
+		// when BP is full (unix s), at bp_minutes a point; 0 when it is
+		long missing = Num(Player, "max_bp") - Num(Player, "bp");
+		r["player"]["bp_time"] = missing > 0 ? DateTimeOffset.UtcNow.ToUnixTimeSeconds() + missing * Num(State, "bp_minutes") * 60 : 0;
+		return r;
 	}
 
 	static JsonObject FriendStatus()
@@ -309,7 +313,7 @@ public static partial class GameServer
 		string code;
 		f.TryGetValue("invite_code", out code);
 		bool known = Arr(State, "invite_codes").Any(c => c.ToString() == code);
-		if (string.IsNullOrEmpty(code) ? RequireInviteCode : !known) {
+		if (string.IsNullOrEmpty(code) ? State["invite_only"]?.GetValue<bool>() == true : !known) {
 			throw new ApiError(6004);
 		}
 		State["uuid"] = uuid;
@@ -490,9 +494,13 @@ public static partial class GameServer
 		string code = Need(f, "code");
 		JsonObject sc = Find(Arr(State, "serial_codes"), "code", code);
 		if (sc == null) throw new ApiError(9502);
-		if (sc["used"]?.GetValue<bool>() == true) throw new ApiError(9503);
+		if (sc["used"]?.GetValue<bool>() == true) throw new ApiError(9504);
 		sc["used"] = true;
-		AddItem(Str(sc, "mst_item_id"), Num(sc, "count"));
+		// the reward goes to the present box
+		JsonArray box = Arr(State, "presents");
+		box.Add(new JsonObject { ["id"] = box.Select(p => Num(p, "id")).DefaultIfEmpty(0).Max() + 1, ["title"] = Str(sc, "title"), ["text"] = Str(sc, "text"), ["viewstr"] = Str(sc, "viewstr"),
+			["reward_type"] = "item", ["reward_name"] = Str(sc, "mst_item_id"), ["count"] = Num(sc, "count"), ["assetname"] = Str(sc, "mst_item_id"),
+			["end_date"] = "2099-12-31 23:59:59", ["get_date"] = Now(), ["tab"] = 0 });
 		JsonObject r = PlayerBundle();
 		r["rewards"] = new JsonArray(new JsonObject { ["reward_type"] = "item", ["name"] = Str(sc, "mst_item_id"), ["count"] = Num(sc, "count") });
 		return r;
@@ -599,14 +607,12 @@ public static partial class GameServer
 		string type = Need(f, "type");
 		switch (type) {
 		case "bp_repair":
-			if (Num(Player, "bp") >= Num(Player, "max_bp")) throw new ApiError(2203);
-			TakeUseItem(type);
-			Set(Player, "bp", Num(Player, "max_bp"));
-			break;
 		case "bp_repair_item":
-			if (Num(Player, "bp") >= Num(Player, "max_bp")) throw new ApiError(2203);
-			AddItem(Need(f, "mst_item_id"), -1);
-			Set(Player, "bp", Num(Player, "max_bp"));
+			// a recovery adds the max and may go over it; refused only above the max
+			if (Num(Player, "bp") > Num(Player, "max_bp")) throw new ApiError(2203);
+			if (type == "bp_repair") TakeUseItem(type);
+			else AddItem(Need(f, "mst_item_id"), -1);
+			Set(Player, "bp", Num(Player, "bp") + Num(Player, "max_bp"));
 			break;
 		case "continue":
 			TakeUseItem(type);
@@ -811,7 +817,7 @@ public static partial class GameServer
 	static JsonObject UserView(JsonObject u)
 	{
 		JsonObject v = u.DeepClone().AsObject();
-		v["is_friend"] = Str(u, "relation") == "friend";
+		v["is_friend"] = Str(u, "relation") == "friend" ? 1 : 0;
 		return v;
 	}
 
@@ -842,7 +848,7 @@ public static partial class GameServer
 		Set(Player, "bp", Num(Player, "bp") - Num(q, "bp"));
 		foreach (JsonObject e in ListedQuests(Str(q, "quest_id"))) Set(e, "battle_num", Num(e, "battle_num") + 1);
 		string battleId = NewId("b");
-		State["battle"] = new JsonObject { ["battle_id"] = battleId, ["quest_id"] = Str(q, "quest_id") };
+		State["battle"] = new JsonObject { ["battle_id"] = battleId, ["quest_id"] = Str(q, "quest_id"), ["support_user_id"] = support != null ? Str(support, "user_id") : "" };
 		JsonObject r = DeckBundle();
 		r["battle_id"] = battleId;
 		r["deck"] = DeckView(deck);
@@ -851,12 +857,13 @@ public static partial class GameServer
 		r["mst_wave_id"] = Str(q, "quest_id");
 		r["relay_current_waves"] = Num(q, "relay_current_waves");
 		r["relay_waves"] = Num(q, "relay_waves");
-		r["rewards"] = new JsonArray();
+		r["rewards"] = q["drops"]?.DeepClone() ?? new JsonArray();		// the drops that the waves' enemies' stagereward index
 		r["medals"] = new JsonArray();
 		if (support != null) r["support"] = UserView(support);
 		if (vs != null) {
 			r["vs_player"] = UserView(vs);
 			r["vs_deck"] = vs["deck"]?.DeepClone();
+			r["vs_deck"]["deck_lv"] = Num(vs, "deck_lv");
 			// the opponent's deck fights as the one wave
 			r["stage"]["wave"] = new JsonArray(new JsonObject { ["id"] = 1, ["enemy"] = new JsonArray(Arr(vs["deck"].AsObject(), "charas").Select(c => (JsonNode)new JsonObject {
 				["mst_enemy_id"] = Str(c, "mst_chara_id"), ["persona_id"] = Str(c, "mst_persona_id"), ["lv"] = Num(vs, "level"), ["position"] = Num(c, "position"), ["use_sp_rate"] = 10 }).ToArray()) });
@@ -886,11 +893,36 @@ public static partial class GameServer
 			foreach (JsonObject c in Arr(State, "charas").Select(x => x.AsObject())) Set(c, "chara_exp", Num(c, "chara_exp") + Num(q, "exp"));
 			State["player_detail"]["win_num"] = Num(State["player_detail"], "win_num") + 1;
 			foreach (JsonObject e in ListedQuests(Str(q, "quest_id"))) Set(e, "clear_num", Num(e, "clear_num") + 1);
+			foreach (JsonObject d in (q["drops"] as JsonArray ?? new JsonArray()).Select(x => x.AsObject())) {
+				AddItem(Str(d, "name"), Num(d, "count"));
+				rewards.Add(d.DeepClone());
+			}
+			// a PvP win counts on its chapter
+			foreach (JsonObject ch in Arr(State["quest_list"].AsObject(), "event").Select(x => x.AsObject()).Where(ch => Str(ch, "type") == "pvp" && Arr(ch, "quests").Any(x => Str(x, "mst_stage_id") == Str(q, "quest_id")))) {
+				Set(ch, "win_count", Num(ch, "win_count") + 1);
+			}
 		}
 		State["player_detail"]["battle_num"] = Num(State["player_detail"], "battle_num") + 1;
+		// the level the exp reaches in mst_lvup_player
+		long level = Num(Player, "level");
+		Set(Player, "level", Mst("mst_lvup_player").Where(l => Num(l, "exp") <= Num(Player, "exp")).Max(l => Num(l, "lv")));
+		// a raid keeps the boss's HP that the battle reports; a boss brought down comes back whole
+		string hp;
+		JsonObject stage = q["stage"].AsObject();
+		if (Str(stage, "type") == "raid" && f.TryGetValue("raid_hp", out hp)) {
+			Set(stage, "raid_hp", long.Parse(hp) > 0 ? long.Parse(hp) : Num(stage, "raid_hp_max"));
+			if (long.Parse(hp) <= 0) Set(stage, "raid_killcount", Num(stage, "raid_killcount") + 1);
+		}
 		JsonObject r = DeckBundle();
 		r["player"]["dExp"] = result == "1" ? Num(q, "exp") : 0;
+		r["player"]["dLevel"] = Num(Player, "level") - level;
 		r["rewards"] = rewards;
+		// the support, whom the result offers a friend request unless a friend
+		JsonObject support = Find(Arr(State, "users"), "user_id", Str(b, "support_user_id"));
+		if (support != null) {
+			r["support"] = UserView(support);
+			r["support"]["send_request"] = Str(support, "relation") == "none" ? 1 : 0;
+		}
 		r["bonus_rewards"] = new JsonObject();
 		r["medal_rewards"] = new JsonArray();
 		return r;
@@ -924,7 +956,15 @@ public static partial class GameServer
 	{
 		Need(f, "quest");
 		JsonObject r = DeckBundle();
-		r["accounts"] = new JsonArray(Arr(State, "users").Select(u => (JsonNode)UserView(u.AsObject())).ToArray());
+		// each opponent's PvP points (rank points), place among everyone and deck level
+		List<long> points = Arr(State, "users").Select(u => Num(u, "rank_point")).Append(Num(Player, "rank_point")).ToList();
+		r["accounts"] = new JsonArray(Arr(State, "users").Select(u => {
+			JsonObject v = UserView(u.AsObject());
+			v["point"] = Num(u, "rank_point");
+			v["rank"] = points.Count(x => x > Num(u, "rank_point")) + 1;
+			v["deck_level"] = Num(u, "deck_lv");
+			return (JsonNode)v;
+		}).ToArray());
 		return r;
 	}
 
@@ -935,6 +975,7 @@ public static partial class GameServer
 		JsonObject r = PlayerBundle();
 		r["vs_player"] = UserView(u);
 		r["vs_deck"] = u["deck"]?.DeepClone();
+		r["vs_deck"]["deck_lv"] = Num(u, "deck_lv");
 		return r;
 	}
 
@@ -1131,7 +1172,10 @@ public static partial class GameServer
 	static JsonObject PrivilegeList(Dictionary<string, string> f)
 	{
 		JsonObject r = PlayerBundle();
-		r["privileges"] = State["privileges"].DeepClone();
+		// the type the client sends: "item" for the item exchange, none for the FLT medals
+		string type;
+		if (!f.TryGetValue("type", out type) || type.Length == 0) type = "medal";
+		r["privileges"] = new JsonArray(Arr(State, "privileges").Where(p => Str(p, "type") == type).Select(p => p.DeepClone()).ToArray());
 		return r;
 	}
 
@@ -1148,7 +1192,7 @@ public static partial class GameServer
 			got["count"] = Num(rw, "count") * count;
 			rewards.Add(got);
 		}
-		JsonObject r = PrivilegeList(f);
+		JsonObject r = PrivilegeList(new Dictionary<string, string> { ["type"] = Str(p, "type") });
 		r["rewards"] = rewards;
 		return r;
 	}

@@ -24,9 +24,6 @@ public static partial class GameServer
 	public static JsonObject Master { get; private set; }
 	static string s_masterVersion;
 
-	// When set, create_user needs an invitation code from the player's data (for the invitation dialog).
-	public static bool RequireInviteCode = false;
-
 	// Files served under /assets/: data/assets/<path>, listed by assetversions2 with their MD5 (path -> md5), and their
 	// download names (md5hex(path + md5), as the client makes them) -> path.
 	static Dictionary<string, string> s_files;

@@ -88,6 +88,8 @@ public class BattleTests
 		Engine.Run(120);		// the count-up
 		Assert.Equal((exp + 50).ToString(), ADVBattle.s_inst.playerLvMeter.labTotalExp.text);
 		World.Tap("playerLvMeter");
+		Assert.True(World.Until(() => GameObject.Find("000m_scrollItemPresentPrefab") != null), "the drop in the rewards sent to the present box");
+		World.Tap("000m_scrollItemPresentPrefab");
 		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Mission_Top3"), "back to the quest list");
 		Assert.Equal(exp + 50, Num("player.exp"));
 		Assert.Equal(charaExp + 50, Num("charas.0.chara_exp"));

@@ -52,7 +52,7 @@ public class BootTests
 	public void NewPlayerGetsPastAWrongInvitationCodeToTheTutorial()
 	{
 		World.Fresh();
-		GameServer.RequireInviteCode = true;
+		GameServer.State["invite_only"] = true;
 		try {
 			World.Boot();
 			var boot = Loader;
@@ -90,7 +90,7 @@ public class BootTests
 			World.Tap("m_search");
 			Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Battle"), "the tutorial's first battle");
 		} finally {
-			GameServer.RequireInviteCode = false;
+			GameServer.State["invite_only"] = false;
 		}
 		Assert.True(EndPoints.AccountState);
 		Assert.Equal(UIID.get(), GameServer.State["uuid"].ToString());

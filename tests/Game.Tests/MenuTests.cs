@@ -179,7 +179,7 @@ public class MenuTests
 		code.OnClickSearch();
 		Assert.True(World.Until(() => World.Dialog() != null), "the serial code's reward");
 		World.Answer(1);
-		Assert.Equal(130, Count("jewel"));
+		Assert.Equal(4, GameServer.State["presents"].AsArray().Count);		// the reward is in the present box
 
 		press("button_version");
 		Assert.True(menu.m_version.gameObject.activeSelf);

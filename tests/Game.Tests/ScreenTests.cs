@@ -209,7 +209,7 @@ public class ScreenTests
 		Assert.True(World.Until(() => World.Dialog() != null && World.Dialog().m_message.text == MsgDlg.Find("bp_recover_1").m_message));
 		World.Answer(1);
 		Assert.True(World.Until(() => page.ph == 30));
-		Assert.Equal("10", GameServer.State["player"]["bp"].ToString());
+		Assert.Equal("15", GameServer.State["player"]["bp"].ToString());		// the max added
 		Assert.Equal(2, ParamWatcher.GetItemCount("bp_repair_item"));
 
 		page = MyPage(() => {
