@@ -51,7 +51,7 @@ public class BattleTests
 
 	// Taps each ready character of the party by its name, as typed at the start ("CH00 [sd_1]": the holder the battle
 	// names, over its model), and swipes it for its special once the SP gauge holds one bar, until done.
-	static bool Fight(Func<bool> done, int frames = 6000)
+	internal static bool Fight(Func<bool> done, int frames = 6000)
 	{
 		for (int i = 0; i < frames && !done(); i++) {
 			if (BattleCtrl2.s_inst != null && BattleCtrl2.s_inst.IsWaveBattleRunning()) {

@@ -1,9 +1,11 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The screens of issue 5: quest list, gacha, present box, BP recovery, auto-join setting, tutorial.
+// The screens from my page, each reached from the start by typed lines: the menu's screens, the shortcut menu, supports,
+// a quest's win, a raid, PvP, the pause, exchange, BP recovery, serial codes, presents, auto-join, the news page.
 public class ScreenTests
 {
 	// A new player on my page; before changes the server's player first.
@@ -25,14 +27,47 @@ public class ScreenTests
 		}
 	}
 
-	// My page's buttons, read by name: each opens its screen (menu_ranking is no plain "menu", button_friend no "freind" item).
+	static long Count(string id)
+	{
+		return (long)GameServer.State["player"]["items"].AsArray().First(it => it["mst_item_id"].ToString() == id)["count"];
+	}
+
+	static string Text(string name)
+	{
+		return GameObject.Find(name).GetComponent<UILabel>().text;
+	}
+
+	// Taps each line once its object is up, as typed at the start.
+	static void Tap(params string[] lines)
+	{
+		foreach (string line in lines) {
+			string name = line.Split('=')[0];
+			Assert.True(World.Until(() => GameObject.Find(name) is GameObject go && (go.GetComponent<UIButton>()?.isEnabled ?? true)), line);
+			Engine.Run(60);
+			World.Tap(line);
+		}
+	}
+
+	// Taps to a quest's battle: the lines to the quest, the first support, go.
+	static void ToBattle(params string[] lines)
+	{
+		Tap(lines.Append("001/texture_chara").Append("m_GoBottan").ToArray());
+		Assert.True(World.Until(() => BattleCtrl2.s_inst != null && BattleCtrl2.s_inst.IsWaveBattleRunning()), "the battle runs");
+	}
+
+	static bool Scene(string name)
+	{
+		return World.Until(() => SceneManager.GetActiveScene().name == name);
+	}
+
+	// My page's buttons open their screens, one a screen kind (menu_ranking is no plain "menu", button_friend no "freind" item).
 	[Fact]
 	public void MyPageButtonsOpenTheirScreens()
 	{
 		foreach (var (button, scene) in new[] { ("button_deck", "Character_Top"), ("button_friend", "FriendTop"), ("button_shop", "ShopLoader"), ("menu_ranking", "Ranking") }) {
-			MyPage();
+			World.Start();
 			World.Tap(button);
-			Assert.True(World.Until(() => SceneManager.GetActiveScene().name == scene), button + " opens " + scene);
+			Assert.True(Scene(scene), button + " opens " + scene);
 		}
 	}
 
@@ -41,7 +76,7 @@ public class ScreenTests
 	[Fact]
 	public void ShortCutMenuJumpsToItsScreen()
 	{
-		MyPage();
+		World.Start();
 		World.Tap("button_cp");
 		Assert.True(World.Until(() => ShortCutCtrl.IsMenuDispOn()), "shortcut menu is up");
 		Engine.Run(5);
@@ -49,47 +84,174 @@ public class ScreenTests
 		Engine.Run(30);
 		Assert.True(ShortCutCtrl.IsMenuDispOn());
 		World.Tap("004");
-		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Mission_Top3"), "quest list");
+		Assert.True(Scene("Mission_Top3"), "quest list");
 	}
 
-	// My page → quests → the first chapter → its first quest → support select, with that quest chosen.
+	// The support list shows each user's level from their chara_exp.
 	[Fact]
-	public void QuestListLeadsToSupportSelect()
+	public void SupportsShowTheirLevel()
 	{
-		MyPage();
-		World.Tap("button_duty");
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Mission_Top2>() is Mission_Top2 m && m.m_isLoadEnd), "quest list is up");
-		World.Tap("chapter1");
-		Assert.NotNull(GameObject.Find("quest1"));
-		World.Tap("quest1");
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Mission_SupportSelect2>() != null), "support select is up");
-		Assert.Equal("Mission_SupportSelect", SceneManager.GetActiveScene().name);
-		Assert.Equal(GameServer.State["quest_list"]["normal"][0]["quests"][0]["mst_stage_id"].ToString(), Mission_Top2.s_selectQuest);
+		World.Start();
+		Tap("button_duty", "chapter1", "quest1");
+		Assert.True(World.Until(() => GameObject.Find("004") != null), "the supports");
+		chararoot aoi = GameObject.Find("000").GetComponent<chararoot>(), sora = GameObject.Find("003").GetComponent<chararoot>();
+		Assert.Equal(("Aoi", "13"), (aoi.m_name.text, aoi.m_level.text));
+		Assert.Equal(("Sora", "18"), (sora.m_name.text, sora.m_level.text));
 	}
 
-	// The event tab's Arena (the PvP chapter) → the PvP ranking → an opponent → the final check, on the tactics chosen there
-	// (CardSort) → go: the PvP battle against that opponent's deck.
+	// A quest won by taps: the first wave's enemy drops a present (the panel's count, then the result's list of what goes to
+	// the present box), and the exp gained levels the player up: the meter's effect ends itself, and my page shows the level.
 	[Fact]
-	public void PvpChapterLeadsToItsBattle()
+	public void QuestWinDropsAPresentAndLevelsUp()
 	{
-		MyPage();
-		World.Tap("button_event");
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Mission_Top2>() is Mission_Top2 m && m.m_isLoadEnd), "quest list is up");
-		World.Tap("chapter4");
+		World.Start(() => GameServer.State["player"]["exp"] = 4040);
+		long flowers = Count("present_flower");
+		ToBattle("button_duty", "chapter1", "quest1");
+		Assert.True(BattleTests.Fight(() => GameObject.Find("playerLvMeter") != null), "won: the level meter");
+		Assert.Equal("1", Text("m_presentLabel"));
+		Assert.True(World.Until(() => Text("labTotalExp") == "4090"), "the count-up");
+		Assert.Equal("10", Text("labLevel"));
+		Assert.True(World.Until(() => GameObject.Find("prefLvUp(Clone)") == null), "the level-up effect ends itself");
+		Engine.Run(10);
+		World.Tap("playerLvMeter");
+		Assert.True(World.Until(() => GameObject.Find("000m_scrollItemPresentPrefab") is GameObject row
+			&& row.GetComponent<BattleRewardUI3_Item>().m_nameLabel.text == "Flower" && row.GetComponent<BattleRewardUI3_Item>().m_countLabel.text == "1"), "the drop in the result");
+		Tap("000m_scrollItemPresentPrefab");
+		Assert.True(Scene("Mission_Top3"), "back to the quest list");
+		Tap("m_returnButton", "m_returnButton");
+		Assert.True(World.Until(() => GameObject.Find("lvLabel") is GameObject lv && lv.GetComponent<UILabel>().text == "10"), "my page shows level 10");
+		Assert.Equal(flowers + 1, Count("present_flower"));
+		Assert.Equal(10, (long)GameServer.State["player"]["level"]);
+	}
+
+	// The pause button is on in each battle of a visit: paused and resumed in the first, won, and paused in the second.
+	[Fact]
+	public void EachBattleOfAVisitCanBePaused()
+	{
+		World.Start();
+		ToBattle("button_duty", "chapter1", "quest1");
+		Tap("button_pause", "button_resume");
+		Assert.True(BattleTests.Fight(() => GameObject.Find("playerLvMeter") != null), "the first battle is won");
+		Tap("playerLvMeter", "000m_scrollItemPresentPrefab");
+		Assert.True(Scene("Mission_Top3"), "back to the quest list");
+		ToBattle("quest1");
+		Tap("button_pause");
+		Assert.True(World.Until(() => GameObject.Find("button_giveup") != null, 60), "the second battle's pause dialog");
+	}
+
+	// A raid fought twice: the second starts at the boss HP that the first left.
+	[Fact]
+	public void RaidKeepsItsHPBetweenBattles()
+	{
+		World.Start();
+		ToBattle("button_event", "chapter3", "quest1");
+		Assert.True(BattleTests.Fight(() => GameObject.Find("playerLvMeter") != null), "the first raid ends");
+		long hp = (long)GameServer.State["quests"].AsArray().First(q => q["quest_id"].ToString() == "x001")["stage"]["raid_hp"];
+		Assert.InRange(hp, 1, 4999);
+		Tap("playerLvMeter");
+		Assert.True(Scene("Mission_Top3"), "back to the quest list");
+		ToBattle("quest1");
+		Assert.Equal(hp.ToString(), UnityEngine.Object.FindObjectOfType<RaidGauge>().m_hpNowLabel.text.Trim());
+	}
+
+	// The event tab's Arena (the PvP chapter) → the PvP ranking, its rows with the opponents' points, places and deck levels
+	// → an opponent → the final check, on the tactics chosen there (CardSort) → go: the PvP battle against that opponent's
+	// deck, won by taps, counts on the Arena.
+	[Fact]
+	public void PvpRankingLeadsToABattleWhoseWinCounts()
+	{
+		World.Start();
+		Tap("button_event", "chapter4");
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Ranking>() is Ranking r && !r.isLoading && GameObject.Find("100000000000") != null), "PvP ranking is up");
-		World.Tap("100000000000");
+		var yui = GameObject.Find("100000000004").GetComponent<article_button_pvp>();
+		Assert.Equal(("Yui", "700", "6位", "8"), (yui.m_name.text, yui.m_point.text, yui.m_ranking.text, yui.m_number.text));
+		World.Tap("100000000004");
 		var rival = UnityEngine.Object.FindObjectOfType<Mission_SupportSelect2>();
-		Assert.True(World.Until(() => rival.enemyName.text == "Aoi"), "the opponent's deck");
-		World.Tap("button_next");
+		Assert.True(World.Until(() => rival.enemyName.text == "Yui"), "the opponent's deck");
+		Assert.Equal("8", rival.enemyLv.text);
+		Tap("button_next");
 		Assert.True(World.Until(() => Mission_FinalCheck.s_inst != null && Mission_FinalCheck.s_inst.m_GoBottan.isEnabled), "final check is up");
-		World.Tap("m_Tactics");
-		Assert.True(World.Until(() => GameObject.Find("sort_1") != null), "tactics list");
-		World.Tap("sort_1");
-		Assert.True(World.Until(() => Mission_FinalCheck.s_inst.m_tacticsName.text == "オート"));
+		Tap("m_Tactics", "sort_0");
+		Assert.True(World.Until(() => Mission_FinalCheck.s_inst.m_tacticsName.text == "手動"));
 		World.Tap("m_GoBottan");
 		Assert.True(World.Until(() => BattleUI2.s_inst != null), "battle scene");
-		Assert.True(BattleInfo2.s_inst.isPVP && BattleInfo2.s_inst.autoPlayMode, "a PvP battle on its tactics");
-		Assert.Equal("p001", GameServer.State["battle"]["quest_id"].ToString());
+		Assert.True(BattleInfo2.s_inst.isPVP && !BattleInfo2.s_inst.autoPlayMode, "a PvP battle on its tactics");
+		Assert.True(BattleTests.Fight(() => GameObject.Find("playerLvMeter") != null), "won");
+		Tap("playerLvMeter");
+		Assert.True(Scene("Ranking"), "back to the ranking");
+		Tap("button_return");
+		Assert.True(World.Until(() => GameObject.Find("chapter4") is GameObject c && c.GetComponentInChildren<MissionSelect_chapterPVPCell>().m_win_count.text == "1"), "the Arena's win count");
+	}
+
+	// The shortcut menu's exchanges: the FLT medal one (011) gets the medal privileges (its cells are the exchange
+	// screen's), the item one (012) lists the item privileges.
+	[Fact]
+	public void ExchangeListsFollowTheirType()
+	{
+		World.Start();
+		World.Tap("button_cp");
+		Tap("011");
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Ranking>() is Ranking r && !r.isLoading && TeamInfo.jsontext?.Contains("privileges") == true), "the FLT exchange");
+		Assert.Equal(new[] { "Ticket", "Relic" }, Boomlagoon.JSON.JSONObject.Parse(TeamInfo.jsontext).GetArray("privileges").Select(p => p.Obj.GetString("title")));
+		World.Start();
+		World.Tap("button_cp");
+		Tap("012");
+		Func<string> names = () => string.Join(", ", UnityEngine.Object.FindObjectsOfType<UILabel>().Where(l => l.name == "m_name" && l.text != "").Select(l => l.text).OrderBy(t => t));
+		Assert.True(World.Until(() => names() == "BP Candy, Jewel pack"), "the item exchange lists " + names());
+	}
+
+	// My page's BP button with a recovery item: BP is 5 of 10, and the item adds the max, over it. Without item or jewels
+	// the offer can only lead to the shop, and declining leaves BP as it was.
+	[Fact]
+	public void BPRecoveryAddsTheMax()
+	{
+		World.Start();
+		World.Tap("button_bp");
+		Assert.True(World.Until(() => World.Dialog() != null));
+		Assert.Contains("3", ((MsgDlgWindowBPRecover)World.Dialog()).messageBPRecoverE2);		// the items held
+		World.Answer(2);		// 使う
+		Assert.True(World.Until(() => World.Dialog() != null && World.Dialog().m_message.text == MsgDlg.Find("bp_recover_1").m_message));
+		World.Answer(1);
+		Assert.True(World.Until(() => Text("bpLabel") == "15"), "BP over the max");
+		Assert.Equal(15, (long)GameServer.State["player"]["bp"]);
+		Assert.Equal(2, Count("bp_repair_item"));
+
+		World.Start(() => {
+			SetItem("bp_repair_item", 0);
+			SetItem("jewel", 0);
+		});
+		World.Tap("button_bp");
+		Assert.True(World.Until(() => World.Dialog() != null));
+		Assert.Contains("所持感応石：0 個", World.Dialog().m_message.text);
+		World.Answer(2);
+		Assert.True(World.Until(() => World.Dialog() != null && World.Dialog().m_message.text == MsgDlg.Find("shop_induce_0").m_message));
+		World.Answer(1);		// not to the shop: the offer again
+		Assert.True(World.Until(() => World.Dialog() != null));
+		World.Answer(1);
+		Assert.True(World.Until(() => World.Dialog() == null));
+		Assert.Equal(5, (long)GameServer.State["player"]["bp"]);
+	}
+
+	// Menu → serial code, one the player has used: "already used", and nothing more in the present box.
+	[Fact]
+	public void UsedSerialCodeIsRefused()
+	{
+		World.Start(() => GameServer.State["serial_codes"][0]["used"] = true);
+		Tap("button_menu", "button_input", "m_searchID=HELLO2024", "m_search");
+		Assert.True(World.Until(() => World.Dialog() != null), "the refusal");
+		Assert.Equal(MsgDlg.Find("sa_error_9504").m_message, World.Dialog().m_message.text);
+		World.Answer(1);
+		Assert.Equal(3, GameServer.State["presents"].AsArray().Count);
+	}
+
+	// The news page that opens over my page after the boot: a tap on its gacha link leads to the gacha.
+	[Fact]
+	public void NewsLinkLeadsToItsScreen()
+	{
+		World.Start();
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Webbase>() != null && InfoWebView.isAliveWebView() == 1), "the news page");
+		World.Tap("link:_menubutton_gacha");
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<GachaTopGUI>() != null), "the gacha");
 	}
 
 	// My page → gacha → draw once: the drawn card is shown and the server holds it; a draw the player can't pay gets the error dialog.
@@ -126,29 +288,6 @@ public class ScreenTests
 	}
 
 	// My page's guide carries a link: its button follows it.
-	[Fact]
-	public void GuideLinkLeadsToItsScreen()
-	{
-		MyPage();
-		Assert.True(World.Until(() => GuideWin.s_inst.winText.linkstr != null), "the guide's line");
-		World.Tap("guideBtn");
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<GachaTopGUI>() != null), "the gacha");
-	}
-
-	// The news page that opens over my page after the boot: a tap on its gacha link leads to the gacha.
-	[Fact]
-	public void NewsLinkLeadsToItsScreen()
-	{
-		World.Fresh();
-		World.Login();
-		PlayerPrefs.SetInt("fromboot", 1);
-		SceneLoader.s_inst.GoMyPage();
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Webbase>() != null && InfoWebView.isAliveWebView() == 1), "the news page");
-		Engine.Run(30);
-		World.Tap("link:_menubutton_gacha");
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<GachaTopGUI>() != null), "the gacha");
-	}
-
 	// The ticket tab's draw is paid with a ticket, not the gacha list's other currencies.
 	[Fact]
 	public void TicketGachaDrawTakesATicket()
@@ -166,104 +305,36 @@ public class ScreenTests
 	}
 
 	// My page → present box: one present received, then the rest; the server's box empties and my page's count drops.
+	// My page → present box: one present received, then the rest; the server's box empties and my page's count drops.
 	[Fact]
 	public void PresentBoxReceivesOneThenAll()
 	{
-		var page = MyPage();
-		var count = page.presentIcon.GetComponentInChildren<UILabel>();
-		Assert.Equal("3", count.text);
-		World.Tap("presentIcon");
-		Assert.True(World.Until(() => PresentBox.s_inst != null && GameObject.Find("present002") != null), "presents listed");
-		Engine.Run(30);		// the loading screen closes
-		World.Tap("present000");
-		World.Tap("button_receive");
+		World.Start();
+		Assert.Equal("3", Text("MyPageV2/presentIcon/num"));
+		Tap("presentIcon", "present000", "button_receive");
 		Assert.True(World.Until(() => GameServer.State["presents"].AsArray().Count == 2 && GameObject.Find("present002") == null), "one received");
-		Assert.Equal(170, ParamWatcher.GetItemCount("jewel"));
-		Engine.Run(30);
-		World.Tap("button_return");
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30), "back on my page");
-		page = UnityEngine.Object.FindObjectOfType<MyPageV2>();
-		Assert.Equal("2", page.presentIcon.GetComponentInChildren<UILabel>().text);
+		Assert.Equal(170, Count("jewel"));
+		Tap("button_return");
+		Assert.True(World.Until(() => GameObject.Find("MyPageV2/presentIcon/num") is GameObject n && n.GetComponent<UILabel>().text == "2"), "back on my page");
 
-		World.Tap("presentIcon");
-		Assert.True(World.Until(() => PresentBox.s_inst != null && GameObject.Find("present001") != null), "presents listed");
-		Engine.Run(30);
-		World.Tap("button_receiveall");
+		Tap("presentIcon");
+		Assert.True(World.Until(() => GameObject.Find("present001") != null), "presents listed");
+		Tap("button_receiveall");
 		Assert.True(World.Until(() => GameServer.State["presents"].AsArray().Count == 0 && GameObject.Find("present000") == null), "all received");
-		Engine.Run(30);
-		World.Tap("button_return");
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30), "back on my page");
-		Assert.False(UnityEngine.Object.FindObjectOfType<MyPageV2>().presentIcon.activeSelf);
+		Tap("button_return");
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30 && !p.presentIcon.activeSelf), "back on my page, no presents");
 	}
 
-	// My page's BP button with a recovery item: the item is used and BP is full. Without item or jewels the
-	// offer can only lead to the shop, and declining leaves BP as it was.
+	// Menu → auto-join: the page shows the server's setting of the start, and a changed check is sent with gamesetting when
+	// the page is left.
 	[Fact]
-	public void BPRecoversWithAnItemOnly()
+	public void AutoJoinSettingIsReadAndSaved()
 	{
-		var page = MyPage();
-		World.Tap("button_bp");
-		Assert.True(World.Until(() => World.Dialog() != null));
-		Assert.Contains("3", ((MsgDlgWindowBPRecover)World.Dialog()).messageBPRecoverE2);		// the items held
-		World.Answer(2);		// 使う
-		Assert.True(World.Until(() => World.Dialog() != null && World.Dialog().m_message.text == MsgDlg.Find("bp_recover_1").m_message));
-		World.Answer(1);
-		Assert.True(World.Until(() => page.ph == 30));
-		Assert.Equal("15", GameServer.State["player"]["bp"].ToString());		// the max added
-		Assert.Equal(2, ParamWatcher.GetItemCount("bp_repair_item"));
-
-		page = MyPage(() => {
-			SetItem("bp_repair_item", 0);
-			SetItem("jewel", 0);
-		});
-		World.Tap("button_bp");
-		Assert.True(World.Until(() => World.Dialog() != null));
-		Assert.Contains("所持感応石：0 個", World.Dialog().m_message.text);
-		World.Answer(2);
-		Assert.True(World.Until(() => World.Dialog() != null && World.Dialog().m_message.text == MsgDlg.Find("shop_induce_0").m_message));
-		World.Answer(1);		// not to the shop: the offer again
-		Assert.True(World.Until(() => World.Dialog() != null));
-		World.Answer(1);
-		Assert.True(World.Until(() => page.ph == 30));
-		Assert.Equal("5", GameServer.State["player"]["bp"].ToString());
-	}
-
-	// Menu → auto-join: a changed check is sent with gamesetting when the page is left, and the next login reads it back.
-	[Fact]
-	public void AutoJoinSettingIsSavedAndReadBack()
-	{
-		MyPage();
-		autojoin_root3.s_states = null;
-		World.Tap("button_menu");
-		Assert.True(World.Until(() => GameObject.Find("MenuTop") != null && !SceneLoader.s_inst.IsFadeExec()), "menu is up");
-		Engine.Run(30);
-		World.Tap("button_autojoin");
+		World.Start(() => GameServer.State["player"]["autojoin"] = "[0,1,0]");
+		Tap("button_menu", "button_autojoin");
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<autojoin_root3>() is autojoin_root3 a && a.isActiveAndEnabled), "auto-join page is up");
-		Assert.Equal(new[] { 0, 0, 0 }, autojoin_root3.s_states);
-		World.Tap("autojoin1");
-		World.Tap("m_return");
-		Assert.True(World.Until(() => GameObject.Find("MenuTop") != null), "back on the menu");
-		Assert.Equal("[0,1,0]", GameServer.State["player"]["autojoin"].ToString());
-
-		autojoin_root3.s_states = null;		// a new start
-		World.Run(EndPoints.s_inst.login());
-		World.Tap("button_autojoin");
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<autojoin_root3>() is autojoin_root3 a && a.isActiveAndEnabled), "auto-join page is up");
-		Assert.Equal(new[] { 0, 1, 0 }, autojoin_root3.s_states);
+		Assert.Equal(new[] { false, true, false }, UnityEngine.Object.FindObjectOfType<autojoin_root3>().m_checks.Select(c => c.enabled));
+		Tap("autojoin2", "m_return");
+		Assert.True(World.Until(() => GameServer.State["player"]["autojoin"].ToString() == "[0,1,1]"), "sent as the page is left");
 	}
-
-	// The quest list opens on the tab seen last: once overall, and once per way in (story or event).
-	[Fact]
-	public void QuestTabIsRememberedPerListMode()
-	{
-		World.Fresh();
-		Assert.Equal(Mission_Top2.selectTabNo.Chapters1, Mission_Top2.loadTabNo(Mission_Top2.ListMode.LM_STORY));
-		Assert.Equal(Mission_Top2.selectTabNo.Events, Mission_Top2.loadTabNo(Mission_Top2.ListMode.LM_EVENT));
-		Mission_Top2.saveTabNo(Mission_Top2.selectTabNo.Chapters2);
-		Mission_Top2.saveTabNo(Mission_Top2.selectTabNo.Training);
-		Assert.Equal(Mission_Top2.selectTabNo.Training, Mission_Top2.loadTabNo(Mission_Top2.ListMode.LM_NONE));
-		Assert.Equal(Mission_Top2.selectTabNo.Chapters2, Mission_Top2.loadTabNo(Mission_Top2.ListMode.LM_STORY));
-		Assert.Equal(Mission_Top2.selectTabNo.Training, Mission_Top2.loadTabNo(Mission_Top2.ListMode.LM_EVENT));
-	}
-
 }

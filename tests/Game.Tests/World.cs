@@ -31,8 +31,8 @@ public static class World
 	}
 
 	// A returning player's start: the data folder of a player who has played the tutorial, the boot, the title tapped, to
-	// my page.
-	public static void Start()
+	// my page; before the boot, the server's data for the case (before).
+	public static void Start(Action before = null)
 	{
 		if (s_played == null) {
 			Fresh();
@@ -43,6 +43,7 @@ public static class World
 			s_dir = null;
 		}
 		Fresh(s_played);
+		before?.Invoke();
 		Boot();
 		Type("\nm_titleBG\n\n\n\n");
 	}
