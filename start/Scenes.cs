@@ -110,7 +110,10 @@ public static class Scenes
 			"BtlTouchCtrl/link_point/4:UnityEngine.Transform", "BtlTouchCtrl/link_point/5:UnityEngine.Transform", "BattlePVP" },
 		// the result's list of the rewards sent to the present box: a row each, a tap on a row or the screen goes on
 		new[] { "BattleResult", "_ResultCtrl:BattleResultCtrl", "_ResultCtrl/m_reward:BattleRewardUI3", "_ResultCtrl/m_reward/m_scrollItemPresentPrefab:BattleRewardUI3_Item",
-			"_ResultCtrl/m_reward/m_scrollItemPresentPrefab:UIDragScrollView", "_ResultCtrl/m_reward/m_scrollItemPresentPrefab:UIEventTrigger" },
+			"_ResultCtrl/m_reward/m_scrollItemPresentPrefab:UIDragScrollView", "_ResultCtrl/m_reward/m_scrollItemPresentPrefab:UIEventTrigger",
+			// a support not yet a friend: a friend request offered, or next
+			"_ResultCtrl/m_support01:ResultSupportUI", "_ResultCtrl/m_support01/m_requestButton:UIButton>_ResultCtrl/m_support01.OnClickRequest",
+			"_ResultCtrl/m_support01/m_nextButton:UIButton>_ResultCtrl/m_support01.OnClickNext" },
 		new[] { "BtlNext", "BtlNextSc" },
 		new[] { "SceneRelay", "SceneRelay" },
 		new[] { "CharaGet", "CharaGetCtrl" },

@@ -48,10 +48,10 @@ public class ScreenTests
 		}
 	}
 
-	// Taps to a quest's battle: the lines to the quest, the first support, go.
+	// Taps to a quest's battle: the lines to the quest and its support, go.
 	static void ToBattle(params string[] lines)
 	{
-		Tap(lines.Append("001/texture_chara").Append("m_GoBottan").ToArray());
+		Tap(lines.Append("m_GoBottan").ToArray());
 		Assert.True(World.Until(() => BattleCtrl2.s_inst != null && BattleCtrl2.s_inst.IsWaveBattleRunning()), "the battle runs");
 	}
 
@@ -106,7 +106,7 @@ public class ScreenTests
 	{
 		World.Start(() => GameServer.State["player"]["exp"] = 4040);
 		long flowers = Count("present_flower");
-		ToBattle("button_duty", "chapter1", "quest1");
+		ToBattle("button_duty", "chapter1", "quest1", "001/texture_chara");
 		Assert.True(BattleTests.Fight(() => GameObject.Find("playerLvMeter") != null), "won: the level meter");
 		Assert.Equal("1", Text("m_presentLabel"));
 		Assert.True(World.Until(() => Text("labTotalExp") == "4090"), "the count-up");
@@ -124,17 +124,30 @@ public class ScreenTests
 		Assert.Equal(10, (long)GameServer.State["player"]["level"]);
 	}
 
+	// A win with a support who is not a friend: the result offers a friend request, which is sent.
+	[Fact]
+	public void NonFriendSupportIsOfferedAFriendRequest()
+	{
+		World.Start();
+		ToBattle("button_duty", "chapter1", "quest1", "003/texture_chara");
+		Assert.True(BattleTests.Fight(() => GameObject.Find("playerLvMeter") != null), "won");
+		Tap("playerLvMeter", "000m_scrollItemPresentPrefab", "m_support01(Clone)/m_requestButton");
+		Assert.True(World.Until(() => World.Dialog() != null), "the request's dialog");
+		Assert.Equal(MsgDlg.Find("send_friendrequest_0").m_message, World.Dialog().m_message.text);
+		Assert.Equal("sent", GameServer.State["users"][3]["relation"].ToString());
+	}
+
 	// The pause button is on in each battle of a visit: paused and resumed in the first, won, and paused in the second.
 	[Fact]
 	public void EachBattleOfAVisitCanBePaused()
 	{
 		World.Start();
-		ToBattle("button_duty", "chapter1", "quest1");
+		ToBattle("button_duty", "chapter1", "quest1", "001/texture_chara");
 		Tap("button_pause", "button_resume");
 		Assert.True(BattleTests.Fight(() => GameObject.Find("playerLvMeter") != null), "the first battle is won");
 		Tap("playerLvMeter", "000m_scrollItemPresentPrefab");
 		Assert.True(Scene("Mission_Top3"), "back to the quest list");
-		ToBattle("quest1");
+		ToBattle("quest1", "001/texture_chara");
 		Tap("button_pause");
 		Assert.True(World.Until(() => GameObject.Find("button_giveup") != null, 60), "the second battle's pause dialog");
 	}
@@ -144,13 +157,13 @@ public class ScreenTests
 	public void RaidKeepsItsHPBetweenBattles()
 	{
 		World.Start();
-		ToBattle("button_event", "chapter3", "quest1");
+		ToBattle("button_event", "chapter3", "quest1", "001/texture_chara");
 		Assert.True(BattleTests.Fight(() => GameObject.Find("playerLvMeter") != null), "the first raid ends");
 		long hp = (long)GameServer.State["quests"].AsArray().First(q => q["quest_id"].ToString() == "x001")["stage"]["raid_hp"];
 		Assert.InRange(hp, 1, 4999);
 		Tap("playerLvMeter");
 		Assert.True(Scene("Mission_Top3"), "back to the quest list");
-		ToBattle("quest1");
+		ToBattle("quest1", "001/texture_chara");
 		Assert.Equal(hp.ToString(), UnityEngine.Object.FindObjectOfType<RaidGauge>().m_hpNowLabel.text.Trim());
 	}
 
