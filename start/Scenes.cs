@@ -115,10 +115,18 @@ public static class Scenes
 			"ADVBattle/expResultMan/levelup_root_v3/m_base/in:TweenColor", "ADVBattle/expResultMan/levelup_root_v3/m_base/in.tweenGroup=1", "ADVBattle/expResultMan/levelup_root_v3/m_base/in.duration=0.5",
 			"ADVBattle/expResultMan/levelup_root_v3/m_base/out:TweenColor", "ADVBattle/expResultMan/levelup_root_v3/m_base/out.tweenGroup=3", "ADVBattle/expResultMan/levelup_root_v3/m_base/out.duration=0.5",
 			"ADVBattle", "ADVBattle:UnityEngine.Camera", "ADVBattle/retryWin:BtlRetryWindow", "ADVBattle/retryWin/button_withdraw:UIButtonMessage>ADVBattle/retryWin.OnClickWithdraw", "ADVBattle/retryWin/button_continue:UIButtonMessage>ADVBattle/retryWin.OnClickContinue", "ADVBattle/playerLvMeter:ADVPlayerLvMeterB",
+			// the level-up effect: its group 1 tween's finish destroys it (LinkRoot.Dest), which the meter waits for
+			"ADVBattle/playerLvMeter/prefLvUp:LinkRoot", "ADVBattle/playerLvMeter/prefLvUp:TweenCtrl",
+			"ADVBattle/playerLvMeter/prefLvUp/in:TweenColor>ADVBattle/playerLvMeter/prefLvUp.Dest", "ADVBattle/playerLvMeter/prefLvUp/in.tweenGroup=1", "ADVBattle/playerLvMeter/prefLvUp/in.duration=1",
 			"BattleUI2/m_screenTap:ScreenTap", "BattleUI2/m_screenTap/m_screenTapObj:UIButtonMessage>BattleUI2/m_screenTap.OnScreenTap", "BtlTouchCtrl", "BtlTouchCtrl:SwipeDetector",
 			"BtlTouchCtrl/link_point/1:UnityEngine.Transform", "BtlTouchCtrl/link_point/2:UnityEngine.Transform", "BtlTouchCtrl/link_point/3:UnityEngine.Transform",
 			"BtlTouchCtrl/link_point/4:UnityEngine.Transform", "BtlTouchCtrl/link_point/5:UnityEngine.Transform", "BattlePVP" },
-		new[] { "BattleResult", "_ResultCtrl:BattleResultCtrl" },
+		// the result's list of the rewards sent to the present box: a row each, a tap on a row or the screen goes on
+		new[] { "BattleResult", "_ResultCtrl:BattleResultCtrl", "_ResultCtrl/m_reward:BattleRewardUI3", "_ResultCtrl/m_reward/m_scrollItemPresentPrefab:BattleRewardUI3_Item",
+			"_ResultCtrl/m_reward/m_scrollItemPresentPrefab:UIDragScrollView", "_ResultCtrl/m_reward/m_scrollItemPresentPrefab:UIEventTrigger",
+			// a support not yet a friend: a friend request offered, or next
+			"_ResultCtrl/m_support01:ResultSupportUI", "_ResultCtrl/m_support01/m_requestButton:UIButton>_ResultCtrl/m_support01.OnClickRequest",
+			"_ResultCtrl/m_support01/m_nextButton:UIButton>_ResultCtrl/m_support01.OnClickNext" },
 		new[] { "BtlNext", "BtlNextSc" },
 		new[] { "SceneRelay", "SceneRelay" },
 		new[] { "CharaGet", "CharaGetCtrl" },

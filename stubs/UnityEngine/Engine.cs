@@ -398,9 +398,9 @@ namespace UnityEngine
 								roots.Add(go);
 							}
 						}
-						else if ((part.Contains("Prefab") || part.EndsWith("prefab") || s_prefabs.Contains(part)) && Prefab(go, part) != null)
+						else if ((part.Contains("Prefab") || part.EndsWith("prefab") || part.StartsWith("pref") || s_prefabs.Contains(part)) && Prefab(go, part) != null)
 						{
-							// a prefab field of the object above: an asset outside the scene that the field holds
+							// a prefab field of the object above (…Prefab, …prefab, pref…): an asset outside the scene that the field holds
 							go = Prefab(go, part);
 						}
 						else

@@ -32,7 +32,7 @@ public class BattleTests
 
 	// Taps each ready character of the party by its name, as typed at the start ("CH00 [sd_1]": the holder the battle
 	// names, over its model), and swipes it for its special once the SP gauge holds one bar, until done.
-	static bool Fight(Func<bool> done, int frames = 6000)
+	internal static bool Fight(Func<bool> done, int frames = 6000)
 	{
 		for (int i = 0; i < frames && !done(); i++) {
 			if (BattleCtrl2.s_inst != null && BattleCtrl2.s_inst.IsWaveBattleRunning()) {
@@ -69,6 +69,8 @@ public class BattleTests
 		Engine.Run(120);		// the count-up
 		Assert.Equal((exp + 50).ToString(), ADVBattle.s_inst.playerLvMeter.labTotalExp.text);
 		World.Tap("playerLvMeter");
+		Assert.True(World.Until(() => GameObject.Find("000m_scrollItemPresentPrefab") != null), "the drop in the rewards sent to the present box");
+		World.Tap("000m_scrollItemPresentPrefab");
 		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Mission_Top3"), "back to the quest list");
 		Assert.Equal(exp + 50, Num("player.exp"));
 		Assert.Equal(charaExp + 50, Num("charas.0.chara_exp"));

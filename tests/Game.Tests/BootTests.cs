@@ -47,7 +47,7 @@ public class BootTests
 	public void NewPlayerGetsPastAWrongInvitationCodeToTheTutorial()
 	{
 		World.Fresh();
-		GameServer.RequireInviteCode = true;
+		GameServer.State["invite_only"] = true;
 		try {
 			World.Boot();
 			World.Tap("m_titleBG");
@@ -75,7 +75,7 @@ public class BootTests
 			World.Tap("m_search");
 			Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Battle"), "the tutorial's first battle");
 		} finally {
-			GameServer.RequireInviteCode = false;
+			GameServer.State["invite_only"] = false;
 		}
 		Assert.Equal(UIID.get(), GameServer.State["uuid"].ToString());
 	}

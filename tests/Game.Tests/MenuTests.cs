@@ -204,7 +204,7 @@ public class MenuTests
 		World.Type("m_inputcode/m_searchID=HELLO2024\nm_inputcode/m_search\n");
 		Assert.True(World.Until(() => World.Dialog() != null), "the serial code's reward");
 		World.Answer(1);
-		Assert.Equal(130, Count("jewel"));
+		Assert.Equal(4, GameServer.State["presents"].AsArray().Count);		// the reward is in the present box
 
 		TapWhen("button_version");
 		Assert.NotNull(GameObject.Find("m_version"));

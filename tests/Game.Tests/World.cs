@@ -26,7 +26,13 @@ public static class World
 	static void Remove(string dir)
 	{
 		if (dir != null && Directory.Exists(dir)) {
-			Directory.Delete(dir, true);
+			try {
+				Directory.Delete(dir, true);
+			} catch (IOException) {
+				// a request of the last test's still being answered wrote into it: once more when it has been
+				System.Threading.Thread.Sleep(200);
+				Directory.Delete(dir, true);
+			}
 		}
 	}
 
@@ -71,11 +77,11 @@ public static class World
 		foreach (string f in from != null ? Directory.GetFiles(from) : new string[0]) {
 			File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
 		}
-		Remove(s_dir);
-		s_dir = dir;
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", s_dir);
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
 		Engine.Reset();
 		GameServer.Stop();
+		Remove(s_dir);
+		s_dir = dir;
 		Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.Start());
 		Scenes.Register();
 		// the statics a new start of the program has: an earlier test's boot filled them
