@@ -32,7 +32,8 @@ static class Program
 		GameServer.Stop();
 	}
 
-	// What a person would read on the screen: the scene, the texts of the active labels and the "new" marks that are on.
+	// What a person would read on the screen: the scene, the texts of the active labels and the "new" and friend marks that
+	// are on.
 	static void Show()
 	{
 		Console.WriteLine("> scene: " + SceneManager.GetActiveScene().name);
@@ -44,6 +45,8 @@ static class Program
 		foreach (var sprite in UnityEngine.Object.FindObjectsOfType<UISprite>()) {
 			if (sprite.enabled && (sprite.name.StartsWith("new") || sprite.name.StartsWith("m_new"))) {
 				Console.WriteLine(">   " + sprite.transform.parent.name + ": NEW");
+			} else if (sprite.enabled && sprite.name == "m_friend") {
+				Console.WriteLine(">   " + sprite.transform.parent.name + ": FRIEND");
 			}
 		}
 	}

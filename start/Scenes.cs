@@ -496,6 +496,12 @@ public static class Scenes
 		},
 		// The support, friend and deck lists: their cells, and the buttons that hand on to the screen.
 		["Mission_SupportSelect"] = at => {
+			// the list's centering is the grid's, which tells the select when a page's cells are to be shown
+			var center = at("Mission_SupportSelectSub/m_ListGrid").GetComponent<UICenterOnChildEx>();
+			at("Mission_SupportSelectSub").GetComponent<Mission_SupportSelect2>().mCenter = center;
+			center.RecenterFinishedCallbackTarget = at("Mission_SupportSelectSub");
+			center.RecenterFinishedCallbackFunction = "OnRecenterFinished";
+			center.itemCountInPanel = 5;
 			CharaCell(at("Mission_SupportSelectSub/m_ListCellPrefab"), at("Mission_SupportSelectSub/m_ListGrid").transform);
 			at("Mission_SupportSelectSub/m_decknumber").GetComponent<decknumber_status>().m_EventTerget = at("Mission_SupportSelectSub");
 			at("Mission_SupportSelectSub/m_freindAllagreement").GetComponent<freind_allagreement>().m_EventTerget = at("Mission_SupportSelectSub");

@@ -76,9 +76,9 @@ public class ScreenTests
 		Assert.True(Scene("Mission_Top3"), "quest list");
 	}
 
-	// The support list shows each user's level from their chara_exp.
+	// The support list shows each user's level from their chara_exp, and a friend's mark.
 	[Fact]
-	public void SupportsShowTheirLevel()
+	public void SupportsShowTheirLevelAndFriendMark()
 	{
 		World.Start();
 		Tap("button_duty", "chapter1", "quest1");
@@ -86,6 +86,7 @@ public class ScreenTests
 		chararoot aoi = GameObject.Find("000").GetComponent<chararoot>(), sora = GameObject.Find("003").GetComponent<chararoot>();
 		Assert.Equal(("Aoi", "13"), (aoi.m_name.text, aoi.m_level.text));
 		Assert.Equal(("Sora", "18"), (sora.m_name.text, sora.m_level.text));
+		Assert.True(World.Until(() => aoi.m_friend.enabled && !sora.m_friend.enabled), "a friend's mark, and none on another");
 	}
 
 	// A quest won by taps: the first wave's enemy drops a present (the panel's count, then the result's list of what goes to
