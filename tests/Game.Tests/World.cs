@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -110,17 +109,6 @@ public static class World
 		Engine.Run(120);
 	}
 
-	// A new player's account past the tutorial, logged in with the master data, as the boot leaves it (the boot itself
-	// has its own test).
-	public static void Login()
-	{
-		Boot();
-		Run(EndPoints.s_inst.create_user(""));
-		GameServer.State["player"]["tutorialend"] = 1;
-		Run(EndPoints.s_inst.login());
-		Run(EndPoints.s_inst.masterdata2());
-	}
-
 	// A line typed as at the start: a tap on the object ("Name"), a hold ("hold:Name"), text typed into a field and
 	// submitted ("Name=text"), or a link followed ("link:<href>").
 	public static void Tap(string line)
@@ -153,28 +141,6 @@ public static class World
 		return Engine.RunUntil(done, frames);
 	}
 
-	// Runs a coroutine of the game's (an API call, a loader) to its end on a host object of its own.
-	public static void Run(IEnumerator routine, int frames = 3000)
-	{
-		var host = new GameObject("test-host").AddComponent<Host>();
-		UnityEngine.Object.DontDestroyOnLoad(host.gameObject);
-		bool done = false;
-		host.StartCoroutine(Wrap(routine, () => done = true));
-		if (!Engine.RunUntil(() => done, frames)) {
-			throw new TimeoutException("the coroutine did not end");
-		}
-	}
-
-	static IEnumerator Wrap(IEnumerator routine, Action end)
-	{
-		yield return routine;
-		end();
-	}
-
-	public class Host : MonoBehaviour
-	{
-	}
-
 	// ---- the talk screens (story tests) ----
 
 	// Runs the story as the player would: each line's next button is tapped.
@@ -191,11 +157,5 @@ public static class World
 	public static string Cmd()
 	{
 		return ADVCmds.jsonCmd != null ? ADVCmds.jsonCmd.GetString("command") : "";
-	}
-
-	// A screen's phase (its private ph field).
-	public static int Ph(object o)
-	{
-		return (int)o.GetType().GetField("ph", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).GetValue(o);
 	}
 }
