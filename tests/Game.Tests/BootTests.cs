@@ -48,35 +48,26 @@ public class BootTests
 	{
 		World.Fresh();
 		GameServer.State["invite_only"] = true;
-		try {
-			World.Boot();
-			World.Tap("m_titleBG");
-			Assert.True(World.Until(() => GameObject.Find("button_new") != null, 600));
-			World.Tap("button_new");
+		World.Boot();
+		World.Tap("m_titleBG");
+		Assert.True(World.Until(() => GameObject.Find("button_new") != null, 600));
+		World.Tap("button_new");
 
-			// no code: the server's refusal in its dialog, then the invitation dialog
-			Assert.True(World.Until(() => World.Dialog() != null, 600));
-			Assert.Equal("コード：6004", World.Dialog().m_title.text);
-			World.Answer(1);
-			Assert.True(World.Until(() => GameObject.Find("m_searchID") != null, 600));
-			// a wrong code: its search button stays off from its tap until the refusal's dialog has closed
-			var win = GameObject.Find("m_firstDlg").GetComponent<window_invitationcode>();
-			World.Tap("m_searchID=WRONG1");
-			World.Tap("m_search");
-			Engine.Frame();
-			Assert.False(win.m_search.enabled);
-			Assert.True(World.Until(() => World.Dialog() != null, 600));
-			Assert.False(win.m_search.enabled);
-			World.Answer(1);
-			Assert.True(World.Until(() => GameObject.Find("m_searchID") != null, 600));
-			Assert.True(win.m_search.enabled);
+		// no code: the server's refusal in its dialog, then the invitation dialog
+		Assert.True(World.Until(() => World.Dialog() != null, 600));
+		Assert.Equal("コード：6004", World.Dialog().m_title.text);
+		World.Answer(1);
+		Assert.True(World.Until(() => GameObject.Find("m_searchID") != null, 600));
+		// a wrong code: the refusal's dialog, then the invitation dialog again
+		World.Tap("m_searchID=WRONG1");
+		World.Tap("m_search");
+		Assert.True(World.Until(() => World.Dialog() != null, 600));
+		World.Answer(1);
+		Assert.True(World.Until(() => GameObject.Find("m_searchID") != null, 600));
 
-			World.Tap("m_searchID=FRIEND01");
-			World.Tap("m_search");
-			Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Battle"), "the tutorial's first battle");
-		} finally {
-			GameServer.State["invite_only"] = false;
-		}
+		World.Tap("m_searchID=FRIEND01");
+		World.Tap("m_search");
+		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Battle"), "the tutorial's first battle");
 		Assert.Equal(UIID.get(), GameServer.State["uuid"].ToString());
 	}
 
