@@ -73,8 +73,10 @@ public class TutorialTests
 		Tap("m_GoBottan");
 		Fight(610);
 		Talk();		// my page's step 700 goes on to the talk select
-		At(800, () => UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>() != null);
-		Tap("charStat1/0/touch", "button_commu");
+		At(800, () => World.Cmd() == "selChara" && GameObject.Find("akane_move/akane") != null);		// the select's stage
+		Assert.Equal("8", StoryTests.Label("charStat1/0/chara_status_root/labLv"));		// the tutorial's data: level and talk cost
+		Assert.Equal("5", StoryTests.Label("charStat1/0/chara_status_root/labCP"));
+		Tap("akane_move/akane", "button_commu");
 		At(810, Scene("CommuMain"));
 		Talk();
 		Assert.True(World.Until(() => Tutorial.GetProgress() == null && UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30), "my page as usual");

@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 public static class World
 {
 	// The tutorial's lines, typed at the start by a new player (README).
-	public const string TutorialLines = "\nm_titleBG\n\nbutton_new\n\n\nCH00 [sd_1]\nCH01 [sd_2]\nCH02 [sd_3]\nCH00 [sd_1]\n\n\nhit\n\n\nbutton_member\n001/texture_chara_001\n001/texture_chara_001\n001/card_empty_001\n00000000000000001\nCharacter_CardSelect/m_execut\nMission_SupportSelectSub/button_return\nbutton_return\n\nchapter1\nquest1\n001/texture_chara\n\nm_GoBottan\n\n\nCH00 [sd_1]\nCH01 [sd_2]\nCH02 [sd_3]\nCH00 [sd_1]\nCH01 [sd_2]\n\n\nhit\n\n\ncharStat1/0/touch\nbutton_commu\n\nhit\n\n\n\n";
+	public const string TutorialLines = "\nm_titleBG\n\nbutton_new\n\n\nCH00 [sd_1]\nCH01 [sd_2]\nCH02 [sd_3]\nCH00 [sd_1]\n\n\nhit\n\n\nbutton_member\n001/texture_chara_001\n001/texture_chara_001\n001/card_empty_001\n00000000000000001\nCharacter_CardSelect/m_execut\nMission_SupportSelectSub/button_return\nbutton_return\n\nchapter1\nquest1\n001/texture_chara\n\nm_GoBottan\n\n\nCH00 [sd_1]\nCH01 [sd_2]\nCH02 [sd_3]\nCH00 [sd_1]\nCH01 [sd_2]\n\n\nhit\n\n\nakane_move/akane\nbutton_commu\n\nhit\n\n\n\n";
 
 	// This test's data folder, and one in which the tutorial was played by its lines, made once a run: both are removed
 	// when the run ends (the test's also when the next test starts).

@@ -32,8 +32,8 @@ var s_tutoSteps = {
 
 s_coms.tutorial_step = function (jo) {
 	if (jo.no == 800) {
-		// the select screen's own choice of a character, then its talk button
-		pick(guide("Now tap the talk button."));
+		// the select's characters on its stage as the commu select's: a tap on one (or its button) picks it, then the talk button
+		s_coms.commu_select(jo, guide("Now tap the talk button."));
 	} else {
 		send(s_tutoSteps[jo.no] || []);
 	}
