@@ -139,7 +139,7 @@ public static class Scenes
 			"CommuSelCtrl3/charStat0/0:CommuSel_CS", "CommuSelCtrl3/charStat0/0/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS", "CommuSelCtrl3/charStat1/0:CommuSel_CS", "CommuSelCtrl3/charStat1/0/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS", "CommuSelCtrl3/charStat1/1:CommuSel_CS", "CommuSelCtrl3/charStat1/1/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS",
 			"CommuSelCtrl3/charStat2/0:CommuSel_CS", "CommuSelCtrl3/charStat2/0/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS", "CommuSelCtrl3/charStat2/1:CommuSel_CS", "CommuSelCtrl3/charStat2/1/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS", "CommuSelCtrl3/charStat2/2:CommuSel_CS", "CommuSelCtrl3/charStat2/2/touch:UIButtonMessage>CommuSelCtrl3.CBBtnCS",
 			"ADVComuSel", "ADVComuSel/fadeCtrl:TweenCtrl", "ADVComuSel/fadeCtrl/in:TweenColor>ADVComuSel.CBTweenFinish", "ADVComuSel/fadeCtrl/in.tweenGroup=1", "ADVComuSel/fadeCtrl/out:TweenColor>ADVComuSel.CBTweenFinish", "ADVComuSel/fadeCtrl/out.tweenGroup=2",
-			"ADVComuSel/telop_chance:DamagecountRoot", "ADVComuSel/telop_chance:TweenCtrl", "ADVComuSel/telop_chance/in:TweenColor", "ADVComuSel/telop_chance/in.tweenGroup=1", "ADVComuSel/telop_chance/in.duration=1",
+			"ADVComuSel/telop_chance:LinkRoot", "ADVComuSel/telop_chance:TweenCtrl", "ADVComuSel/telop_chance/in:TweenColor>ADVComuSel/telop_chance.Dest", "ADVComuSel/telop_chance/in.tweenGroup=1", "ADVComuSel/telop_chance/in.duration=1",
 			"CommuSelCtrl3/infobar_title/commu:UILabel", "CommuSelCtrl3/infobar_title/gift:UILabel", "CommuSelCtrl3/infobar_title/training:UILabel",
 			"CommuSelCtrl3/infobar_title/comment:UILabel", "CommuSelCtrl3/infobar_title/event:UILabel", "CommuSelCtrl3/infobar_title/boost:UILabel" },
 		new[] { "CommuEventSelect", "CommuEventSelCtrl" },
@@ -151,8 +151,8 @@ public static class Scenes
 			"ADVCtrl/sel2Ctrl/pos1/at0:UnityEngine.Transform", "ADVCtrl/sel2Ctrl/pos2/at0:UnityEngine.Transform", "ADVCtrl/sel2Ctrl/pos2/at1:UnityEngine.Transform",
 			"ADVCtrl/sel2Ctrl/pos3/at0:UnityEngine.Transform", "ADVCtrl/sel2Ctrl/pos3/at1:UnityEngine.Transform", "ADVCtrl/sel2Ctrl/pos3/at2:UnityEngine.Transform",
 			"ADVCtrl/skip_btn:BtnOpe", "ADVCtrl/skip_btn:UIButton>ADVCtrl.CBSkipBtn", "ADVCtrl/dereMeter:ADVDereMeter", "ADVCtrl/dereMeter/fx/fx_rise:UnityEngine.Transform", "ADVCtrl/dereMeter/fx/fx_full:UnityEngine.Transform",
-			"ADVCtrl/charaLvMeter:ADVCharaLvMeter", "ADVCtrl/charaLvMeter/prefLvUp:DamagecountRoot", "ADVCtrl/charaLvMeter/prefLvUp:TweenCtrl", "ADVCtrl/charaLvMeter/prefLvUp/in:TweenColor", "ADVCtrl/charaLvMeter/prefLvUp/in.tweenGroup=1", "ADVCtrl/charaLvMeter/prefLvUp/in.duration=1" },
-		new[] { "CommuExTelop", "CommuExTelop", "CommuExTelop/telop:DamagecountRoot", "CommuExTelop/telop:TweenCtrl", "CommuExTelop/telop/in:TweenColor", "CommuExTelop/telop/in.tweenGroup=1", "CommuExTelop/telop/in.duration=1" },
+			"ADVCtrl/charaLvMeter:ADVCharaLvMeter", "ADVCtrl/charaLvMeter/prefLvUp:LinkRoot", "ADVCtrl/charaLvMeter/prefLvUp:TweenCtrl", "ADVCtrl/charaLvMeter/prefLvUp/in:TweenColor>ADVCtrl/charaLvMeter/prefLvUp.Dest", "ADVCtrl/charaLvMeter/prefLvUp/in.tweenGroup=1", "ADVCtrl/charaLvMeter/prefLvUp/in.duration=1" },
+		new[] { "CommuExTelop", "CommuExTelop", "CommuExTelop/telop:LinkRoot", "CommuExTelop/telop:TweenCtrl", "CommuExTelop/telop/in:TweenColor>CommuExTelop/telop.Dest", "CommuExTelop/telop/in.tweenGroup=1", "CommuExTelop/telop/in.duration=1" },
 		new[] { "CommuEventResult", "CommuEventResult", "CommuEventResult/event_root:BattleEventResultUI", "CommuEventResult/event_root:TweenCtrl",
 			"CommuEventResult/event_root/m_targetCountLabel:UILabel", "CommuEventResult/event_root/m_targetCountLabel:TweenCtrl",
 			"CommuEventResult/event_root/m_totalCountLabel:UILabel", "CommuEventResult/event_root/m_totalCountLabel:TweenCtrl",
@@ -272,8 +272,9 @@ public static class Scenes
 		Engine.LeaveEmpty("chararoot.m_selectGO", "UICenterOnChildEx.RecenterFinishedCallbackTarget");
 		// A cut-in's own camera, which its time line's first camera command aims; the blank sequence has neither.
 		Engine.LeaveEmpty("CASequence.seqCam");
-		// The battle's retry window is a prefab that the battle copies when the party falls.
-		Engine.HoldsPrefab("retryWin");
+		// The battle's retry window, the chance time's notice and the extra talk's telop are prefabs that the code copies; each
+		// effect's copy plays its group 1 tween, whose finish destroys it (LinkRoot.Dest).
+		Engine.HoldsPrefab("retryWin", "telop_chance", "telop");
 		// A list cell's press goes to the scroll view it sits in and, as a tap or a long press, to the cell it names.
 		Engine.LeaveEmpty("UIDragScrollViewEx.scrollView", "UIDragScrollViewEx.draggablePanel", "UIDragScrollViewEx.m_MessageTarget", "UIDragScrollViewEx.m_DragTarget");
 		foreach (var scene in Table) {
@@ -362,14 +363,6 @@ public static class Scenes
 		only.transform.SetParent(page.transform, false);
 		labels[5].transform.SetParent(only.transform, false);
 		page.SetActive(false);
-	}
-
-	// An effect prefab that ends itself: its copy's group 1 plays, and when it has played the copy's DamagecountRoot destroys
-	// it; the scene's own object waits unplayed.
-	static void SelfEnding(GameObject fx)
-	{
-		fx.GetComponent<DamagecountRoot>().damage_twc = fx.GetComponent<TweenCtrl>();
-		foreach (var tw in fx.GetComponentsInChildren<UITweener>(true)) tw.enabled = false;
 	}
 
 	// What a path string can't say: plain object creation and field setting, as the scene file holds it.
@@ -550,8 +543,6 @@ public static class Scenes
 			sel.btnShuffle = at("CommuSelCtrl3/button_change").GetComponent<BtnElem_MyPageMenu>();
 			sel.btnCall = at("CommuSelCtrl3/button_chara").GetComponent<BtnElem_MyPageMenu>();
 			sel.select_root.SetActive(false);
-			// the chance time's notice is a prefab: its copy plays and ends itself
-			SelfEnding(at("ADVComuSel/telop_chance"));
 		},
 		// The gauges: the active-time bar beside each HP bar; the user panel's two SP gauges (this side's, the other's), each
 		// with its bar and five segment places; the pause button. The relay dialogs are templates the battle copies; the
@@ -587,13 +578,8 @@ public static class Scenes
 			foreach (var (label, root) in new (Component, GameObject)[] { (b.m_extraPointLabel, b.m_extraPointRoot), (b.m_stepLabel, b.m_stepRoot), (b.m_stepViewstrLabel, b.m_stepViewstrRoot), (b.m_labFeverHour, b.m_goFever), (b.m_labFeverMinutes, b.m_goFever) }) label.transform.SetParent(root.transform, false);
 		},
 		["CommuEventResult"] = at => at("CommuEventResult").tag = "CommuEventResultRoot",
-		// The character's level-up effect is a prefab whose copy plays and ends itself.
-		["CommuMain"] = at => SelfEnding(at("ADVCtrl/charaLvMeter/prefLvUp")),
-		// The extra talk's telop, found by its root's tag, is a prefab whose copy plays and ends itself.
-		["CommuExTelop"] = at => {
-			at("CommuExTelop").tag = "CommuExTelopRoot";
-			SelfEnding(at("CommuExTelop/telop"));
-		},
+		// The extra talk's telop is found by its root's tag.
+		["CommuExTelop"] = at => at("CommuExTelop").tag = "CommuExTelopRoot",
 		["Webbase"] = at => at("Webbase/m_autojoinRoot").SetActive(false),
 		// The trait panel's two steps, each with its text, levels, lock and the place its relic cost shows.
 		["Character_CardDetail"] = at => {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
-// Serializable as NGUI's is: a copy made by Instantiate calls the copy's own parts.
 [Serializable]
 public class EventDelegate
 {
