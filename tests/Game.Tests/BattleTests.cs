@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The battle of issue 6: a quest battle won, lost (withdrawn by the retry window's button) and given up, the relay, and the
+// The battle: a quest battle won, lost (withdrawn by the retry window's button) and given up, the relay, and the
 // formulas and turn order beneath them. Each starts at my page (World.Start) and goes on by typed lines; PvP is ScreenTests'.
 public class BattleTests
 {
@@ -22,32 +22,8 @@ public class BattleTests
 	static void StartBattle(params string[] taps)
 	{
 		World.Start();
-		foreach (string line in taps.Prepend("button_duty").Append("001/texture_chara").Append("m_GoBottan")) {
-			Assert.True(World.Until(() => GameObject.Find(line) is GameObject go && (go.GetComponent<UIButton>()?.isEnabled ?? true)), line);
-			Engine.Run(60);
-			World.Tap(line);
-		}
+		World.Taps(taps.Prepend("button_duty").Append("001/texture_chara").Append("m_GoBottan").ToArray());
 		Assert.True(World.Until(() => BattleCtrl2.s_inst != null && BattleCtrl2.s_inst.IsWaveBattleRunning()), "the battle runs");
-	}
-
-	// Taps each ready character of the party by its name, as typed at the start ("CH00 [sd_1]": the holder the battle
-	// names, over its model), and swipes it for its special once the SP gauge holds one bar, until done.
-	internal static bool Fight(Func<bool> done, int frames = 6000)
-	{
-		for (int i = 0; i < frames && !done(); i++) {
-			if (BattleCtrl2.s_inst != null && BattleCtrl2.s_inst.IsWaveBattleRunning()) {
-				foreach (var cc in BattleCtrl2.GetPlayers(true)) {
-					if (cc == null || !cc.IsActionEnable() || cc.IsTouched()) continue;
-					if (BattleCtrl2.s_inst.GetSpGaugeCount(true) >= 1 && cc.IsSpecialMagicUsable()) {
-						UICamera.Swipe(cc.gameObject, new Vector2(0f, 200f));
-					} else {
-						World.Tap(cc.name);
-					}
-				}
-			}
-			Engine.Frame();
-		}
-		return done();
 	}
 
 	// A quest won by taps: the result's level meter shows the experience gained and waits for a tap; back to the quest list.
@@ -58,9 +34,9 @@ public class BattleTests
 		long exp = Num("player.exp"), wins = Num("player_detail.win_num"), charaExp = Num("charas.0.chara_exp");
 		var main = UnityEngine.Object.FindObjectOfType<BattleCtrl2_Main>();
 		CharCtrl2 slime = BattleCtrl2.GetPlayers(false)[0];
-		Assert.True(Fight(() => slime.IsDead()), "the first wave's enemy falls");
+		Assert.True(World.Fight(() => slime.IsDead()), "the first wave's enemy falls");
 		Assert.True(main.GetActionNo() >= 2);
-		Assert.True(Fight(() => GameObject.Find("playerLvMeter") != null), "the level meter shows");
+		Assert.True(World.Fight(() => GameObject.Find("playerLvMeter") != null), "the level meter shows");
 		Assert.NotNull(main.GetSpHistory(true));		// a special fired from a full gauge
 		JSONObject result = ADVBattle.s_inst.btlresultdat;
 		Assert.Equal(100, (int)result.GetArray("rewards")[0].Obj.GetNumber("count"));
@@ -190,7 +166,7 @@ public class BattleTests
 		Assert.True(BattleInfo2.s_inst.isRelay);
 		string first = BattleInfo2.s_inst.questInfo.battle_id;
 		long bp = Num("player.bp");
-		Assert.True(Fight(() => GameObject.Find("relayDlg2(Clone)") != null), "the stage is won and the relay dialog offers the next stage");
+		Assert.True(World.Fight(() => GameObject.Find("relayDlg2(Clone)") != null), "the stage is won and the relay dialog offers the next stage");
 		Assert.Equal("5", GameServer.State["battle"]["killenemies"][0].ToString());
 		World.Tap("button_continue");
 		Assert.True(World.Until(() => BattleInfo2.s_inst.questInfo.battle_id != first && BattleCtrl2.s_inst.IsWaveBattleRunning()), "the next stage starts");

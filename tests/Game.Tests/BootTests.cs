@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -9,12 +10,6 @@ using Xunit;
 
 public class BootTests
 {
-	// My page is up when it takes taps (MyPageV2.ph 30: mainmenu read, the guide's script started, the fade in done).
-	static bool OnMyPage()
-	{
-		return World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30);
-	}
-
 	// What Application.OpenURL was handed while act ran (the stand-in logs each URL it would open).
 	static string OpenedUrls(Action act)
 	{
@@ -27,20 +22,6 @@ public class BootTests
 			Console.SetOut(was);
 		}
 		return log.ToString();
-	}
-
-	// The program ended and started again on the same player data folder: the boot, up to its title.
-	static void Restart()
-	{
-		GameServer.Stop();
-		string kept = Path.Combine(Path.GetTempPath(), "game-tests-kept-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(kept);
-		foreach (string f in Directory.GetFiles(Application.persistentDataPath)) {
-			File.Copy(f, Path.Combine(kept, Path.GetFileName(f)));
-		}
-		World.Fresh(kept);
-		Directory.Delete(kept, true);
-		World.Boot();
 	}
 
 	[Fact]
@@ -75,7 +56,7 @@ public class BootTests
 	public void ReturningPlayerLogsInToMyPageWithTheServersLevelAndBP()
 	{
 		World.Start();
-		Assert.True(OnMyPage());
+		Assert.True(World.OnMyPage());
 		var bar = UnityEngine.Object.FindObjectOfType<StatusBar>();
 		Assert.Equal(GameServer.State["player"]["level"].ToString(), bar.lvLabel.text);
 		Assert.Equal(GameServer.State["player"]["bp"].ToString(), GameObject.Find("bpLabel").GetComponent<UILabel>().text);
@@ -91,7 +72,7 @@ public class BootTests
 		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Battle"), "the battle");
 		string hash = GameServer.State["client_data"]["crash_h0"]["value"].ToString();
 
-		Restart();
+		World.Restart();
 		World.Tap("m_titleBG");
 		Assert.True(World.Until(() => World.Dialog() != null, 600));
 		Assert.Equal(MsgDlg.Find("crash_recover_0").m_message, World.Dialog().m_message.text);
@@ -107,18 +88,18 @@ public class BootTests
 	public void BridgeAndTransferPageLeaveAndComeBack()
 	{
 		World.Start();
-		Restart();
+		World.Restart();
 		string uuid = WWW.EscapeURL(UIID.get());
 		Assert.Contains("OpenURL: http://portal.example/", OpenedUrls(() => World.Type("m_Bridge\n")));
 		Assert.Contains("OpenURL: https://psg.portal.example/ntv/32/reg/top?UUID=" + uuid, OpenedUrls(() => World.Type("button_regist\nbutton_codegen\n")));
 		Assert.Null(GameObject.Find("m_changephone"));
 		Assert.False(MsgDlg.IsBgOpening());
 		World.Type("m_titleBG\n");
-		Assert.True(OnMyPage(), "my page");
+		Assert.True(World.OnMyPage(), "my page");
 
 		Assert.Contains("reg/top?UUID=" + uuid, OpenedUrls(() => World.Type("button_menu\n\nbutton_changephone\n\nbutton_codegen\n")));
 		World.Type("m_return\n");
-		Assert.True(OnMyPage(), "back from the menu");
+		Assert.True(World.OnMyPage(), "back from the menu");
 	}
 
 	// The title's news page, the cache clear and the continue page.
@@ -126,7 +107,7 @@ public class BootTests
 	public void TitleNewsPageCacheClearAndContinue()
 	{
 		World.Start();
-		Restart();
+		World.Restart();
 		World.Tap("button_info");
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Webbase>() != null, 60));
 		Assert.Equal("head_news", UnityEngine.Object.FindObjectOfType<Webbase>().m_title.spriteName);
@@ -141,6 +122,21 @@ public class BootTests
 
 		string log = OpenedUrls(() => World.Tap("button_continue"));
 		Assert.Contains("OpenURL: https://psg.portal.example/ntv/32/update/top?UUID=" + WWW.EscapeURL(UIID.get()), log);
+	}
+
+	// The crash report of the last run, read at the boot.
+	[Fact]
+	public void CrashReportOfTheLastRunIsPostedAtBoot()
+	{
+		World.Fresh();
+		Directory.CreateDirectory(Application.persistentDataPath);
+		string report = Path.Combine(Application.persistentDataPath, "crash_report.txt");
+		File.WriteAllText(report, "System.NullReferenceException at BattleCtrl2.Update");
+		World.Boot();
+		Assert.False(File.Exists(report));
+		var log = GameServer.State["logs"].AsArray().Single();
+		Assert.Equal("crash", log["tag"].ToString());
+		Assert.Equal("System.NullReferenceException at BattleCtrl2.Update", log["text"].ToString());
 	}
 
 	[Fact]

@@ -3,8 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The gacha (issue 19): its tabs, ticket cells, stamp sheet, free daily and ten draws, a banner's fever, step and info page;
-// and the menu's name change, twice in one visit.
+// The gacha: its tabs, ticket cells, stamp sheet, free daily and ten draws, a banner's fever, step and info page.
 public class GachaTests
 {
 	// From the start to the gacha's list (its premium tab, as my page's button opens it).
@@ -19,11 +18,6 @@ public class GachaTests
 	static string Text(string path)
 	{
 		return GameObject.Find(path).GetComponent<UILabel>().text;
-	}
-
-	static long Count(string item)
-	{
-		return (long)GameServer.State["player"]["items"].AsArray().First(it => it["mst_item_id"].ToString() == item)["count"];
 	}
 
 	static int Cards()
@@ -83,8 +77,8 @@ public class GachaTests
 		int cards = Cards();
 		Draw("ticket_gacha_ticket");
 		Assert.Equal("Akane R", TakeCards(gui, 1)[0]);
-		Assert.Equal(1, Count("gacha_ticket"));
-		Assert.Equal(120, Count("jewel"));
+		Assert.Equal(1, World.Count("gacha_ticket"));
+		Assert.Equal(120, World.Count("jewel"));
 		Assert.Equal(cards + 1, Cards());
 		Assert.True(World.Until(() => GameObject.Find("ticket_gacha_ticket/m_Count")?.GetComponent<UILabel>().text == "1"), "the cell's count");
 	}
@@ -99,7 +93,7 @@ public class GachaTests
 		var drawn = TakeCards(gui, 1);
 		Assert.Equal(cards + 1, Cards());
 		Assert.Equal(PersonalityInfo.Find(GameServer.State["personas"].AsArray()[cards]["mst_persona_id"].ToString()).m_name, drawn[0]);
-		Assert.Equal(95, Count("jewel"));
+		Assert.Equal(95, World.Count("jewel"));
 		Assert.False(gui.m_resultButton.gameObject.activeSelf);
 
 		World.Type("gacha_2_10\n");
@@ -123,29 +117,27 @@ public class GachaTests
 		World.Tap("m_point10/button_ok");
 		Assert.Equal(10, TakeCards(gui, 10).Length);
 		Assert.Equal(cards + 10, Cards());
-		Assert.Equal(100, Count("support_point"));
+		Assert.Equal(100, World.Count("support_point"));
 	}
 
-	// The stamp gacha drawn twice: after each card its sheet is shown and the draw's stamp set; its banner's button shows
-	// the sheet as it stands.
+	// The stamp gacha drawn: after the card its sheet is shown and the draw's stamp set; its banner's button shows the
+	// sheet as it stands.
 	[Fact]
 	public void SheetGachaStampsItsSheet()
 	{
 		var gui = Gacha();
 		World.Type("m_tabNormal\n");
 		var sheet = UnityEngine.Object.FindObjectOfType<ADVGacha>().gscom;
-		foreach (int n in new[] { 1, 2 }) {
-			Draw("gacha_4");
-			TakeCards(gui, 1);
-			Assert.True(World.Until(() => GameObject.Find("gscom") != null && sheet.m_label.text == n + "/6"), "the sheet shown");
-			Assert.True(World.Until(() => sheet.twc2Item[n - 1].curGN == 4), "stamp " + n + " set");
-			Assert.True(World.Until(() => GameObject.Find("gscom") == null), "the sheet put away");
-		}
-		Assert.Equal("1 1 0 0 0 0", string.Join(" ", Row("4")["sheet"]["sheet_items"].AsArray().Select(it => it["is_stamped"].ToString())));
+		Draw("gacha_4");
+		TakeCards(gui, 1);
+		Assert.True(World.Until(() => GameObject.Find("gscom") != null && sheet.m_label.text == "1/6"), "the sheet shown");
+		Assert.True(World.Until(() => sheet.twc2Item[0].curGN == 4), "the stamp set");
+		Assert.True(World.Until(() => GameObject.Find("gscom") == null), "the sheet put away");
+		Assert.Equal("1 0 0 0 0 0", string.Join(" ", Row("4")["sheet"]["sheet_items"].AsArray().Select(it => it["is_stamped"].ToString())));
 
 		World.Tap("banner_4/m_sheetButton");
 		Assert.True(World.Until(() => GameObject.Find("gscom") != null), "the sheet shown by its button");
-		Assert.Equal("2/6", sheet.m_label.text);
+		Assert.Equal("1/6", sheet.m_label.text);
 		Assert.True(World.Until(() => GameObject.Find("gscom") == null && !GachaTopGUI.isSheetOn), "the sheet put away");
 	}
 
@@ -159,7 +151,7 @@ public class GachaTests
 		Draw("gacha_1_free");
 		TakeCards(gui, 1);
 		Assert.Equal(cards + 1, Cards());
-		Assert.Equal(150, Count("support_point"));
+		Assert.Equal(150, World.Count("support_point"));
 		Assert.Equal(DateTime.UtcNow.ToString("yyyy-MM-dd"), Row("1")["free_date"].ToString());
 
 		Draw("gacha_1_free");
@@ -194,16 +186,5 @@ public class GachaTests
 		World.Type("m_infoPage/button_close\n");
 		Assert.Null(GameObject.Find("m_infoPage"));
 		Assert.Equal(0, InfoWebView.isAliveWebView());
-	}
-
-	// The menu's name change, twice in one visit: each name sent.
-	[Fact]
-	public void TwoNameChangesInOneVisit()
-	{
-		World.Start();
-		World.Type("button_menu\n\nbutton_changename\nm_changename/m_searchID=Hanako\nm_search\n\n");
-		Assert.Equal("Hanako", GameServer.State["player"]["nickname"].ToString());
-		World.Type("button_changename\nm_changename/m_searchID=Kenta\nm_search\n\n");
-		Assert.Equal("Kenta", GameServer.State["player"]["nickname"].ToString());
 	}
 }

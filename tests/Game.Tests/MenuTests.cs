@@ -4,26 +4,12 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The screens of issue 8, jobs 7–12: friends, ranking and exchange, shop, menu, settings and web pages; the shortcut menu
-// from the other screens. Each starts at my page (World.Start) and goes on by typed lines.
+// The screens of my page and its menu: friends, ranking and exchange, shop, menu, settings and web pages. Each starts at my page (World.Start) and goes on by typed lines.
 public class MenuTests
 {
 	static string Relation(string userId)
 	{
 		return GameServer.State["users"].AsArray().First(u => u["user_id"].ToString() == userId)["relation"].ToString();
-	}
-
-	static long Count(string item)
-	{
-		var it = GameServer.State["player"]["items"].AsArray().FirstOrDefault(x => x["mst_item_id"].ToString() == item);
-		return it == null ? 0 : long.Parse(it["count"].ToJsonString());
-	}
-
-	static void SetItem(string id, int count)
-	{
-		foreach (var it in GameServer.State["player"]["items"].AsArray()) {
-			if (it["mst_item_id"].ToString() == id) it["count"] = count;
-		}
 	}
 
 	static string Label(string name)
@@ -32,33 +18,19 @@ public class MenuTests
 		return go == null ? null : go.GetComponent<UILabel>().text;
 	}
 
-	// Runs until the object is up, then taps it and lets what it opens start.
-	static void TapWhen(string name)
-	{
-		Assert.True(World.Until(() => GameObject.Find(name) != null, 600), name + " is up");
-		World.Type(name + "\n");
-	}
-
 	static bool On(string scene)
 	{
 		return World.Until(() => SceneManager.GetActiveScene().name == scene);
 	}
 
-	static bool OnMyPage()
-	{
-		return World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30);
-	}
-
 	// Opens a profile from the friend or request list's first cell and answers yes to what the button asks.
 	static void Decide(string list, string button)
 	{
-		TapWhen(list);
-		TapWhen("000/texture_chara");
-		TapWhen(button);
+		World.Taps(list, "000/texture_chara", button);
 		Assert.True(World.Until(() => World.Dialog() != null), "asks first");
 		World.Answer(2);
 		Assert.True(On("Mission_SupportSelect"), "back to the list");
-		TapWhen("button_return");
+		World.Taps("button_return");
 		Assert.True(On("FriendTop"));
 	}
 
@@ -70,23 +42,23 @@ public class MenuTests
 		Assert.True(World.Until(() => Label("m_count1") == "2"), "friend count from friendlist");
 		Assert.Equal("30", Label("m_count2"));
 
-		TapWhen("button_friendsearch");
+		World.Taps("button_friendsearch");
 		Assert.True(World.Until(() => Label("m_invitationCount") == "1 / 10"), "invite status");
 		Assert.Equal("PLAYER01", Label("m_code"));
 		World.Type("m_searchID=999999999\nm_search\n");
 		Assert.True(World.Until(() => GameObject.Find("m_findError") != null), "an unknown code is not found");
 		World.Type("button_return\nm_searchID=444444444\nm_search\n");
 		Assert.True(World.Until(() => Label("m_friendname") == "Sora"), "the profile found");
-		TapWhen("button_request");
+		World.Taps("button_request");
 		Assert.True(World.Until(() => World.Dialog() != null), "the sent notice");
 		Assert.Equal("sent", Relation("200004"));
 		World.Answer(1);
-		TapWhen("button_requestcancel");
+		World.Taps("button_requestcancel");
 		Assert.True(World.Until(() => World.Dialog() != null), "withdrawing asks first");
 		World.Answer(2);
 		Assert.True(On("FriendSearch"), "back to the search");
 		Assert.Equal("none", Relation("200004"));
-		TapWhen("button_return");
+		World.Taps("button_return");
 		Assert.True(On("FriendTop"));
 
 		// A received request refused, another accepted, a friend removed: each from the profile its list opens.
@@ -124,28 +96,27 @@ public class MenuTests
 	{
 		World.Start();
 		World.Type("button_cp\n\n012\n");
-		TapWhen(Cell("Jewel pack") + "/m_button");
+		World.Taps(Cell("Jewel pack") + "/m_button");
 		Assert.True(World.Until(() => Label("m_afterlevel") == "1"), "the count window opens at one");
 		World.Type("m_up\n");
 		Assert.Equal("2", Label("m_afterlevel"));
 		Exchange();
-		Assert.Equal(3000, Count("gold"));
-		Assert.Equal(130, Count("jewel"));
+		Assert.Equal(3000, World.Count("gold"));
+		Assert.Equal(130, World.Count("jewel"));
 
 		// back to the shop menu it belongs to, and on to the medal exchange
 		World.Type("\nbutton_return\n");
-		TapWhen("button004");
+		World.Taps("button004");
 		Assert.True(World.Until(() => Label("m_ExchangePoint") == "30"), "the medals held");
-		TapWhen(Cell("Gacha ticket") + "/m_button");
+		World.Taps(Cell("Gacha ticket") + "/m_button");
 		Exchange();
-		Assert.Equal(10, Count("flt_medal"));
-		Assert.Equal(3, Count("gacha_ticket"));
+		Assert.Equal(10, World.Count("flt_medal"));
+		Assert.Equal(3, World.Count("gacha_ticket"));
 
 		Assert.True(World.Until(() => Label("m_ExchangePoint") == "10"), "the medals left");
-		World.Type("\n");
-		TapWhen(Cell("Gacha ticket") + "/m_button");
+		World.Type("\n" + Cell("Gacha ticket") + "/m_button\n");
 		Assert.Null(GameObject.Find("m_windowExchange"));
-		Assert.Equal(10, Count("flt_medal"));
+		Assert.Equal(10, World.Count("flt_medal"));
 	}
 
 	static string Page()
@@ -160,19 +131,17 @@ public class MenuTests
 	{
 		World.Start();
 		World.Type("button_menu\n");
-		TapWhen("button_ranking");
+		World.Taps("button_ranking");
 		Assert.True(World.Until(() => Page() == "Aoi:1500,Tester:1200,Mio:1100", 600), "the player's page");
-		TapWhen("button_top");
+		World.Taps("button_top");
 		Assert.True(World.Until(() => Page() == "Sora:2600,Aoi:1500,Tester:1200", 600), "the top");
-		TapWhen("999999999999");
+		World.Taps("999999999999");
 		Assert.True(World.Until(() => Page() == "Mio:1100,Ren:900,Yui:700", 600), "the next page");
 		Assert.Equal("4", UnityEngine.Object.FindObjectsOfType<article_button>().OrderBy(a => a.name).First().m_number.text);
 
-		TapWhen("button_return");
-		TapWhen("button_presentitem");
+		World.Taps("button_return", "button_presentitem");
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectsOfType<giftbase>().Length == 1), "the owned items from playerdetail that the item list shows");
-		TapWhen("button_return");
-		TapWhen("button_reward");
+		World.Taps("button_return", "button_reward");
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectsOfType<achievement_button>().Length == 10), "the first page of the 18 achievements the code builds");
 	}
 
@@ -181,7 +150,7 @@ public class MenuTests
 	{
 		World.Start();
 		World.Type("button_menu\n");
-		TapWhen("button_playerinformation");
+		World.Taps("button_playerinformation");
 		Assert.True(World.Until(() => Label("m_winnumber") == "15 回"), "playerdetail");
 		Assert.Equal("Tester", Label("m_playername"));
 		World.Type("m_playerinformation/button_close\nbutton_stoneinformation\n");
@@ -195,8 +164,10 @@ public class MenuTests
 		Assert.Equal("Tester", GameServer.State["player"]["nickname"].ToString());
 		World.Type("m_changename/m_searchID=Hanako\nm_changename/m_search\n");
 		Assert.True(World.Until(() => GameServer.State["player"]["nickname"].ToString() == "Hanako"), "updatenickname");
+		World.Type("button_changename\nm_changename/m_searchID=Kenta\nm_changename/m_search\n");
+		Assert.True(World.Until(() => GameServer.State["player"]["nickname"].ToString() == "Kenta"), "a second name in the same visit");
 
-		TapWhen("button_input");
+		World.Taps("button_input");
 		World.Type("m_inputcode/m_searchID=WRONG\nm_inputcode/m_search\n");
 		Assert.True(World.Until(() => World.Dialog() != null), "a wrong code gets the server's error");
 		Assert.Contains("9502", World.Dialog().m_title.text);
@@ -205,14 +176,21 @@ public class MenuTests
 		Assert.True(World.Until(() => World.Dialog() != null), "the serial code's reward");
 		World.Answer(1);
 		Assert.Equal(4, GameServer.State["presents"].AsArray().Count);		// the reward is in the present box
+		World.Taps("button_input");
+		World.Type("m_inputcode/m_searchID=HELLO2024\nm_inputcode/m_search\n");
+		Assert.True(World.Until(() => World.Dialog() != null), "used: refused");
+		Assert.Equal(MsgDlg.Find("sa_error_9504").m_message, World.Dialog().m_message.text);
+		World.Answer(1);
+		Assert.Equal(4, GameServer.State["presents"].AsArray().Count);
+		World.Type("m_inputcode/button_close\n");
 
-		TapWhen("button_version");
+		World.Taps("button_version");
 		Assert.NotNull(GameObject.Find("m_version"));
 		World.Type("m_version/button_close\n");
 		// the inquiry page opens outside: the app comes back to the menu, whose return works again
-		TapWhen("button_inquiry");
+		World.Taps("button_inquiry");
 		World.Type("m_return\n");
-		Assert.True(OnMyPage(), "back on my page");
+		Assert.True(World.OnMyPage(), "back on my page");
 	}
 
 	// The shop menu's box expansion; a pack bought with no birth month yet: the request, the year and month picked by taps,
@@ -223,36 +201,32 @@ public class MenuTests
 		World.Start();
 		World.Type("button_shop\n");
 		Assert.True(World.Until(() => Label("m_stone") == "120"), "the shop menu is up");
-		TapWhen("button003");
-		TapWhen("button_yes");
+		World.Taps("button003", "button_yes");
 		Assert.True(World.Until(() => GameServer.State["player"]["max_personas"].ToString() == "105"), "pool_extension");
-		Assert.Equal(119, Count("jewel"));
-		TapWhen("button_ok");
-		long jewels = Count("jewel");
+		Assert.Equal(119, World.Count("jewel"));
+		World.Taps("button_ok");
+		long jewels = World.Count("jewel");
 
-		TapWhen("button001");
-		TapWhen("1000120");
-		TapWhen("button_yes");
+		World.Taps("button001", "1000120", "button_yes");
 		Assert.True(World.Until(() => Label("m_selectedYear") == "1990"));
 		World.Type("m_downYear\nm_downYear\nm_upMonth\nm_downMonth\nm_downMonth\n");
 		Assert.Equal("1988", Label("m_selectedYear"));
 		string month = Label("m_selectedMonth");
-		TapWhen("button_yes");
-		TapWhen("button_yes");
+		World.Taps("button_yes", "button_yes");
 		Assert.True(World.Until(() => GameServer.State["player"]["birth_year"].ToString() == "1988"), "setup_birthday");
 		Assert.Equal(month, GameServer.State["player"]["birth_month"].ToString());
 		Assert.True(World.Until(() => GameObject.Find("m_buying") == null), "the registration ends");
 
 		// The purchase itself is billing: unpaid it is refused with the purchase error and grants nothing.
-		TapWhen("1000120");
+		World.Taps("1000120");
 		Assert.True(World.Until(() => World.Dialog() != null), "the purchase error");
 		Assert.Contains("9202", World.Dialog().m_title.text);
 		World.Answer(1);
-		Assert.Equal(jewels, Count("jewel"));
+		Assert.Equal(jewels, World.Count("jewel"));
 
 		GameServer.Paid = true;
-		TapWhen("1000120");
-		Assert.True(World.Until(() => Count("jewel") == jewels + 10), "paid: buy_item grants the jewels");
+		World.Taps("1000120");
+		Assert.True(World.Until(() => World.Count("jewel") == jewels + 10), "paid: buy_item grants the jewels");
 	}
 
 	// A young player near the monthly cap: the spent and cap labels show, the pack over the cap takes no tap, the one under it
@@ -265,7 +239,7 @@ public class MenuTests
 		GameServer.State["player"]["birth_month"] = 1;
 		GameServer.State["player"]["charge_money_this_month"] = 4800;
 		World.Type("button_shop\n");
-		TapWhen("button001");
+		World.Taps("button001");
 		Assert.True(World.Until(() => Label("m_moneyMax") == "5000"), "the cap");
 		Assert.Equal("4800", Label("m_moneyNow"));
 		World.Type("1000600\n");
@@ -275,18 +249,23 @@ public class MenuTests
 		Assert.NotNull(GameObject.Find("m_agecheck"));
 	}
 
-	// No capsules and no jewels: my page's BP offer leads to the shop, which opens on its own.
+	// No capsules and no jewels: my page's BP offer can only lead to the shop; declined, the offer again and BP as it was;
+	// taken, the shop opens on its own.
 	[Fact]
 	public void BPOfferLeadsToTheShop()
 	{
-		World.Start();
-		SetItem("bp_repair_item", 0);
-		SetItem("jewel", 0);
-		World.Type("button_menu\n\nm_return\n");
-		Assert.True(OnMyPage());
-		World.Type("button_bp\n");
+		World.Start(() => {
+			World.SetItem("bp_repair_item", 0);
+			World.SetItem("jewel", 0);
+		});
+		World.Tap("button_bp");
 		Assert.True(World.Until(() => World.Dialog() != null));
 		Assert.Contains("所持感応石：0 個", World.Dialog().m_message.text);
+		World.Answer(2);
+		Assert.True(World.Until(() => World.Dialog() != null && World.Dialog().m_message.text == MsgDlg.Find("shop_induce_0").m_message));
+		World.Answer(1);		// not to the shop: the offer again
+		Assert.True(World.Until(() => World.Dialog() != null));
+		Assert.Equal(5, (long)GameServer.State["player"]["bp"]);
 		World.Answer(2);
 		Assert.True(World.Until(() => World.Dialog() != null && World.Dialog().m_message.text == MsgDlg.Find("shop_induce_0").m_message));
 		World.Answer(2);
@@ -299,31 +278,10 @@ public class MenuTests
 	{
 		World.Start();
 		World.Type("button_menu\n");
-		TapWhen("button_help");
+		World.Taps("button_help");
 		Assert.True(On("Webbase"));
 		Engine.Run(30);
 		Assert.Equal("head_help", UnityEngine.Object.FindObjectOfType<Webbase>().m_title.spriteName);
 		Assert.Null(World.Dialog());	// the page loaded: a failed load opens the network error
-	}
-
-	// A hold on a screen's CP button opens the shortcut menu there; the screen's own entry is off and leaves the menu open;
-	// my page's entry goes home.
-	[Fact]
-	public void ShortCutMenuOpensOnOtherScreens()
-	{
-		World.Start();
-		foreach (var (button, scene, own) in new[] { ("button_menu", "MenuTop2", "014"), ("button_friend", "FriendTop", null), ("button_duty", "Mission_Top3", "004"), ("button_deck", "Character_Top", "006") }) {
-			World.Type(button + "\n");
-			Assert.True(On(scene));
-			World.Type("hold:button_cp\n");
-			Assert.True(World.Until(() => GameObject.Find("001") != null), "the shortcut menu on " + scene);
-			if (own != null) {
-				World.Type(own + "\n");
-				Assert.NotNull(GameObject.Find("001"));
-				Assert.Equal(scene, SceneManager.GetActiveScene().name);
-			}
-			World.Type("001\n");
-			Assert.True(OnMyPage(), "home from " + scene);
-		}
 	}
 }

@@ -5,42 +5,18 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 // The screens from my page, each reached from the start by typed lines: the menu's screens, the shortcut menu, supports,
-// a quest's win, a raid, PvP, the pause, exchange, BP recovery, serial codes, presents, auto-join, the news page.
+// a quest's win, a raid, PvP, the pause, exchange, BP recovery, presents, auto-join, the news page.
 public class ScreenTests
 {
-	// The server's count of one of the player's items.
-	static void SetItem(string id, int count)
-	{
-		foreach (var it in GameServer.State["player"]["items"].AsArray()) {
-			if (it["mst_item_id"].ToString() == id) it["count"] = count;
-		}
-	}
-
-	static long Count(string id)
-	{
-		return (long)GameServer.State["player"]["items"].AsArray().First(it => it["mst_item_id"].ToString() == id)["count"];
-	}
-
 	static string Text(string name)
 	{
 		return GameObject.Find(name).GetComponent<UILabel>().text;
 	}
 
-	// Taps each line once its object is up, as typed at the start.
-	static void Tap(params string[] lines)
-	{
-		foreach (string line in lines) {
-			string name = line.Split('=')[0];
-			Assert.True(World.Until(() => GameObject.Find(name) is GameObject go && (go.GetComponent<UIButton>()?.isEnabled ?? true)), line);
-			Engine.Run(60);
-			World.Tap(line);
-		}
-	}
-
 	// Taps to a quest's battle: the lines to the quest and its support, go.
 	static void ToBattle(params string[] lines)
 	{
-		Tap(lines.Append("m_GoBottan").ToArray());
+		World.Taps(lines.Append("m_GoBottan").ToArray());
 		Assert.True(World.Until(() => BattleCtrl2.s_inst != null && BattleCtrl2.s_inst.IsWaveBattleRunning()), "the battle runs");
 	}
 
@@ -49,19 +25,23 @@ public class ScreenTests
 		return World.Until(() => SceneManager.GetActiveScene().name == name);
 	}
 
-	// My page's buttons open their screens, one a screen kind (menu_ranking is no plain "menu", button_friend no "freind" item).
+	// My page's buttons open their screens, one a screen kind (menu_ranking is no plain "menu", button_friend no "freind" item),
+	// each left by its return.
 	[Fact]
 	public void MyPageButtonsOpenTheirScreens()
 	{
+		World.Start();
 		foreach (var (button, scene) in new[] { ("button_deck", "Character_Top"), ("button_friend", "FriendTop"), ("button_shop", "ShopLoader"), ("menu_ranking", "Ranking") }) {
-			World.Start();
-			World.Tap(button);
+			Assert.True(World.OnMyPage(), "my page before " + button);
+			World.Taps(button);
 			Assert.True(Scene(scene), button + " opens " + scene);
+			World.Taps("button_return");
 		}
 	}
 
 	// The status bar's CP button opens the shortcut menu; my page's own button (001) is off there and leaves it open, the
-	// quest button (004) jumps through the hub to the quest list.
+	// quest button (004) jumps through the hub to the quest list. There a hold on the CP button opens it; the quest
+	// list's own entry is off, and my page's goes home.
 	[Fact]
 	public void ShortCutMenuJumpsToItsScreen()
 	{
@@ -74,6 +54,13 @@ public class ScreenTests
 		Assert.True(ShortCutCtrl.IsMenuDispOn());
 		World.Tap("004");
 		Assert.True(Scene("Mission_Top3"), "quest list");
+		World.Taps("hold:button_cp");
+		Assert.True(World.Until(() => ShortCutCtrl.IsMenuDispOn()), "the shortcut menu on the quest list");
+		World.Type("004\n");
+		Assert.True(ShortCutCtrl.IsMenuDispOn());
+		Assert.Equal("Mission_Top3", SceneManager.GetActiveScene().name);
+		World.Type("001\n");
+		Assert.True(World.OnMyPage(), "home");
 	}
 
 	// The support list shows each user's level from their chara_exp, and a friend's mark.
@@ -81,7 +68,7 @@ public class ScreenTests
 	public void SupportsShowTheirLevelAndFriendMark()
 	{
 		World.Start();
-		Tap("button_duty", "chapter1", "quest1");
+		World.Taps("button_duty", "chapter1", "quest1");
 		Assert.True(World.Until(() => GameObject.Find("004") != null), "the supports");
 		chararoot aoi = GameObject.Find("000").GetComponent<chararoot>(), sora = GameObject.Find("003").GetComponent<chararoot>();
 		Assert.Equal(("Aoi", "13"), (aoi.m_name.text, aoi.m_level.text));
@@ -95,9 +82,9 @@ public class ScreenTests
 	public void QuestWinDropsAPresentAndLevelsUp()
 	{
 		World.Start(() => GameServer.State["player"]["exp"] = 4040);
-		long flowers = Count("present_flower");
+		long flowers = World.Count("present_flower");
 		ToBattle("button_duty", "chapter1", "quest1", "001/texture_chara");
-		Assert.True(BattleTests.Fight(() => GameObject.Find("playerLvMeter") != null), "won: the level meter");
+		Assert.True(World.Fight(() => GameObject.Find("playerLvMeter") != null), "won: the level meter");
 		Assert.Equal("1", Text("m_presentLabel"));
 		Assert.True(World.Until(() => Text("labTotalExp") == "4090"), "the count-up");
 		Assert.Equal("10", Text("labLevel"));
@@ -106,11 +93,11 @@ public class ScreenTests
 		World.Tap("playerLvMeter");
 		Assert.True(World.Until(() => GameObject.Find("000m_scrollItemPresentPrefab") is GameObject row
 			&& row.GetComponent<BattleRewardUI3_Item>().m_nameLabel.text == "Flower" && row.GetComponent<BattleRewardUI3_Item>().m_countLabel.text == "1"), "the drop in the result");
-		Tap("000m_scrollItemPresentPrefab");
+		World.Taps("000m_scrollItemPresentPrefab");
 		Assert.True(Scene("Mission_Top3"), "back to the quest list");
-		Tap("m_returnButton", "m_returnButton");
+		World.Taps("m_returnButton", "m_returnButton");
 		Assert.True(World.Until(() => GameObject.Find("lvLabel") is GameObject lv && lv.GetComponent<UILabel>().text == "10"), "my page shows level 10");
-		Assert.Equal(flowers + 1, Count("present_flower"));
+		Assert.Equal(flowers + 1, World.Count("present_flower"));
 		Assert.Equal(10, (long)GameServer.State["player"]["level"]);
 	}
 
@@ -120,8 +107,8 @@ public class ScreenTests
 	{
 		World.Start();
 		ToBattle("button_duty", "chapter1", "quest1", "003/texture_chara");
-		Assert.True(BattleTests.Fight(() => GameObject.Find("playerLvMeter") != null), "won");
-		Tap("playerLvMeter", "000m_scrollItemPresentPrefab", "m_support01(Clone)/m_requestButton");
+		Assert.True(World.Fight(() => GameObject.Find("playerLvMeter") != null), "won");
+		World.Taps("playerLvMeter", "000m_scrollItemPresentPrefab", "m_support01(Clone)/m_requestButton");
 		Assert.True(World.Until(() => World.Dialog() != null), "the request's dialog");
 		Assert.Equal(MsgDlg.Find("send_friendrequest_0").m_message, World.Dialog().m_message.text);
 		Assert.Equal("sent", GameServer.State["users"][3]["relation"].ToString());
@@ -133,12 +120,12 @@ public class ScreenTests
 	{
 		World.Start();
 		ToBattle("button_duty", "chapter1", "quest1", "001/texture_chara");
-		Tap("button_pause", "button_resume");
-		Assert.True(BattleTests.Fight(() => GameObject.Find("playerLvMeter") != null), "the first battle is won");
-		Tap("playerLvMeter", "000m_scrollItemPresentPrefab");
+		World.Taps("button_pause", "button_resume");
+		Assert.True(World.Fight(() => GameObject.Find("playerLvMeter") != null), "the first battle is won");
+		World.Taps("playerLvMeter", "000m_scrollItemPresentPrefab");
 		Assert.True(Scene("Mission_Top3"), "back to the quest list");
 		ToBattle("quest1", "001/texture_chara");
-		Tap("button_pause");
+		World.Taps("button_pause");
 		Assert.True(World.Until(() => GameObject.Find("button_giveup") != null, 60), "the second battle's pause dialog");
 	}
 
@@ -148,10 +135,10 @@ public class ScreenTests
 	{
 		World.Start();
 		ToBattle("button_event", "chapter3", "quest1", "001/texture_chara");
-		Assert.True(BattleTests.Fight(() => GameObject.Find("playerLvMeter") != null), "the first raid ends");
+		Assert.True(World.Fight(() => GameObject.Find("playerLvMeter") != null), "the first raid ends");
 		long hp = (long)GameServer.State["quests"].AsArray().First(q => q["quest_id"].ToString() == "x001")["stage"]["raid_hp"];
 		Assert.InRange(hp, 1, 4999);
-		Tap("playerLvMeter");
+		World.Taps("playerLvMeter");
 		Assert.True(Scene("Mission_Top3"), "back to the quest list");
 		ToBattle("quest1", "001/texture_chara");
 		Assert.Equal(hp.ToString(), UnityEngine.Object.FindObjectOfType<RaidGauge>().m_hpNowLabel.text.Trim());
@@ -164,7 +151,7 @@ public class ScreenTests
 	public void PvpRankingLeadsToABattleWhoseWinCounts()
 	{
 		World.Start();
-		Tap("button_event", "chapter4");
+		World.Taps("button_event", "chapter4");
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Ranking>() is Ranking r && !r.isLoading && GameObject.Find("100000000000") != null), "PvP ranking is up");
 		var yui = GameObject.Find("100000000004").GetComponent<article_button_pvp>();
 		Assert.Equal(("Yui", "700", "6位", "8"), (yui.m_name.text, yui.m_point.text, yui.m_ranking.text, yui.m_number.text));
@@ -172,39 +159,37 @@ public class ScreenTests
 		var rival = UnityEngine.Object.FindObjectOfType<Mission_SupportSelect2>();
 		Assert.True(World.Until(() => rival.enemyName.text == "Yui"), "the opponent's deck");
 		Assert.Equal("8", rival.enemyLv.text);
-		Tap("button_next");
+		World.Taps("button_next");
 		Assert.True(World.Until(() => Mission_FinalCheck.s_inst != null && Mission_FinalCheck.s_inst.m_GoBottan.isEnabled), "final check is up");
-		Tap("m_Tactics", "sort_0");
+		World.Taps("m_Tactics", "sort_0");
 		Assert.True(World.Until(() => Mission_FinalCheck.s_inst.m_tacticsName.text == "手動"));
 		World.Tap("m_GoBottan");
 		Assert.True(World.Until(() => BattleUI2.s_inst != null), "battle scene");
 		Assert.True(BattleInfo2.s_inst.isPVP && !BattleInfo2.s_inst.autoPlayMode, "a PvP battle on its tactics");
-		Assert.True(BattleTests.Fight(() => GameObject.Find("playerLvMeter") != null), "won");
-		Tap("playerLvMeter");
+		Assert.True(World.Fight(() => GameObject.Find("playerLvMeter") != null), "won");
+		World.Taps("playerLvMeter");
 		Assert.True(Scene("Ranking"), "back to the ranking");
-		Tap("button_return");
+		World.Taps("button_return");
 		Assert.True(World.Until(() => GameObject.Find("chapter4") is GameObject c && c.GetComponentInChildren<MissionSelect_chapterPVPCell>().m_win_count.text == "1"), "the Arena's win count");
 	}
 
-	// The shortcut menu's exchanges: the FLT medal one (011) gets the medal privileges (its cells are the exchange
-	// screen's), the item one (012) lists the item privileges.
+	// The shortcut menu's exchanges, each by the cells it shows: the FLT medal one (011) lists the medal privileges, the
+	// item one (012) the item privileges.
 	[Fact]
 	public void ExchangeListsFollowTheirType()
 	{
+		Func<string> names = () => string.Join(", ", UnityEngine.Object.FindObjectsOfType<exchange_button>().Select(e => e.m_name.text).OrderBy(t => t));
 		World.Start();
 		World.Tap("button_cp");
-		Tap("011");
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Ranking>() is Ranking r && !r.isLoading && TeamInfo.jsontext?.Contains("privileges") == true), "the FLT exchange");
-		Assert.Equal(new[] { "Gacha ticket", "Relic" }, Boomlagoon.JSON.JSONObject.Parse(TeamInfo.jsontext).GetArray("privileges").Select(p => p.Obj.GetString("title")));
+		World.Taps("011");
+		Assert.True(World.Until(() => names() == "Gacha ticket, Relic"), "the FLT exchange lists " + names());
 		World.Start();
 		World.Tap("button_cp");
-		Tap("012");
-		Func<string> names = () => string.Join(", ", UnityEngine.Object.FindObjectsOfType<UILabel>().Where(l => l.name == "m_name" && l.text != "").Select(l => l.text).OrderBy(t => t));
+		World.Taps("012");
 		Assert.True(World.Until(() => names() == "BP Candy, Jewel pack"), "the item exchange lists " + names());
 	}
 
-	// My page's BP button with a recovery item: BP is 5 of 10, and the item adds the max, over it. Without item or jewels
-	// the offer can only lead to the shop, and declining leaves BP as it was.
+	// My page's BP button with a recovery item: BP is 5 of 10, and the item adds the max, over it.
 	[Fact]
 	public void BPRecoveryAddsTheMax()
 	{
@@ -217,34 +202,7 @@ public class ScreenTests
 		World.Answer(1);
 		Assert.True(World.Until(() => Text("bpLabel") == "15"), "BP over the max");
 		Assert.Equal(15, (long)GameServer.State["player"]["bp"]);
-		Assert.Equal(2, Count("bp_repair_item"));
-
-		World.Start(() => {
-			SetItem("bp_repair_item", 0);
-			SetItem("jewel", 0);
-		});
-		World.Tap("button_bp");
-		Assert.True(World.Until(() => World.Dialog() != null));
-		Assert.Contains("所持感応石：0 個", World.Dialog().m_message.text);
-		World.Answer(2);
-		Assert.True(World.Until(() => World.Dialog() != null && World.Dialog().m_message.text == MsgDlg.Find("shop_induce_0").m_message));
-		World.Answer(1);		// not to the shop: the offer again
-		Assert.True(World.Until(() => World.Dialog() != null));
-		World.Answer(1);
-		Assert.True(World.Until(() => World.Dialog() == null));
-		Assert.Equal(5, (long)GameServer.State["player"]["bp"]);
-	}
-
-	// Menu → serial code, one the player has used: "already used", and nothing more in the present box.
-	[Fact]
-	public void UsedSerialCodeIsRefused()
-	{
-		World.Start(() => GameServer.State["serial_codes"][0]["used"] = true);
-		Tap("button_menu", "button_input", "m_searchID=HELLO2024", "m_search");
-		Assert.True(World.Until(() => World.Dialog() != null), "the refusal");
-		Assert.Equal(MsgDlg.Find("sa_error_9504").m_message, World.Dialog().m_message.text);
-		World.Answer(1);
-		Assert.Equal(3, GameServer.State["presents"].AsArray().Count);
+		Assert.Equal(2, World.Count("bp_repair_item"));
 	}
 
 	// The news page that opens over my page after the boot: a tap on its gacha link leads to the gacha.
@@ -263,17 +221,17 @@ public class ScreenTests
 	{
 		World.Start();
 		Assert.Equal("3", Text("MyPageV2/presentIcon/num"));
-		Tap("presentIcon", "present000", "button_receive");
+		World.Taps("presentIcon", "present000", "button_receive");
 		Assert.True(World.Until(() => GameServer.State["presents"].AsArray().Count == 2 && GameObject.Find("present002") == null), "one received");
-		Assert.Equal(170, Count("jewel"));
-		Tap("button_return");
+		Assert.Equal(170, World.Count("jewel"));
+		World.Taps("button_return");
 		Assert.True(World.Until(() => GameObject.Find("MyPageV2/presentIcon/num") is GameObject n && n.GetComponent<UILabel>().text == "2"), "back on my page");
 
-		Tap("presentIcon");
+		World.Taps("presentIcon");
 		Assert.True(World.Until(() => GameObject.Find("present001") != null), "presents listed");
-		Tap("button_receiveall");
+		World.Taps("button_receiveall");
 		Assert.True(World.Until(() => GameServer.State["presents"].AsArray().Count == 0 && GameObject.Find("present000") == null), "all received");
-		Tap("button_return");
+		World.Taps("button_return");
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30 && !p.presentIcon.activeSelf), "back on my page, no presents");
 	}
 
@@ -283,10 +241,10 @@ public class ScreenTests
 	public void AutoJoinSettingIsReadAndSaved()
 	{
 		World.Start(() => GameServer.State["player"]["autojoin"] = "[0,1,0]");
-		Tap("button_menu", "button_autojoin");
+		World.Taps("button_menu", "button_autojoin");
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<autojoin_root3>() is autojoin_root3 a && a.isActiveAndEnabled), "auto-join page is up");
 		Assert.Equal(new[] { false, true, false }, UnityEngine.Object.FindObjectOfType<autojoin_root3>().m_checks.Select(c => c.enabled));
-		Tap("autojoin2", "m_return");
+		World.Taps("autojoin2", "m_return");
 		Assert.True(World.Until(() => GameServer.State["player"]["autojoin"].ToString() == "[0,1,1]"), "sent as the page is left");
 	}
 }

@@ -80,7 +80,7 @@ public class StoryEventTests
 		World.Type("001/texture_chara\n\nm_GoBottan\n");
 		Assert.True(World.Until(() => BattleCtrl2.s_inst != null && BattleCtrl2.s_inst.IsWaveBattleRunning()), "the training battle");
 		Assert.Equal("t01", GameServer.State["battle"]["quest_id"].ToString());
-		Assert.True(StoryTests.Fight(() => GameServer.State["battle"] == null), "the battle is won");
+		Assert.True(World.Fight(() => GameServer.State["battle"] == null), "the battle is won");
 		Assert.Equal(exp + 50, (long)GameServer.State["player"]["exp"]);
 	}
 

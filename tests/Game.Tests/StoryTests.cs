@@ -26,19 +26,6 @@ public class StoryTests
 		}, frames);
 	}
 
-	// Taps each ready character of the party by its name ("CH00 [sd_1]") until done.
-	internal static bool Fight(Func<bool> done)
-	{
-		return World.Until(() => {
-			if (BattleCtrl2.s_inst != null && BattleCtrl2.s_inst.IsWaveBattleRunning()) {
-				foreach (var cc in BattleCtrl2.GetPlayers(true)) {
-					if (cc != null && cc.IsActionEnable() && !cc.IsTouched()) World.Tap(cc.name);
-				}
-			}
-			return done();
-		}, 9000);
-	}
-
 	static bool Talk(string text)
 	{
 		return World.Until(() => World.Cmd() == "text" && GameObject.Find("labelTextArea(Clone)") is GameObject l && l.GetComponent<UILabel>().text == text);
@@ -56,7 +43,7 @@ public class StoryTests
 		Assert.Null(BattleCtrl2.s_inst);
 		World.Tap("hit");
 		Assert.True(World.Until(() => BattleCtrl2.s_inst != null && BattleCtrl2.s_inst.IsWaveBattleRunning()), "the battle after the story");
-		Assert.True(Fight(() => GameObject.Find("playerLvMeter") != null), "the battle is won");
+		Assert.True(World.Fight(() => GameObject.Find("playerLvMeter") != null), "the battle is won");
 		Assert.True(TapOn(() => World.Cmd() == "text" && SceneManager.GetActiveScene().name == "CommuMain"), "the story after the battle");
 		Assert.Equal("We made it through. Let's head home.", Label("labelTextArea(Clone)"));
 		World.Tap("hit");
@@ -96,14 +83,14 @@ public class StoryTests
 	[Fact]
 	public void CommuShuffleIsPaidAndRefusedWithoutItsItem()
 	{
-		World.Start(() => Item("shuffle_card")["count"] = 1L);
+		World.Start(() => World.SetItem("shuffle_card", 1));
 		World.Tap("button_commu");
 		Assert.True(World.Until(() => World.Cmd() == "selChara" && GameObject.Find("akane_move/akane") != null), "the select");
 		World.Tap("button_change");
 		Assert.True(World.Until(() => World.Dialog() != null), "the confirmation");
 		Assert.EndsWith("1 [C84D04]→ 0", World.Dialog().m_message.text);
 		World.Answer(2);
-		Assert.True(World.Until(() => (long)Item("shuffle_card")["count"] == 0), "paid");
+		Assert.True(World.Until(() => World.Count("shuffle_card") == 0), "paid");
 		World.Type("\n\n");
 		Assert.True(World.Until(() => World.Cmd() == "selChara" && !MsgDlg.IsBgOpening()), "the select again");
 		string shown = GameServer.State["communities"].ToJsonString();
@@ -114,11 +101,6 @@ public class StoryTests
 		Assert.Equal(shown, GameServer.State["communities"].ToJsonString());
 	}
 
-	static System.Text.Json.Nodes.JsonNode Item(string id)
-	{
-		return GameServer.State["player"]["items"].AsArray().First(i => (string)i["mst_item_id"] == id);
-	}
-
 	// The day's first login (the last one on an earlier day) gets the next day of the week's bonus (day 4, a BP candy): the
 	// talk is tapped through to my page.
 	[Fact]
@@ -127,17 +109,12 @@ public class StoryTests
 		long candies = 0;
 		World.Start(() => {
 			GameServer.State["player"]["last_login"] = "2024-04-01 09:00:00";
-			candies = Candies();
+			candies = World.Count("bp_repair_item");
 		});
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<LIBPanel>() != null), "the login bonus");
 		string counts = UnityEngine.Object.FindObjectOfType<LIBPanel>().labText.text;
 		Assert.Contains(GameServer.State["player"]["total_login_count"] + "日目", counts);
 		Assert.True(TapOn(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() != null), "my page");
-		Assert.Equal(candies + 1, Candies());		// day 4's bonus
-	}
-
-	static long Candies()
-	{
-		return (long)Item("bp_repair_item")["count"];
+		Assert.Equal(candies + 1, World.Count("bp_repair_item"));		// day 4's bonus
 	}
 }

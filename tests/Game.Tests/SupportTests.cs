@@ -3,24 +3,15 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Support select and final check (issue 8, job 12; issue 17, item 8) up to the battle's start. Each starts at my page
+// Support select and final check up to the battle's start. Each starts at my page
 // (World.Start) and goes on by typed lines.
 public class SupportTests
 {
-	// Runs until the object is up, then types its line and lets what it opens start.
-	static void TapWhen(string line)
-	{
-		Assert.True(World.Until(() => GameObject.Find(line) != null, 900), line + " is up");
-		World.Type(line + "\n");
-	}
-
 	// My page → quests → the first chapter's first quest: the support list.
 	static void OpenSupports()
 	{
 		World.Start();
-		TapWhen("button_duty");
-		TapWhen("chapter1");
-		TapWhen("quest1");
+		World.Taps("button_duty", "chapter1", "quest1");
 		Assert.True(World.Until(() => GameObject.Find("m_ListGrid/001") != null && !SceneLoader.s_inst.IsFadeExec()), "supports listed");
 	}
 
@@ -28,7 +19,7 @@ public class SupportTests
 	internal static Mission_FinalCheck FinalCheck()
 	{
 		OpenSupports();
-		TapWhen("001/texture_chara");
+		World.Taps("001/texture_chara");
 		Assert.True(World.Until(() => Mission_FinalCheck.s_inst != null && Mission_FinalCheck.s_inst.m_GoBottan.isEnabled), "final check is up");
 		Engine.Run(30);		// the fade in
 		return Mission_FinalCheck.s_inst;
@@ -41,7 +32,7 @@ public class SupportTests
 	{
 		OpenSupports();
 		Assert.Equal("Ren", GameObject.Find("m_ListGrid/001").GetComponent<chararoot>().m_name.text);
-		TapWhen("001/texture_chara");
+		World.Taps("001/texture_chara");
 		Assert.True(World.Until(() => Mission_FinalCheck.s_inst != null && Mission_FinalCheck.s_inst.m_GoBottan.isEnabled), "final check is up");
 		int bp = int.Parse(GameServer.State["player"]["bp"].ToString());
 		World.Tap("m_GoBottan");
@@ -56,7 +47,7 @@ public class SupportTests
 	public void BackFromSupportsGoesToTheChaptersQuests()
 	{
 		OpenSupports();
-		TapWhen("Mission_SupportSelectSub/button_return");
+		World.Taps("Mission_SupportSelectSub/button_return");
 		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Mission_QuestSelect2" && GameObject.Find("quest2") != null), "the chapter's quests");
 		Assert.NotNull(GameObject.Find("quest1"));
 		Assert.Null(GameObject.Find("chapter1"));
@@ -68,10 +59,10 @@ public class SupportTests
 	{
 		var fc = FinalCheck();
 		Assert.Equal("1", fc.m_deckNo.text);
-		TapWhen("arrowL");
+		World.Taps("arrowL");
 		Assert.True(World.Until(() => fc.m_deckNo.text == "2"), "deck 2");
 		Engine.Run(120);
-		TapWhen("graph5/m_propertySelect");
+		World.Taps("graph5/m_propertySelect");
 		Assert.True(World.Until(() => GameObject.Find("graph5/m_propertySelect").GetComponent<UISprite>().spriteName == "button_Property"), "the trait is picked");
 	}
 
@@ -81,7 +72,7 @@ public class SupportTests
 	{
 		FinalCheck();
 		GameServer.State["player"]["bp"] = 0;
-		TapWhen("m_GoBottan");
+		World.Taps("m_GoBottan");
 		Assert.True(World.Until(() => ErrDlg.IsOpening()), "error dialog");
 		Assert.Equal(MsgDlg.Find("sa_error_4009").m_message, ErrDlg.s_inst.m_core.m_current.m_message.text);
 		World.Answer(1);

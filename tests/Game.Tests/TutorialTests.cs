@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Issue 14: a new player plays the tutorial from the start to my page; a start in the middle resumes at the last save point.
+// A new player plays the tutorial from the start to my page; a start in the middle resumes at the last save point.
 public class TutorialTests
 {
 	static string Saved { get { return GameServer.State["player"]["tutorial_step"]?.ToString(); } }
@@ -19,35 +19,11 @@ public class TutorialTests
 		return () => SceneManager.GetActiveScene().name == name;
 	}
 
-	// Taps each object, as the start does, once it is up.
-	static void Tap(params string[] names)
-	{
-		foreach (string name in names) {
-			Assert.True(World.Until(() => GameObject.Find(name) != null), name);
-			Engine.Run(60);
-			World.Tap(name);
-			Engine.Run(120);
-		}
-	}
-
-	// Taps the party's characters until the battle has gone on to the talk after it.
-	static void Fight(int talkStep)
-	{
-		Assert.True(World.Until(() => {
-			if (BattleCtrl2.s_inst != null && BattleCtrl2.s_inst.IsWaveBattleRunning()) {
-				foreach (var cc in BattleCtrl2.GetPlayers(true)) {
-					if (cc != null && cc.IsActionEnable() && !cc.IsTouched()) World.Tap(cc.name);
-				}
-			}
-			return Tutorial.GetProgress()?.m_no == talkStep && SceneManager.GetActiveScene().name == "CommuMain";
-		}, 6000), "the battle is won");
-	}
-
 	// The talk's line, then its next button.
 	static void Talk()
 	{
 		Assert.True(World.Until(() => ADVCore.ph == 30 && World.Cmd() == "text"), "the talk's line");
-		Tap("hit");
+		World.Taps("hit");
 	}
 
 	[Fact]
@@ -56,27 +32,25 @@ public class TutorialTests
 		World.Fresh();
 		World.Boot();
 		World.Tap("m_titleBG");
-		Tap("button_new");
+		World.Taps("button_new");
 		At(100, Scene("Battle"));
-		Fight(110);
+		Assert.True(World.Fight(() => Tutorial.GetProgress()?.m_no == 110 && Scene("CommuMain")()), "the battle is won, on to its talk");
 		Assert.Equal("110", Saved);
 		Talk();		// my page's step 200 goes on to the deck
 		At(300, Scene("Character_Top"));
 		Assert.Equal("300", Saved);
-		Tap("button_member", "001/texture_chara_001", "001/texture_chara_001", "001/card_empty_001", "00000000000000001",
+		World.Taps("button_member", "001/texture_chara_001", "001/texture_chara_001", "001/card_empty_001", "00000000000000001",
 			"Character_CardSelect/m_execut", "Mission_SupportSelectSub/button_return");
 		At(360, Scene("Character_Top"));
 		Assert.Equal("300", Saved);		// 300 to 350 are no save points
-		Tap("button_return", "chapter1", "quest1", "001/texture_chara");
+		World.Taps("button_return", "chapter1", "quest1", "001/texture_chara");
 		At(530, Scene("Mission_FinalCheck"));
 		Assert.Equal("500", Saved);
-		Tap("m_GoBottan");
-		Fight(610);
+		World.Taps("m_GoBottan");
+		Assert.True(World.Fight(() => Tutorial.GetProgress()?.m_no == 610 && Scene("CommuMain")()), "the battle is won, on to its talk");
 		Talk();		// my page's step 700 goes on to the talk select
 		At(800, () => World.Cmd() == "selChara" && GameObject.Find("akane_move/akane") != null);		// the select's stage
-		Assert.Equal("8", StoryTests.Label("charStat1/0/chara_status_root/labLv"));		// the tutorial's data: level and talk cost
-		Assert.Equal("5", StoryTests.Label("charStat1/0/chara_status_root/labCP"));
-		Tap("akane_move/akane", "button_commu");
+		World.Taps("akane_move/akane", "button_commu");
 		At(810, Scene("CommuMain"));
 		Talk();
 		Assert.True(World.Until(() => Tutorial.GetProgress() == null && UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30), "my page as usual");

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -117,6 +118,59 @@ public static class World
 		if (wrong != null) {
 			throw new InvalidOperationException(wrong);
 		}
+	}
+
+	// Taps each line (as Tap) once its object is up and, a button, on; then lets what it opens start.
+	public static void Taps(params string[] lines)
+	{
+		foreach (string line in lines) {
+			string name = line.Substring(line.StartsWith("hold:") ? 5 : 0).Split('=')[0];
+			if (!Until(() => GameObject.Find(name) is GameObject go && (go.GetComponent<UIButton>()?.isEnabled ?? true))) {
+				throw new InvalidOperationException(name + " is not up");
+			}
+			Engine.Run(60);
+			Type(line);
+		}
+	}
+
+	// My page is up when it takes taps (MyPageV2.ph 30: mainmenu read, the guide's script started, the fade in done).
+	public static bool OnMyPage()
+	{
+		return Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30);
+	}
+
+	// The server's count of one of the player's items (0 when it has none), and a count set.
+	public static long Count(string id)
+	{
+		var it = GameServer.State["player"]["items"].AsArray().FirstOrDefault(x => x["mst_item_id"].ToString() == id);
+		return it == null ? 0 : long.Parse(it["count"].ToJsonString());
+	}
+
+	public static void SetItem(string id, long count)
+	{
+		foreach (var it in GameServer.State["player"]["items"].AsArray()) {
+			if (it["mst_item_id"].ToString() == id) it["count"] = count;
+		}
+	}
+
+	// Taps each ready character of the party by its name, as typed at the start ("CH00 [sd_1]": the holder the battle
+	// names, over its model), and swipes it for its special once the SP gauge holds one bar, until done.
+	public static bool Fight(Func<bool> done, int frames = 9000)
+	{
+		for (int i = 0; i < frames && !done(); i++) {
+			if (BattleCtrl2.s_inst != null && BattleCtrl2.s_inst.IsWaveBattleRunning()) {
+				foreach (var cc in BattleCtrl2.GetPlayers(true)) {
+					if (cc == null || !cc.IsActionEnable() || cc.IsTouched()) continue;
+					if (BattleCtrl2.s_inst.GetSpGaugeCount(true) >= 1 && cc.IsSpecialMagicUsable()) {
+						UICamera.Swipe(cc.gameObject, new Vector2(0f, 200f));
+					} else {
+						Tap(cc.name);
+					}
+				}
+			}
+			Engine.Frame();
+		}
+		return done();
 	}
 
 	// The open dialog (the error dialog before the message dialog), or null.
