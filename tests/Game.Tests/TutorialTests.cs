@@ -63,6 +63,8 @@ public class TutorialTests
 		Talk();		// my page's step 200 goes on to the deck
 		At(300, Scene("Character_Top"));
 		Assert.Equal("300", Saved);
+		Tap("button_return");		// a button the guide doesn't name does nothing
+		At(300, Scene("Character_Top"));
 		Tap("button_member", "001/texture_chara_001", "001/texture_chara_001", "001/card_empty_001", "00000000000000001",
 			"Character_CardSelect/m_execut", "Mission_SupportSelectSub/button_return");
 		At(360, Scene("Character_Top"));
