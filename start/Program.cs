@@ -43,7 +43,9 @@ static class Program
 			}
 		}
 		foreach (var sprite in UnityEngine.Object.FindObjectsOfType<UISprite>()) {
-			if (sprite.enabled && (sprite.name.StartsWith("new") || sprite.name.StartsWith("m_new"))) {
+			// a card's mark draws the sprite that the card's state names: none for a card that is neither new nor taken in
+			bool blank = sprite.transform.parent?.GetComponent<Card>()?.m_new == sprite && string.IsNullOrEmpty(sprite.spriteName);
+			if (sprite.enabled && !blank && (sprite.name.StartsWith("new") || sprite.name.StartsWith("m_new"))) {
 				Console.WriteLine(">   " + sprite.transform.parent.name + ": NEW");
 			} else if (sprite.enabled && sprite.name == "m_friend") {
 				Console.WriteLine(">   " + sprite.transform.parent.name + ": FRIEND");
