@@ -126,19 +126,23 @@ public class GachaTests
 		Assert.Equal(100, Count("support_point"));
 	}
 
-	// The stamp gacha drawn twice: after each card its sheet is shown and the draw's stamp set; its banner's button shows
-	// the sheet as it stands.
+	// The stamp gacha, new (its mark on), drawn twice: after each card its sheet is shown with its count and the draw's
+	// stamp set, until a tap; its banner's button shows the sheet as it stands.
 	[Fact]
 	public void SheetGachaStampsItsSheet()
 	{
 		var gui = Gacha();
 		World.Type("m_tabNormal\n");
+		Assert.True(GameObject.Find("banner_4/m_newIcon").GetComponent<UISprite>().enabled);
 		var sheet = UnityEngine.Object.FindObjectOfType<ADVGacha>().gscom;
 		foreach (int n in new[] { 1, 2 }) {
 			Draw("gacha_4");
 			TakeCards(gui, 1);
 			Assert.True(World.Until(() => GameObject.Find("gscom") != null && sheet.m_label.text == n + "/6"), "the sheet shown");
 			Assert.True(World.Until(() => sheet.twc2Item[n - 1].curGN == 4), "stamp " + n + " set");
+			Engine.Run(300);
+			Assert.Equal(n + "/6", GameObject.Find("gscom/m_label").GetComponent<UILabel>().text);		// still shown
+			World.Type("hit\n");
 			Assert.True(World.Until(() => GameObject.Find("gscom") == null), "the sheet put away");
 		}
 		Assert.Equal("1 1 0 0 0 0", string.Join(" ", Row("4")["sheet"]["sheet_items"].AsArray().Select(it => it["is_stamped"].ToString())));
@@ -146,6 +150,8 @@ public class GachaTests
 		World.Tap("banner_4/m_sheetButton");
 		Assert.True(World.Until(() => GameObject.Find("gscom") != null), "the sheet shown by its button");
 		Assert.Equal("2/6", sheet.m_label.text);
+		Engine.Run(300);
+		World.Type("hit\n");
 		Assert.True(World.Until(() => GameObject.Find("gscom") == null && !GachaTopGUI.isSheetOn), "the sheet put away");
 	}
 
