@@ -946,6 +946,8 @@ public class MyPageV2 : MonoBehaviour {
 	/// </summary>
 	private void NextScene()
 	{
+		// A link of the news page leaves with it open: its exit, which returns to this page, goes with the page.
+		Webbase.exitFunc = null;
 		ShortCutCtrl.SetActive(true);
 		if (btnName.IndexOf("gacha_eventtab") != -1)
 		{

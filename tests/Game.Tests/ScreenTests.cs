@@ -247,7 +247,8 @@ public class ScreenTests
 		Assert.Equal(3, GameServer.State["presents"].AsArray().Count);
 	}
 
-	// The news page that opens over my page after the boot: a tap on its gacha link leads to the gacha.
+	// The news page that opens over my page after the boot: a tap on its gacha link leads to the gacha; from there the
+	// shortcut menu's notices, and from those its my page.
 	[Fact]
 	public void NewsLinkLeadsToItsScreen()
 	{
@@ -255,6 +256,8 @@ public class ScreenTests
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Webbase>() != null && InfoWebView.isAliveWebView() == 1), "the news page");
 		World.Tap("link:_menubutton_gacha");
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<GachaTopGUI>() != null), "the gacha");
+		World.Type("\nhold:button_cp\n\n013\n\n\nhold:button_cp\n\n001\n");
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30), "my page");
 	}
 
 	// My page → present box: one present received, then the rest; the server's box empties and my page's count drops.
