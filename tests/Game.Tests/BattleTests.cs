@@ -31,7 +31,7 @@ public class BattleTests
 	}
 
 	// Taps each ready character of the party by its name, as typed at the start ("CH00 [sd_1]": the holder the battle
-	// names, over its model), and swipes it for its special once the SP gauge holds one bar, until done.
+	// names, over its model), and swipes it ("swipe:" + name) for its special once the SP gauge holds one bar, until done.
 	internal static bool Fight(Func<bool> done, int frames = 6000)
 	{
 		for (int i = 0; i < frames && !done(); i++) {
@@ -39,7 +39,7 @@ public class BattleTests
 				foreach (var cc in BattleCtrl2.GetPlayers(true)) {
 					if (cc == null || !cc.IsActionEnable() || cc.IsTouched()) continue;
 					if (BattleCtrl2.s_inst.GetSpGaugeCount(true) >= 1 && cc.IsSpecialMagicUsable()) {
-						UICamera.Swipe(cc.gameObject, new Vector2(0f, 200f));
+						World.Tap("swipe:" + cc.name);
 					} else {
 						World.Tap(cc.name);
 					}
