@@ -378,6 +378,11 @@ public class Shop : MonoBehaviour
                 Application.LoadLevelAdditive("ShopTop");
                 Destroy(this.gameObject);
             }
+            else
+            {
+                // the CP button: the loader goes on to the commu select (mv2kNext)
+                ShopInfo.s_inst.Return(gameObject);
+            }
         }
 
         // Brings the legal-notice web view back when the shortcut menu that hid it closes without
