@@ -78,6 +78,7 @@ public static class Scenes
 		new[] { "Mission_QuestSelect2", "Mission_Top2", "Mission_Top2/m_chapterCell:MissionSelect_chapterCell", "Mission_Top2/m_chapterCell/button_sub:UIButtonMessage>Mission_Top2/m_chapterCell.OnClickSub" },
 		new[] { "Mission_SupportSelect", "Mission_SupportSelectSub:Mission_SupportSelect2", "ADVStd",
 			"Mission_SupportSelectSub/button_cp:UIButton>Mission_SupportSelectSub.OnClickCP", "Mission_SupportSelectSub/button_cp:ShortCutKicker",
+			"Mission_SupportSelectSub/m_arrowLeft/arrowL:UIButtonMessage>Mission_SupportSelectSub.OnClickArrow", "Mission_SupportSelectSub/m_arrowRight/arrowR:UIButtonMessage>Mission_SupportSelectSub.OnClickArrow",
 			"Mission_SupportSelectSub/m_ListGrid:UIGrid", "Mission_SupportSelectSub/m_ListGrid:UICenterOnChildEx", "Mission_SupportSelectSub/m_ListCellPrefab:chararoot",
 			"Mission_SupportSelectSub/m_ListCellPrefab/m_cardBase:Card", "Mission_SupportSelectSub/m_ListCellPrefab/m_cardBase/m_speed:CardNum", "Mission_SupportSelectSub/m_ListCellPrefab/m_cardBase/m_level:CardNum", "Mission_SupportSelectSub/m_ListCellPrefab/m_cardBase/m_power:CardNum",
 			"Mission_SupportSelectSub/m_ListCellPrefab.isPushEnable=true", "Mission_SupportSelectSub/button_return:UIButton>Mission_SupportSelectSub.OnClickReturn",
@@ -368,10 +369,14 @@ public static class Scenes
 
 	// What a path string can't say: plain object creation and field setting, as the scene file holds it.
 	// A character cell (chararoot): its picture and card area are named as the code reads them, and a tap or a long press
-	// on either goes to the cell (OnPressItem, OnLongPressItem); the list's grid sits in its scroll view.
+	// on either goes to the cell (OnPressItem, OnLongPressItem); the card sits in its own root, which an empty slot hides;
+	// the list's grid sits in its scroll view.
 	static void CharaCell(GameObject cell, Transform grid)
 	{
 		var c = cell.GetComponent<chararoot>();
+		var card = new GameObject("card");
+		card.transform.SetParent(cell.transform, false);
+		c.m_cardBase.transform.SetParent(card.transform, false);
 		c.m_icon.name = "texture_chara";
 		c.m_cardEmpty.name = "card_empty";
 		foreach (Component part in new Component[] { c.m_icon, c.m_cardEmpty }) Press(part.gameObject, cell);
