@@ -188,6 +188,7 @@ public static class Scenes
 			"Character_CardSelect/m_ListCellPrefab:card_setting", "Character_CardSelect/m_ListCellPrefab:UIDragScrollViewEx",
 			"Character_CardSelect/m_ListCellPrefab/m_cardBase:Card", "Character_CardSelect/m_ListCellPrefab/m_cardBase/m_speed:CardNum", "Character_CardSelect/m_ListCellPrefab/m_cardBase/m_level:CardNum", "Character_CardSelect/m_ListCellPrefab/m_cardBase/m_power:CardNum" },
 		new[] { "Character_CardDetail", "Character_CardDetail", "Character_CardDetail/button_cp:UIButton", "Character_CardDetail/button_cp:ShortCutKicker", "Character_CardDetail/m_retrun:UIButton>Character_CardDetail.OnClickReturn",
+			"Character_CardDetail/m_Property:property_window", "Character_CardDetail/m_Property/m_bgRoot:UIButton>Character_CardDetail/m_Property.OnClickBG",
 			"Character_CardDetail/m_normalAppendIconPos/0:UnityEngine.Transform", "Character_CardDetail/m_normalAppendIconPos/1:UnityEngine.Transform",
 			"Character_CardDetail/m_specialAppendIconPos/0:UnityEngine.Transform", "Character_CardDetail/m_specialAppendIconPos/1:UnityEngine.Transform" },
 		new[] { "Character_CharaDetail3", "Character_CharaDetail2", "Character_CharaDetail2/button_cp:UIButton", "Character_CharaDetail2/button_cp:ShortCutKicker", "Character_CharaDetail2/button_return:UIButton>Character_CharaDetail2.OnClickReturn" }
