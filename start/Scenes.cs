@@ -126,8 +126,8 @@ public static class Scenes
 		// the result's list of the rewards sent to the present box: a row each, a tap on a row or the screen goes on
 		new[] { "BattleResult", "_ResultCtrl:BattleResultCtrl", "_ResultCtrl/m_reward:BattleRewardUI3", "_ResultCtrl/m_reward/m_scrollItemPresentPrefab:BattleRewardUI3_Item",
 			"_ResultCtrl/m_reward/m_scrollItemPresentPrefab:UIDragScrollView", "_ResultCtrl/m_reward/m_scrollItemPresentPrefab:UIEventTrigger",
-			// a support not yet a friend: a friend request offered, or next
-			"_ResultCtrl/m_support01:ResultSupportUI", "_ResultCtrl/m_support01/m_requestButton:UIButton>_ResultCtrl/m_support01.OnClickRequest",
+			// a support not yet a friend (m_support01, a prefab holding its ResultSupportUI): a friend request offered, or next
+			"_ResultCtrl/m_support01/m_requestButton:UIButton>_ResultCtrl/m_support01.OnClickRequest",
 			"_ResultCtrl/m_support01/m_nextButton:UIButton>_ResultCtrl/m_support01.OnClickNext" },
 		new[] { "BtlNext", "BtlNextSc" },
 		new[] { "SceneRelay", "SceneRelay" },
@@ -275,9 +275,9 @@ public static class Scenes
 		Engine.LeaveEmpty("chararoot.m_selectGO", "UICenterOnChildEx.RecenterFinishedCallbackTarget");
 		// A cut-in's own camera, which its time line's first camera command aims; the blank sequence has neither.
 		Engine.LeaveEmpty("CASequence.seqCam");
-		// The battle's retry window, the chance time's notice and the extra talk's telop are prefabs that the code copies; each
-		// effect's copy plays its group 1 tween, whose finish destroys it (LinkRoot.Dest).
-		Engine.HoldsPrefab("retryWin", "telop_chance", "telop");
+		// The battle's retry window, the result's support steps, the chance time's notice and the extra talk's telop are prefabs
+		// that the code copies; each effect's copy plays its group 1 tween, whose finish destroys it (LinkRoot.Dest).
+		Engine.HoldsPrefab("retryWin", "telop_chance", "telop", "m_support01", "m_support02");
 		// A list cell's press goes to the scroll view it sits in and, as a tap or a long press, to the cell it names.
 		Engine.LeaveEmpty("UIDragScrollViewEx.scrollView", "UIDragScrollViewEx.draggablePanel", "UIDragScrollViewEx.m_MessageTarget", "UIDragScrollViewEx.m_DragTarget");
 		foreach (var scene in Table) {

@@ -418,6 +418,8 @@ namespace UnityEngine
 					}
 					made.Add(NewComponent(go, t));
 				}
+				made.AddRange(s_prefabScripts);
+				s_prefabScripts.Clear();
 				foreach (Component c in made)
 					FillFields(c, 1);
 				Action<Func<string, GameObject>> build;
@@ -497,8 +499,11 @@ namespace UnityEngine
 					// another scene's own screen, not loaded: the field stays empty until that screen hands itself on
 					if (typeof(MonoBehaviour).IsAssignableFrom(ft) && PlacedAtRoot(ft))
 						continue;
-					GameObject child = new GameObject(f.Name, at.m_gameObject.m_isAsset);
-					child.m_transform.SetParent(at, false);
+					// a field named as a prefab (HoldsPrefab) holds an asset outside the scene
+					bool prefab = s_prefabs.Contains(f.Name);
+					GameObject child = new GameObject(f.Name, at.m_gameObject.m_isAsset || prefab);
+					if (!prefab)
+						child.m_transform.SetParent(at, false);
 					if (isGo)
 					{
 						f.SetValue(c, child);
@@ -571,9 +576,24 @@ namespace UnityEngine
 					}
 					return go;
 				}
+				// a script field named as a prefab (HoldsPrefab): the prefab's object holds that script, the field the script
+				if (f != null && typeof(Component).IsAssignableFrom(f.FieldType) && s_prefabs.Contains(field))
+				{
+					Component held = f.GetValue(c) as Component;
+					if (held == null)
+					{
+						held = NewComponent(new GameObject(field, true), f.FieldType);
+						f.SetValue(c, held);
+						s_prefabScripts.Add(held);
+					}
+					return held.gameObject;
+				}
 			}
 			return null;
 		}
+
+		// The prefabs' scripts made while a scene is made, whose fields are filled with the scene's.
+		static List<Component> s_prefabScripts = new List<Component>();
 
 		static Component Placed(Type t)
 		{
