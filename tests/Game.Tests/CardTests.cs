@@ -23,24 +23,28 @@ public class CardTests
 		return long.Parse(n[key].ToJsonString());
 	}
 
-	// My page → the deck top → the deck screen → slot 2's card area: the card list of Kaito, 9008 on it.
-	static void OpenSlot2Cards()
+	// My page → the deck top → the deck screen → deck 2 by its arrow → slot 1's card area: the card list of Kaito, 9008 on it.
+	static void OpenDeck2Cards()
 	{
 		World.Start();
-		World.Taps("button_deck", "button_member", "card_empty_00_001");
+		World.Taps("button_deck", "button_member", "arrowR", "card_empty_01_000");
 		Assert.True(World.Until(() => GameObject.Find("m_ListGrid/9008") != null), "Kaito's cards");
 	}
 
-	// 9008 picked for slot 2, OK, return: the deck save holds it, and the deck the player is on stays selected.
+	// 9008 picked for deck 2's slot 1, OK, return: the deck save holds it, deck 2 stays selected, and the next start opens it.
 	[Fact]
 	public void DeckEditPutsACardIntoASlot()
 	{
-		OpenSlot2Cards();
+		OpenDeck2Cards();
 		World.Taps("9008", "Character_CardSelect/m_execut", "Mission_SupportSelectSub/button_return");
 		Assert.True(World.Until(() => SceneManager.GetActiveScene().name == "Character_Top"), "back to the deck top");
-		var deck = GameServer.State["decks"].AsArray().First(d => Num(d, "deck_num") == 1);
-		Assert.Equal("9008", (string)deck["charas"][1]["persona_id"]);
-		Assert.Equal("1", GameServer.State["selected_deck"].ToString());
+		var deck = GameServer.State["decks"].AsArray().First(d => Num(d, "deck_num") == 2);
+		Assert.Equal("9008", (string)deck["charas"][0]["persona_id"]);
+		Assert.Equal("2", GameServer.State["selected_deck"].ToString());
+		World.Restart();
+		World.Type("m_titleBG\n\n\n\n");
+		World.Taps("button_deck", "button_member");
+		Assert.True(World.Until(() => GameObject.Find("m_decknumber/m_deckNo") is GameObject n && n.GetComponent<UILabel>().text == "2"), "deck 2 at the next start");
 	}
 
 	// On the deck screen a long press on a character's picture opens the character detail; back, and in Kaito's

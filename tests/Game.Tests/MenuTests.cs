@@ -194,7 +194,7 @@ public class MenuTests
 	}
 
 	// The shop menu's box expansion; a pack bought with no birth month yet: the request, the year and month picked by taps,
-	// the registration; then the purchase, unpaid and paid.
+	// the registration; then the purchase, unpaid and paid; the CP button then leads to the commu select.
 	[Fact]
 	public void ShopBoxExpansionBirthPickedByTapsUnpaidAndPaidPurchase()
 	{
@@ -227,6 +227,8 @@ public class MenuTests
 		GameServer.Paid = true;
 		World.Taps("1000120");
 		Assert.True(World.Until(() => World.Count("jewel") == jewels + 10), "paid: buy_item grants the jewels");
+		World.Taps("button_ok", "button_cp");
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>() != null), "the CP button's tap: the commu select");
 	}
 
 	// A young player near the monthly cap: the spent and cap labels show, the pack over the cap takes no tap, the one under it

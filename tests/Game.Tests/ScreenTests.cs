@@ -108,7 +108,7 @@ public class ScreenTests
 		World.Start();
 		ToBattle("button_duty", "chapter1", "quest1", "003/texture_chara");
 		Assert.True(World.Fight(() => GameObject.Find("playerLvMeter") != null), "won");
-		World.Taps("playerLvMeter", "000m_scrollItemPresentPrefab", "m_support01(Clone)/m_requestButton");
+		World.Taps("playerLvMeter", "000m_scrollItemPresentPrefab", "m_requestButton");
 		Assert.True(World.Until(() => World.Dialog() != null), "the request's dialog");
 		Assert.Equal(MsgDlg.Find("send_friendrequest_0").m_message, World.Dialog().m_message.text);
 		Assert.Equal("sent", GameServer.State["users"][3]["relation"].ToString());

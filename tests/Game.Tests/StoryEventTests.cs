@@ -106,6 +106,8 @@ public class StoryEventTests
 		Assert.Equal(sent, GameServer.State["topics"].AsArray().Count);
 		World.Tap("m_searchID=Autumn evenings");
 		World.Tap("m_search");
+		Assert.True(World.Until(() => World.Cmd() == "text" && Label("labelTextArea(Clone)") == "Thanks for your comment!"), "thanked");
+		Assert.Null(GameObject.Find("m_caption"));	// the comment window is gone with its input
 		Assert.True(World.Play(() => UnityEngine.Object.FindObjectOfType<Mission_Top2>() != null), "back to the quest list");
 		var topics = GameServer.State["topics"].AsArray();
 		Assert.Equal(sent + 1, topics.Count);

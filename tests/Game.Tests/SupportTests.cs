@@ -53,7 +53,8 @@ public class SupportTests
 		Assert.Null(GameObject.Find("chapter1"));
 	}
 
-	// The final check's arrow goes on to deck 2; a trait picked on its first member's graph marks that graph.
+	// The final check's arrow goes on to deck 2; a trait picked on its first member's graph marks that graph, its window
+	// closes by its background and the arrow goes on to deck 3; a hold on the CP button opens the shortcut menu.
 	[Fact]
 	public void FinalCheckSwitchesDeckAndPicksATrait()
 	{
@@ -64,6 +65,10 @@ public class SupportTests
 		Engine.Run(120);
 		World.Taps("graph5/m_propertySelect");
 		Assert.True(World.Until(() => GameObject.Find("graph5/m_propertySelect").GetComponent<UISprite>().spriteName == "button_Property"), "the trait is picked");
+		World.Taps("m_bgRoot", "arrowL");
+		Assert.True(World.Until(() => fc.m_deckNo.text == "3"), "deck 3");
+		World.Taps("hold:button_cp");
+		Assert.True(World.Until(() => ShortCutCtrl.IsMenuDispOn()), "the shortcut menu");
 	}
 
 	// Too little BP: the server refuses the battle, its error dialog names it, and the game goes back to the quest list.
