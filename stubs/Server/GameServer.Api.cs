@@ -1198,6 +1198,7 @@ public static partial class GameServer
 		JsonObject u = NeedFind(Arr(State, "users"), "user_code", Need(f, "code"), 6004);
 		JsonObject r = PlayerBundle();
 		r["friends"] = new JsonArray(UserView(u));
+		r["friends"][0]["is_friend"] = Str(u, "relation") == "friend";	// the search reads it as true/false, the lists as a number
 		return r;
 	}
 

@@ -75,7 +75,9 @@ public class MenuTests
 		Assert.Equal("PLAYER01", Label("m_code"));
 		World.Type("m_searchID=999999999\nm_search\n");
 		Assert.True(World.Until(() => GameObject.Find("m_findError") != null), "an unknown code is not found");
-		World.Type("button_return\nm_searchID=444444444\nm_search\n");
+		World.Type("button_return\nm_searchID=111111111\nm_search\n");
+		Assert.True(World.Until(() => Label("m_friendname") == "Aoi" && GameObject.Find("button_remove") != null), "a friend found is a friend");
+		World.Type("m_return\n\nm_searchID=444444444\nm_search\n");
 		Assert.True(World.Until(() => Label("m_friendname") == "Sora"), "the profile found");
 		TapWhen("button_request");
 		Assert.True(World.Until(() => World.Dialog() != null), "the sent notice");
@@ -170,7 +172,8 @@ public class MenuTests
 
 		TapWhen("button_return");
 		TapWhen("button_presentitem");
-		Assert.True(World.Until(() => UnityEngine.Object.FindObjectsOfType<giftbase>().Length == 1), "the owned items from playerdetail that the item list shows");
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectsOfType<giftbase>().Length == 2), "the owned items from playerdetail that the item list shows");
+		Assert.Equal(Ranking.ItemListTabType.ILT_Item, UnityEngine.Object.FindObjectOfType<Ranking>().m_type);	// Flower and Cake, the player's items
 		TapWhen("button_return");
 		TapWhen("button_reward");
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectsOfType<achievement_button>().Length == 10), "the first page of the 18 achievements the code builds");
