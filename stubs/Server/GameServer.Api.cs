@@ -78,14 +78,15 @@ public static partial class GameServer
 	static JsonObject Player { get { return State["player"].AsObject(); } }
 	static JsonArray Arr(JsonObject o, string key) { return o[key].AsArray(); }
 	static string Str(JsonNode o, string key) { JsonNode n = o[key]; return n == null ? string.Empty : n.ToString(); }
-	static long Num(JsonNode o, string key)
+	static long Num(JsonNode o, string key) { return (long)Dbl(o, key); }
+	static double Dbl(JsonNode o, string key)
 	{
 		JsonNode n = o[key];
 		string s;
 		double d;
 		if (n == null) return 0;
 		if (!(n is JsonValue && ((JsonValue)n).TryGetValue<string>(out s))) s = n.ToJsonString();
-		return double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? (long)d : 0;
+		return double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? d : 0;
 	}
 
 	static string Need(Dictionary<string, string> f, string key)
@@ -1050,8 +1051,25 @@ public static partial class GameServer
 	static JsonArray CharaLevels()
 	{
 		JsonArray charas = State["charas"].DeepClone().AsArray();
-		foreach (JsonObject c in charas.Select(x => x.AsObject())) c["level"] = Mst("mst_lvup_chara").Where(x => Num(x, "exp") <= Num(c, "chara_exp")).Max(x => Num(x, "lv"));
+		foreach (JsonObject c in charas.Select(x => x.AsObject())) c["level"] = CharaLevel(Num(c, "chara_exp"));
 		return charas;
+	}
+
+	static long CharaLevel(long exp) { return Mst("mst_lvup_chara").Where(x => Num(x, "exp") <= exp).Max(x => Num(x, "lv")); }
+
+	// A character's hp, atk, def and spd at a level: its master's, grown as the client grows them (CharaInfo.ApplyLevel):
+	// each level up to the first step of mst_grow_characters (grow2_lv) by the base growth, from each step's level on by that step's.
+	static readonly string[] StatKeys = { "hp", "atk", "def", "spd" };
+	static long[] CharaStats(string id, long lv)
+	{
+		JsonObject c = NeedFind(Mst("mst_chara"), "mst_chara_id", id, 1001);
+		JsonObject g = Find(Mst("mst_grow_characters"), "mst_grow_id", Str(c, "mst_grow_id")) ?? new JsonObject();
+		List<string> step = new List<string> { "" };
+		for (int i = 2; Num(g, "grow" + i + "_lv") > 0; i++) step.Add("grow" + i + "_");
+		List<long> from = step.Select(p => p == "" ? 2 : Num(g, p + "lv")).ToList();
+		// the levels each step counts: the base's to the first step's level, a step's to the next one's
+		Func<int, long> levels = i => Math.Max(0, Math.Min(lv + 1, i + 1 < step.Count ? from[i + 1] + (i == 0 ? 1 : 0) : lv + 1) - from[i]);
+		return StatKeys.Select(k => Num(c, k) + (long)step.Select((p, i) => Dbl(g, p + k) * levels(i)).Sum()).ToArray();
 	}
 
 	// The commu select reads "communities" as the ids of the characters on show, and the area they meet in.
@@ -1157,6 +1175,12 @@ public static partial class GameServer
 		if (got != null) {
 			got["dDp"] = Num(got, "dp") - dp0;
 			got["dChara_exp"] = Num(State, "commu_exp");
+			// its stats at its level, and what the talk's level-up added to them
+			long[] now = CharaStats(Str(got, "mst_chara_id"), Num(got, "level")), was = CharaStats(Str(got, "mst_chara_id"), CharaLevel(Num(got, "chara_exp") - Num(State, "commu_exp")));
+			for (int i = 0; i < StatKeys.Length; i++) {
+				got[StatKeys[i]] = now[i];
+				got["d" + char.ToUpper(StatKeys[i][0]) + StatKeys[i].Substring(1)] = now[i] - was[i];
+			}
 		}
 		return r;
 	}

@@ -82,6 +82,7 @@ public class StoryTests
 		World.Tap("0");
 		Assert.True(World.Play(() => World.Cmd() == "charaMeterUp"), "the meters");
 		Assert.True(World.Until(() => Label("charaLvMeter/labGetExp") == "+100", 60), "the exp gained");
+		Assert.Equal("1210 1240 141 144 14 16 53 54", string.Join(" ", new[] { "Hp", "Atk", "Def", "Spd" }.SelectMany(k => new[] { Label("charaLvMeter/lab" + k + "0"), Label("charaLvMeter/lab" + k + "1") })));	// her stats at levels 8 and 9
 		Assert.True(TapOn(() => Label("charaLvMeter/labLv") == "9"), "the meter reaches level 9");
 		Assert.True(TapOn(() => UnityEngine.Object.FindObjectOfType<CommuSelCtrl3>() != null && World.Cmd() == "selChara"), "back to the select");
 		Assert.Equal("9", Label("charStat1/0/chara_status_root/labLv"));
