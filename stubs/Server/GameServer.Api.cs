@@ -953,6 +953,12 @@ public static partial class GameServer
 				AddItem(Str(d, "name"), Num(d, "count"));
 				rewards.Add(d.DeepClone());
 			}
+			// an event's battle gives its quest's event points, in the point item of the event that lists it
+			JsonNode evq = Arr(State["quest_list"].AsObject(), "event").FirstOrDefault(ch => ch["point_mst_item_id"] != null && Arr(ch.AsObject(), "quests").Any(x => Str(x, "mst_stage_id") == Str(q, "quest_id")));
+			if (evq != null) {
+				AddItem(Str(evq, "point_mst_item_id"), Num(q, "event_point"));
+				rewards.Add(new JsonObject { ["reward_type"] = "item", ["name"] = Str(evq, "point_mst_item_id"), ["count"] = Num(q, "event_point"), ["extstr"] = "" });
+			}
 			// a PvP win counts on its chapter
 			foreach (JsonObject ch in Arr(State["quest_list"].AsObject(), "event").Select(x => x.AsObject()).Where(ch => Str(ch, "type") == "pvp" && Arr(ch, "quests").Any(x => Str(x, "mst_stage_id") == Str(q, "quest_id")))) {
 				Set(ch, "win_count", Num(ch, "win_count") + 1);

@@ -29,7 +29,8 @@ public class StoryEventTests
 
 	// The event tab's first event, in its chance time, by a player holding 10 of its points: its 10-point talk plays first,
 	// with the extra talk's telop; a tap on Akane on the select's stage → her event talk pays its cost and gives its points
-	// times the chance-time bonus, which the result shows and the select's points count up to; a new visit from the quest
+	// times the chance-time bonus, which the result shows and the select's points count up to (the return reaching the
+	// 20-point talk, which is kept as read); a new visit from the quest
 	// list opens with the chance-time notice, which ends itself, and the timer runs.
 	[Fact]
 	public void ChanceTimeEventTalkMultipliesItsPoints()
@@ -62,6 +63,21 @@ public class StoryEventTests
 		bool notice = false;
 		Assert.True(World.Until(() => (notice |= GameObject.Find("telop_chance(Clone)") != null) && World.Cmd() == "selChara" && GameObject.Find("telop_chance(Clone)") == null), "the chance-time notice ends");
 		Assert.Equal("29", Label("labMin"));
+	}
+
+	// The event's battle, won by taps: the result's window of the points it gives, then the point talk that they reach.
+	[Fact]
+	public void EventBattleGivesPointsForThePointTalk()
+	{
+		World.Start();
+		World.Type("button_event\n\nchapter1\nquest1\n001/texture_chara\n\nm_GoBottan\n");
+		Assert.True(StoryTests.Fight(() => UnityEngine.Object.FindObjectsOfType<UILabel>().Any(l => l.name == "m_totalCountLabel" && l.text == "10")), "the points window");
+		Assert.Equal(10, Points());
+		int f = 0;
+		Assert.True(World.Until(() => {
+			if (++f % 30 == 0) foreach (string n in new[] { "m_screenTapObj", "playerLvMeter" }) if (GameObject.Find(n) != null) World.Tap(n);
+			return World.Cmd() == "text" && Label("labelTextArea(Clone)") == "You have gathered 10 points! Thank you for helping out.";
+		}), "the point talk after the window and the level meter");
 	}
 
 	// Quest list → training tab → training select, which shows the training's BP and level → a tap on the trainer on the
