@@ -1199,6 +1199,7 @@ public static partial class GameServer
 		JsonArray themes = Arr(State, "topic_themes");
 		JsonObject th = themes[DateTime.UtcNow.DayOfYear % themes.Count].AsObject();
 		r["topic"] = new JsonObject { ["title"] = Str(th, "title"), ["require_cp"] = Num(th, "require_cp"), ["script_url"] = "talk=topic&chara=" + Str(th, "mst_chara_id") };
+		r["charas"] = State["charas"].DeepClone();		// the player's, whom the comment select puts on its stage
 		return r;
 	}
 

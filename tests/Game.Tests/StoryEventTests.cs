@@ -103,9 +103,14 @@ public class StoryEventTests
 	// The quest list's training tab → its comment entry → a tap on a character on the select's stage → the topic's talk.
 	static void Comment()
 	{
-		World.Start();
+		World.Start(() => {		// the player's characters, whom the stage shows, Sora first
+			var cs = GameServer.State["charas"].AsArray();
+			var sora = cs[3];
+			cs.RemoveAt(3);
+			cs.Insert(0, sora);
+		});
 		World.Type("button_duty\n\nm_tabTraining\n\nchapter2\n");
-		Select("akane_move/akane");
+		Select("sora_move/sora");
 		World.Tap("akane_move/akane");
 		Assert.True(World.Play(() => World.Cmd() == "sel2" && GameObject.Find("0") != null), "the topic's choice");
 		World.Tap("0");
