@@ -591,10 +591,12 @@ public static partial class GameServer
 			string mst = pool[(int)(Num(g, "drawn") % pool.Count)].ToString();
 			Set(g, "drawn", Num(g, "drawn") + 1);
 			string id = NewId("n");
+			// a new card's level cap is its master's; the collection keeps the card met
 			Arr(State, "personas").Add(new JsonObject {
 				["persona_id"] = id, ["mst_persona_id"] = mst, ["persona_exp"] = 0, ["persona_spd_exp"] = 0, ["persona_skill_exp"] = 0,
-				["persona_max_level"] = 1, ["tokusei_lv"] = 1, ["locked"] = false, ["depot_no"] = 0, ["create_date"] = Now(),
+				["persona_max_level"] = Num(NeedFind(Mst("mst_persona"), "mst_persona_id", mst, 1001), "lv_max"), ["tokusei_lv"] = 1, ["locked"] = false, ["depot_no"] = 0, ["create_date"] = Now(),
 			});
+			if (!Arr(State, "collection").Any(x => x.ToString() == mst)) Arr(State, "collection").Add(mst);
 			rewards.Add(new JsonObject { ["reward_type"] = "persona", ["name"] = mst, ["mst_persona_id"] = mst, ["persona_id"] = id, ["count"] = 1 });
 		}
 		if (g["extra_point"] != null) Set(g, "extra_point", Num(g, "extra_point") + count);
@@ -801,6 +803,8 @@ public static partial class GameServer
 		long exp = Num(NeedFind(Mst("mst_lvup_persona"), "lv", Need(f, "lv"), 1001), "exp");
 		long need = Math.Max(0, exp - Num(b, "persona_exp"));
 		if (Num(pc, "point") < need) throw new ApiError(4028);
+		// the gold its level window asks (PersonalityInfo.GetLvDifferenceToNeedSion): 100, and 100 for each whole 8000 points
+		AddItem("gold", need > 0 ? -(100 + need / 8000 * 100) : 0);
 		Set(pc, "point", Num(pc, "point") - need);
 		Set(b, "persona_exp", Num(b, "persona_exp") + need);
 		return CardsResult(b);
@@ -827,11 +831,13 @@ public static partial class GameServer
 		return CardsResult(null);
 	}
 
-	// Each card gives the relics of its trait's growth step at its trait level (the step's sel_item_set_id), as the client counts them.
+	// Each card gives the relics of its trait's growth step at its trait level (the step's sel_item_set_id), as the client
+	// counts them, and its master's exchange_point in FLT medals.
 	static JsonObject CardExchange(Dictionary<string, string> f)
 	{
 		string[] cards = NeedList(f, "cards");
 		List<JsonObject> sets = new List<JsonObject>();
+		long medals = cards.Sum(id => Num(MstPersona(NeedFind(Arr(State, "personas"), "persona_id", id, 1001)), "exchange_point"));
 		foreach (string id in cards) {
 			JsonObject p = NeedFind(Arr(State, "personas"), "persona_id", id, 1001);
 			JsonObject mp = Find(Mst("mst_persona"), "mst_persona_id", Str(p, "mst_persona_id"));
@@ -841,6 +847,7 @@ public static partial class GameServer
 		}
 		RemoveCards(cards);
 		foreach (JsonObject s in sets) AddItem(Str(s, "mst_item_id"), Num(s, "item_count"));
+		AddItem("flt_medal", medals);
 		return CardsResult(null);
 	}
 
@@ -861,6 +868,7 @@ public static partial class GameServer
 		return CardsResult(c);
 	}
 
+	// The cards met (the seed's and those drawn) and those held.
 	static JsonObject PersonaCollection(Dictionary<string, string> f)
 	{
 		HashSet<string> ids = new HashSet<string>(Arr(State, "collection").Select(x => x.ToString()));

@@ -138,8 +138,10 @@ public class CardTests
 		Assert.True(World.Until(() => Character_CardSelect.s_ListMode == Character_CardSelect.ListMode.LM_MATERIAL && GameObject.Find("m_ListGrid/9009") != null), "the materials");
 		Taps("9009", "CharacterCardPowUpGUI/m_execut", "m_up", "m_up", "m_up");
 		Assert.Equal("4", Label("m_afterlevel"));
+		long gold = Item("gold") - long.Parse(Label("m_needsion"));
 		TapWhen("m_windowPowupPoint/button_yes");
 		Assert.True(World.Until(() => Num(Persona("9005"), "persona_exp") > 0, 600), "pointcombine");
+		Assert.Equal(gold, Item("gold"));		// the gold the window asked
 		Assert.Equal(4, ParamWatcher.mst_lvup_persona_array.GetLvInExp((int)Num(Persona("9005"), "persona_exp"), 1));
 		Assert.True(Num(Persona("9009"), "point") < 2000);
 	}
@@ -184,8 +186,11 @@ public class CardTests
 		Taps("button_deck", "button_sale", "9006", "CharacterCardSale/m_execut", "button_yes");
 		Assert.True(World.Until(() => Persona("9006") == null, 600), "cardsell");
 		Assert.True(Item("gold") > gold);
-		Taps("button_toggle", "9008", "CharacterCardSale/m_exchage", "button_yes");
+		Taps("button_toggle", "9008");
+		long medals = Item("flt_medal") + long.Parse(Label("m_needmedal"));
+		Taps("CharacterCardSale/m_exchage", "button_yes");
 		Assert.True(World.Until(() => Persona("9008") == null, 600), "cardexchange");
+		Assert.Equal(medals, Item("flt_medal"));		// the medals the screen showed
 		Assert.Equal(new long[] { 11, 7, 4 }, new[] { "tokusei_reric01", "tokusei_reric02", "tokusei_reric03" }.Select(Item));
 		Assert.NotNull(Persona("9005"));
 	}

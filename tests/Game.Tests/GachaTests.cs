@@ -89,7 +89,8 @@ public class GachaTests
 		Assert.True(World.Until(() => GameObject.Find("ticket_gacha_ticket/m_Count")?.GetComponent<UILabel>().text == "1"), "the cell's count");
 	}
 
-	// The premium gacha: a card drawn for jewels; its ten-draw, over what the player holds, refused with what is short.
+	// The premium gacha: a card drawn for jewels; its ten-draw, over what the player holds, refused with what is short. The
+	// card drawn, powered up, gains levels (its cap is its master's); sold, it stays in the album.
 	[Fact]
 	public void GachaDrawsACard()
 	{
@@ -109,6 +110,21 @@ public class GachaTests
 		Assert.True(World.Until(() => ErrDlg.IsOpening()), "error dialog");
 		Assert.Equal(MsgDlg.Find("sa_error_4028_gacha_jewel").m_message, ErrDlg.s_inst.m_core.m_current.m_message.text);
 		Assert.Equal(cards + 1, Cards());
+
+		void TapWhen(string line) { Assert.True(World.Until(() => GameObject.Find(line) != null), line + " is up"); World.Type(line + "\n"); }
+		World.Answer(1);
+		var card = GameServer.State["personas"].AsArray()[cards];
+		string id = card["persona_id"].ToString();
+		World.Type("hold:button_cp\n008\n");
+		foreach (string line in new[] { id, "m_masterset", "9008", "CharacterCardPowUpGUI/m_execut", "m_windowCationTokusei/button_yes", "m_hitBG", "m_hitBG" }) TapWhen(line);
+		var pow = UnityEngine.Object.FindObjectOfType<CharacterCardPowUpGUI>();
+		Assert.True(World.Until(() => pow.ph == 53 && Text("m_cardLv") == "5"), "its detail at its new level");
+		TapWhen("m_retrun");
+		Assert.True(World.Until(() => pow.ph == 0), "back to the list");
+		foreach (string line in new[] { "CharacterCardPowUpGUI/button_return", "button_sale", id, "CharacterCardSale/m_execut", "button_yes" }) TapWhen(line);
+		Assert.True(World.Until(() => card.Parent == null), "cardsell");
+		foreach (string line in new[] { "CharacterCardSale/button_return", "Character_Top/button_return", "button_menu", "button_cardcollection" }) TapWhen(line);
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Card_Collection>() is Card_Collection cc && cc.hsOwnPersonas.Contains(card["mst_persona_id"].ToString())), "the album");
 	}
 
 	// The point tab's ten-draw: its window with the price and the points held, then ten cards.
