@@ -78,14 +78,15 @@ public static partial class GameServer
 	static JsonObject Player { get { return State["player"].AsObject(); } }
 	static JsonArray Arr(JsonObject o, string key) { return o[key].AsArray(); }
 	static string Str(JsonNode o, string key) { JsonNode n = o[key]; return n == null ? string.Empty : n.ToString(); }
-	static long Num(JsonNode o, string key)
+	static long Num(JsonNode o, string key) { return (long)Dbl(o, key); }
+	static double Dbl(JsonNode o, string key)
 	{
 		JsonNode n = o[key];
 		string s;
 		double d;
 		if (n == null) return 0;
 		if (!(n is JsonValue && ((JsonValue)n).TryGetValue<string>(out s))) s = n.ToJsonString();
-		return double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? (long)d : 0;
+		return double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? d : 0;
 	}
 
 	static string Need(Dictionary<string, string> f, string key)
@@ -590,10 +591,12 @@ public static partial class GameServer
 			string mst = pool[(int)(Num(g, "drawn") % pool.Count)].ToString();
 			Set(g, "drawn", Num(g, "drawn") + 1);
 			string id = NewId("n");
+			// a new card's level cap is its master's; the collection keeps the card met
 			Arr(State, "personas").Add(new JsonObject {
 				["persona_id"] = id, ["mst_persona_id"] = mst, ["persona_exp"] = 0, ["persona_spd_exp"] = 0, ["persona_skill_exp"] = 0,
-				["persona_max_level"] = 1, ["tokusei_lv"] = 1, ["locked"] = false, ["depot_no"] = 0, ["create_date"] = Now(),
+				["persona_max_level"] = Num(NeedFind(Mst("mst_persona"), "mst_persona_id", mst, 1001), "lv_max"), ["tokusei_lv"] = 1, ["locked"] = false, ["depot_no"] = 0, ["create_date"] = Now(),
 			});
+			if (!Arr(State, "collection").Any(x => x.ToString() == mst)) Arr(State, "collection").Add(mst);
 			rewards.Add(new JsonObject { ["reward_type"] = "persona", ["name"] = mst, ["mst_persona_id"] = mst, ["persona_id"] = id, ["count"] = 1 });
 		}
 		if (g["extra_point"] != null) Set(g, "extra_point", Num(g, "extra_point") + count);
@@ -800,6 +803,8 @@ public static partial class GameServer
 		long exp = Num(NeedFind(Mst("mst_lvup_persona"), "lv", Need(f, "lv"), 1001), "exp");
 		long need = Math.Max(0, exp - Num(b, "persona_exp"));
 		if (Num(pc, "point") < need) throw new ApiError(4028);
+		// the gold its level window asks (PersonalityInfo.GetLvDifferenceToNeedSion): 100, and 100 for each whole 8000 points
+		AddItem("gold", need > 0 ? -(100 + need / 8000 * 100) : 0);
 		Set(pc, "point", Num(pc, "point") - need);
 		Set(b, "persona_exp", Num(b, "persona_exp") + need);
 		return CardsResult(b);
@@ -826,11 +831,13 @@ public static partial class GameServer
 		return CardsResult(null);
 	}
 
-	// Each card gives the relics of its trait's growth step at its trait level (the step's sel_item_set_id), as the client counts them.
+	// Each card gives the relics of its trait's growth step at its trait level (the step's sel_item_set_id), as the client
+	// counts them, and its master's exchange_point in FLT medals.
 	static JsonObject CardExchange(Dictionary<string, string> f)
 	{
 		string[] cards = NeedList(f, "cards");
 		List<JsonObject> sets = new List<JsonObject>();
+		long medals = cards.Sum(id => Num(MstPersona(NeedFind(Arr(State, "personas"), "persona_id", id, 1001)), "exchange_point"));
 		foreach (string id in cards) {
 			JsonObject p = NeedFind(Arr(State, "personas"), "persona_id", id, 1001);
 			JsonObject mp = Find(Mst("mst_persona"), "mst_persona_id", Str(p, "mst_persona_id"));
@@ -840,6 +847,7 @@ public static partial class GameServer
 		}
 		RemoveCards(cards);
 		foreach (JsonObject s in sets) AddItem(Str(s, "mst_item_id"), Num(s, "item_count"));
+		AddItem("flt_medal", medals);
 		return CardsResult(null);
 	}
 
@@ -860,6 +868,7 @@ public static partial class GameServer
 		return CardsResult(c);
 	}
 
+	// The cards met (the seed's and those drawn) and those held.
 	static JsonObject PersonaCollection(Dictionary<string, string> f)
 	{
 		HashSet<string> ids = new HashSet<string>(Arr(State, "collection").Select(x => x.ToString()));
@@ -951,6 +960,12 @@ public static partial class GameServer
 			foreach (JsonObject d in (q["drops"] as JsonArray ?? new JsonArray()).Select(x => x.AsObject())) {
 				AddItem(Str(d, "name"), Num(d, "count"));
 				rewards.Add(d.DeepClone());
+			}
+			// an event's battle gives its quest's event points, in the point item of the event that lists it
+			JsonNode evq = Arr(State["quest_list"].AsObject(), "event").FirstOrDefault(ch => ch["point_mst_item_id"] != null && Arr(ch.AsObject(), "quests").Any(x => Str(x, "mst_stage_id") == Str(q, "quest_id")));
+			if (evq != null) {
+				AddItem(Str(evq, "point_mst_item_id"), Num(q, "event_point"));
+				rewards.Add(new JsonObject { ["reward_type"] = "item", ["name"] = Str(evq, "point_mst_item_id"), ["count"] = Num(q, "event_point"), ["extstr"] = "" });
 			}
 			// a PvP win counts on its chapter
 			foreach (JsonObject ch in Arr(State["quest_list"].AsObject(), "event").Select(x => x.AsObject()).Where(ch => Str(ch, "type") == "pvp" && Arr(ch, "quests").Any(x => Str(x, "mst_stage_id") == Str(q, "quest_id")))) {
@@ -1050,8 +1065,25 @@ public static partial class GameServer
 	static JsonArray CharaLevels()
 	{
 		JsonArray charas = State["charas"].DeepClone().AsArray();
-		foreach (JsonObject c in charas.Select(x => x.AsObject())) c["level"] = Mst("mst_lvup_chara").Where(x => Num(x, "exp") <= Num(c, "chara_exp")).Max(x => Num(x, "lv"));
+		foreach (JsonObject c in charas.Select(x => x.AsObject())) c["level"] = CharaLevel(Num(c, "chara_exp"));
 		return charas;
+	}
+
+	static long CharaLevel(long exp) { return Mst("mst_lvup_chara").Where(x => Num(x, "exp") <= exp).Max(x => Num(x, "lv")); }
+
+	// A character's hp, atk, def and spd at a level: its master's, grown as the client grows them (CharaInfo.ApplyLevel):
+	// each level up to the first step of mst_grow_characters (grow2_lv) by the base growth, from each step's level on by that step's.
+	static readonly string[] StatKeys = { "hp", "atk", "def", "spd" };
+	static long[] CharaStats(string id, long lv)
+	{
+		JsonObject c = NeedFind(Mst("mst_chara"), "mst_chara_id", id, 1001);
+		JsonObject g = Find(Mst("mst_grow_characters"), "mst_grow_id", Str(c, "mst_grow_id")) ?? new JsonObject();
+		List<string> step = new List<string> { "" };
+		for (int i = 2; Num(g, "grow" + i + "_lv") > 0; i++) step.Add("grow" + i + "_");
+		List<long> from = step.Select(p => p == "" ? 2 : Num(g, p + "lv")).ToList();
+		// the levels each step counts: the base's to the first step's level, a step's to the next one's
+		Func<int, long> levels = i => Math.Max(0, Math.Min(lv + 1, i + 1 < step.Count ? from[i + 1] + (i == 0 ? 1 : 0) : lv + 1) - from[i]);
+		return StatKeys.Select(k => Num(c, k) + (long)step.Select((p, i) => Dbl(g, p + k) * levels(i)).Sum()).ToArray();
 	}
 
 	// The commu select reads "communities" as the ids of the characters on show, and the area they meet in.
@@ -1157,6 +1189,12 @@ public static partial class GameServer
 		if (got != null) {
 			got["dDp"] = Num(got, "dp") - dp0;
 			got["dChara_exp"] = Num(State, "commu_exp");
+			// its stats at its level, and what the talk's level-up added to them
+			long[] now = CharaStats(Str(got, "mst_chara_id"), Num(got, "level")), was = CharaStats(Str(got, "mst_chara_id"), CharaLevel(Num(got, "chara_exp") - Num(State, "commu_exp")));
+			for (int i = 0; i < StatKeys.Length; i++) {
+				got[StatKeys[i]] = now[i];
+				got["d" + char.ToUpper(StatKeys[i][0]) + StatKeys[i].Substring(1)] = now[i] - was[i];
+			}
 		}
 		return r;
 	}
@@ -1169,6 +1207,7 @@ public static partial class GameServer
 		JsonArray themes = Arr(State, "topic_themes");
 		JsonObject th = themes[DateTime.UtcNow.DayOfYear % themes.Count].AsObject();
 		r["topic"] = new JsonObject { ["title"] = Str(th, "title"), ["require_cp"] = Num(th, "require_cp"), ["script_url"] = "talk=topic&chara=" + Str(th, "mst_chara_id") };
+		r["charas"] = State["charas"].DeepClone();		// the player's, whom the comment select puts on its stage
 		return r;
 	}
 
@@ -1198,6 +1237,7 @@ public static partial class GameServer
 		JsonObject u = NeedFind(Arr(State, "users"), "user_code", Need(f, "code"), 6004);
 		JsonObject r = PlayerBundle();
 		r["friends"] = new JsonArray(UserView(u));
+		r["friends"][0]["is_friend"] = Str(u, "relation") == "friend";	// the search reads it as true/false, the lists as a number
 		return r;
 	}
 
