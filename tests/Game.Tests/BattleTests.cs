@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 // The battle: a quest battle won, lost (withdrawn by the retry window's button) and given up, the relay, and the
-// formulas and turn order beneath them. Each starts at my page (World.Start) and goes on by typed lines; PvP is ScreenTests'.
+// formulas and turn order beneath them; PvP is ScreenTests'.
 public class BattleTests
 {
 	static long Num(string path)

@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 // The cards: the deck and its card lists, details, filters, boosters, power-ups, traits, sale and
-// exchange, collection and depot. Each starts at my page (World.Start) and goes on by typed lines.
+// exchange, collection and depot.
 public class CardTests
 {
 	static string Label(string name)

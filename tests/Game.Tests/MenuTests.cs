@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The screens of my page and its menu: friends, ranking and exchange, shop, menu, settings and web pages. Each starts at my page (World.Start) and goes on by typed lines.
+// The screens of my page and its menu: friends, ranking and exchange, shop, menu, settings and web pages.
 public class MenuTests
 {
 	static string Relation(string userId)

@@ -3,8 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Support select and final check up to the battle's start. Each starts at my page
-// (World.Start) and goes on by typed lines.
+// Support select and final check up to the battle's start.
 public class SupportTests
 {
 	// My page → quests → the first chapter's first quest: the support list.
