@@ -837,11 +837,12 @@ public static partial class GameServer
 	{
 		string[] cards = NeedList(f, "cards");
 		List<JsonObject> sets = new List<JsonObject>();
-		long medals = cards.Sum(id => Num(MstPersona(NeedFind(Arr(State, "personas"), "persona_id", id, 1001)), "exchange_point"));
+		long medals = 0;
 		foreach (string id in cards) {
 			JsonObject p = NeedFind(Arr(State, "personas"), "persona_id", id, 1001);
-			JsonObject mp = Find(Mst("mst_persona"), "mst_persona_id", Str(p, "mst_persona_id"));
-			JsonObject t = mp == null ? null : Find(Mst("mst_tokusei"), "mst_tokusei_id", Str(mp, "mst_tokusei_id"));
+			JsonObject mp = MstPersona(p);
+			medals += Num(mp, "exchange_point");
+			JsonObject t = Find(Mst("mst_tokusei"), "mst_tokusei_id", Str(mp, "mst_tokusei_id"));
 			JsonObject g = t == null ? null : Mst("mst_tokusei_grow").Select(x => x.AsObject()).FirstOrDefault(x => Str(x, "tokusei_grow_id") == Str(t, "tokusei_grow_id") && Num(x, "level") == Num(p, "tokusei_lv"));
 			if (g != null) sets.AddRange(Mst("mst_item_set").Select(x => x.AsObject()).Where(x => Str(x, "item_set_id") == Str(g, "sel_item_set_id")));
 		}
@@ -1072,18 +1073,19 @@ public static partial class GameServer
 	static long CharaLevel(long exp) { return Mst("mst_lvup_chara").Where(x => Num(x, "exp") <= exp).Max(x => Num(x, "lv")); }
 
 	// A character's hp, atk, def and spd at a level: its master's, grown as the client grows them (CharaInfo.ApplyLevel):
-	// each level up to the first step of mst_grow_characters (grow2_lv) by the base growth, from each step's level on by that step's.
+	// by the base growth up to the first step of mst_grow_characters reached (grow2_lv, …), from each step's level on by that step's.
 	static readonly string[] StatKeys = { "hp", "atk", "def", "spd" };
 	static long[] CharaStats(string id, long lv)
 	{
 		JsonObject c = NeedFind(Mst("mst_chara"), "mst_chara_id", id, 1001);
 		JsonObject g = Find(Mst("mst_grow_characters"), "mst_grow_id", Str(c, "mst_grow_id")) ?? new JsonObject();
-		List<string> step = new List<string> { "" };
-		for (int i = 2; Num(g, "grow" + i + "_lv") > 0; i++) step.Add("grow" + i + "_");
-		List<long> from = step.Select(p => p == "" ? 2 : Num(g, p + "lv")).ToList();
-		// the levels each step counts: the base's to the first step's level, a step's to the next one's
-		Func<int, long> levels = i => Math.Max(0, Math.Min(lv + 1, i + 1 < step.Count ? from[i + 1] + (i == 0 ? 1 : 0) : lv + 1) - from[i]);
-		return StatKeys.Select(k => Num(c, k) + (long)step.Select((p, i) => Dbl(g, p + k) * levels(i)).Sum()).ToArray();
+		List<long> from = new List<long>();
+		for (int i = 2; Num(g, "grow" + i + "_lv") > 0 && lv >= Num(g, "grow" + i + "_lv"); i++) from.Add(Num(g, "grow" + i + "_lv"));
+		return StatKeys.Select(k => {
+			double grown = Dbl(g, k) * ((from.Count > 0 ? from[0] : lv) - 1);
+			for (int i = 0; i < from.Count; i++) grown += Dbl(g, "grow" + (i + 2) + "_" + k) * ((i + 1 < from.Count ? from[i + 1] : lv + 1) - from[i]);
+			return Num(c, k) + (long)grown;
+		}).ToArray();
 	}
 
 	// The commu select reads "communities" as the ids of the characters on show, and the area they meet in.
