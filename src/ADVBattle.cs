@@ -759,9 +759,9 @@ public class ADVBattle : ADVCmds {
         if (persona_data != null) {
           string skill_id = persona_data.GetString("mst_skill_id");
           if (!string.IsNullOrEmpty(skill_id) && ParamWatcher.mst_skill_array.ContainsKey(skill_id)) {
-            JSONObject tmp_skill = ParamWatcher.mst_skill_array.GetJsonObject(skill_id);
-            // This writes into the shared master skill object instead of a copy, so its text
-            // changes for every later reader as well.
+            JSONObject tmp_skill = new JSONObject(ParamWatcher.mst_skill_array.GetJsonObject(skill_id));
+            // This writes into a copy of the master skill object, so the master entry keeps its
+            // text.
             tmp_skill["text"].Str = PersonalityInfo.GetCardSkilFomatedText(skill_id, skill_lv);
             obj.Add("skill", tmp_skill);
           }
@@ -1041,6 +1041,7 @@ public class ADVBattle : ADVCmds {
       }
       // Second pass: models that were not cached are loaded here, one after another.
       yield return StartCoroutine(LoadCharaCor(mst_chara_id, posid, mst_persona_id, multiInstance));
+      posid2Dat.Add(posid, ja0[ii].Obj);
     }
     //
     for (int ii = 0; ii < ja0.Length; ii++) {
@@ -2262,9 +2263,9 @@ public class ADVBattle : ADVCmds {
   bool CmdFunc_SetBackColor() {
     string colStr;
     if (jsonCmd.TryGetString("col", out colStr)) {
-      int r = Convert.ToInt32(colStr.Substring(1, 1), 16);
-      int g = Convert.ToInt32(colStr.Substring(1, 1), 16);
-      int b = Convert.ToInt32(colStr.Substring(1, 1), 16);
+      int r = Convert.ToInt32(colStr.Substring(1, 2), 16);
+      int g = Convert.ToInt32(colStr.Substring(3, 2), 16);
+      int b = Convert.ToInt32(colStr.Substring(5, 2), 16);
       Color col = new Color(r / 255.0f, g / 255.0f, b / 255.0f, 1.0f);
       capCam[0].backgroundColor = col;
     }
