@@ -3114,7 +3114,7 @@ public partial class ADVCmds : MonoBehaviour
 		}
 		TweenCtrl2 tw2 = go.GetComponent<TweenCtrl2>();
 		ADVCore.waitFunc = delegate() {
-			if (go == null) {
+			if (go == null || tw2 == null) {
 				return false;
 			}
 			return tw2.IsExec();
