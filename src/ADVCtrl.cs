@@ -393,7 +393,7 @@ public class ADVCtrl : ADVCmds {
 		// New characters are the "charas" ids in the end response that were absent from the start
 		// snapshot. With no start array, every returned id counts as new. CmdFunc_CardOut consumes
 		// these entries.
-		if(start_jo != null) {
+		if(start_jo != null && jo != null) {
 			// 新キャラの取得
 			{
 				Boomlagoon.JSON.JSONArray ja0 = start_jo.GetArray("charas");
