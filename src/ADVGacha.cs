@@ -489,7 +489,7 @@ public class ADVGacha : ADVCmds
 
 		if (bval) {
 			ADVCore.waitFunc	= delegate(){
-				return gscom.IsExec();
+				return gsbcom != null && gsbcom.IsExec();
 			};
 			return false;
 		}
@@ -510,7 +510,7 @@ public class ADVGacha : ADVCmds
 
 		if (bval) {
 			ADVCore.waitFunc	= delegate(){
-				return gscom.IsExec();
+				return gsbcom != null && gsbcom.IsExec();
 			};
 			return false;
 		}
