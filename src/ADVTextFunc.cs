@@ -358,7 +358,7 @@ public class ADVTextFunc {
             for ( strIdx = startIdx; strIdx < textStr.Length; strIdx++ ) {
                 if ( isEscape ) {
                     if ( textStr[strIdx] == ';' ) {
-                        SetStr();
+                        startIdx = strIdx;
                         // The ';' ends an unknown escape and is dropped: startIdx moves past it.
                         startIdx++;
                         isEscape = false;
@@ -398,7 +398,6 @@ public class ADVTextFunc {
                 }
                 else if ( textStr.Substring( strIdx, 1 ) == "\n" ) {
                     SetStr();
-                    strIdx++;
                     startIdx++;
 
                     if ( !LineOut( infiniteLine ) ) {
@@ -414,7 +413,7 @@ public class ADVTextFunc {
                         size = CalculatePrintedSize( area, textStr.Substring( strIdx, 1 ) );
                     }
                     else {
-                        size = CalculatePrintedSize( area, textStr.Substring( strIdx, 1 ) );
+                        size = CalculatePrintedSize2( area, textStr.Substring( strIdx, 1 ) );
                     }
                     strx += size.x;
 
@@ -615,9 +614,12 @@ public class ADVTextFunc {
     }
 
     private bool EscFunc_voice() {
-        // Only skips the tag, since its value was already read by GetTagStr. A missing ")" sets
-        // startIdx to 0.
+        // Only skips the tag, since its value was already read by GetTagStr. A missing ")" leaves
+        // the indices alone.
         int si = textStr.IndexOf( ")", startIdx );
+        if ( si == -1 ) {
+            return true;
+        }
 
         startIdx = si + 1;
         strIdx = startIdx - 1;
@@ -627,6 +629,9 @@ public class ADVTextFunc {
 
     private bool EscFunc_link() {
         int si = textStr.IndexOf( ")", startIdx );
+        if ( si == -1 ) {
+            return true;
+        }
 
         startIdx = si + 1;
         strIdx = startIdx - 1;

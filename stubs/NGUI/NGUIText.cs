@@ -1,4 +1,4 @@
-// Stand-in for NGUI's NGUIText: shared text settings and a plain printed-size estimate (each character one font size wide).
+// Stand-in for NGUI's NGUIText: shared text settings and a plain printed-size estimate (each character half a font size wide, a full-width one the whole size, as Font's).
 using UnityEngine;
 
 public static class NGUIText
@@ -20,7 +20,9 @@ public static class NGUIText
 		float w = 0f;
 		foreach (string line in lines)
 		{
-			float lw = line.Length * (fontSize + spacingX) - spacingX;
+			float lw = -spacingX;
+			foreach (char c in line)
+				lw += (c < 0x2000 ? fontSize * 0.5f : fontSize) + spacingX;
 			if (lw > rectWidth) lw = rectWidth;
 			if (lw > w) w = lw;
 		}

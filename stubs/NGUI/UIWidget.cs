@@ -7,8 +7,8 @@ public class UIWidget : UIRect
 
 	[SerializeField] Color m_color = Color.white;
 	[SerializeField] Pivot m_pivot = Pivot.Center;
-	[SerializeField] int m_width = 100;
-	[SerializeField] int m_height = 100;
+	[SerializeField] protected int m_width = 100;
+	[SerializeField] protected int m_height = 100;
 	[SerializeField] int m_depth = 0;
 
 	public Color color
