@@ -86,9 +86,9 @@ public class BMManager : BMObject, IBMSystem {
 
 	public void CreatePlugin()
 	{
-		// The plugin is only initialized once. A false result, including a failed InitializeSystem
+		// The plugin is initialized once, and again after Terminate. A false result, including a failed InitializeSystem
 		// on a listed platform, is logged as an unsupported platform.
-		if (Instance.Plugin == null)
+		if (Instance.Plugin == null || isTerminatedSystem)
 		{
 			float maxGenerateScale = MaxGenerateScale;
 			// 8 * 1024 * 1024 = 8,388,608.
