@@ -661,10 +661,10 @@ public partial class BattleCtrl2 : MonoBehaviour {
 
 	CharacterGO GetCharacterGO(int uid) {
 		foreach(var go in m_playerGO) {
-			if(go.m_uid == uid)					{ return go; }
+			if(go != null && go.m_uid == uid)	{ return go; }
 		}
 		foreach(var go in m_enemyGO) {
-			if(go.m_uid == uid)					{ return go; }
+			if(go != null && go.m_uid == uid)	{ return go; }
 		}
 		return null;
 	}
