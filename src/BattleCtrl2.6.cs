@@ -634,6 +634,7 @@ public partial class BattleCtrl2 : MonoBehaviour
 		{
 			for (int i = 0; i < m_enemyGO.Length; i++)
 			{
+				if (m_enemyGO[i] == null) continue;
 				m_enemyGO[i].DestroyObjects(destroyObj);
 				m_enemyGO[i] = null;
 			}
@@ -647,8 +648,8 @@ public partial class BattleCtrl2 : MonoBehaviour
 		{
 			for (int i = 0; i < m_enemy.Length; i++)
 			{
-				// Unlike _DestroyEnemies, there is no null check here, so a slot for an enemy that
-				// has not appeared yet would throw.
+				// As in _DestroyEnemies, a slot for an enemy that has not appeared yet is skipped.
+				if (m_enemy[i] == null) continue;
 				m_enemy[i].TermDeck();
 			}
 		}
@@ -657,6 +658,7 @@ public partial class BattleCtrl2 : MonoBehaviour
 		{
 			for (int i = 0; i < m_enemyGO.Length; i++)
 			{
+				if (m_enemyGO[i] == null) continue;
 				m_enemyGO[i].DestroyMagics(destroyObj);
 			}
 		}
