@@ -6,16 +6,15 @@ public partial class BattleCtrl2 : MonoBehaviour
 {
 
 	/// <summary>
-	/// Collects the characters a scope reaches. EnemyAll and FriendAll return the caller's array
-	/// itself, so ignoreDead does not drop dead characters for them and a caller that changes the
-	/// result changes the source array. Every other scope builds a fresh array, or returns null
-	/// when nothing matches.
+	/// Collects the characters a scope reaches. Without ignoreDead, EnemyAll and FriendAll return
+	/// the caller's array itself, so a caller that changes the result changes the source array.
+	/// Every other case builds a fresh array, or returns null when nothing matches.
 	/// </summary>
 	private CharCtrl2[] _GetScopeTargets(CharCtrl2 exe, ScopeType scope, float value, CharCtrl2[] friends, CharCtrl2[] enemies, bool ignoreDead) {
-		if(scope.m_type == ScopeType.Type.EnemyAll) {
+		if(scope.m_type == ScopeType.Type.EnemyAll && ! ignoreDead) {
 			return enemies;
 		}
-		if(scope.m_type == ScopeType.Type.FriendAll) {
+		if(scope.m_type == ScopeType.Type.FriendAll && ! ignoreDead) {
 			return friends;
 		}
 		CharCtrl2[] targets = null;
