@@ -275,8 +275,8 @@ public partial class BattleCtrl2 : MonoBehaviour {
 		m_relayMenuPrefab = null;
 		m_relayStagePrefab = null;
 
-		// m_timeScaleDefault is captured in Start. If Start never got that far, the field still
-		// holds its default of zero.
+		// m_timeScaleDefault is captured in Awake and again in Start, so it holds the scene's
+		// time scale even if Start never got that far.
 		Time.timeScale = m_timeScaleDefault;
 
 		s_inst = null;
@@ -296,6 +296,7 @@ public partial class BattleCtrl2 : MonoBehaviour {
 		}
 
 		m_uid_root = 0;
+		m_timeScaleDefault = Time.timeScale;
 		m_magicDataPool = new List<MagicData>();
 
 		CASeqMan.seqStartLst.Clear();
