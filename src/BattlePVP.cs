@@ -1117,9 +1117,9 @@ public class BattlePVP : MonoBehaviour {
 				}
 
 				if ( sortedActives.Count == 1 && actionType == BtlTouchCtrl.ActType.Attack ) {
-					// A target chosen earlier is scored again through the tactics. When no target
-					// was chosen, it is left empty.
-					if ( !string.IsNullOrEmpty(rtn) ) {
+					// A target chosen earlier is kept. When no target was chosen, one is picked
+					// through the tactics.
+					if ( string.IsNullOrEmpty(rtn) ) {
 						rtn = GetAttackTarget(tactics, sortedActives.ToArray(), enemies);
 					}
 
