@@ -141,11 +141,14 @@ public class BattleResultCP : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Skips counting and shows every final value; it needs at least one bonus set, since the list
-	/// would otherwise be null.
+	/// Skips counting and shows every final value; with no bonus set it does nothing.
 	/// </summary>
 	public void ShowAll()
 	{
+		if (m_showArray == null) {
+			return;
+		}
+
 		for (int i = 0; i < m_showArray.Length; i ++) {
 			_ShowBonusNotCount(m_showArray[i]);
 		}
