@@ -1570,9 +1570,12 @@ public class BattleResultCtrl : MonoBehaviour
             {
                 JSONObject rObj = rewardAry[i].Obj;
                 RewardInfo rinfo = RewardInfo.ReadJson(rObj);
-                // Unlike _GetRewardArray, entries here are not checked for null, so m_rewards can
-                // hold the nulls that RewardInfo.ReadJson returns.
-                info.m_rewards.AddLast(rinfo);
+                // As in _GetRewardArray, entries that RewardInfo.ReadJson returns null for are
+                // left out of m_rewards.
+                if (rinfo != null)
+                {
+                    info.m_rewards.AddLast(rinfo);
+                }
             }
         }
 
