@@ -956,16 +956,20 @@ public class BattleUI2 : MonoBehaviour
 		if (m_waveObject != null && m_waveTelopOut)
 		{
 			m_waveTelopOut = false;
+			GameObject waveObject = m_waveObject;
 			WaveProgressUI ui = m_waveObject.GetComponent<WaveProgressUI>();
 			ui.Out();
 			
 			yield return new WaitForSeconds(0.5f);
 
-			Destroy(m_waveObject);
-			m_waveCam.enabled = false;
-			// GetWaveTelopResult stays true from the start of a wave banner until it has been
-			// faded out and destroyed.
-			m_waveTelopResult = false;
+			Destroy(waveObject);
+			if (m_waveObject == waveObject)
+			{
+				m_waveCam.enabled = false;
+				// GetWaveTelopResult stays true from the start of a wave banner until it has been
+				// faded out and destroyed.
+				m_waveTelopResult = false;
+			}
 
 			yield return new WaitForSeconds(0.1f);
 		}
