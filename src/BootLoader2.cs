@@ -205,11 +205,13 @@ public class BootLoader2 : MonoBehaviour
 	{
 		// check version
 		yield return StartCoroutine(EndPoints.s_inst.ExCall(EndPoints.s_inst.check_server(), EpAct));
-		// A failed server check shows the error and returns home.
+		// A failed server check shows the error and returns home; act is not run, and a login
+		// waiting on this check stops too.
 		if (epSt != 0) {
 			yield return StartCoroutine(ErrDlg.OpenSAErr(epSt, true));
 			SceneLoader.GoHomeWithLogin();
-			yield return 0;
+			StopAllCoroutines();
+			yield break;
 		}
 
 		// set AssetBundle informations
@@ -259,6 +261,7 @@ public class BootLoader2 : MonoBehaviour
 		{
 			yield return StartCoroutine(ErrDlg.OpenSAErr(epSt, true));
 			SceneLoader.GoHomeWithLogin();
+			yield break;
 		}
 
 		// check repair_buy flag
