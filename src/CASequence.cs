@@ -318,6 +318,7 @@ public class CASequence : MonoBehaviour
 		tls.Clear();
 		time = duration+1;
 
+		CASeqMan.ReleaseNGUI(llnNGUI);
 		Dest();
 
 		if(owner_go.gameObject.layer != 8) {
