@@ -907,6 +907,7 @@ public class CModelHolder : MonoBehaviour
 			if (cc != null) {
 				cc.CharaColor_Set("255 255 255");	// RGB(255,255,255)
 			}
+			cmi.go.SetActive(false);
 		}
 	}
 
