@@ -211,11 +211,10 @@ public class CardDepotManager : MonoBehaviour
 		{
 			mc = TeamInfo.s_inst.m_MemberCardList[i];
 			// A PowerUpIndex above zero marks a deck card selected for storing; the count is
-			// lowered before the server answers and is not restored on failure.
+			// lowered only once the server accepts the move.
 			if(mc.PowerUpIndex > 0)
 			{
 				lstSelectIndex.Add(i);
-				TeamInfo.s_inst.cardCounterDown(mc);
 				if(mc.ID == checkID)
 				{//倉庫に格納後の記録
 					checkIDIndex = i;	
@@ -265,6 +264,7 @@ public class CardDepotManager : MonoBehaviour
 			{
 				// -4 marks the card as moved out of the deck; the same mark is used for depot
 				// entries in DepotOut.
+				TeamInfo.s_inst.cardCounterDown(TeamInfo.s_inst.m_MemberCardList[temp]);
 				TeamInfo.s_inst.m_MemberCardList[temp].PowerUpIndex = -4;
 			}
 			
