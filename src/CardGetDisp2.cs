@@ -273,8 +273,8 @@ public class CardGetDisp2 : MonoBehaviour {
             m_noneGOs.BG.SetActive(false);
         }
 
-        // oldRareRank is reset to -1 at the end of this branch and by Reset, so on later calls it
-        // is -1 and only the else path's replay runs unless something else sets it.
+        // oldRareRank records the rank shown last at the end of this branch and is reset to -1 by
+        // Reset, so showing the same rank again takes the else path's replay.
         if (oldRareRank != rareRank) {
 
             if (m_rankGOs[rareRank].BM != null) {
@@ -287,22 +287,21 @@ public class CardGetDisp2 : MonoBehaviour {
                 m_rankGOs[rareRank].m_rank.SetActive(true);
             }
 
-            // The null checks test the new slot but deactivate the old slot's objects, so the old
-            // slot needs those objects whenever the new one has them.
+            // The previous rank's objects that it has are hidden.
             if (oldRareRank != -1) {
 
-                if (m_rankGOs[rareRank].BM != null) {
+                if (m_rankGOs[oldRareRank].BM != null) {
                     m_rankGOs[oldRareRank].BM.SetActive(false);
                 }
-                if (m_rankGOs[rareRank].BG != null) {
+                if (m_rankGOs[oldRareRank].BG != null) {
                     m_rankGOs[oldRareRank].BG.SetActive(false);
                 }
-                if (m_rankGOs[rareRank].m_rank != null) {
+                if (m_rankGOs[oldRareRank].m_rank != null) {
                     m_rankGOs[oldRareRank].m_rank.SetActive(false);
                 }
             }
 
-            oldRareRank = -1;
+            oldRareRank = rareRank;
 
         } else {
             if (m_rankGOs[rareRank].BG != null) {
