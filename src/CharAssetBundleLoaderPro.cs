@@ -212,7 +212,7 @@ public class CharAssetBundleLoaderPro : MonoBehaviour
 
 	public void OnFaceChanged()
 	{
-		if( ( inputFace != null ) &&
+		if( ( inputFace != null ) && ( m_facial != null ) &&
 			( inputFace.text.CompareTo( string.Empty ) != 0 ) )
 		{
 			int faceNo = int.Parse( inputFace.text );
