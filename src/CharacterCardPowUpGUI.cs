@@ -245,7 +245,7 @@ public class CharacterCardPowUpGUI : MonoBehaviour
 			if(st != 0){
 				yield return StartCoroutine(ErrDlg.OpenSAErr(st, true));
 				SceneLoader.GoHomeWithLogin();
-				yield return 0;
+				yield break;
 			}
 			TeamInfo.jsontext = txt;
 		}
@@ -308,6 +308,8 @@ public class CharacterCardPowUpGUI : MonoBehaviour
 		_TeamInfo().TeamInfoInit();
 
 		yield return StartCoroutine(_init_EndPoints());
+		if(TeamInfo.jsontext == null)
+			yield break;
 		yield return StartCoroutine(_TeamInfo()._init_personas());
 		yield return StartCoroutine(_TeamInfo()._init_charas());
 
