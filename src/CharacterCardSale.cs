@@ -80,7 +80,8 @@ public class CharacterCardSale : MonoBehaviour
 			{
 				yield return StartCoroutine(ErrDlg.OpenSAErr(st, true, null));
 				SceneLoader.GoHomeWithLogin();
-				yield return 0;
+				StopAllCoroutines();
+				yield break;
 			}
 			TeamInfo.jsontext = txt;
 		}
@@ -346,22 +347,25 @@ public class CharacterCardSale : MonoBehaviour
 			tutoNo = 0;
 		}
 		
-		// Blocks the main thread for good when no ADV instance exists, so the scene never goes on
-		// without one.
-		if (ADVStd.s_inst == null) {
-			while (true) System.Threading.Thread.Sleep(1000);
-		}
-		
-		// Full init runs only from this callback, so team data and counts load after ADV is ready
-		// and tutorial commands are added.
-		ADVStd.s_inst.Init(delegate() {
+		// Full init runs only from this callback, once an ADV instance exists, so team data and
+		// counts load after ADV is ready and tutorial commands are added.
+		StartCoroutine(_waitADVInit(delegate() {
 			if (prog != null) {
 				TutorialADV.AddCmds();
 				advtype = Character_CardDetail.CardDetailTutorialMode.CTM_ALREADY;
 			}
 			isADVGachaInitDone = true;
 			init();
-		});
+		}));
+	}
+
+	private IEnumerator _waitADVInit(System.Action act)
+	{
+		while (ADVStd.s_inst == null)
+		{
+			yield return null;
+		}
+		ADVStd.s_inst.Init(delegate() { act(); });
 	}
 
 	void Update ()
@@ -805,9 +809,16 @@ public class CharacterCardSale : MonoBehaviour
 				yield return null;
 			}
 		
-			// On error the fade back from black starts without a wait, and the masks set before
-			// the send are left on.
+			// On error the fade back from black is waited for, and the masks set before
+			// the send are turned off.
+			isDoen = false;
 			m_cardSelect.fadeBrack(false, delegate() { isDoen = true; });
+			while (!isDoen)
+			{
+				yield return null;
+			}
+			m_cardSelect.m_fadeMask.SetActive(false);
+			m_cardSelectMask.SetActive(false);
 			
 			MsgDlgCore.TextData data = ErrDlg.FindSAErr(st);
 			if (data != null)
