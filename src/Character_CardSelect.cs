@@ -303,7 +303,8 @@ public class Character_CardSelect : MonoBehaviour
 			{
 				yield return StartCoroutine(ErrDlg.OpenSAErr(st));
 				SceneLoader.GoHomeWithLogin();
-				yield return 0;
+				StopAllCoroutines();
+				yield break;
 			}
 			TeamInfo.jsontext = txt;
 		}
@@ -1860,21 +1861,7 @@ public class Character_CardSelect : MonoBehaviour
 			isTutoMode = true;
 			m_ADVStd.SetActive(true);
 			BtnHolder.SetActiveAll(false);
-			if (ADVStd.s_inst == null)
-			{
-				while (true)
-				{
-					Thread.Sleep(1000);
-				}
-			}
-			ADVStd.s_inst.Init(delegate
-			{
-				if (tutoProg != null)
-				{
-					TutorialADV.AddCmds();
-				}
-				init();
-			});
+			StartCoroutine(_waitADVInit());
 			PlayerPrefs.SetInt("SupportSelectScroll", 1);
 			return;
 		}
@@ -1885,6 +1872,23 @@ public class Character_CardSelect : MonoBehaviour
 		tutoCam.depth = -1f;
 		m_GUIRoot.transform.localPosition = new Vector3(2000f, 0f, 0f);
 		init();
+	}
+
+	// The tutorial's init waits, frame by frame, until an ADVStd instance exists.
+	private IEnumerator _waitADVInit()
+	{
+		while (ADVStd.s_inst == null)
+		{
+			yield return null;
+		}
+		ADVStd.s_inst.Init(delegate
+		{
+			if (tutoProg != null)
+			{
+				TutorialADV.AddCmds();
+			}
+			init();
+		});
 	}
 
 	public void ListViewPositionPush()
@@ -3512,7 +3516,8 @@ public class Character_CardSelect : MonoBehaviour
 		{
 			yield return StartCoroutine(ErrDlg.OpenSAErr(st));
 			SceneLoader.GoHomeWithLogin();
-			yield return 0;
+			StopAllCoroutines();
+			yield break;
 		}
 		TeamInfo.jsontext = txt;
 		// Booster data is rebuilt from the same reloaded text before the team info is rebuilt.
@@ -3698,7 +3703,8 @@ public class Character_CardSelect : MonoBehaviour
 		}
 		else
 		{
-			itemc = m_windowListTitle.GetListItem(0).GetComponent<depotbase_root>();
+			StartCoroutine(_cancelDepotInDisplay());
+			yield break;
 		}
 		m_windowListTitle.DisplayOff(delegate
 		{
