@@ -500,9 +500,8 @@ public class Character_CharaDetail2 : MonoBehaviour
 				yield return null;
 			}
 
-			// go2D first comes from SceneLoader.loadedAsset and is replaced by the bundle asset
-			// when the bundle loaded.
-			GameObject go2D = GameObject.Instantiate(SceneLoader.s_inst.loadedAsset) as GameObject;
+			// go2D is set from the bundle asset when the bundle loaded, and stays null otherwise.
+			GameObject go2D = null;
 			if (ac != null) {
 				yield return ac.LoadAsset<GameObject>(modelNameSD);
 				go2D = GameObject.Instantiate(ac.AssetObj) as GameObject;
@@ -510,6 +509,10 @@ public class Character_CharaDetail2 : MonoBehaviour
 
 			AssetBundleMan.s_inst.Unload(ldReqId);
 			ldReqId = null;
+
+			if (go2D == null) {
+				yield break;
+			}
 
 			BUtil.MoveToLayer(go2D.transform, "char_sd");
 			go2D.name = modelNameSD;
