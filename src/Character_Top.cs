@@ -114,12 +114,13 @@ public class Character_Top : MonoBehaviour
 				string txt = string.Empty;
 				yield return StartCoroutine(EndPoints.s_inst.ExCall(EndPoints.s_inst.deckload(), (_st, _txt) => { st = _st; txt = _txt; }));
 				// Any non-zero status from the deck load shows the error and then sends the player
-				// home, after which this coroutine still goes on to the lines below.
+				// home, and the screen's loading stops there.
 				if (st != 0) {
 					yield return StartCoroutine(ErrDlg.OpenSAErr(st));
 
 					SceneLoader.GoHomeWithLogin();
-					yield return 0;
+					StopAllCoroutines();
+					yield break;
 				}
 
 				// The deck JSON is kept in TeamInfo.jsontext, so returning to this screen skips
@@ -224,6 +225,14 @@ public class Character_Top : MonoBehaviour
 		StartCoroutine(_init());
 	}
 
+	private IEnumerator _waitADVStd()
+	{
+		while (ADVStd.s_inst == null) {
+			yield return null;
+		}
+		Start();
+	}
+
 	void Start()
 	{
 		isLoad = true;
@@ -241,12 +250,11 @@ public class Character_Top : MonoBehaviour
 			}
 		}
 
-		// Start blocks the main thread forever when ADVStd.s_inst is missing, so this screen needs
-		// that instance to exist before it starts.
+		// When ADVStd.s_inst is missing, Start waits frame by frame for that instance and then
+		// runs again.
 		if (ADVStd.s_inst == null) {
-			while (true) {
-				Thread.Sleep(1000);
-			}
+			StartCoroutine(_waitADVStd());
+			return;
 		}
 
 		ADVStd.s_inst.Init(() =>
