@@ -55,13 +55,14 @@ public class Character_TopDumy : MonoBehaviour
 				st = _st;
 				txt = _txt;
 			}, true));
-		// On a server error, the error dialog is shown and the game goes home; the coroutine still
-		// runs on after this branch.
+		// On a server error, the error dialog is shown and the game goes home; the reload and the
+		// hand-off stop after this branch.
 		if (0 != st)
 		{
 			yield return StartCoroutine(ErrDlg.OpenSAErr(st, true, null));
 			SceneLoader.GoHomeWithLogin();
-			yield return 0;
+			StopAllCoroutines();
+			yield break;
 		}
 
 		TeamInfo.jsontext = txt;
