@@ -3491,8 +3491,16 @@ public class CommuSelCtrl3 : MonoBehaviour
             default:
                 return;
         }
-        // Ignored when num is outside the list. The layout row is chosen by the unclamped list
-        // length.
+        // Ignored when num is outside the list. The layout row is chosen by the list length
+        // clamped to 3.
+        if (cnt > 3)
+        {
+            cnt = 3;
+        }
+        if (num >= cnt)
+        {
+            return;
+        }
         charStats[cnt - 1][num].mstPos.localPosition = v;
     }
 
