@@ -15,6 +15,10 @@ public class ErrDlg : MonoBehaviour
 
 	public LinkedList<string> m_sendlist;
 
+	private static MsgDlgCore.TextData s_genericErrData;
+
+	private static string s_genericErrTitle;
+
 	private void OnDestroy()
 	{
 		m_core = null;
@@ -274,7 +278,12 @@ public class ErrDlg : MonoBehaviour
 			// Unknown codes fall back to the generic entry, and the code is substituted into its
 			// title.
 			textData = Find("sa_error_xxxx");
-			textData.m_title = string.Format(textData.m_title, code);
+			if (s_genericErrData != textData)
+			{
+				s_genericErrData = textData;
+				s_genericErrTitle = textData.m_title;
+			}
+			textData.m_title = string.Format(s_genericErrTitle, code);
 		}
 		else if (textData.m_title.Contains("{0:0000}"))
 		{
@@ -301,7 +310,7 @@ public class ErrDlg : MonoBehaviour
 				}
 				dlgClose = true;
 			}, bgOpen);
-			while (!dlgClose)
+			while (!dlgClose && IsValid())
 			{
 				yield return null;
 			}
