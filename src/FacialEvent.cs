@@ -120,7 +120,7 @@ public class FacialEvent : MonoBehaviour
 		{
 			// While the mouth is moving, the target is id+1000 for ids below 2000, or the id
 			// itself otherwise. Any mismatch reapplies the shape.
-			if (shapeIDn_cur < 2000 || (shapeIDn < 2000 && shapeIDn + 1000 != shapeIDn_cur) || (shapeIDn >= 2000 && shapeIDn != shapeIDn_cur))
+			if (shapeIDn_cur < 1000 || (shapeIDn < 2000 && shapeIDn + 1000 != shapeIDn_cur) || (shapeIDn >= 2000 && shapeIDn != shapeIDn_cur))
 			{
 				FacialShapeCore(shapeIDn);
 			}
