@@ -509,9 +509,9 @@ namespace Fenvarex.bm3core
 				{
 					if (char_size == 1)
 					{
-						// Only values[0] is rewritten, so values[1] still holds whatever an
-						// earlier read left there, and that feeds into ToChar.
-						values[0] = image[pos++];
+						// values[1] is zeroed so ToChar, which reads two bytes, only sees this
+						// character.
+						values[0] = image[pos++]; values[1] = 0;
 					}
 					else 
 					if (char_size == 2)
