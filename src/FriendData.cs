@@ -529,8 +529,8 @@ public class FriendData : MonoBehaviour {
 			break;
 		default:
 			// For friend, request, ranking and PVP modes the entry is found by s_friendUID. If no
-			// entry matches, arrayindex ends at friendArray.Length, and the index on the next
-			// check is out of range.
+			// entry matches, arrayindex ends at friendArray.Length, and the next check skips the
+			// display block.
 			for (arrayindex = 0; arrayindex < friendArray.Length; arrayindex++) {
 				if (JsonUtil.GetInt(friendArray[arrayindex].Obj, "user_id", 0) == s_friendUID) {
 					break;
@@ -540,7 +540,7 @@ public class FriendData : MonoBehaviour {
 		}
 		// Guards the whole display block: if the user is not in the list, only the buttons and
 		// counts below are set up.
-		if (JsonUtil.GetInt(friendArray[arrayindex].Obj, "user_id", 0) == s_friendUID) {
+		if (arrayindex < friendArray.Length && JsonUtil.GetInt(friendArray[arrayindex].Obj, "user_id", 0) == s_friendUID) {
 			
 			if (m_charaRoot != null) {
 				int exp = 0;
