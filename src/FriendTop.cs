@@ -70,6 +70,13 @@ public class FriendTop : MonoBehaviour
 			}
 		}
 
+		if (ParamWatcher.friendStatus == null)
+		{
+			m_count1.text = "0";
+			m_count2.text = "0";
+			yield break;
+		}
+
 		double num;
 		// Counts are cast to int so they display without a decimal part.
 		if (ParamWatcher.friendStatus.TryGetNumber("friends_count", out num)) m_count1.text = "" + (int)num;
