@@ -47,7 +47,7 @@ public class LevelUp : MonoBehaviour
         {
             // The inverse of the curve exp = 1 + level^3.5, truncated, so the two branches meet at
             // level 60.
-            level = (int)Mathf.Pow((exp - a), 2.0f / 7.0f);
+            level = (int)Mathf.Pow(Mathf.Max(0f, exp - a), 2.0f / 7.0f);
         }
 
         //19.1.22 level Max
