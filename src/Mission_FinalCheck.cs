@@ -201,13 +201,13 @@ public partial class Mission_FinalCheck : MonoBehaviour
 		if (TeamInfo.s_supportjsontext != null)
 		{
 		yield return StartCoroutine(EndPoints.s_inst.ExCall(EndPoints.s_inst.deckload(),epact,true));
-		// On failure the player is sent home, but the coroutine then carries on and parses txt
-		// anyway.
+		// On failure the player is sent home and the screen's set-up stops there.
 		if (st != 0)
 		{
 			yield return StartCoroutine(ErrDlg.OpenSAErr(st,true));
 			SceneLoader.GoHomeWithLogin();
-			yield return 0;
+			StopAllCoroutines();
+			yield break;
 		}
 		JSONObject deckJsonObj = JSONObject.Parse(txt);
 
@@ -1279,16 +1279,18 @@ public partial class Mission_FinalCheck : MonoBehaviour
 			{
 				yield return null;
 			}
-			// Unlike the other loads, this does not check ac for null; a failed bundle load throws
-			// here.
-			yield return ac.LoadAsset< GameObject >(abname);
+			// When the bundle fails to load, no tips object is created.
+			if (ac != null)
+			{
+				yield return ac.LoadAsset< GameObject >(abname);
 
-			GameObject loadingtextBases = (GameObject)Instantiate(ac.AssetObj,Vector3.zero,Quaternion.identity);
-			loadingtextBases.transform.parent = SceneLoader.s_inst.m_loadTop.transform;
-			loadingtextBases.transform.localScale = Vector3.one;
-			loadingtextBases.transform.localPosition = Vector3.zero;
-			SceneLoader.s_inst.m_LoadingGUIB = loadingtextBases;
-			SceneLoader.s_inst.m_LoadingGUIB.SetActive(false);
+				GameObject loadingtextBases = (GameObject)Instantiate(ac.AssetObj,Vector3.zero,Quaternion.identity);
+				loadingtextBases.transform.parent = SceneLoader.s_inst.m_loadTop.transform;
+				loadingtextBases.transform.localScale = Vector3.one;
+				loadingtextBases.transform.localPosition = Vector3.zero;
+				SceneLoader.s_inst.m_LoadingGUIB = loadingtextBases;
+				SceneLoader.s_inst.m_LoadingGUIB.SetActive(false);
+			}
 
 			AssetBundleMan.s_inst.Unload(ldReqId);
 			ldReqId = null;
@@ -1465,16 +1467,15 @@ public partial class Mission_FinalCheck : MonoBehaviour
 			BtnHolder.SetActiveAll(false);
 		}
 
-		// If no ADVStd instance exists this blocks the main thread forever; nothing after this
-		// point runs in that case.
-		if (ADVStd.s_inst == null)
+		// Initialisation waits, frame by frame, until an ADVStd instance exists.
+		StartCoroutine(_initADV());
+	}
+
+	private IEnumerator _initADV()
+	{
+		while (ADVStd.s_inst == null)
 		{
-			while (true)
-			{
-				// Thread.Sleep here freezes Unity's main thread, so no frame, coroutine or input
-				// is ever processed again.
-				Thread.Sleep(1000);
-			}
+			yield return null;
 		}
 
 		ADVStd.s_inst.Init(() => {
