@@ -170,7 +170,8 @@ public class Mission_SupportSelect2 : MonoBehaviour
                     if(_st != 0) {
                         yield return StartCoroutine(ErrDlg.OpenSAErr(_st));
                         SceneLoader.GoHomeWithLogin();
-                        yield return 0;
+                        StopAllCoroutines();
+                        yield break;
                     }
                     JSONObject djsonObj = JSONObject.Parse(_txt);
                     JSONObject sjsonObj = JSONObject.Parse(TeamInfo.s_supportjsontext);
@@ -247,7 +248,8 @@ public class Mission_SupportSelect2 : MonoBehaviour
                     if(_st != 0) {
                         yield return StartCoroutine(ErrDlg.OpenSAErr(_st));
                         SceneLoader.GoHomeWithLogin();
-                        yield return 0;
+                        StopAllCoroutines();
+                        yield break;
                     }
                     TeamInfo.jsontext = _txt;
                 }
@@ -272,6 +274,12 @@ public class Mission_SupportSelect2 : MonoBehaviour
                 if (TeamInfo.jsontext == null) {
                     yield return StartCoroutine(
                         EndPoints.s_inst.ExCall(EndPoints.s_inst.deckload(), epact, true) );
+                    if(_st != 0) {
+                        yield return StartCoroutine(ErrDlg.OpenSAErr(_st));
+                        SceneLoader.GoHomeWithLogin();
+                        StopAllCoroutines();
+                        yield break;
+                    }
                     TeamInfo.jsontext = _txt;
                 }
             } else {
@@ -292,12 +300,14 @@ public class Mission_SupportSelect2 : MonoBehaviour
             case ListMode.LM_FRIENDLIST:
                 yield return StartCoroutine(
                     EndPoints.s_inst.ExCall(EndPoints.s_inst.friendlist(), epact, true) );
-                // On failure jsontext is null, and initSubFriend then builds no cells.
+                // On failure an error is shown, the player is sent home, and jsontext is null.
                 if (_st == 0) {
                     ParamWatcher.SetData(_txt);
                     TeamInfo.jsontext = _txt;
                 } else {
                     TeamInfo.jsontext = null;
+                    yield return StartCoroutine(ErrDlg.OpenSAErr(_st));
+                    SceneLoader.GoHomeWithLogin();
                 }
                 break;
             case ListMode.LM_FRIENDREQUEST:
@@ -309,6 +319,9 @@ public class Mission_SupportSelect2 : MonoBehaviour
                     TeamInfo.jsontext = _txt;
                 } else {
                     TeamInfo.jsontext = null;
+                    yield return StartCoroutine(ErrDlg.OpenSAErr(_st));
+                    SceneLoader.GoHomeWithLogin();
+                    StopAllCoroutines();
                 }
                 break;
         case ListMode.LM_PVPDECK:
@@ -392,6 +405,9 @@ public class Mission_SupportSelect2 : MonoBehaviour
             break;
         case ListMode.LM_FRIENDLIST:
             yield return StartCoroutine(_init_EndPoints());
+            if (TeamInfo.jsontext == null) {
+                yield break;
+            }
             var jsonfriendstate = JSONObject.Parse(TeamInfo.jsontext).GetObject("friend_status");
             m_freindManagement.m_friendTopbar.m_count1.text = string.Empty + jsonfriendstate["friends_count"];
             m_freindManagement.m_friendTopbar.m_count2.text = string.Empty + jsonfriendstate["max_friends"];
@@ -1462,12 +1478,14 @@ public class Mission_SupportSelect2 : MonoBehaviour
         if (tutoProg != null) {
             BtnHolder.SetActiveAll(false);
         }
-        if (ADVStd.s_inst == null) {
-            while(true) {
-                System.Threading.Thread.Sleep(1000);
-            }
+        StartCoroutine(_initADV());
+    }
+
+    // Initialization starts only after ADVStd is ready, waiting frame by frame for its instance.
+    private IEnumerator _initADV() {
+        while (ADVStd.s_inst == null) {
+            yield return null;
         }
-        // Initialization starts only after ADVStd is ready.
         ADVStd.s_inst.Init(()=>{
             if (tutoProg != null) {
                 TutorialADV.AddCmds();
