@@ -346,7 +346,7 @@ public class MsgDlgCore : MonoBehaviour
         UICamera[] uiCams = FindObjectsOfType<UICamera>();
         if (uiCams != null)
         {
-            int dialogLayerMask = LayerMask.NameToLayer("dialog");
+            int dialogLayerMask = LayerMask.GetMask("dialog");
 
             if (enable)
             {
