@@ -172,9 +172,10 @@ public class MsgDlgWindow : MonoBehaviour
     {
         if (m_clickCB != null)
         {
-            m_clickCB(0);
+            Action<int> clickCB = m_clickCB;
             m_clickCB = null;
             m_escKeyState = EscKeyState.None;
+            clickCB(0);
 
             // 「いいえ」を押した時はキャンセル音
             if (m_button2 == null)
