@@ -132,11 +132,11 @@ public class PlayerInfo
         ret.m_max_personas = JsonUtil.GetInt(jsonObj, "max_personas", 0);
 
         LinkedList<Item> itemList = new LinkedList<Item>();
-        // The "items" key is read with no null or type check, unlike every other field, so a reply
-        // without an items array fails here instead of falling back to an empty list.
-        JSONArray jsonList = jsonObj["items"].Array;
+        // A reply without an items array falls back to an empty list.
+        JSONValue itemsValue = jsonObj["items"];
+        JSONArray jsonList = (itemsValue != null && itemsValue.Type == JSONValueType.Array) ? itemsValue.Array : null;
 
-        for (int i = 0; i < jsonList.Length; ++i)
+        for (int i = 0; jsonList != null && i < jsonList.Length; ++i)
         {
             JSONObject work = jsonList[i].Obj;
 
