@@ -512,10 +512,11 @@ public class Ranking : MonoBehaviour
 			{
 				int st = 0;
 				string txt = string.Empty;
-				// This callback sets only the text, so st stays 0 and the error check below always
-				// takes the success branch.
+				// This callback sets the status and the text, so the error check below sees the
+				// result of the call.
 				System.Action<int, string> epact = (int _st, string _txt) =>
 				{
+					st = _st;
 					txt = _txt;
 				};
 				yield return StartCoroutine(EndPoints.s_inst.ExCall(EndPoints.s_inst.playerdetail(), epact, true));
@@ -1236,6 +1237,11 @@ public class Ranking : MonoBehaviour
 					
 					SwitchTab(m_type, true);
 				}
+				else if(itemssArray == null)
+				{
+					// A fetch error before any list was read shows the list empty.
+					itemssArray = new JSONArray();
+				}
 			}
 			else
 			{
@@ -1357,8 +1363,10 @@ public class Ranking : MonoBehaviour
 				}
 				else
 				{
-					// On a fetch error the coroutine ends early, which leaves isLoading set and
-					// the buttons disabled.
+					// On a fetch error the coroutine ends early, after clearing isLoading and
+					// enabling the buttons again.
+					isLoading = false;
+					SetBtnActive(true);
 					yield break;
 				}
 			}
@@ -1808,10 +1816,8 @@ public class Ranking : MonoBehaviour
 		boSort = m_itemlistObj.GetComponent<BtnOpe>();
 		if(ADVStd.s_inst == null)
 		{
-			for(;;)
-			{
-				System.Threading.Thread.Sleep(1000);
-			}
+			StartCoroutine(_waitADVStd());
+			return;
 		}
 		ADVStd.s_inst.Init(()=>
 		{
@@ -1821,6 +1827,19 @@ public class Ranking : MonoBehaviour
 
 	}
     
+	private IEnumerator _waitADVStd()
+	{
+		while(ADVStd.s_inst == null)
+		{
+			yield return null;
+		}
+		ADVStd.s_inst.Init(()=>
+		{
+			isSLoading = true;
+			init();
+		});
+	}
+
 	string sname = null;
     /// <summary>
     /// A pending return only runs after the fade-out has finished, so the scene never changes
@@ -2496,6 +2515,7 @@ public class Ranking : MonoBehaviour
 				m_title.spriteName = "head_exchange";
 				break;
 			case RankingMode.RM_ITEMEXCHANGE:
+				m_itemexchangeObj.SetActive(true);
 				m_title.spriteName = "head_itemexchange";
 				break;
 			}
