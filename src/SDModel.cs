@@ -145,7 +145,9 @@ public class SDModel : MonoBehaviour
 			if(okFlip==true){
 				// The original controller is kept so it can be put back when the model is not
 				// mirrored or is torn down.
-				this.m_defaultAnimSD=this.m_meca.animator.runtimeAnimatorController;
+				if(this.m_defaultAnimSD==null){
+					this.m_defaultAnimSD=this.m_meca.animator.runtimeAnimatorController;
+				}
 				this.m_meca.animator.runtimeAnimatorController=BattleCtrl2.s_inst.m_animL;
 				this.m_flip=true;
 
