@@ -636,7 +636,9 @@ public class SceneLoader : MonoBehaviour
 
 			yield return null;
 			// LoadAssetBundleで使った分は消しておく
-			m_loadedAssetBundle.Unload(false);
+			if( m_loadedAssetBundle!=null ) {
+				m_loadedAssetBundle.Unload(false);
+			}
 			m_loadedAssetBundle = null;
 		}
 
@@ -776,7 +778,9 @@ public class SceneLoader : MonoBehaviour
 			yield return StartCoroutine(LoadAssetBundle( assetBundleName,false ));
 
 			//中身取得
-			if( assetName==string.Empty || assetName==null ) {
+			if( m_loadedAssetBundle==null ) {
+				m_loadedAsset = null;
+			} else if( assetName==string.Empty || assetName==null ) {
 				AssetBundleRequest request = m_loadedAssetBundle.LoadAssetAsync(assetBundleName);
 				yield return request;
 				UnityEngine.Object ret = request.asset;
@@ -788,7 +792,9 @@ public class SceneLoader : MonoBehaviour
 			}
 			
 			// LoadAssetBundleで使った分は消しておく
-			m_loadedAssetBundle.Unload(false);
+			if( m_loadedAssetBundle!=null ) {
+				m_loadedAssetBundle.Unload(false);
+			}
 			m_loadedAssetBundle = null;
 			
 			//アセットバンドルが壊れてる場合、エラー扱いにする
