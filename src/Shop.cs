@@ -617,6 +617,8 @@ public class Shop : MonoBehaviour
     private IEnumerator _ProcStoreCheck()
     {
         yield return StartCoroutine(_init_EndPoints());
+        if (ShopInfo.s_inst.m_shopStatus == 2209)
+            yield break;
 
         JSONArray Array = null;
         JSONObject jsonObj = JSONObject.Parse(ShopInfo.s_inst.m_jsontext);
