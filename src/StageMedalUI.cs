@@ -47,7 +47,7 @@ public class StageMedalUI : MonoBehaviour
 		
 			Texture uit = ac.AssetObj as Texture;
 
-			m_medalIconImeges.Add(charNameID, uit);
+			m_medalIconImeges[charNameID] = uit;
 		}
 
 		// The bundle request is released even when loading failed. The texture reference taken
