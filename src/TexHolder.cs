@@ -171,7 +171,7 @@ public class TexHolder:MonoBehaviour
 		tinf.lln = null;
 		// Registered before the download finishes so that Dest calls made in the meantime lower
 		// cnt.
-		dic.Add(fn, tinf);
+		dic[fn] = tinf;
 		dlinf = tinf;
 		cbdl = act;
 		StartCoroutine("DLCor");
