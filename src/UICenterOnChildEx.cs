@@ -367,10 +367,9 @@ public class UICenterOnChildEx : MonoBehaviour {
 				}
 				m_pageIndex += (int)itemCountInPanel;
 				m_pageIndex += offset;
-				// If the maximum is negative, m_pageIndex becomes negative and the indexing below
-				// would fail.
+				// If the maximum is negative, m_pageIndex is held at the first item.
 				if (m_pageIndex >= GetCenteringItemIndexMax()) {
-					m_pageIndex = GetCenteringItemIndexMax();
+					m_pageIndex = Mathf.Max(0, GetCenteringItemIndexMax());
 					lastpage = true;
 				}
 				CenterOn(transform.GetChild(m_ActiveChildListOrg[m_ActiveChildList[m_pageIndex]].i), panelCenter);
@@ -384,7 +383,7 @@ public class UICenterOnChildEx : MonoBehaviour {
 				m_pageIndex += (int)itemCountInPanel;
 				m_pageIndex += offset;
 				if (m_pageIndex >= GetCenteringItemIndexMax()) {
-					m_pageIndex = GetCenteringItemIndexMax();
+					m_pageIndex = Mathf.Max(0, GetCenteringItemIndexMax());
 					lastpage = true;
 				}
 				CenterOn(transform.GetChild(m_pageIndex), panelCenter);
