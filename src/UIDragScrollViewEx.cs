@@ -193,9 +193,9 @@ public class UIDragScrollViewEx : MonoBehaviour {
 		
 		if (scrollView && enabled && NGUITools.GetActive(gameObject))
 		{
-			// The scroll view only sees presses while no long press or drag press is active, so
-			// the item's own drag does not scroll the list.
-			if(isLongPress == false && isDragPress == false) {
+			// The scroll view only sees press-downs while no long press or drag press is active, so
+			// the item's own drag does not scroll the list. Releases always reach it.
+			if(!pressed || (isLongPress == false && isDragPress == false)) {
 				if(m_scrollViewEnable) {
 					scrollView.Press(pressed);
 				}
