@@ -220,12 +220,13 @@ public class Webbase : MonoBehaviour
 	{
 
 		// After the shortcut menu closes, the web view hidden by CheckSC is shown again; this runs
-		// every frame while isSCMenuOn stays true.
+		// once per opening of the menu.
 		if (isSCMenuOn)
 		{
 			if (!ShortCutCtrl.IsMenuDispOn())
 			{
 				InfoWebView.hidden(false);
+				isSCMenuOn = false;
 			}
 		}
 
