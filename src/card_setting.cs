@@ -205,10 +205,7 @@ public class card_setting : MonoBehaviour
 		}
 
 		// Point is -1 for normal cards; point cards ignore long presses.
-		if(memCards.Point != -1)
-		{
-			isPointCard = true;
-		}
+		isPointCard = (memCards.Point != -1);
 
 		PersonalityInfo pi = memCards.m_pi;
 
