@@ -638,6 +638,8 @@ public class chararoot : MonoBehaviour
 
     void OnLongReleaseItem( GameObject go )
 	{
+        isLongPress = false;
+
         if( isGray )
             return;
 
@@ -648,7 +650,7 @@ public class chararoot : MonoBehaviour
         	return;
 
 
-        // If push is disabled at release, this flag stays set and later long presses are ignored.
+        // The flag is also cleared on entry, so a blocked release still ends the long press.
         isLongPress = false;
 
         if( go.name.Contains( "texture_chara" ) )
