@@ -135,7 +135,7 @@ public class downloading_root : MonoBehaviour {
         SceneLoader.s_inst.UpdateProgressPlus(1);
 
         //ADV読み込み
-        bool flg = true;
+        bool flg = (adv != null);
         if (adv != null)
         {
             adv.Init(
@@ -150,7 +150,7 @@ public class downloading_root : MonoBehaviour {
             );
         }
 
-        // Without ADVLoading flg stays true and this loop never ends, so act is never called.
+        // Without ADVLoading flg starts false, so this loop ends at once and act is called.
         while (flg)//ADV
         {
             yield return null;
