@@ -11,10 +11,10 @@ public class loading_root : MonoBehaviour {
 	public GameObject		m_progress;
 
 	/// <summary>
-	/// Static, so the tweens are shared by every instance and the latest Awake wins.
+	/// Each instance's own tweens, so destroying one loader leaves the others' in place.
 	/// </summary>
-	private static TweenCtrl[]	m_tweens;
-	private static TweenCtrl	m_tweensProgress;
+	private TweenCtrl[]	m_tweens;
+	private TweenCtrl	m_tweensProgress;
 
 	void OnDestroy() {
 		m_persent = null;
