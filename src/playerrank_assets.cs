@@ -199,15 +199,15 @@ void Awake ()
                 m_sprites[ ii ].gameObject.SetActive( isVisible );
             }
         }
-        // Reached with isFx only at level 3, where sn is set; fx is for 3-sprite ranks and fx1 for
+        // isFx is set only at level 3, and sn may still be null there; fx is for 3-sprite ranks and fx1 for
         // 4-sprite ranks.
         if( m_spritefx != null )
         {
-            m_spritefx.SetActive( isFx && sn.Length == 3 );
+            m_spritefx.SetActive( isFx && sn != null && sn.Length == 3 );
         }
         if( m_spritefx1 != null )
         {
-            m_spritefx1.SetActive( isFx && sn.Length == 4 );
+            m_spritefx1.SetActive( isFx && sn != null && sn.Length == 4 );
         }
 
         if( m_text != null )
