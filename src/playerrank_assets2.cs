@@ -259,12 +259,12 @@ private string oldCheckText;
         }
         if( m_spritefx != null )
         {
-            m_spritefx.SetActive( isFx && sn.Length == 3 );
+            m_spritefx.SetActive( isFx && sn != null && sn.Length == 3 );
         }
         if( m_spritefx1 != null )
         {
             // fx1 also plays with a dedicated rank sprite, not only with 4-sprite S ranks.
-            m_spritefx1.SetActive( isFx && ( sn.Length == 4 || isLabelInfo ) );
+            m_spritefx1.SetActive( isFx && ( ( sn != null && sn.Length == 4 ) || isLabelInfo ) );
         }
 
         if( m_spriteflash != null )
