@@ -99,7 +99,7 @@ public class window_list_title : MonoBehaviour {
 		}
 		// トリガー起動中はここで待つ
 		foreach(TweenCtrl tc in tcs){
-			if(tc.IsExec()){
+			while(tc.IsExec()){
 				yield return false;
 			}
 		}
