@@ -60,8 +60,12 @@ public class window_playerinformation : MonoBehaviour
 		string txt = string.Empty;
 		yield return StartCoroutine(EndPoints.s_inst.ExCall(EndPoints.s_inst.playerdetail(),
 		                                        (int st, string _txt) => { txt = _txt; }, true));
-		// The status code is ignored, so a failed request still reaches SetData with whatever text
-		// came back.
+		// The status code is ignored, so a failed request still reaches SetData whenever the text
+		// that came back parses as JSON.
+		if (JSONObject.Parse(txt) == null)
+		{
+			yield break;
+		}
 		ParamWatcher.SetData(txt);
 		
 		m_playerID.text = ParamWatcher.player.GetString("user_code");
