@@ -592,7 +592,9 @@ public class window_powuppoint : MonoBehaviour {
 			
 		case PowupPointMode.PPM_ITEM:
 			s_powerUpAbsoluteLv = s_maxLv;
-			
+			while(s_powerUpAbsoluteLv > t_lv && itemUpdate(false) == true){
+				s_powerUpAbsoluteLv--;
+			}
 			
 			if(itemUpdate() == false){
 			}
