@@ -38,6 +38,7 @@ public class window_versioninfo : MonoBehaviour
 	void Start()
 	{
 		m_info.text = "Ver." + GetNativeInfo.getFlurryAgentVersion();
+		StartCoroutine(_init());
 	}
 	
 	// Update is called once per frame

@@ -43,6 +43,11 @@ namespace UnityEngine
 		{
 			m_url = url;
 			m_cacheKey = cacheKey;
+			if (url.StartsWith("file://") || url.StartsWith("jar:file://"))
+			{
+				ReadLocal(url);
+				return;
+			}
 			HttpRequestMessage req = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, ResolveUrl(url));
 			if (postData != null)
 				req.Content = new ByteArrayContent(postData);
@@ -86,6 +91,21 @@ namespace UnityEngine
 			{
 				m_error = e is OperationCanceledException ? "Request aborted" : e.Message;
 			}
+			m_done = true;
+		}
+
+		// A local file, as the player reads it: the package's streaming assets ("jar:file://<apk>!/assets/…") are those of
+		// Application.streamingAssetsPath.
+		void ReadLocal(string url)
+		{
+			string path = url.Substring(url.IndexOf("file://") + 7);
+			int inPackage = path.IndexOf("!/assets/");
+			if (inPackage >= 0)
+				path = Application.streamingAssetsPath + "/" + path.Substring(inPackage + 9);
+			if (File.Exists(path))
+				m_bytes = File.ReadAllBytes(path);
+			else
+				m_error = "Couldn't open file " + path;
 			m_done = true;
 		}
 
