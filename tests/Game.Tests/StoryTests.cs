@@ -77,6 +77,12 @@ public class StoryTests
 		Assert.Equal(1300, (long)akane["chara_exp"]);
 		Assert.Equal(50, (long)akane["dp"]);
 		Assert.Equal(25, (long)GameServer.State["player"]["cp"]);
+		// back on my page the select's characters are put away, and the select shows them again
+		World.Taps("button_back");
+		Assert.True(World.OnMyPage(), "back on my page");
+		Assert.Null(GameObject.Find("akane"));
+		World.Taps("button_commu");
+		Assert.True(World.Until(() => World.Cmd() == "selChara" && GameObject.Find("akane_move/akane") != null), "the select's stage again");
 	}
 
 	// The select's shuffle pays the item the settings name for it, after a confirmation that counts it down; with none left
