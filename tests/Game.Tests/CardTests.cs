@@ -47,8 +47,8 @@ public class CardTests
 		Assert.True(World.Until(() => GameObject.Find("m_decknumber/m_deckNo") is GameObject n && n.GetComponent<UILabel>().text == "2"), "deck 2 at the next start");
 	}
 
-	// On the deck screen a long press on a character's picture opens the character detail; back, and in Kaito's
-	// card list, a long press on a card opens its detail (its level cap as the server holds it).
+	// On the deck screen a long press on a character's picture opens the character detail, and again after going back;
+	// back, and in Kaito's card list, a long press on a card opens its detail (its level cap as the server holds it).
 	[Fact]
 	public void LongPressOpensCharacterAndCardDetails()
 	{
@@ -56,6 +56,10 @@ public class CardTests
 		World.Taps("button_deck", "button_member", "hold:texture_chara_00_001");
 		Assert.True(World.Until(() => GameObject.Find("m_lvmax") != null && Label("m_lvmax") == "50"), "the character detail");
 		Assert.Equal("Kaito", Label("Character_CharaDetail2/m_name"));
+		World.Taps("Character_CharaDetail2/button_return");
+		Assert.True(World.Until(() => GameObject.Find("Character_CharaDetail2/m_name") == null), "the detail closed");
+		World.Taps("hold:texture_chara_00_001");
+		Assert.True(World.Until(() => GameObject.Find("Character_CharaDetail2/m_name") != null), "the character detail again");
 		World.Taps("Character_CharaDetail2/button_return", "card_empty_00_001", "hold:9008");
 		Assert.True(World.Until(() => GameObject.Find("m_cardLvMax") != null && Label("m_cardLvMax") == "40"), "the card detail");
 		Assert.Equal("1", Label("m_cardLv"));
