@@ -458,7 +458,7 @@ public static class Scenes
 				Key("SR", CardFilter.RefinementKeyNames.Rarity_SR, rare), Key("UR", CardFilter.RefinementKeyNames.Rarity_UR, rare),
 				Key("ロックあり", CardFilter.RefinementKeyNames.Lockon, other), Key("ロックなし", CardFilter.RefinementKeyNames.Lockoff, other) };
 			var material = new[] { Key("装備中", CardFilter.RefinementKeyNames.EquipmentIn, other), Key("未装備", CardFilter.RefinementKeyNames.Unequipped, other),
-				Key("経験値ポイント", CardFilter.RefinementKeyNames.ExpPoint, other) };
+				Key("経験値ポイント", CardFilter.RefinementKeyNames.ExpPoint, other), Key("単独所持", CardFilter.RefinementKeyNames.Unique, other) };
 			cf.m_selectKey1Names = cf.m_selectKey3Names = cf.m_selectKey4Names = cf.m_selectKey5Names = cf.m_selectKey6Names = cf.m_selectKey7Names = common;
 			cf.m_selectKey2Names = common.Concat(material).ToArray();
 		},

@@ -223,6 +223,22 @@ public class CardTests
 		Assert.Equal(1, Depot("9008"));
 	}
 
+	// Depot 1 holding one card of one allowed: 9008 refused with the room message; the filter's "held once" still lists
+	// it, as it is still held.
+	[Fact]
+	public void DepotInRefusedForRoomKeepsTheCardHeld()
+	{
+		World.Start(() => GameServer.State["settings"]["depot_card_count"] = 1);
+		World.Taps("button_depot", "m_depotIn");
+		Assert.True(World.Until(() => Character_CardSelect.s_ListMode == Character_CardSelect.ListMode.LM_DEPOTIN && GameObject.Find("m_ListGrid/9008") != null), "depot-in list");
+		World.Taps("9008", "Character_CardSelect/m_execut", "m_cationDepotIn/button_yes", "000");
+		Assert.True(World.Until(() => World.Dialog() != null && World.Dialog().m_message.text == "倉庫の空きが不足しています。", 600), "no room");
+		World.Answer(1);
+		World.Taps("m_refinementBottun", "tab_other", "CardFilter/m_ListGrid/018", "button_filterok");
+		Assert.True(World.Until(() => GameObject.Find("m_ListGrid/9006") != null && GameObject.Find("m_ListGrid/9008") != null), "9008 held once");
+		Assert.Equal(0, Depot("9008"));
+	}
+
 	static long Depot(string id)
 	{
 		return Num(Persona(id), "depot_no");
