@@ -189,6 +189,7 @@ public class MenuTests
 
 		World.Taps("button_version");
 		Assert.NotNull(GameObject.Find("m_version"));
+		Assert.True(World.Until(() => Label("m_info") == "Ver.1.0.0\nBuild.2026.12.14"), "the build line read from the app's builddate.txt");
 		World.Type("m_version/button_close\n");
 		// the inquiry page opens outside: the app comes back to the menu, whose return works again
 		World.Taps("button_inquiry");
