@@ -365,7 +365,7 @@ public class CharacterCardSale : MonoBehaviour
 		{
 			yield return null;
 		}
-		ADVStd.s_inst.Init(delegate() { act(); });
+		ADVStd.s_inst.Init(act);
 	}
 
 	void Update ()
