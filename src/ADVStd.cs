@@ -91,6 +91,15 @@ using Boomlagoon.JSON;
 		GuideWin.s_inst.winCharCam.depth = 51;
 	}
 
+	// Waits, frame by frame, until an instance exists, then runs its Init with act.
+	public static IEnumerator InitWhenReady(Action act)
+	{
+		while (s_inst == null) {
+			yield return null;
+		}
+		s_inst.Init(act);
+	}
+
 	IEnumerator InitCor0(Action func)
 	{
 		// Waits one frame before marking init done and running the callback.

@@ -349,7 +349,7 @@ public class CharacterCardSale : MonoBehaviour
 		
 		// Full init runs only from this callback, once an ADV instance exists, so team data and
 		// counts load after ADV is ready and tutorial commands are added.
-		StartCoroutine(_waitADVInit(delegate() {
+		StartCoroutine(ADVStd.InitWhenReady(delegate() {
 			if (prog != null) {
 				TutorialADV.AddCmds();
 				advtype = Character_CardDetail.CardDetailTutorialMode.CTM_ALREADY;
@@ -357,15 +357,6 @@ public class CharacterCardSale : MonoBehaviour
 			isADVGachaInitDone = true;
 			init();
 		}));
-	}
-
-	private IEnumerator _waitADVInit(System.Action act)
-	{
-		while (ADVStd.s_inst == null)
-		{
-			yield return null;
-		}
-		ADVStd.s_inst.Init(act);
 	}
 
 	void Update ()

@@ -1861,7 +1861,14 @@ public class Character_CardSelect : MonoBehaviour
 			isTutoMode = true;
 			m_ADVStd.SetActive(true);
 			BtnHolder.SetActiveAll(false);
-			StartCoroutine(_waitADVInit());
+			StartCoroutine(ADVStd.InitWhenReady(delegate
+			{
+				if (tutoProg != null)
+				{
+					TutorialADV.AddCmds();
+				}
+				init();
+			}));
 			PlayerPrefs.SetInt("SupportSelectScroll", 1);
 			return;
 		}
@@ -1872,23 +1879,6 @@ public class Character_CardSelect : MonoBehaviour
 		tutoCam.depth = -1f;
 		m_GUIRoot.transform.localPosition = new Vector3(2000f, 0f, 0f);
 		init();
-	}
-
-	// The tutorial's init waits, frame by frame, until an ADVStd instance exists.
-	private IEnumerator _waitADVInit()
-	{
-		while (ADVStd.s_inst == null)
-		{
-			yield return null;
-		}
-		ADVStd.s_inst.Init(delegate
-		{
-			if (tutoProg != null)
-			{
-				TutorialADV.AddCmds();
-			}
-			init();
-		});
 	}
 
 	public void ListViewPositionPush()

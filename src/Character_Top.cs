@@ -225,14 +225,6 @@ public class Character_Top : MonoBehaviour
 		StartCoroutine(_init());
 	}
 
-	private IEnumerator _waitADVStd()
-	{
-		while (ADVStd.s_inst == null) {
-			yield return null;
-		}
-		Start();
-	}
-
 	void Start()
 	{
 		isLoad = true;
@@ -250,14 +242,8 @@ public class Character_Top : MonoBehaviour
 			}
 		}
 
-		// When ADVStd.s_inst is missing, Start waits frame by frame for that instance and then
-		// runs again.
-		if (ADVStd.s_inst == null) {
-			StartCoroutine(_waitADVStd());
-			return;
-		}
-
-		ADVStd.s_inst.Init(() =>
+		// When ADVStd.s_inst is missing, the init waits frame by frame for that instance.
+		StartCoroutine(ADVStd.InitWhenReady(() =>
 		{
 			if (tutoProg != null)
 			{
@@ -271,7 +257,7 @@ public class Character_Top : MonoBehaviour
 			}
 
 			init();
-		});
+		}));
 
 	}
 

@@ -1468,23 +1468,13 @@ public partial class Mission_FinalCheck : MonoBehaviour
 		}
 
 		// Initialisation waits, frame by frame, until an ADVStd instance exists.
-		StartCoroutine(_initADV());
-	}
-
-	private IEnumerator _initADV()
-	{
-		while (ADVStd.s_inst == null)
-		{
-			yield return null;
-		}
-
-		ADVStd.s_inst.Init(() => {
+		StartCoroutine(ADVStd.InitWhenReady(() => {
 			if (tutoProg != null)
 			{
 				TutorialADV.AddCmds();
 			}
 			init();
-		});
+		}));
 	}
 
 	public void PropertySelect( chara_data co )

@@ -1478,20 +1478,13 @@ public class Mission_SupportSelect2 : MonoBehaviour
         if (tutoProg != null) {
             BtnHolder.SetActiveAll(false);
         }
-        StartCoroutine(_initADV());
-    }
-
-    // Initialization starts only after ADVStd is ready, waiting frame by frame for its instance.
-    private IEnumerator _initADV() {
-        while (ADVStd.s_inst == null) {
-            yield return null;
-        }
-        ADVStd.s_inst.Init(()=>{
+        // Initialization starts only after ADVStd is ready, waiting frame by frame for its instance.
+        StartCoroutine(ADVStd.InitWhenReady(()=>{
             if (tutoProg != null) {
                 TutorialADV.AddCmds();
             }
             init();
-        });
+        }));
     }
 
     /*************************

@@ -1814,30 +1814,12 @@ public class Ranking : MonoBehaviour
 		boN = m_SelectRankingsN.gameObject.GetComponent<BtnOpe>();
 		boB = m_SelectRankingsB.gameObject.GetComponent<BtnOpe>();
 		boSort = m_itemlistObj.GetComponent<BtnOpe>();
-		if(ADVStd.s_inst == null)
-		{
-			StartCoroutine(_waitADVStd());
-			return;
-		}
-		ADVStd.s_inst.Init(()=>
+		StartCoroutine(ADVStd.InitWhenReady(()=>
 		{
 			isSLoading = true;
 			init();
-		});
+		}));
 
-	}
-    
-	private IEnumerator _waitADVStd()
-	{
-		while(ADVStd.s_inst == null)
-		{
-			yield return null;
-		}
-		ADVStd.s_inst.Init(()=>
-		{
-			isSLoading = true;
-			init();
-		});
 	}
 
 	string sname = null;
