@@ -144,6 +144,12 @@ public class SimpleAssetManager : MonoBehaviour
     {
         TimeKeeper2.BeginSample("LoadAssetBundle:" + assetBundleName);
         SimpleAssetContainer p = Find(assetBundleName);
+        if (p == null)
+        {
+            yield return (StartCoroutine(SceneLoader.s_inst.LoadAsset<GameObject>(assetBundleName, null)));
+            // Another load of the same key may have registered it while this one waited.
+            p = Find(assetBundleName);
+        }
         if (p != null)
         {
             p.m_sema++;
@@ -154,27 +160,14 @@ public class SimpleAssetManager : MonoBehaviour
         }
         else
         {
-            yield return (StartCoroutine(SceneLoader.s_inst.LoadAsset<GameObject>(assetBundleName, null)));
-            p = Find(assetBundleName);
-            if (p != null)
-            {
-                p.m_sema++;
-                if (p.m_reserve > 0)
-                {
-                    p.m_reserve--;
-                }
-            }
-            else
-            {
-                Battle.Log(Battle.LogLevel.INFO, "BattleCtrl2.LoadAssetBundle:" + assetBundleName);
-                p = CreateContainer();
-                p.m_name = assetBundleName;
-                p.m_go = Instantiate(SceneLoader.s_inst.loadedAsset) as GameObject;
-                // Named after the key so Unload can restore this name.
-                p.m_go.name = assetBundleName;
-                m_files.Add(assetBundleName, p);
-                Battle.Log(Battle.LogLevel.INFO, "SimpleAssetManager.LoadAssetBundle:" + p.m_name);
-            }
+            Battle.Log(Battle.LogLevel.INFO, "BattleCtrl2.LoadAssetBundle:" + assetBundleName);
+            p = CreateContainer();
+            p.m_name = assetBundleName;
+            p.m_go = Instantiate(SceneLoader.s_inst.loadedAsset) as GameObject;
+            // Named after the key so Unload can restore this name.
+            p.m_go.name = assetBundleName;
+            m_files.Add(assetBundleName, p);
+            Battle.Log(Battle.LogLevel.INFO, "SimpleAssetManager.LoadAssetBundle:" + p.m_name);
         }
         TimeKeeper2.EndSample("LoadAssetBundle:" + assetBundleName);
     }
