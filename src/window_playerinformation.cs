@@ -62,11 +62,12 @@ public class window_playerinformation : MonoBehaviour
 		                                        (int st, string _txt) => { txt = _txt; }, true));
 		// The status code is ignored, so a failed request still reaches SetData whenever the text
 		// that came back parses as JSON.
-		if (JSONObject.Parse(txt) == null)
+		JSONObject jo = JSONObject.Parse(txt);
+		if (jo == null)
 		{
 			yield break;
 		}
-		ParamWatcher.SetData(txt);
+		ParamWatcher.SetData(jo);
 		
 		m_playerID.text = ParamWatcher.player.GetString("user_code");
 		m_playername.text = ParamWatcher.player.GetString("nickname");
