@@ -104,6 +104,9 @@ public class ADVCore : MonoBehaviour
 
     public void OnDestroy()
     {
+        // Only the instance that registered in Awake clears the statics.
+        if(s_inst != this) return;
+
         if(jcBuf != null) { jcBuf.Clear(); }; jcBuf = null;
 
         if(jsonData != null) { jsonData.Clear(); }; jsonData = null;
@@ -342,13 +345,13 @@ public class ADVCore : MonoBehaviour
             return;
         }
 
-        s_htmlUrl = url;
-
         if (s_htmlUrlSend != null)
         {
             // 違う画面に上書きされたら閉じる動作を入れる
             Close();
         }
+
+        s_htmlUrl = url;
     }
 
     // WebViewを破棄する
