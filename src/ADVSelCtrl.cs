@@ -354,7 +354,7 @@ using Boomlagoon.JSON;
 								// the child untouched.
 								switch((int)dwParam)
 								{
-								case (int)ADVStd.AssetBoolProp.True:
+								case (int)ADVStd.AssetBoolProp.False:
 									child.SetActive(false);
 									break;
 								case (int)ADVStd.AssetBoolProp.Dislabed:
@@ -375,7 +375,7 @@ using Boomlagoon.JSON;
 								case (int)ADVStd.AssetBoolProp.SelectAbled:
 									child.SetActive(false);
 									break;
-								case (int)ADVStd.AssetBoolProp.False:
+								case (int)ADVStd.AssetBoolProp.True:
 									child.SetActive(true);
 									{
 										UIButton button = child.GetComponent<UIButton>();
