@@ -5,7 +5,8 @@ using UnityEngine;
 /// </summary>
 public class BtnElem_AKBs : BtnElem {
 	// Use this for initialization
-	void Start () {
+	public override void Start () {
+		base.Start();
 	}
 	
 	// Update is called once per frame
