@@ -688,8 +688,8 @@ public class Card : MonoBehaviour
 		if (pi != null)
 		{
 			yield return StartCoroutine(_TextureDownload(pi.m_cardImageName, pi.m_rarity));
+			InitInfo3(pi, persona_id, speed, level, power, point, _thumbType == ThumbTypeClass.ThumbType.TRIMMED);
 		}
-		InitInfo3(pi, persona_id, speed, level, power, point, _thumbType == ThumbTypeClass.ThumbType.TRIMMED);
 		yield return true;
 	}
 
@@ -717,8 +717,8 @@ public class Card : MonoBehaviour
 		if (pi != null)
 		{
 			yield return StartCoroutine(_TextureDownload(pi.m_cardImageName, pi.m_rarity));
+			InitInfo3(pi, persona_id, speed, level, power, point, _thumbType == ThumbTypeClass.ThumbType.TRIMMED);
 		}
-		InitInfo3(pi, persona_id, speed, level, power, point, _thumbType == ThumbTypeClass.ThumbType.TRIMMED);
 		yield return true;
 	}
 
@@ -743,14 +743,14 @@ public class Card : MonoBehaviour
 		if (pi != null)
 		{
 			yield return StartCoroutine(_TextureDownload(pi.m_cardImageName, pi.m_rarity));
+			InitInfo(PersonalityJsonText, persona_id, speed, level, power, point, _thumbType == ThumbTypeClass.ThumbType.TRIMMED);
 		}
-		InitInfo(PersonalityJsonText, persona_id, speed, level, power, point, _thumbType == ThumbTypeClass.ThumbType.TRIMMED);
 		yield return true;
 	}
 
 	/// <summary>
-	/// Unlike InitSync2, stats fill immediately while the texture is still loading, and nothing at
-	/// all is set when no personality is found.
+	/// Unlike InitSync2, stats fill immediately while the texture is still loading. As there,
+	/// nothing at all is set when no personality is found.
 	/// </summary>
 	public void Init2(string persona_id, int speed, int level, int power, int point, ThumbTypeClass.ThumbType _thumbType = ThumbTypeClass.ThumbType.MID)
 	{
