@@ -489,11 +489,11 @@ public class CardFilter : MonoBehaviour
 		}
 
 		// ローディング中は強制遷移しません
-		isReturnOK = true;
 		if (MsgDlg.IsBgOpening())
 		{
 			return;
 		}
+		isReturnOK = true;
 
 		// ページ移行時にデータを利用
 		MakeFilterDictionary();

@@ -1059,10 +1059,9 @@ public class CardSort : MonoBehaviour
     public void OnClickReturn()
     {
         if (isReturnOK) { return; }
-        isReturnOK = true;
-        // If a message dialog is opening, this returns, but isReturnOK is already set, so later
-        // presses are ignored too.
+        // While a message dialog is opening this returns, and a later press tries again.
         if (MsgDlg.IsBgOpening()) { return; }
+        isReturnOK = true;
 
         if (s_CardSortMode == CharaSelectMode.CM_COMMUCALL)
         {
