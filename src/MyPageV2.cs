@@ -1107,7 +1107,7 @@ public class MyPageV2 : MonoBehaviour {
 			SEADMan.StopBGM();
 			SceneManager.LoadScene("MyPageV2Kicker");
 		}
-		else if (btnName.IndexOf("deck_card_powerup") != -1)
+		else if (btnName.IndexOf("deck_card_tokusei") != -1)
 		{
 			Character_TopDumy.s_characterTopDumyMode = Character_TopDumy.CharacterTopDumyMode.CTD_TOKUSEIUP;
 			PlayerPrefs.SetString("mv2kNext", "Character_TopDumy");

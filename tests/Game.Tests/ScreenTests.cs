@@ -218,6 +218,16 @@ public class ScreenTests
 		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<MyPageV2>() is MyPageV2 p && p.ph == 30), "my page");
 	}
 
+	// The news page's trait-up link opens the power-up screen on traits, not the deck top.
+	[Fact]
+	public void NewsTraitLinkOpensTraitPowerUp()
+	{
+		World.Start();
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<Webbase>() != null && InfoWebView.isAliveWebView() == 1), "the news page");
+		World.Tap("link:_menudeck_card_tokusei");
+		Assert.True(World.Until(() => UnityEngine.Object.FindObjectOfType<CharacterCardPowUpGUI>() is CharacterCardPowUpGUI g && g.m_title.spriteName == "card_property"), "trait power-up");
+	}
+
 	// My page → present box: one present received, then the rest; the server's box empties and my page's count drops.
 	[Fact]
 	public void PresentBoxReceivesOneThenAll()
