@@ -50,22 +50,19 @@ public class dere_mode : MonoBehaviour {
 		// The gauge is a percentage: 50 gives fillAmount 0.5, 100 or more fills it and turns on
 		// the attack marks.
 		m_dereMark.fillAmount = dp / 100f;
-		// Marks are only switched on here, never off, so a lower value shown later keeps them
-		// visible until the next Awake.
-		if(m_dereMark.fillAmount >= 1f)
-		{
-			if( m_Sattack != null ){
-				m_Sattack.enabled = true;
-			}
-			if( m_Nattack != null ){
-				m_Nattack.enabled = true;
-			}
-			if( m_Speed != null ){
-				m_Speed.enabled = true;
-			}
-			
-			m_dere1.SetActive(true);
-			m_dere2.SetActive(true);
+		// The marks follow the gauge: on while it is full, off again below that.
+		bool full = m_dereMark.fillAmount >= 1f;
+		if( m_Sattack != null ){
+			m_Sattack.enabled = full;
 		}
+		if( m_Nattack != null ){
+			m_Nattack.enabled = full;
+		}
+		if( m_Speed != null ){
+			m_Speed.enabled = full;
+		}
+		
+		m_dere1.SetActive(full);
+		m_dere2.SetActive(full);
 	}
 }
