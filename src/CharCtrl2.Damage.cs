@@ -115,8 +115,8 @@ public partial class CharCtrl2 : MonoBehaviour
 	public void SkillDamage( int val )
 	{
 		// HP描画
+		SetHP( m_hp - val );
 		if ( m_ui != null ) {
-			SetHP( m_hp - val );
 			m_ui.SetHP( m_hp );
 		}
 
