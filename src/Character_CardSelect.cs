@@ -627,8 +627,9 @@ public class Character_CardSelect : MonoBehaviour
 			}
 			else
 			{
-				// With no depots to choose from, the first list item is used directly.
-				itemc = m_windowListTitle.GetListItem(0).GetComponent<depotbase_root>();
+				// With no depots to choose from, the screen closes as when the choice is dismissed.
+				OnClickReturn();
+				yield break;
 			}
 			int depotSelectNo = (int)mCardDepotManager.depotListjsonArray[itemc.m_index].Obj.GetNumber("depot_no");
 			m_depotNo.text = string.Empty + depotSelectNo;
